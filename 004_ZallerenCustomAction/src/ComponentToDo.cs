@@ -1,0 +1,8 @@
+namespace Zalleren.CustomAction;
+public enum ComponentToDo
+{
+	Unknown,
+	Install,
+	Uninstall,
+	Reinstall
+}

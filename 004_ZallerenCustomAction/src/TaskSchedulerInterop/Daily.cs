@@ -1,0 +1,5 @@
+namespace Zalleren.CustomAction.TaskSchedulerInterop;
+internal struct Daily
+{
+	public ushort DaysInterval;
+}

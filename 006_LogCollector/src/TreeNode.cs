@@ -1,0 +1,17 @@
+/// <summary>
+/// Binary tree node. Left and Right stay null until assigned.
+/// </summary>
+internal sealed class TreeNode
+{
+	public TreeNode()
+	{
+	}
+
+	internal bool IsTerminal;
+
+	internal ushort Code;
+
+	internal TreeNode Left;
+
+	internal TreeNode Right;
+}

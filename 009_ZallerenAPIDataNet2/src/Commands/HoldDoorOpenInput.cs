@@ -1,0 +1,10 @@
+namespace Zalleren.APIData.Net2.Commands
+{
+    public class HoldDoorOpenInput : CommandInput
+    {
+        /// <summary>
+        /// Not Required: a missing DoorId silently becomes 0.
+        /// </summary>
+        public int DoorId { get; set; }
+    }
+}

@@ -1,0 +1,145 @@
+using log4net;
+using System;
+using System.IO;
+using System.Reflection;
+using System.Xml;
+
+namespace Zalleren.Login
+{
+    public class XmlFunctions
+    {
+        private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
+        public static System.Xml.XmlElement GetElement(System.Xml.XmlDocument xmlDoc, string path)
+        {
+            // The cast never fails, because GetNode only returns elements found by name, or null.
+            return (System.Xml.XmlElement)GetNode(xmlDoc, path);
+        }
+
+        public static System.Xml.XmlNode GetNode(System.Xml.XmlDocument xmlDoc, string path)
+        {
+            var node = xmlDoc as System.Xml.XmlNode;
+            if (node == null)
+                return null;
+            // Each segment picks the first child element with that name, so "a/b" on
+            // <a><b/><b/></a> yields the first b.
+            foreach (var childElementName in path.Split('/'))
+            {
+                if (node == null)
+                    return null;
+                if (node[childElementName] == null)
+                    return null;
+                node = node[childElementName];
+            }
+            return node;
+        }
+        public static string ReadValue(System.Xml.XmlDocument xmlDoc, string path)
+        {
+            return ReadValue(xmlDoc, path, null);
+        }
+
+        public static string ReadValue(System.Xml.XmlDocument xmlDoc, string path, string defaultValue)
+        {
+            var elment = GetElement(xmlDoc, path);
+            if (elment == null)
+                return defaultValue;
+            // A "type" attribute takes priority: when present, its value is returned and the
+            // element's text is ignored.
+            if (elment.HasAttribute("type"))
+            {
+                return elment.Attributes["type"].Value;
+            }
+            return elment.InnerText;
+        }
+
+
+        public static System.Xml.XmlAttributeCollection GetAttributes(System.Xml.XmlDocument xmlDoc, string path)
+        {
+            var elment = GetElement(xmlDoc, path);
+            if (elment != null && elment.HasAttributes)
+            {
+                return elment.Attributes;
+            }
+            // With no attributes, the result is null, not an empty collection.
+            return null;
+        }
+        public static string EscapeControlCharacters(string xml)
+        {
+            // For example, "[[CONTROL_PREFIX]]10;" becomes "&#10;".
+            return xml.Replace("[[CONTROL_PREFIX]]", "&#");
+        }
+        public static string ReadValue(System.Xml.XmlElement element)
+        {
+            // A null element yields an empty string, unlike the path overloads, which return their
+            // default.
+            if (element != null)
+                return element.InnerText;
+            return string.Empty;
+        }
+
+        public static System.Xml.XmlDocument SetValue(System.Xml.XmlDocument xmlDoc, string path, string value)
+        {
+            var node = xmlDoc as System.Xml.XmlNode;
+            if (node == null)
+                return null;
+            foreach (var childElementName in path.Split('/'))
+            {
+                if (node[childElementName] == null)
+                {
+                    // A missing segment is created and appended, so later segments are built
+                    // beneath it.
+                    node = node.AppendChild(xmlDoc.CreateElement(childElementName));
+                }
+                else
+                {
+                    node = node[childElementName];
+                }
+            }
+
+            if (IsXmlFragment(value))
+            {
+                var docFragment = xmlDoc.CreateDocumentFragment();
+                node.AppendChild(docFragment);
+                docFragment.InnerXml = value;
+            }
+            else
+            {
+                node.InnerText = value;
+            }
+
+            return xmlDoc;
+        }
+
+        private static bool IsXmlFragment(string data)
+        {
+            if (string.IsNullOrWhiteSpace(data))
+                return false;
+
+            try
+            {
+                XmlReaderSettings readSettings = new XmlReaderSettings();
+                readSettings.ConformanceLevel = ConformanceLevel.Fragment;
+                readSettings.IgnoreComments = true;
+                readSettings.IgnoreWhitespace = true;
+                using (StringReader sreader = new StringReader(data))
+                {
+                    using (XmlReader xreader = XmlReader.Create(sreader,
+                                 readSettings))
+                    {
+                        // Only the first node decides; plain text also counts as a node here.
+                        while (xreader.Read())
+                        {
+                            return true;
+                        }
+                    }
+                }
+            }
+            catch (System.Xml.XmlException)
+            {
+                // Unparsable markup is stored as text, which InnerText escapes.
+                return false;
+            }
+
+            return false;
+        }
+    }
+}

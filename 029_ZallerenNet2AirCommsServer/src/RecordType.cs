@@ -1,0 +1,25 @@
+namespace Zalleren.Net2.AirCommsServer
+{
+    /// <summary>
+    /// INVALID is zero so a default value never passes for a real record type.
+    /// </summary>
+    public enum RecordType
+    {
+        INVALID = 0,
+        CARD,
+        CODE,
+        PIN,
+        USER,
+        TIME_SLOT,
+        RTC,
+        ACCESS_LEVEL,
+        /// <summary>
+        /// Member name kept as written; renaming it changes the source API but not the value.
+        /// </summary>
+        ACEESS_LEVEL_ALLOC,
+        EVENT,
+        CONFIG,
+        ALARM_ENABLE,
+        HOLIDAY,
+    }
+}

@@ -1,0 +1,50 @@
+namespace Zalleren.Net2.AirCommsServer
+{
+    /// <summary>
+    /// START is pinned to 1 and the rest follow in order, so a new code must be added at the end to
+    /// keep existing values.
+    /// </summary>
+    public enum VALID_NANO_COMMAND_CODES
+    {
+        INVALID = 0,
+        START = 1,
+        STOP,
+        REINSTATENANO,
+        OPENDOORS,
+        DELETECARDS,
+        DELETECARDONNANO,
+        DELETEUSERS,
+        DELETEUSERONNANO,
+        UPDATEUSER,
+        UPDATEUSERONNANO,
+        UPDATENET2NANOCONFIG,
+        ADDNANO,
+        DELETENANO,
+        ACCESSLEVELSMODIFIED,
+        ACCESSLEVELSMODIFIEDONNANO,
+        TIMESLOTSMODIFIED,
+        TIMESLOTSMODIFIEDONNANO,
+        SETALARMOUTPUT,
+        SETALARMOUTPUTONNANO,
+        CLEARALARMOUTPUT,
+        CLEARALARMOUTPUTONNANO,
+        REBIND,
+        UPDATENANOFIRMWARE,
+        UPDATEBRIDGEFIRMWARE,
+        DETECTBRIDGES,
+        SCANSIGNALSTRENGTHS,
+        DETECT,
+        UPDATEBRIDGEKEY,
+        CONFIGUREBRIDGEIPSETTINGS,
+        CONFIGUREBRIDGE,
+        UPDATEBANKHOLIDAYSONALLNANOS,
+        UPDATEBANKHOLIDAYSONNANO,
+        UPDATETIMEONNANO,
+        MEMORYDUMP,
+        MACADDRSCHANGEDCLEANUP,
+        GETEASYPROXDIAGNOSTICS,
+        SETSECONDARYCHANNELINDEX,
+        ERASEINACTIVEBANKONNANO,
+        SETDAYLIGHTSAVING
+    }
+}

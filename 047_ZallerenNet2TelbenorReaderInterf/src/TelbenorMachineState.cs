@@ -1,0 +1,16 @@
+namespace Zalleren.Net2.TelbenorReaderInterfaces
+{
+    /// <summary>
+    /// Steps of the enrollment workflow, starting from Unassigned until a state is set.
+    /// </summary>
+    public enum TelbenorMachineState
+    {
+        Unassigned = 0,
+        Idle,
+        EnrollingFingerprint,
+        NotifyingCompletion,
+        CommittingFingerprint,
+        RollingBackFingerprint,
+        DeletingFingerprint
+    }
+}

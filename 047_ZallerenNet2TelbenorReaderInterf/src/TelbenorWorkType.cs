@@ -1,0 +1,34 @@
+namespace Zalleren.Net2.TelbenorReaderInterfaces
+{
+    /// <summary>
+    /// Values are implicit from Unassigned, so inserting or reordering a member shifts every later
+    /// number and breaks stored or exchanged values.
+    /// </summary>
+    public enum TelbenorWorkType
+    {
+        /// <summary>
+        /// Initial value. doesn't pertain to any specific work type.
+        /// </summary>
+        Unassigned = 0,
+        /// <summary>
+        /// Reading a fingerprint from the reader without enrolling, deleting or committing it.
+        /// </summary>
+        FingerprintScan,
+        /// <summary>
+        /// Enrolling a fingerprint onto the reader.
+        /// </summary>
+        TemplateEnrollment,
+        /// <summary>
+        /// Deleting an existing fingerprint from the reader.
+        /// </summary>
+        FingerprintDeletion,
+        /// <summary>
+        /// Deleting an existing template from the reader.
+        /// </summary>
+        TemplateDeletion,
+        /// <summary>
+        /// Commit any outstanding fingersprint or template enrollment.
+        /// </summary>
+        CommitFingerprint
+    }
+}

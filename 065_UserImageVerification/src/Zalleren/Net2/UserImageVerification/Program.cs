@@ -1,0 +1,63 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using log4net;
+using Zalleren.Net2.Language;
+
+
+namespace Zalleren.Net2.UserImageVerification
+{
+    static class Program
+    {
+        private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
+
+        /// <summary>
+        /// Gets or sets security token to connect to REST API server
+        /// </summary>
+        public static string ClientSessionToken { get; set; }
+
+        /// <summary>
+        /// The main entry point for the application.
+        /// </summary>
+        [STAThread]
+        static void Main(string[] Args)
+        {
+            // Unlike Args, this array includes the executable path as its first element, and every
+            // element goes through the switch.
+            string[] SelfArgs = Environment.GetCommandLineArgs();
+            foreach (string Arg in SelfArgs)
+            {
+                // Only the first two characters decide the option, lower-cased so that "/N" and
+                // "-n" match.
+                switch (Arg.Substring(0, 2).ToLowerInvariant())
+                {
+                    case "/n": //if server name is provided use it
+                    case "-n":
+                        // Arguments with only a two-character prefix are ignored; if several are
+                        // given, the last one wins.
+                        if (Arg.Trim().Length > 2)
+                        {
+                            Zalleren.Net2.Utils.Net2Settings.HostName = Arg.Substring(2).Trim();
+                        }
+                        break;
+
+                    // For any other argument longer than two characters, its first two characters
+                    // are dropped and the rest becomes the token, so a later argument replaces an
+                    // earlier one.
+                    default: //if no option provided, assume it's a token string
+                        if (Arg.Trim().Length > 2)
+                        {
+                            ClientSessionToken = Arg.Substring(2).Trim();
+                        }
+                        break;
+                }
+            }
+
+            Application.EnableVisualStyles();
+            Application.SetCompatibleTextRenderingDefault(false);
+            // The raw Args are passed on unchanged to the viewer form.
+            Application.Run(new DoorViewer(Args));
+            return;
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Net;
+using System.Threading.Tasks;
+
+namespace Zalleren.Services.Notifications.Interfaces
+{
+    public interface INotificationHttpService
+    {
+        /// <summary>
+        /// Sends the notification via HTTP.
+        /// </summary>
+        /// <param name="notification">The notification instance.</param>
+        Task<(bool success, string responseText, HttpStatusCode statusCode)> SendNotification(INotification notification);
+    }
+}
