@@ -1,0 +1,26 @@
+using System.Collections.Generic;
+
+namespace Zalleren.Net2.Language
+{
+    /// <summary>
+    /// The string table read by <see cref="Lang"/>, keyed by string id (as decimal text) or by
+    /// key. It holds only the text the project's own code gives for an id or key (the default a
+    /// caller shows when the table has none, noted at each entry); every other id or key comes
+    /// back as text.
+    /// </summary>
+    internal static class StringTable
+    {
+        internal static readonly Dictionary<string, string> Texts = new Dictionary<string, string>
+        {
+            { "225", "NOT.AUTHORISED" },                                        // AuthoriseACUDealer (036)
+            { "1007", "Stopping NETSVC to provide mdf-file unlocked" },         // SavingFilesPage (006)
+            { "1008", "Stopping MSSQL$NET2 to provide mdf-file unlocked" },     // SavingFilesPage (006)
+            { "1017", "Saving {0}" },                                           // SavingFilesPage (006)
+            { "1018", "Check {0}: {1}/{2}" },                                   // SavingFilesPage (006)
+            { "1019", "Finishing zip file" },                                   // SavingFilesPage (006)
+            { "1128", "ARM/DISARM PARTITION: {0}" },                            // Net2EventDAO (036)
+            { "1305", "Creating {0}" },                                         // SavingFilesPage (006)
+            { nameof(ID_NAME.eTimedOpeningRelay2Name), "Button" },              // ACUDAO (036)
+        };
+    }
+}
