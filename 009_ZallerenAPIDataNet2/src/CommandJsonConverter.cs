@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -43,6 +44,32 @@ namespace Zalleren.APIData.Net2
         /// <remarks>This converter supports deserialization only. Attempting to serialize a Command
         /// raises a System.NotImplementedException.</remarks>
         public override bool CanRead { get { return true; } }
+
+        /// <summary>
+        /// Reads a Command, choosing the input type whose name is the command name followed by
+        /// "Input" among the types given to the constructor.
+        /// </summary>
+        public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
+        {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
+            var json = JObject.Load(reader);
+            var commandName = (string)json.GetValue(nameof(Command.CommandName), StringComparison.OrdinalIgnoreCase);
+            var inputType = commandName == null ? null : _commandInputTypes.FirstOrDefault(t => t.Name == commandName + "Input");
+            if (inputType == null)
+                throw new JsonSerializationException($"Unknown command \"{commandName}\".");
+
+            var id = json.GetValue(nameof(Command.Id), StringComparison.OrdinalIgnoreCase);
+            var input = json.GetValue(nameof(Command.Input), StringComparison.OrdinalIgnoreCase);
+            var output = json.GetValue(nameof(Command.Output), StringComparison.OrdinalIgnoreCase);
+            return new Command
+            {
+                Id = id?.ToObject<Guid?>(serializer),
+                Input = (CommandInput)input?.ToObject(inputType, serializer),
+                Output = output?.ToObject<CommandOutput>(serializer)
+            };
+        }
 
         /// <summary>
         /// Writes the JSON representation of the object (not supported).

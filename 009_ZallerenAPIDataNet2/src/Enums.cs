@@ -20,7 +20,14 @@ namespace Zalleren.APIData.Net2
         // A token that has a keycard component and a HandsFree Token component.
         HandsFreeKeyCard = 8,
         FingerprintVerificationCard = 9,
-        TelephoneCallerId = 10
+        TelephoneCallerId = 10,
+        // Names the mock data store uses.
+        Pin = 11,
+        OMNIKEY = 12,
+        Card = 13,
+        Phone = 14,
+        Biometric = 15,
+        PC_Barcode = 16
     }
 
     public enum SystemEventTypes
@@ -140,7 +147,10 @@ namespace Zalleren.APIData.Net2
         PermissionsByUser = 2,
         PermissionsByDoor = 3,
         AccessLevels = 4,
-        UserInfo = 5
+        UserInfo = 5,
+        // Names the mock data store uses.
+        Report = 6,
+        Alarm = 7
     }
 
         public enum ReportCriteriaTypes
@@ -156,6 +166,11 @@ namespace Zalleren.APIData.Net2
         EventType = 5,
         Weekday = 6,
         AccessLevel = 7,
-        Address = 8
+        Address = 8,
+        // Names the mock data store uses.
+        EventTypes = 9,
+        Users = 10,
+        Doors = 11,
+        AccessLevels = 12
     }
 }

@@ -1,4 +1,3 @@
-using Zalleren.APIData.MfaStrategies;
 using Zalleren.APIData.Net2.Services;
 using System;
 using System.Collections.Generic;

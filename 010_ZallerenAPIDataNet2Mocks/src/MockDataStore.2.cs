@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Zalleren.APIData.Net2.DataStore;
-using Zalleren.APIData.Extensions;
-using Zalleren.APIData.Models;
 
 namespace Zalleren.APIData.Net2.Mocks
 {
@@ -789,7 +786,7 @@ namespace Zalleren.APIData.Net2.Mocks
 
             // This runs after DoorsDoorGroups and DoorGroups are both filled, so the group data is
             // complete when each door entity is passed in.
-            DoorEntities.ForEach(SetDoorEntityGroupName);
+            DoorEntities.ForEach(SetGroupIdAndName);
 
             // User departments
 
@@ -1090,15 +1087,15 @@ namespace Zalleren.APIData.Net2.Mocks
             // KeyNotFoundException for a missing key.
             DefaultReportItems = new Dictionary<int, List<List<string>>>()
             {
-                { 1, this.WhosInReportItems},
-                { 2, this.UsersOnSystemReportItems},
-                { 3, this.FirstAndLastReportItems},
-                { 4, this.ExpiredCardsReportItems},
-                { 5, this.EventQueryReportItems},
-                { 6, this.EventQueryReportItems},
-                { 7, this.EventQueryReportItems},
-                { 8, this.EventQueryReportItems},
-                { 9, this.LastKnownPositionReportItems},
+                { 1, WhosInReportItems},
+                { 2, UsersOnSystemReportItems},
+                { 3, FirstAndLastReportItems},
+                { 4, ExpiredCardsReportItems},
+                { 5, EventQueryReportItems},
+                { 6, EventQueryReportItems},
+                { 7, EventQueryReportItems},
+                { 8, EventQueryReportItems},
+                { 9, LastKnownPositionReportItems},
                 { 10, TokenLastUsedReportItems},
                 { 11, UnusedTokensReportItems},
                 { 12, ClockedInDataReportItems},

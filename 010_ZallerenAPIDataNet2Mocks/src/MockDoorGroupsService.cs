@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Zalleren.APIData.Net2.Services;
 using System.Threading.Tasks;
-using Zalleren.APIData.Net2.Models;
 
 namespace Zalleren.APIData.Net2.Mocks
 {

@@ -1,5 +1,4 @@
 using Zalleren.APIData;
-using Zalleren.APIData.Net2.Models;
 using Zalleren.APIData.Net2.Services;
 using System;
 using System.Collections.Generic;

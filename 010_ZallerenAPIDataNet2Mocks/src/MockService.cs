@@ -1,5 +1,3 @@
-using Zalleren.APIData.Net2.Api.Cardholders;
-using Zalleren.APIData.Net2.Api.Common;
 
 namespace Zalleren.APIData.Net2.Mocks
 {

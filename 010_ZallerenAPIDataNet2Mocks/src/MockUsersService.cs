@@ -380,7 +380,7 @@ namespace Zalleren.APIData.Net2.Mocks
 
             //A token's Id is the decimal equivalent of its token value.
             token.TokenValue = token.TokenValue.Trim();
-            if(token.TokenType == TokenType.PC_Barcode)
+            if(token.TokenType == UserTokenTypes.PC_Barcode)
             {
                 token.Id = token.TokenValue.GetHashCode();
             }
