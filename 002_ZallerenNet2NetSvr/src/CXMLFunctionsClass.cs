@@ -13,6 +13,10 @@ namespace Zalleren.Net2.NetSvr
 	[ComSourceInterfaces("Zalleren.Net2.NetSvr.__CXMLFunctions\x0\x0")]
 	public class CXMLFunctionsClass : _CXMLFunctions, CXMLFunctions, __CXMLFunctions_Event
 	{
+		// The events of __CXMLFunctions_Event, bound by the runtime to __CXMLFunctions_EventProvider.
+		public virtual extern event __CXMLFunctions_SendToAllEventEventHandler SendToAllEvent;
+		public virtual extern event __CXMLFunctions_HandleRequestEventHandler HandleRequest;
+
 		// Methods
 		/// <summary>
 		/// <para>The MessageReceived method.</para>

@@ -653,6 +653,13 @@ namespace Zalleren.Net2.NetSvr
     [ComImport]
     public class CMainClass : CMain, _CMain, __CMain_Event
     {
+        // The events of __CMain_Event, bound by the runtime to __CMain_EventProvider.
+        public virtual extern event __CMain_Net2NotificationEventEventHandler Net2NotificationEvent;
+        public virtual extern event __CMain_AirNotificationEventEventHandler AirNotificationEvent;
+        public virtual extern event __CMain_SendToAllEventEventHandler SendToAllEvent;
+        public virtual extern event __CMain_DetectProgressEventEventHandler DetectProgressEvent;
+        public virtual extern event __CMain_UpdateStatusEventHandler UpdateStatus;
+
         /// <summary>
         /// Calls go through COM by these DispIds. Each must match the server's type library, or the
         /// call reaches a different member.

@@ -4,7 +4,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.ServiceBus.Messaging;
-using Zalleren.Comms.ServiceBus;
 using Zalleren.Comms.ServiceBusMessageResponse.Adapters;
 
 namespace Zalleren.Comms.ServiceBusMessageResponse

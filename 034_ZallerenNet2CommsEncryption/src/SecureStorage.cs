@@ -218,6 +218,25 @@ namespace Zalleren.Net2.Comms.Encryption
 
             return _cid;
         }
+
+        /// <summary>
+        /// Opens the four storage methods. data must be the Base64 SHA256 of the CID from GetCID,
+        /// its pieces reordered as the caller does, and arrive within the 500 ms GetCID allows.
+        /// </summary>
+        public void Unlock(string data)
+        {
+            _unlocked = false;
+            if (_cid == null || _timeout == null || DateTime.Now > _timeout)
+            {
+                return;
+            }
+
+            var storageKey = string.Format("{0}{1}{2}{3}{4}", _cid.Substring(4, 5), _cid.Substring(8, 4), _cid.Substring(7, 7), _cid.Substring(0, 5), _cid.Substring(9));
+            using (var sha256 = SHA256.Create())
+            {
+                _unlocked = Convert.ToBase64String(sha256.ComputeHash(Encoding.UTF8.GetBytes(storageKey))) == data;
+            }
+        }
         // Restrict file access to current user + system
         private void SetFilePermissions(string filePath)
         {

@@ -29,7 +29,7 @@ namespace Zalleren.Comms.HttpMessage.Routes
         {
             _routes.Add(new RouteFunction
             {
-                RegExMatcher = new Regex(routePattern, RegexOptions.Compiled | RegexOptions.IgnoreCase),
+                RegExMatcher = new Regex(ToRegexPattern(routePattern), RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 Verb = verb,
                 ProcessRouteFunction = func,
                 TResponseBody = typeof(TResponseBody)
@@ -41,7 +41,7 @@ namespace Zalleren.Comms.HttpMessage.Routes
         {
             _routes.Add(new RouteFunctionParam
             {
-                RegExMatcher = new Regex(routePattern, RegexOptions.Compiled | RegexOptions.IgnoreCase),
+                RegExMatcher = new Regex(ToRegexPattern(routePattern), RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 Verb = verb,
                 ProcessRouteFunction = func,
                 TResponseBody = typeof(TResponseBody),
@@ -53,7 +53,7 @@ namespace Zalleren.Comms.HttpMessage.Routes
         {
             _routes.Add(new RouteAction
             {
-                RegExMatcher = new Regex(routePattern, RegexOptions.Compiled | RegexOptions.IgnoreCase),
+                RegExMatcher = new Regex(ToRegexPattern(routePattern), RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 Verb = verb,
                 ProcessRouteAction = action
             });
@@ -63,7 +63,7 @@ namespace Zalleren.Comms.HttpMessage.Routes
         {
             _routes.Add(new RouteActionParam
             {
-                RegExMatcher = new Regex(routePattern, RegexOptions.Compiled | RegexOptions.IgnoreCase),
+                RegExMatcher = new Regex(ToRegexPattern(routePattern), RegexOptions.Compiled | RegexOptions.IgnoreCase),
                 Verb = verb,
                 ProcessRouteAction = action,
                 TRequestBody = typeof(TRequestBody)
@@ -90,6 +90,25 @@ namespace Zalleren.Comms.HttpMessage.Routes
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Route patterns are path templates ("doors/id/:id", "/departments/{department_id}",
+        /// "{id:int}"): each parameter segment becomes a named group, the rest is literal, and the
+        /// whole path (leading slash and query string optional) must match.
+        /// </summary>
+        private static string ToRegexPattern(string routePattern)
+        {
+            var segments = routePattern.TrimStart('/').Split('/');
+            for (var i = 0; i < segments.Length; i++)
+            {
+                var param = Regex.Match(segments[i], @"^(?::(\w+)|\{(\w+)(?::[^}]*)?\})$");
+                segments[i] = param.Success
+                    ? "(?<" + param.Groups[1].Value + param.Groups[2].Value + ">[^/?]+)"
+                    : Regex.Escape(segments[i]);
+            }
+
+            return "^/?" + string.Join("/", segments) + @"/?(?:\?.*)?$";
         }
 
         private IDictionary<string, string> GetRouteParams(Regex regex, GroupCollection groups)

@@ -8,7 +8,7 @@ namespace Zalleren.Net2.Comms
     [ComVisible(true)]
     [ClassInterface(ClassInterfaceType.None), ComSourceInterfaces(typeof(IReceiveEvent))]
     [Guid("DAAEE5BA-E687-4AD9-B869-DD5B4D34F64B"), ProgId("Zalleren.Net2.Comms.Udp")]
-    public class Udp : IUdp
+    public partial class Udp : IUdp
     {
         public event ReceiveHandler Receive;
         private Encoding _encoding = Encoding.UTF8;

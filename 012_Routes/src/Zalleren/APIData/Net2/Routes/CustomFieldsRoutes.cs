@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Zalleren.Comms.HttpMessage;
 using Zalleren.Comms.HttpMessage.Routes;
 using Zalleren.APIData.Net2.Services;
-using Zalleren.APIData.Net2.Models;
 
 namespace Zalleren.APIData.Net2.Routes
 {

@@ -1,10 +1,9 @@
-using Zalleren.APIData.Net2.Models.Roles;
 using System.Collections.Generic;
 using System.Net.Http;
+using Zalleren.Comms.HttpMessage;
 using Zalleren.Comms.HttpMessage.Routes;
 using Zalleren.APIData.Net2.Services;
 using System;
-using Zalleren.APIData.Models;
 
 
 namespace Zalleren.APIData.Net2.Routes

@@ -1,9 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Security.Claims;
-using Zalleren.APIData.Net2.Model;
 using Zalleren.APIData.Net2.Services;
-using Zalleren.APIData.Net2.Utils;
 using Zalleren.Comms.HttpMessage;
 using Zalleren.Comms.HttpMessage.Routes;
 
@@ -59,14 +57,14 @@ namespace Zalleren.APIData.Net2.Routes
             {
                 // The id comes from the URI and is passed next to the body, so the target user is
                 // set by the path.
-                await ((IUpdateDataService<User,int?>)usersService).UpdateAsync(int.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                await ((IUpdateDataService<User,int?>)usersService).UpdateAsync(int.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (User)reqBody);
             });
 
             // POST /v1/users
             routeTable.AddRouteFunction<User, User>(Verb.POST, RoutePath.V1_USERS, async (matchedRoute, reqBody) =>
             {
                 // The created user returned by the service becomes the response body.
-                return await ((ICreateDataService<User,int?>)usersService).AddAsync(reqBody);
+                return await ((ICreateDataService<User,int?>)usersService).AddAsync((User)reqBody);
             });
 
             // GET /v1/users/summary
@@ -88,7 +86,7 @@ namespace Zalleren.APIData.Net2.Routes
             // PUT /v1/users/{userId}/doorAccessRights
             routeTable.AddRouteAction<DoorAccessPermissionSet>(Verb.PUT, RoutePath.V1_USER_DOOR_ACCESS_RIGHTS_BY_ID, async (matchedRoute, reqBody) =>
             {                
-                await ((IUserDoorAccessRightsService)usersService).UpdateUserDoorAccessPermissions(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                await ((IUserDoorAccessRightsService)usersService).UpdateUserDoorAccessPermissions(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (DoorAccessPermissionSet)reqBody);
             });        
                  
             // GET /v1/users/{userId}/doorAccessRights
@@ -110,7 +108,7 @@ namespace Zalleren.APIData.Net2.Routes
             // PUT /v1/users/{userId}/image
             routeTable.AddRouteAction<ImageData>(Verb.PUT, RoutePath.V1_USER_IMAGE_BY_ID, async (matchedRoute, reqBody) =>
             {
-                await ((IUserImageService)usersService).SetUserImageAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                await ((IUserImageService)usersService).SetUserImageAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (ImageData)reqBody);
             });
 
             // DELETE /v1/users/{userId}/image
@@ -123,7 +121,7 @@ namespace Zalleren.APIData.Net2.Routes
             routeTable.AddRouteAction<Department>(Verb.PUT, RoutePath.V1_USER_DEPARTMENTS_BY_ID, async (matchedRoute, reqBody) =>
             {
                 // The body is a single Department, and the user comes from the path.
-                await ((IUserDepartmentsService)usersService).UpdateUserDepartmentsAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                await ((IUserDepartmentsService)usersService).UpdateUserDepartmentsAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (Department)reqBody);
             });
 
             // DELETE /v1/users/{userId}/department
@@ -143,7 +141,7 @@ namespace Zalleren.APIData.Net2.Routes
             {
                 // The new token is added under the user named in the path. The token the service
                 // returns is sent back.
-                return await((IUserTokensService)usersService).AddUserTokenAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                return await((IUserTokensService)usersService).AddUserTokenAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (UserToken)reqBody);
             });
           
             // GET /v1/users/{userId}/tokens/{tokenId}
@@ -165,7 +163,7 @@ namespace Zalleren.APIData.Net2.Routes
             // PUT /v1/users/{userId}/tokens/{tokenId}
             routeTable.AddRouteAction<UserToken>(Verb.PUT, RoutePath.V1_USER_TOKENS_BY_ID, async (matchedRoute, reqBody) =>
             {
-                await ((IUserTokensService)usersService).UpdateUserTokenAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), reqBody);
+                await ((IUserTokensService)usersService).UpdateUserTokenAsync(Int32.Parse(matchedRoute.UriParams[RouteMappings.USER_KEY]), (UserToken)reqBody);
             });
 
          
