@@ -183,6 +183,11 @@ namespace Zalleren.MilestoneControl
             Redraw();
         }
 
+        public void Maximize(IMatrixViewItem viewItem)
+        {
+            Maximize(viewItem, true);
+        }
+
         internal event ImageReceivedEventHandler ImageReceived
         {
             add

@@ -148,12 +148,12 @@ namespace Zalleren.MilestoneControl
 		/// Gets all enabled cameras defined for the Milestone system, which are
 		/// obtained from the camera groups since the ones straight off the MilestoneController are organized into folders.
 		/// </summary>
-		private List<Camera> GetCameras(ManagementServer ms)
+		private List<VideoOS.Platform.ConfigurationItems.Camera> GetCameras(ManagementServer ms)
 		{
-			List<Camera> retVal = new List<Camera>();
+			List<VideoOS.Platform.ConfigurationItems.Camera> retVal = new List<VideoOS.Platform.ConfigurationItems.Camera>();
 			// Cameras come from the groups, so one in several groups is added once per group.
 			foreach (CameraGroup cameraGroup in ms.CameraGroupFolder.CameraGroups)
-				foreach (Camera camera in cameraGroup.CameraFolder.Cameras)
+				foreach (VideoOS.Platform.ConfigurationItems.Camera camera in cameraGroup.CameraFolder.Cameras)
 					if (camera.Enabled)
 						retVal.Add(camera);
 			return retVal;

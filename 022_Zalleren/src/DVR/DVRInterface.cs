@@ -287,6 +287,11 @@ namespace Zalleren.DVR
         }
 
         /// <summary>
+        /// The result DVRConnectSite gives for a rejected password.
+        /// </summary>
+        public const DVRResult ERROR_INVALID_PASSWORD = DVRResult.PassError;
+
+        /// <summary>
         /// Mirrors the Windows TIME_ZONE_INFORMATION layout; both names are fixed arrays of 32
         /// UTF-16 units, and they must hold exactly 32 elements before marshalling.
         /// </summary>

@@ -101,6 +101,11 @@ namespace Zalleren.DVR
         public static Int32 PlaybackSpeed { get; set; }
 
         /// <summary>
+        /// Frame rate the viewer asks of EVAPI_CreateWindow for its video window
+        /// </summary>
+        public static Int32 FrameRate { get; set; }
+
+        /// <summary>
         /// List of camera indices to pull back
         /// </summary>
         private static UInt32[] _cameras;

@@ -179,7 +179,7 @@ namespace Zalleren.Services.Notifications.Classes
         {
             // Internal server error is retried too, so a message that always gets that status
             // keeps returning to the queue.
-            bool shouldRetry = (responseId == (int) HttpStatusCode.TooManyRequests ||
+            bool shouldRetry = (responseId == 429 /* Too Many Requests: no name for it in .NET Framework 4.8 */ ||
                                 responseId == (int) HttpStatusCode.BadGateway ||
                                 responseId == (int) HttpStatusCode.GatewayTimeout ||
                                 responseId == (int) HttpStatusCode.InternalServerError);

@@ -4,7 +4,8 @@ using Microsoft.Extensions.DependencyInjection;
 using Zalleren.Services.Notifications.Interfaces;
 using Zalleren.Services.Notifications.Services;
 using Zalleren.Services.Notifications.Classes;
-using Microsoft.Practices.Unity;
+using Unity;
+using Unity.Lifetime;
 
 namespace Zalleren.Services.Notifications.Config;
 
@@ -38,10 +39,12 @@ public static class NotificationServiceExtensions
         container.RegisterType<INotificationWorker, NotificationWorker>(new ContainerControlledLifetimeManager());
         // The factory runs once, on first resolve, because the registration is
         // container-controlled; configureAuthentication is called then, not during registration.
-        container.RegisterType<IServiceAuthentication, ServiceAuthentication>(new ContainerControlledLifetimeManager(), new InjectionFactory(c => {
+        // Unity 5.11 takes a factory through RegisterFactory; it refuses InjectionFactory beside a
+        // mapped type.
+        container.RegisterFactory<IServiceAuthentication>(c => {
             var authentication = new ServiceAuthentication();
             configureAuthentication(authentication);
             return authentication;
-        }));
+        }, new ContainerControlledLifetimeManager());
     }
 }

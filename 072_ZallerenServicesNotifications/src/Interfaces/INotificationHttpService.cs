@@ -9,6 +9,6 @@ namespace Zalleren.Services.Notifications.Interfaces
         /// Sends the notification via HTTP.
         /// </summary>
         /// <param name="notification">The notification instance.</param>
-        Task<(bool success, string responseText, HttpStatusCode statusCode)> SendNotification(INotification notification);
+        Task<(bool sent, string message, HttpStatusCode httpResponseCode)> SendNotification(INotification notification);
     }
 }

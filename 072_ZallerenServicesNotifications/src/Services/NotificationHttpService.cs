@@ -37,13 +37,13 @@ namespace Zalleren.Services.Notifications.Services
         }
 
 
-        public async Task<(bool success, string content, HttpStatusCode statusCode)> SendNotification(INotification notification)
+        public async Task<(bool sent, string message, HttpStatusCode httpResponseCode)> SendNotification(INotification notification)
         {
             HttpRequestMessage httpRequestMessage;
             // Only Email and SMS have endpoints; any other type posts to the base address itself.
             var endpoint = notification.TypeOfMessage switch
             {
-                NotificationTypesEnum.Email => _emailNotificationEndpoint,
+                NotificationTypesEnum.EMAIL => _emailNotificationEndpoint,
                 NotificationTypesEnum.SMS => _smsNotificationEndpoint,
                 _ => ""
             };

@@ -1,0 +1,7 @@
+namespace Zalleren.Services.Notifications.Config;
+
+public enum NotificationTypesEnum
+{
+    EMAIL,
+    SMS
+}

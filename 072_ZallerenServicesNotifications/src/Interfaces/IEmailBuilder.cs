@@ -1,0 +1,6 @@
+namespace Zalleren.Services.Notifications.Interfaces
+{
+    public interface IEmailBuilder : IBuilder
+    {
+    }
+}
