@@ -3,8 +3,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Xml;
 
-using Zalleren.Net2.Utils;
-
 namespace Zalleren.Cryptography
 {
 	public class RSA
@@ -24,7 +22,8 @@ namespace Zalleren.Cryptography
 
 		public RSA(int keySize)
 		{
-			_rsa = new RSACryptoServiceProvider(keySize);
+			// A size of 0 asks for the default key, as .NET Framework reads it; Mono refuses 0 itself.
+			_rsa = keySize == 0 ? new RSACryptoServiceProvider() : new RSACryptoServiceProvider(keySize);
 		}
 
 		#endregion

@@ -58,6 +58,8 @@ namespace Zalleren.Net2.Utils
         }
 
         private static uint[] _crc32Table;
+
+        internal static uint[] Table { get { return _crc32Table; } }
     }
 
 
@@ -204,6 +206,6 @@ namespace Zalleren.Net2.Utils
 
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
 
-        private static uint[] _crc32Table;
+        private static uint[] _crc32Table = CRC32.Table;
     }
 }

@@ -18,6 +18,11 @@ namespace Zalleren.Net2.Utils
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         /// <summary>
+        /// Seconds SafeConnect keeps trying when a caller has no timeout of its own.
+        /// </summary>
+        public const int DefaultConnectionTimeout = 10;
+
+        /// <summary>
         /// The string is taken byte for byte as ASCII, so it must hold at least eight characters in
         /// the form GetIPAddress(byte[]) reads.
         /// </summary>
@@ -454,7 +459,7 @@ namespace Zalleren.Net2.Utils
         {
             bool connected = HasInternetConnection();
             // The result is stored as the bytes from BitConverter, one byte for a bool.
-            DataProvider.UpdateOemSetting(Zalleren.Net2.DataProvider.InternetId, BitConverter.GetBytes(connected));
+            DataProvider.UpdateOemSetting(DataProvider.InternetId, BitConverter.GetBytes(connected));
 
             return connected;
         }

@@ -1,5 +1,5 @@
 #pragma warning disable 1591
-namespace Zalleren.Net2.Utils {
+namespace Zalleren.Net2.Utils.Properties {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.
     /// </summary>

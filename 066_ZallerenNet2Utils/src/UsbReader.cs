@@ -82,6 +82,14 @@ namespace Zalleren.Net2.Utils
             }
         }
 
+        /// <summary>
+        /// Sends a secure (masked) message; see SendMessage(BOARD_CMD, byte[], bool).
+        /// </summary>
+        public bool SendMessage(BOARD_CMD cmd, byte[] message)
+        {
+            return SendMessage(cmd, message, true);
+        }
+
         public bool SendMessage(BOARD_CMD cmd, byte[] message, bool secure)
         {
             byte[] input;

@@ -182,7 +182,7 @@ namespace Zalleren.Remoting.Channel
         {
             get
             {
-                return m_Props[(string)key];
+                return m_Props.TryGetValue((string)key, out object value) ? value : null;
             }
             set
             {

@@ -102,7 +102,7 @@ namespace Zalleren.Remoting.Channel
 			responseValue =
 				Encoding.ASCII.GetString(PaxEncryptionHelper.m_rsa.Decrypt(encryptedResponse));
 
-			Regex regExp = new Regex(@"(?<key>[^,=]*)=(?<value>[^,]*)", RegexOptions.Compiled);
+			Regex regExp = new Regex(@"(?<key>[^|=]*)=(?<value>[^|]*)", RegexOptions.Compiled);
 			Match m = regExp.Match(responseValue);
 
 			Guid sessionId = Guid.Empty;

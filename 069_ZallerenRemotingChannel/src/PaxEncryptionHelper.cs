@@ -73,10 +73,10 @@ namespace Zalleren.Remoting.Channel
         private static Stream EncryptSmallStream(Stream inStream, Guid localId, bool isOnClient)
         {
             byte[] normalData = new byte[inStream.Length];
+            inStream.Position = 0;
             inStream.Read(normalData, 0, normalData.Length);
 
             //Convert to a base 64 string and then to ASCII Byte[]
-            inStream.Position = 0;
             byte[] balh64 = System.Text.Encoding.ASCII.GetBytes(Convert.ToBase64String(normalData));
 
             object l = _keyAccessLock;

@@ -145,6 +145,11 @@ namespace Zalleren.Remoting.Channel
 			return message;
 		}
 
+		public static Stream CreateNewStream(long intendedSize)
+		{
+			return CreateNewStream(intendedSize, IsOnClient);
+		}
+
 		public static Stream CreateNewStream(long intendedSize, bool isOnClient)
 		{
 			Stream retFile;

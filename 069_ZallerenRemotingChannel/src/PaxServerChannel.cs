@@ -163,7 +163,8 @@ namespace Zalleren.Remoting.Channel
             //Receive messages on multiple threads
             for (int i = 0; i < urls.Length; i++)
             {
-                string s = urls[i];
+                // Received messages are keyed by the connection's local address, "ip:port", without the scheme.
+                string s = PaxUtilites.Parse(urls[i], out _);
                 PaxUtilites.BeginReadMessage(s, null, os.ReceiveMessage, s);
             }
         }
@@ -242,7 +243,7 @@ namespace Zalleren.Remoting.Channel
         {
             get
             {
-                return m_Props[(string)key];
+                return m_Props.TryGetValue((string)key, out object value) ? value : null;
             }
             set
             {

@@ -2,7 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;
-using Zalleren.Utilities.Secure;
 using Zalleren.Cryptography;
 using System.Runtime.Remoting.Messaging;
 using System.IO;

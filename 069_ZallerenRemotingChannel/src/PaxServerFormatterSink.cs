@@ -6,12 +6,10 @@ using System.Runtime.Remoting.Messaging;
 using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using log4net;
-using Zalleren.Remoting.Utils;
 using Zalleren.Remoting.Channel;
 using Zalleren.Remoting.RemotingLayerInterfaces;
 using System.Runtime.Remoting.Channels;
 using IMessage = System.Runtime.Remoting.Messaging.IMessage;
-using Zalleren.Remoting.Exceptions;
 
 namespace Zalleren.Remoting.Channel
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Runtime.Remoting.Channels;
 using log4net;
 using Zalleren.Remoting.Channel;
-using Zalleren.Remoting.Utils;
 
 namespace Zalleren.Remoting.Channel
 {

@@ -10,7 +10,6 @@ using Zalleren.Net2.Utils;
 using Zalleren.RemotingLayer.Channel;
 using System.Collections;
 using System.Runtime.Remoting.Channels;
-using Zalleren.RemotingLayer.Channel.Exceptions;
 
 
 #endregion
@@ -164,7 +163,7 @@ namespace Zalleren.Remoting.Channel
       }
 
       private int DerivePort(IDictionary<string, object> properties) {
-         object pobj = properties["machineName"];
+         object pobj = properties["port"];
          if (pobj.GetType() == typeof(string)) {
             return Convert.ToInt32((String)pobj);
          }
@@ -388,7 +387,7 @@ namespace Zalleren.Remoting.Channel
 
       public override object this[object key]
       {
-         get { return m_Props[(String)key]; }
+         get { return m_Props.TryGetValue((String)key, out object value) ? value : null; }
          set { m_Props[(String)key] = value; }
       }
 

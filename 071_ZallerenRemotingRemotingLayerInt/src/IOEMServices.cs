@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using Zalleren.Net2.Utils;
-using Zalleren.Net2.Utils.Licencing;
+using static Zalleren.Net2.Utils.Licencing;
 
 namespace Zalleren.Remoting.RemotingLayerInterfaces
 {

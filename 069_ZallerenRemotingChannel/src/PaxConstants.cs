@@ -5,7 +5,7 @@ namespace Zalleren.Remoting.Channel
     /// <summary>
     /// General constants
     /// </summary>
-    internal struct PaConstants
+    internal struct PaxConstants
     {
         // Properties
         internal const String GUID_PROP_IDENT = "Guid";
@@ -82,6 +82,31 @@ namespace Zalleren.Remoting.Channel
         /// vshost entry covers the same harness when run under the Visual Studio hosting process.
         /// </summary>
         internal const String ALLOWED_EXES_FOR_STARTENGINE = "Zalleren.Net2.CommsServerService.exe|EngineHarness.exe|EngineHarness.vshost.exe";
+
+        // The names the channel classes use. The channel guid lives under the key ZallerenChannel gives it.
+        internal const String PropKey_ClientId = "ChannelGuid";
+        internal const String PropKey_ChannelPriority = PRIORITY_PROP;
+        internal const String PropKey_SystemEncryption = ENCRYPTION_PROP;
+
+        internal const String Client_Channel_Initial_Name = CHANNEL_NAME;
+        internal const String Client_Channel_Hyphon = "-";
+
+        internal const String Property_ChannelCmd_UserGetList = GET_USERS_COMMAND;
+        internal const String Property_ChannelCmd_UserLogon = AUTHENTICATE_COMMAND;
+        internal const String Property_UserList = USER_LIST_PROP;
+        internal const String Property_Message_CommandKey = CHANNEL_COMMAND_MSG_PROP;
+        internal const String Property_Message_UriKey = URI_MSG_PROP;
+        internal const String Property_RequestUriKey = REQUEST_URI_MSG_PROP;
+        internal const String URI_Key = URI_MSG_PROP;
+        internal const String URI_Admin = "URI_Admin";
+        internal const String Property_ExceptionData_Type = "__ExceptionType";
+
+        // Exception texts: no wording is given in the source, so each is its own name.
+        internal const String Exception_InvalidPermissions2 = "Exception_InvalidPermissions2";
+        internal const String Exception_ToDo = "Exception_ToDo";
+        internal const String InternalError_NotImplemented_IClientChannelSink_GetRequestStream = "InternalError_NotImplemented_IClientChannelSink_GetRequestStream";
+        internal const String InternalError_NotImplemented_IClientChannelSink_ProcessMessage = "InternalError_NotImplemented_IClientChannelSink_ProcessMessage";
+        internal const String InternalError_NotImplemented_IClientChannelSink_Properties = "InternalError_NotImplemented_IClientChannelSink_Properties";
 
     }
 }
