@@ -82,5 +82,25 @@ namespace Zalleren.ApplicationShared {
 
             return text;
         }
+
+        /// <summary>Text by string-table key, with the same empty-entry handling as the numeric id.</summary>
+        public static string GetText(string key) {
+            var text = Lang.LoadString(key);
+            if (string.IsNullOrEmpty(text)) {
+                _logger.InfoFormat("TextId niet gevonden: {0}", key);
+                return string.Empty;
+            }
+
+            return text;
+        }
+
+        public static string GetText(uint id) {
+            return GetText((int)id);
+        }
+
+        /// <summary>An enum whose values are string-table ids (for example the card designer's PropertyType).</summary>
+        public static string GetText(Enum id) {
+            return GetText(Convert.ToInt32(id));
+        }
     }
 }
