@@ -93,6 +93,14 @@ namespace Telbenor.Base
 			return err;
 		}
 
+		/// <summary>
+		/// One capture on all channels with no wait on the terminal; the caller retries.
+		/// </summary>
+		public int CaptureImg()
+		{
+			return CaptureImg(0, 0);
+		}
+
 		public int CaptureImg(int channel, int timeout)
 		{
 			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_CAPTURE_IMG, (ushort)timeout, (uint)channel);

@@ -179,7 +179,16 @@ namespace Zalleren.Net2.TelbenorReaderClientLib
         /// Indicates a timeout in the watchdog thread; i.e. an async operation failed to 
         /// come back to the watchdog.
         /// </summary>
-        WatchdogTimeout
+        WatchdogTimeout,
+
+        // Outcomes the enrolment dialog (FingerprintRegistration) tells apart; numbered past the
+        // service's own outcomes so that no number the service sends is read as one of these.
+        Error_ReaderDisconnected = 100,
+        Error_CommunicationLost,
+        Error_TimeOut,
+        Error_FingerprintUnverified,
+        Error_NoFingerprintOnWorkflowDatabase,
+        Exception_ARGO_FP_SCAN_EXCEPTION
     }
     #endregion
     #endregion

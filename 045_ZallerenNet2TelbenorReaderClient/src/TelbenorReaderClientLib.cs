@@ -147,7 +147,7 @@ namespace Zalleren.Net2.TelbenorReaderClientLib
         }
 
         [ComVisible(false)]
-        public void NotifyFingerprintEnrollment(uint userId, TelbenorReaderStatus outcome)
+        public void NotifyFingerprintEnrollment(uint userId, TelbenorReaderInterfaces.TelbenorReaderStatus outcome)
         {
             _logger.InfoFormat("Telbenor Reader notifying enrollment progress. Outcome={0}, UserId={1}", outcome, userId);
             if (EnrollmentEnded != null)
@@ -161,7 +161,7 @@ namespace Zalleren.Net2.TelbenorReaderClientLib
         }
 
         [ComVisible(false)]
-        public void NotifyFingerprintDeleted(uint userId, TelbenorReaderStatus outcome)
+        public void NotifyFingerprintDeleted(uint userId, TelbenorReaderInterfaces.TelbenorReaderStatus outcome)
         {
             _logger.InfoFormat("Telbenor Reader notifying deletion progress. Outcome={0}, UserId={1}", outcome, userId);
             if (DeletionEnded != null)

@@ -263,7 +263,7 @@ namespace Zalleren.Net2.TelbenorReaderComms
                         new object(),
                         new TelbenorFingerprintImageArgs(
                             new System.Drawing.Bitmap(
-                                GrayImage.BinaryToImage(
+                                UnsafeMethods.BinaryToImage(
                                     telbeNorCmd.gImg256,
                                     256,
                                     256),
@@ -307,7 +307,7 @@ namespace Zalleren.Net2.TelbenorReaderComms
                         new object(),
                         new TelbenorFingerprintImageArgs(
                             new System.Drawing.Bitmap(
-                                GrayImage.BinaryToImage(
+                                UnsafeMethods.BinaryToImage(
                                     telbeNorCmd.gImg256,
                                     256,
                                     256),

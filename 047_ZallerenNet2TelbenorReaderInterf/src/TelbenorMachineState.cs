@@ -11,6 +11,11 @@ namespace Zalleren.Net2.TelbenorReaderInterfaces
         NotifyingCompletion,
         CommittingFingerprint,
         RollingBackFingerprint,
-        DeletingFingerprint
+        DeletingFingerprint,
+        // The names the reader service uses for the same steps.
+        Initialising = EnrollingFingerprint,
+        Notify = NotifyingCompletion,
+        Committing = CommittingFingerprint,
+        CommitDelete = DeletingFingerprint
     }
 }

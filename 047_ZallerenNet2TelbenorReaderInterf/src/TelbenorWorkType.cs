@@ -15,20 +15,40 @@ namespace Zalleren.Net2.TelbenorReaderInterfaces
         /// </summary>
         FingerprintScan,
         /// <summary>
+        /// The service's name for live enrolment by finger scans.
+        /// </summary>
+        Enrol = FingerprintScan,
+        /// <summary>
         /// Enrolling a fingerprint onto the reader.
         /// </summary>
         TemplateEnrollment,
+        /// <summary>
+        /// The service's name for template enrolment.
+        /// </summary>
+        AddTemplate = TemplateEnrollment,
         /// <summary>
         /// Deleting an existing fingerprint from the reader.
         /// </summary>
         FingerprintDeletion,
         /// <summary>
+        /// The service's name for deleting a user's fingerprints.
+        /// </summary>
+        DeleteUser = FingerprintDeletion,
+        /// <summary>
         /// Deleting an existing template from the reader.
         /// </summary>
         TemplateDeletion,
         /// <summary>
+        /// The service's name for template deletion.
+        /// </summary>
+        DeleteTemplate = TemplateDeletion,
+        /// <summary>
         /// Commit any outstanding fingersprint or template enrollment.
         /// </summary>
-        CommitFingerprint
+        CommitFingerprint,
+        /// <summary>
+        /// The service's name for committing.
+        /// </summary>
+        Commit = CommitFingerprint
     }
 }
