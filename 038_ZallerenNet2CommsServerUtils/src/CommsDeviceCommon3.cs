@@ -1,6 +1,5 @@
 using System.IO.Ports;
 using Zalleren.Net2.CommsServer;
-using Zalleren.Net2.Framework;
 using log4net;
 
 namespace Zalleren.Net2.CommsServerUtils
@@ -31,7 +30,14 @@ namespace Zalleren.Net2.CommsServerUtils
 		PaxLocMk2EuX			= 13,
 		PaxLocMk2UsT			= 14,
 		UnifiedPaxlockV1		= 20,
-		UnifiedPaxlockGen2		= 21
+		UnifiedPaxlockGen2		= 21,
+		// The devices OccurrenceDeviceInformation describes.
+		OC300,
+		Admittor,
+		X921N,
+		X921CM,
+		Delegate,
+		MainReader
 	}
 
 	public enum ExDeviceType

@@ -6,7 +6,6 @@ using Zalleren.Net2.Comms.N2CE;
 using Zalleren.Net2.CommsServer;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.Language;
-using Zalleren.IO.Ports.Ftdi;
 
 namespace Zalleren.Net2.CommsServerUtils
 {
@@ -397,7 +396,21 @@ namespace Zalleren.Net2.CommsServerUtils
         /// These sit just below MESSAGE_FAILED and must stay distinct from the other status codes.
         /// </summary>
         INVALID_UNENC = 9996,
-        INVALID_ENC_FAIL = 9995
+        INVALID_ENC_FAIL = 9995,
+
+        /// <summary>
+        /// The reply that carries a block of events (to REQUEST_EVENT_II); its second data byte
+        /// tells whether more events are waiting (MultipleEventResponse).
+        /// </summary>
+        GetEvent = SEND_BLOCK_EVENTS
+    }
+
+    /// <summary>
+    /// Second data byte of a GetEvent reply.
+    /// </summary>
+    public enum MultipleEventResponse
+    {
+        MoreEventsAvailable = 1
     }
 
     #endregion FunctionCodes
@@ -447,7 +460,9 @@ namespace Zalleren.Net2.CommsServerUtils
         DigitalInputs,
         DigitalOutputs,
         AnalogueInputs,
-        AnalogueOutputs
+        AnalogueOutputs,
+        Relay,
+        CosMask
     };
 
     #endregion IO type
@@ -497,7 +512,24 @@ namespace Zalleren.Net2.CommsServerUtils
         EasyproxDiagnostics,
         UpdateLockdownStatus,
         FireAlarmAutoReset,
-        UpdateFailedFirmwareFaultVersion
+        UpdateFailedFirmwareFaultVersion,
+
+        // The kinds Net2Notification writes as tagged commands (ToXMLCommand).
+        UNDEFINED,
+        EVENT,
+        NEW_EVENT,
+        MAJOR_EVENT,
+        MINOR_EVENT,
+        INPUT_EVENT,
+        OUTPUT_EVENT,
+        ACU_ADDED,
+        ACU_DOOR_MODE_CHANGE,
+        NUMBER_ACUS_NEEDING_UPDATE,
+        UPADTE_VERSION,
+        UPLOAD_COUNTS,
+        DEVICE_ONLINE,
+        DEVICE_ONLINE_CHANGED,
+        FUNCTION_SCHEMA_CHANGED
     };
 
     #endregion Notifications

@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Reflection;
 using System.Security.Cryptography;
-using Zalleren.Net2.Framework;
 
 namespace Zalleren.Net2.CommsServerUtils
 {

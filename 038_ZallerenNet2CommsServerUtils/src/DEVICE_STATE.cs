@@ -1,7 +1,6 @@
 using System;
 using System.IO.Ports;
 using Zalleren.Net2.CommsServer;
-using Zalleren.Net2.Framework;
 using log4net;
 
 namespace Zalleren.Net2.CommsServerUtils

@@ -37,7 +37,7 @@ namespace Zalleren.Net2.CommsServerUtils
         {
             // Function code is checked before the checksum, so a wrong message type is logged as
             // such even if its checksum also fails.
-            if (acuMesg.FunctionCode != 0x17)
+            if ((int)acuMesg.FunctionCode != 0x17)
             {
                 _logger.ErrorFormat("Invalid Message - function code = {0}", acuMesg.FunctionCode);
                 return false;

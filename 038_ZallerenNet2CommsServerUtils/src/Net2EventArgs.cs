@@ -2,6 +2,8 @@ using System;
 
 namespace Zalleren.Net2.CommsServerUtils
 {
+    public delegate void Net2EventHandler(object sender, Net2EventArgs e);
+
     /// <summary>
     /// Carries one event to handlers; the reference is stored as passed, without copying.
     /// </summary>

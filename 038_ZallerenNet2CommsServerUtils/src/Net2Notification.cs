@@ -4,8 +4,6 @@ using System.Text;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.Comms.N2CE;
 using Zalleren.PII.DataServices;
-using Zalleren.Net2.SoftwareConstants;
-using Zalleren.Net2.SystemEvents.Basic;
 using log4net;
 namespace Zalleren.Net2.CommsServerUtils
 {
@@ -195,7 +193,7 @@ namespace Zalleren.Net2.CommsServerUtils
         public virtual string ToXMLCommand()
         {
             StringBuilder command = new StringBuilder(Net2CommsHelper.COMMAND_TAG);
-            StringBuilder data = new StringBuilder(_dataTag);
+            StringBuilder data = new StringBuilder(OpenTag(_dataTag));
             // Serialize the top level command in all cases
             base.AppendValue(command, _commandTag, _notificationType.ToString());
             switch(_notificationType)

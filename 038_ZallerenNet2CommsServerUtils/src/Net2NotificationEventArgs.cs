@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.Serialization.Formatters.Binary;
-using System.Runtime.Serialization.Formatters.Soap;
 using System.Xml.Serialization;
 using log4net;
 using Zalleren.Net2.Language;
@@ -8,6 +7,8 @@ using Zalleren.Net2.Language;
 
 namespace Zalleren.Net2.CommsServerUtils
 {
+	public delegate void Net2NotificationEventHandler(object sender, Net2NotificationEventArgs e);
+
 	/// <summary>
 	/// Carries a notification to event handlers; the value is stored as given and may be null.
 	/// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Zalleren.Net2.Comms.N2CE.Core;
 
 namespace Zalleren.Net2.CommsServerUtils
 {

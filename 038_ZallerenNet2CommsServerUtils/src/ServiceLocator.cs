@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Collections;
 using System.Collections.Generic;
 
-using Zalleren.Net2.Comms;
 using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.CommsServerUtils

@@ -3,7 +3,6 @@ using Microsoft.Win32;
 using System;
 using System.Reflection;
 using Zalleren.Net2.Utils;
-using Zalleren.Net2.Utils.GenericWindowsService;
 
 namespace Zalleren.Net2.CommsServerUtils
 {

@@ -15,6 +15,18 @@ namespace Zalleren.Net2.CommsServerUtils
         Net2EntryDeviceName = 23,
         Net2EntrySoftButtonOutput = 24,
         Net2EntrySoftButtonTime = 25,
+
+        // The names Net2ExtendedEventHeader decodes by: the general kinds, and the entry fields.
+        Unknown = Empty,
+        Numeric = BcdInteger,
+        Text = Utf8String,
+        DeviceId = Net2EntryDeviceId,
+        Photo = Net2EntryMediaFileId,
+        DeviceName = Net2EntryDeviceName,
+        Numeric_3 = 26,
+        Numeric_4 = 27,
+        Numeric_5 = 28,
+        Text_2 = 29,
     }
 
     /// <summary>

@@ -6,7 +6,6 @@ using System.Linq;
 using System.Management;
 using System.Globalization;
 using Zalleren.Net2.Comms.N2CE;
-using Zalleren.Net2.Comms.N2CE.Core;
 using log4net;
 using Zalleren.Net2.Utils;
 using System.Net.Mail;

@@ -9,7 +9,7 @@ namespace Zalleren.Net2.Utils
         /// <summary>
         /// Two upper-case hex digits per byte, no separators: {0x0A, 0xFF} gives "0AFF".
         /// </summary>
-        public static string ByteArrayToHexEncStr(byte[] data)
+        public static string ByteArrayToHexEncStr(this byte[] data)
         {
             StringBuilder sb = new StringBuilder(data.Length * 2);
             for (int i = 0; i < data.Length; i++)

@@ -1,5 +1,3 @@
-using Zalleren.Net2.Modules;
-
 namespace Zalleren.Net2.CommsServer
 {
 	public interface IQueuedMessage
