@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using System.Windows.Forms;
 using System.Xml;
 using Zalleren.Net2.Language;
+using Zalleren.Net2.LocalAPI.ConfigurationUtility.Interfaces;
 
 namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
 {

@@ -159,7 +159,7 @@ namespace SQLMaintenance
             try
             {
                 // Retrieve the last backup time from the database
-                object scalarValue = DataProvider.ExecuteScalar("SELECT DATEDIFF(hh, LastDBBackup, GETDATE()) FROM [System data]");
+                object scalarValue = DataProvider.ExecuteScalar("SELECT DATEDIFF(hh, LastDBBackup, GETDATE()) FROM [System data]", typeof(int));
                 // A NULL LastDBBackup makes DATEDIFF return NULL. A value set in the future gives
                 // a negative number; both fall through to the default.
                 if (scalarValue != null && int.TryParse(scalarValue.ToString(), out int hoursDifference) && hoursDifference >= 0)

@@ -7,7 +7,7 @@ using log4net.Config;
 using Zalleren.Net2.WizardFramework;
 using Zalleren.Net2.Language;
 using Zalleren.Net2.Activation;
-using Zalleren.Net2.Utils.Os;
+using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.Activation.Wizard
 {
