@@ -196,6 +196,15 @@ namespace Zalleren.Net2.CommsServerUtils
             private set;
         }
 
+        /// <summary>
+        /// The modes by name, for callers that compare AuthMode against them
+        /// </summary>
+        public EmailAuthModeEnum AnonymousAuthentication => EmailAuthModeEnum.None;
+
+        public EmailAuthModeEnum BasicAuthentication => EmailAuthModeEnum.Basic;
+
+        public EmailAuthModeEnum WindowsAuthentication => EmailAuthModeEnum.NTLM;
+
         #endregion Properties
 
         #region Enums

@@ -895,7 +895,7 @@ namespace Zalleren.Net2.OemClientLibrary
             // The rows are copied into a new set so the caller's table is read but not changed.
             // The copy runs outside the try, so a failure here reaches the caller as an exception.
             var reader = set.CreateDataReader(accessLevels);
-            set.Load(reader, LoadOption.OverwriteChanges, accessLevels.TableName);
+            set.Load(reader, LoadOption.OverwriteChanges, AccessLevelsSet.AccessLevelDataTable.TableName);
 
             var levels = new AccessLevels(set);
 

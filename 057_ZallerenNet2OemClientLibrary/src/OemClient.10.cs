@@ -315,9 +315,9 @@ namespace Zalleren.Net2.OemClientLibrary
 				// re-connection issue UnmarshalException when using remoting channel
 				System.GC.Collect();
 
-				if (fy != null)
+				if (Net2ServerDisconnected != null)
 				{
-					fy(this, new Net2OemDisconnectedEventArgs(ServerLastChecked, ServerHostName));
+					Net2ServerDisconnected(this, new Net2OemDisconnectedEventArgs(ServerLastChecked, ServerHostName));
 					_logger.InfoFormat("{0}: Disconnection event sent from {1}", ClientSessionName + _channelInstanceSeq, ServerHostName);
 				}
 			}
@@ -405,9 +405,9 @@ namespace Zalleren.Net2.OemClientLibrary
 			{
 				Initialise();
 
-				if (fz != null)
+				if (Net2ServerReconnected != null)
 				{
-					fz(this, new Net2OemReconnectedEventArgs(ServerHostName, true));
+					Net2ServerReconnected(this, new Net2OemReconnectedEventArgs(ServerHostName, true));
 					_logger.InfoFormat("{0}: Reconnection event sent from {1}", ClientSessionName + _channelInstanceSeq, ServerHostName);
 				}
 			}

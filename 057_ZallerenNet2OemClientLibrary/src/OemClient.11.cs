@@ -144,7 +144,7 @@ namespace Zalleren.Net2.OemClientLibrary
             // Convert returned row objects into EventView objects
             foreach (var ev in tableData.Rows.Cast<EventsSet.EventRow>().Select(nextEventRow => new EventView(nextEventRow)))
             {
-                // Additional ACU status notifications reach the gb handler only when the client
+                // Additional ACU status notifications reach the Net2DoorStatusChangedEvent handlers only when the client
                 // has asked for its own status events. Otherwise they fall through to the checks
                 // below.
                 if (_clientWantsOwnStatusEvents)
@@ -153,38 +153,38 @@ namespace Zalleren.Net2.OemClientLibrary
                     {
                         // A null delegate means nobody subscribed, so the event is dropped
                         // silently.
-                        if (gb != null)
+                        if (Net2DoorStatusChangedEvent != null)
                         {
-                            gb(this, ev);
+                            Net2DoorStatusChangedEvent(this, ev);
                             _logger.InfoFormat("{0}: Dispatched GrantedEvent", ClientSessionName + _channelInstanceSeq.ToString());
                         }
 
                         // Skip to the next event so a status notification is not also raised
-                        // through ga.
+                        // through Net2AccessEvent.
                         continue;
                     }
                 }
 
-                // Reader diagnostic notifications always go to gc and never to ga, whether or not
-                // gc has subscribers.
+                // Reader diagnostic notifications always go to EasyproxDiagnosticValuesReceivedEvent and never to Net2AccessEvent, whether or not
+                // it has subscribers.
                 if (ev.Net2NotificationType != null && ev.Net2NotificationType == "easyproxdiag")
                 {
-                    if (gc != null)
+                    if (EasyproxDiagnosticValuesReceivedEvent != null)
                     {
-                        gc(this, ev);
+                        EasyproxDiagnosticValuesReceivedEvent(this, ev);
                         _logger.InfoFormat("{0}: Dispatched EasyproxDiagnosticValuesReceived", ClientSessionName + _channelInstanceSeq.ToString());
                     }
 
                     continue;
                 }
 
-                // Only remaining events with a positive EventId are raised through ga. Rows whose
+                // Only remaining events with a positive EventId are raised through Net2AccessEvent. Rows whose
                 // EventId is zero or negative are discarded.
                 if (ev.EventId > 0)
                 {
-                    if (ga != null)
+                    if (Net2AccessEvent != null)
                     {
-                        ga(this, ev);
+                        Net2AccessEvent(this, ev);
                         _logger.InfoFormat("{0}: Dispatched DeniedEvent", ClientSessionName + _channelInstanceSeq.ToString());
                     }
                 }
@@ -291,7 +291,7 @@ namespace Zalleren.Net2.OemClientLibrary
         /// <param name="xmlString">An encoded xml string</param>
         /// <param name="tableName">The requested table name to extract</param>
         /// <param name="tableIndex">The typed dataset index containing the named table for extraction at load time</param>
-        private void PopulateTypedDataSet(DataSet strongDs, string xmlString, string tableName, uint tableIndex)
+        private void PopulateTypedDataSet(DataSet strongDs, string xmlString, string tableName, uint tableIndex = 0)
         {
             // The XML is first read into an untyped DataSet so that its schema is inferred, and
             // only then copied into the typed set.

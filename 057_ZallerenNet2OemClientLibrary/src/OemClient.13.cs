@@ -61,6 +61,9 @@ namespace Zalleren.Net2.OemClientLibrary
       PersonnelNumber = 14,
       OtherDetails = 15,
       Memo = 16,
+      // The first and last field ids SetFieldname accepts.
+      UDF1 = Address1,
+      ExtendedUserLofExt12 = Memo,
     }
 
     /// <summary>
@@ -71,6 +74,8 @@ namespace Zalleren.Net2.OemClientLibrary
       ptUnknown = 0,
       ptNet2Lite = 1,
       ptNet2Pro = 2,
+      // Its number is not given in the source.
+      Enterprise = 10000,
     }
 
     /// <summary>

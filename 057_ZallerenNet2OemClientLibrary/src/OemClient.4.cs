@@ -8,6 +8,8 @@ using System.Linq;
 using System.Xml.XPath;
 using log4net;
 using Zalleren.Net2.OemClientLibrary.EventViewEnums;
+using Net2EventTypes = Zalleren.Net2.OemClientLibrary.EventViewEnums.Net2EventTypes;
+using Net2EventSubTypes = Zalleren.Net2.OemClientLibrary.EventViewEnums.Net2EventSubTypes;
 using Zalleren.Net2.Utils;
 using Zalleren.Remoting.Channel;
 using Zalleren.Remoting.RemotingLayerInterfaces;
@@ -64,7 +66,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 			try
 			{
-				productType = _remotingLayer.GetProductType();
+				productType = (ProductType)_remotingLayer.GetProductType();
 			}
 			catch (Exception ex)
 			{

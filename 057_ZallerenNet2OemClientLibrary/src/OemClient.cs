@@ -19,13 +19,6 @@ namespace Zalleren.Net2.OemClientLibrary
     [Serializable]
     public partial class OemClient : IDisposable
     {
-        #region Delegates
-        public delegate void Net2ServerDisconnectedHandler();
-        public delegate void Net2ServerReconnectedHandler();
-        public delegate void Net2AcuEventHandler(EVENTLOGITEM theEvent);
-        public delegate void EasyproxDiagnosticValuesReceivedEventHandler(EasyproxDiagnosticValuesReceivedEventArgs e);
-        #endregion
-
         #region Members
         private readonly int _remotingPort;
         private int _channelInstanceSeq;

@@ -364,7 +364,7 @@ namespace Zalleren.Net2.OemClientLibrary
         /// <param name="firstName">Firstname of the user to be imported.</param>
         /// <param name="surname">Surname of the user to be imported.</param>
         /// <returns>The generated picture name.</returns>
-        private static string MakePictureName(string firstName, string surname)
+        private string MakePictureName(string firstName, string surname)
         {
             var result = string.Empty;
             var firstNamePart = string.IsNullOrEmpty(firstName) ? string.Empty : firstName;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace Zalleren.Net2.Models
 {
-    public class VersionInfo
+    public partial class VersionInfo
     {
         /// <summary>
         /// A new instance holds an empty entry here, with a null Version and the default

@@ -144,7 +144,7 @@ namespace Zalleren.Net2.Telemetry
         {
             // load last upload time 
            DateTime? dt = null;
-           var s = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_DATE_LAST_UPDATE, SETTING_USER_NAME);
+           var s = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_USER_NAME, SETTING_DATE_LAST_UPDATE);
 
             if (s != null)
             {

@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Reflection;
+using System.Runtime.Remoting.Messaging;
+using System.Runtime.Remoting.Proxies;
+using System.Runtime.Serialization;
+using Xunit;
+using Zalleren.Remoting.RemotingLayerInterfaces;
+
+namespace Zalleren.Net2.OemClientLibrary.Tests
+{
+    /// <summary>
+    /// A server remoting layer that answers each call by method name with the XML the server
+    /// would send (a DataSet's GetXml of the query result).
+    /// </summary>
+    internal class ServerReplies : RealProxy
+    {
+        private readonly Dictionary<string, object> _replies;
+
+        public ServerReplies(Dictionary<string, object> replies) : base(typeof(IRemotingLayer))
+        {
+            _replies = replies;
+        }
+
+        public override IMessage Invoke(IMessage msg)
+        {
+            var call = (IMethodCallMessage)msg;
+            _replies.TryGetValue(call.MethodName, out var reply);
+            return new ReturnMessage(reply, null, 0, call.LogicalCallContext, call);
+        }
+
+        /// <summary>
+        /// A client logged on to a layer giving these replies (the channel is not involved).
+        /// </summary>
+        public static OemClient Client(Dictionary<string, object> replies)
+        {
+            var client = (OemClient)FormatterServices.GetUninitializedObject(typeof(OemClient));
+            typeof(OemClient).GetField("_remotingLayer", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(client, new ServerReplies(replies).GetTransparentProxy());
+            return client;
+        }
+    }
+
+    public class TypedSetTests
+    {
+        [Fact]
+        public void ViewDoors_FillsDoorsSetFromServerXml()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewDoors"] = "<NewDataSet><Table><ID>4</ID><Name>Front door</Name><DoorOpenTime>7</DoorOpenTime><Address>1234567</Address><Type>3</Type><StatusFlag>8</StatusFlag><DoorGroupId>2</DoorGroupId></Table>" +
+                                "<Table><ID>5</ID><Name>Back door</Name><DoorOpenTime>5</DoorOpenTime><Address>7654321</Address><StatusFlag>0</StatusFlag><DoorGroupId>1</DoorGroupId></Table></NewDataSet>"
+            });
+
+            var doors = client.ViewDoors().DoorsList();
+
+            Assert.Equal(2, doors.Count);
+            Assert.Equal("Front door", doors[0].Name);
+            Assert.Equal(1234567, doors[0].Address);
+            Assert.Equal(3, doors[0].DoorType);
+            Assert.Equal(8, doors[0].StatusFlag);
+            // A door without a Type reads as type 0.
+            Assert.Equal(0, doors[1].DoorType);
+        }
+
+        [Fact]
+        public void ViewTimezones_FillsTimezonesAndTheirSlots()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewTimezones"] = "<NewDataSet><Table><TimezoneID>3</TimezoneID><Name>Office hours</Name></Table>" +
+                                    "<Table1><SlotID>11</SlotID><TimezoneID>3</TimezoneID><Day>2</Day><StartTime>2000-01-01T08:00:00</StartTime><EndTime>2000-01-01T17:30:00</EndTime></Table1></NewDataSet>"
+            });
+
+            var timezones = client.ViewTimezones();
+
+            Assert.Equal("Office hours", timezones.TimezonesDictionary()[3]);
+            var slot = timezones.TimeslotsDictionary()[11];
+            Assert.Equal(3, slot.TimezoneId);
+            Assert.Equal(2, slot.DayNo);
+            Assert.Equal(new TimeSpan(17, 30, 0), slot.EndTime.TimeOfDay);
+        }
+
+        [Fact]
+        public void ViewEvents_KeysEventsByIdWithTheirTypes()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewEvents"] = "<NewDataSet><Table><EventID>900</EventID><EventDateTime>2024-03-01T09:15:00</EventDateTime><EventType>20</EventType><EventSubType>1</EventSubType><Address>1234567</Address><SubAddr>1</SubAddr><UserID>42</UserID><CardNo>1001</CardNo></Table></NewDataSet>"
+            });
+
+            var ev = client.ViewEvents(10, "desc").EventsList()[900];
+
+            Assert.Equal(20, ev.EventType);
+            Assert.Equal(42, ev.UserId);
+            Assert.Equal(1001, ev.CardNumber);
+            Assert.Equal(new DateTime(2024, 3, 1, 9, 15, 0), ev.EventDateTime);
+        }
+
+        [Fact]
+        public void ViewEvents_RejectsAnUnknownSortDirectionBeforeAskingTheServer()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>());
+
+            Assert.Null(client.ViewEvents(10, "sideways"));
+            Assert.Equal("Invalid sort direction", client.LastErrorMessage);
+        }
+
+        [Fact]
+        public void ViewDepartments_WithNoReplyFromTheServer_GivesNullAndSaysWhy()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>());
+
+            Assert.Null(client.ViewDepartments());
+            Assert.Contains("could not be retrieved", client.LastErrorMessage);
+        }
+
+        [Fact]
+        public void ViewCardsSet_ReadsCardsWithMissingValuesAsDefaults()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewCards"] = "<NewDataSet><Table><UserID>42</UserID><CardNo>1001</CardNo><LostCard>false</LostCard><CardType>2</CardType></Table></NewDataSet>"
+            });
+
+            var card = client.ViewCardsSet(42).CardsList()[0];
+
+            Assert.Equal(1001, card.CardNo);
+            Assert.Equal(2, card.CardType);
+            Assert.Equal(DateTime.MinValue, card.LastUsedDate);
+            Assert.Null(card.WiegandVehicleIndex);
+        }
+    }
+}
