@@ -187,7 +187,7 @@ namespace Zalleren.CustomAction
                             }
 
                             // Check for compressed folder
-                            if (FileAttributes.Compressed == (FileAttributes.Compressed & directoryInfo.Attributes))
+                            if (System.IO.FileAttributes.Compressed == (System.IO.FileAttributes.Compressed & directoryInfo.Attributes))
                             {
                                 session.Log("IsValidDataPath:  Folder is compressed");
                                 session["DataPathValid"] = "0";

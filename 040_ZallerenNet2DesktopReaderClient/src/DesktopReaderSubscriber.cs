@@ -56,7 +56,7 @@ namespace Zalleren.Net2.DesktopReaderClient
 
             // The InstanceContext wraps this object, making it the target of the service's
             // callback calls.
-            _publisherClient = new DesktopReaderPublisherClient(new InstanceContext(this), publisherBinding, (subscriberEndpoint = new EndpointAddress("net.pipe://localhost/ZallerenNet2DesktopReaderServices/DesktopReaderPublisher")));
+            _publisherClient = new DesktopReaderPublisherClient(new InstanceContext(this), publisherBinding, (subscriberEndpoint = new EndpointAddress("net.pipe://localhost/DesktopReaderPublisher")));
             _publisherClient.Open();
         }
 

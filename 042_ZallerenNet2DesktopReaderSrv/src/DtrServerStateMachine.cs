@@ -9,6 +9,7 @@ using Zalleren.Net2.DesktopReaderInterfaces.Tokens;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.Utils.UsbReaderSupport;
 using Microsoft.Win32;
+using TokenTypes = Zalleren.Net2.DesktopReaderInterfaces.Tokens.TokenTypes;
 
 namespace Zalleren.Net2.DesktopReaderSrv
 {
@@ -458,7 +459,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
 
         /// <summary>
         /// Returns false if the service key or its DisplayName is missing, or if the name differs.
-        /// Otherwise it returns true, unless PAGE 06 ends with the given pattern and PAGE 08 also
+        /// Otherwise it returns true, unless PAGE 6 ends with the given pattern and PAGE 08 also
         /// starts with the given pattern.
         /// </summary>
         private static bool IsReversionToModeOneRequired(IDictionary<string, string> pageSet)
@@ -477,7 +478,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
             {
                 return false;
             }
-            if ((pageSet["PAGE 06"]).EndsWith("88 88 88 88"))
+            if ((pageSet["PAGE 6"]).EndsWith("88 88 88 88"))
             {
                 return (!(pageSet["PAGE 08"]).StartsWith("FF FF FF"));
             }
@@ -548,7 +549,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
                     _logger.Info("Board reversion to mode one required");
                     RevertTokenToModeOne(pageSet, attachedReader);
                 }
-                return DeriveNet2No(pageSet["PAGE 5"] + pageSet["PAGE 04"], b2DPats);
+                return DeriveNet2No(pageSet["PAGE 5"] + pageSet["PAGE 4"], b2DPats);
             }
             if (cardSecurity != "C0 18 3F 67")
             {
@@ -562,7 +563,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
                 return DeriveZallerenNo(b2DPats, pageSet);
             }
 
-            return DeriveNet2No((pageSet["PAGE 5"] + pageSet["PAGE 04"]).Substring(0, 27), b2DPats);
+            return DeriveNet2No((pageSet["PAGE 5"] + pageSet["PAGE 4"]).Substring(0, 27), b2DPats);
         }
 
         private static int DeriveNet2No(string pages4And5Bin, IDictionary<string, string> b2dPats)
@@ -630,17 +631,17 @@ namespace Zalleren.Net2.DesktopReaderSrv
             return int.Parse(unPaddedNumber.Substring(unPaddedNumber.Length - 10));
         }
         /// <summary>
-        /// The header is characters 23 to 25 of PAGE 04, and it is used only when it equals the
-        /// first three characters of PAGE 01 and parses as an int. Each page string must be longer
+        /// The header is characters 23 to 25 of PAGE 4, and it is used only when it equals the
+        /// first three characters of PAGE 1 and parses as an int. Each page string must be longer
         /// than 23 characters to be considered. In every other case the type is Zalleren.
         /// </summary>
         private static TokenTypes GetTokenType(IDictionary<string, string> pageSet)
         {
             const int OFFSET = 23;
-            var pages4Onward = pageSet["PAGE 04"];
+            var pages4Onward = pageSet["PAGE 4"];
             var header = "";
             var pagesOthers = "";
-            var pages1And2 = pageSet["PAGE 01"];
+            var pages1And2 = pageSet["PAGE 1"];
             if (pages4Onward.Length > OFFSET)
             {
                 header = pages4Onward.Substring(OFFSET, 3);

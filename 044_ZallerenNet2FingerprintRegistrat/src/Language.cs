@@ -6,7 +6,7 @@ using log4net;
 
 using Zalleren.Net2.Language;
 
-namespace Zalleren.Net2.FingerprintRegistration
+namespace Zalleren.Net2.FingerprintRegistration.Language
 {
     public static class Language
     {

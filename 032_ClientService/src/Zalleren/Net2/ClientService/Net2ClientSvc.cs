@@ -264,7 +264,7 @@ namespace Zalleren.Net2.ClientService
                 var assemblyTypeKey = assemblyTypeKeys[i];
 
                 // Express the dll key as a string with a "*FileName" suffix
-                var assemblyNameKey = assemblyTypeKey.Replace("ClientSubServiceAssemblyType", "ClientSubServiceAssemblyFileName");
+                var assemblyNameKey = assemblyTypeKey.Replace("Net2SubServiceAssemblyType", "Net2SubServiceAssemblyFileName");
 
                 // Fetch the App.config appSettings value associated with the the dll key
                 var assemblyTypeValue = ConfigurationManager.AppSettings[assemblyTypeKey];
@@ -278,7 +278,7 @@ namespace Zalleren.Net2.ClientService
                     var assemblyNameValue = ConfigurationManager.AppSettings[assemblyNameKey];
 
                     // load the ILoadableServer assembly
-                    var loadableServer = LoadSubServiceAssembly(assemblyNameValue, subServicesPath, assemblyTypeValue);
+                    var loadableServer = LoadSubServiceAssembly(assemblyTypeValue, subServicesPath, assemblyNameValue);
                     // A null result has already been logged with its reason. It is logged again
                     // here and the module is left out of the list, while the other modules still
                     // load.
@@ -482,7 +482,7 @@ namespace Zalleren.Net2.ClientService
                 _logger.InfoFormat("Creating instance of client assembly '{0}'", typeName);
                 // CreateInstance uses the public parameterless constructor. A constructor that
                 // throws is not caught here and ends LoadSubServices.
-                loadableServer = (ILoadableServer)dllAssy.CreateInstance(trimmedTypeName);
+                loadableServer = (ILoadableServer)dllAssy.CreateInstance(trimmedTypeName, true);
             }
             else
             {

@@ -4,7 +4,6 @@ using System.Data;
 using System.IO;
 using System.Linq;
 using System.Text;
-using Zalleren.Net2.ImportExportManager.Resources.Language;
 using Zalleren.Net2.CommonUtils;
 using System.Xml.Linq;
 using Newtonsoft.Json;

@@ -6,6 +6,8 @@ using System.Data;
 using System.Data.Common;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.Language;
+using Zalleren.Net2.LibraryLegacy;
+using Zalleren.Net2.LibraryLegacy.Helpers;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Zalleren.Net2.ImportExportManager

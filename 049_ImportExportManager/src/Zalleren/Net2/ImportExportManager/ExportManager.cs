@@ -4,6 +4,8 @@ using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using Zalleren.Net2.Language;
+using Zalleren.Net2.LibraryLegacy;
+using Zalleren.Net2.LibraryLegacy.Helpers;
 using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.ImportExportManager

@@ -1,12 +1,8 @@
 using Zalleren.Net2.DataAccessLayer;
 using Zalleren.Net2.DataAccessLayer.AssaDoor;
 using Zalleren.Net2.DataAccessLayer.SmartTraq;
-using Zalleren.Net2.Engineering.Library.Interfaces;
-using Zalleren.Net2.Engineering.Library.Services;
-using Zalleren.Net2.Engineering.Security;
 using Zalleren.Net2.Language;
 using Zalleren.Net2.LibraryLegacy;
-using Zalleren.Net2.LibraryLegacy.Csv;
 using Zalleren.Net2.LibraryLegacy.Helpers;
 using Zalleren.Net2.LibraryLegacy.Importer;
 using Zalleren.Net2.Utils;
@@ -53,6 +49,12 @@ namespace Zalleren.Net2.ImportExportManager
 		public void SetDeleteExistingUsers(bool delUsers)
 		{
 			this.deleteExistingUsers = delUsers;
+		}
+
+		public void SetConnectionString(string connectionString)
+		{
+			// This is static, so it applies to every later import call.
+			DatabaseHelper.ConnectionString = connectionString;
 		}
 
 		/// <summary>
