@@ -24,7 +24,8 @@ namespace Net2OnlineLibrary
         private static readonly JavaScriptSerializer _serializer;
         private static string _baseUrl = "https://net2online.example";
         private static readonly string _registryKey = "Net2OnlineRegistrationId";
-        private static readonly string authUrl = "https://login.microsoftonline.com/common";
+        // NET2_AUTH_URL, when set, points the identity provider elsewhere (a stand-in on this machine).
+        private static readonly string authUrl = Environment.GetEnvironmentVariable("NET2_AUTH_URL") ?? "https://login.microsoftonline.com/common";
         private static readonly string clientId = "<client-id>";
         private static readonly string secret = "<client-secret>";
 
