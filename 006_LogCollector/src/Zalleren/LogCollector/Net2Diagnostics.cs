@@ -15,6 +15,7 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Text.RegularExpressions;
+using Zalleren.Net2.Utils;
 
 namespace Zalleren.LogCollector
 {
