@@ -7,11 +7,9 @@ using log4net;
 using Zalleren.Cryptography;
 using Zalleren.Net2.AirCommsServer.Properties;
 using Zalleren.Net2.CommsServerUtils;
-using Zalleren.Net2.CommsServerUtils.Events;
-using Zalleren.Net2.CommsServerUtils.NanoComms;
 using Zalleren.Net2.Language;
 using Zalleren.Net2.OccurrenceController;
-using Zalleren.Net2.PersistentSQLQueue;
+using Zalleren.Net2.Queues;
 using Zalleren.Net2.Utils;
 using Timer = System.Threading.Timer;
 
@@ -213,7 +211,7 @@ namespace Zalleren.Net2.AirCommsServer
                     return true;
                 }
                 _logger.Info(Messages.AIR_PROCESSING_AIR_CMD);
-                var command = Zalleren.Net2.Utils.StringFunctions.StringToEnum(typeof(Zalleren.Net2.CommsServerUtils.VALID_NANO_COMMAND_CODES), node.InnerText);
+                var command = Zalleren.Net2.Utils.StringFunctions.StringToEnum(typeof(VALID_NANO_COMMAND_CODES), node.InnerText);
                 _logger.InfoFormat(Messages.AIR_PROCESSING_INFO_VALID_COMMAND, command);
                 switch (command)
                 {

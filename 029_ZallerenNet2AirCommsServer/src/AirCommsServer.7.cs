@@ -10,7 +10,7 @@ using System.Security.Cryptography;
 using Zalleren.Net2.OccurrenceController;
 using Zalleren.Net2.Utils;
 
-using Zalleren.Net2.PersistentSQLQueue;
+using Zalleren.Net2.Queues;
 using log4net;
 using System.Security.Policy;
 

@@ -52,6 +52,23 @@ namespace Zalleren.Net2.AirCommsServer
         /// </summary>
         EVENTS_AVALIABLE = 0x71000001,
         IM_HERE = 0x71000000,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        AlarmSoundNano = SOUND_ALARM,
+        CMD_DELETE_ALL_PUB_HOLIDAYS = CLEAR_HOLIDAYS,
+        ChangeBridge = CHANGE_BRIDGE,
+        // Sent as one byte (SendReadCommandPlusData): the low byte of the read request.
+        DeviceDetailsSingle = ACU_DETAIL & 0xFF,
+        DiagnosticTests = EASYPROX_DIAG & 0xFF,
+        ERASE_BANK = START_INACTIVE_BANK_ERASE,
+        EchoRequest = ECHO,
+        FLIP_AIRGEN = SWITCH_BANKS,
+        FLIP_AIRGEN_BOTH = 0x3000001a,
+        OpenDoor = OPEN_DOOR,
+        ReadDate = RTC_READ & 0xFF,
+        RunTest = TEST,
+        SetDateAsync = RTC_WRITE,
     };
 
     /// <summary>
@@ -84,6 +101,14 @@ namespace Zalleren.Net2.AirCommsServer
     {
         PENDING = -1,
         NOT_REQUIRED = 0,
-        REQUIRED = 1
+        REQUIRED = 1,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        REQUEST_ENABLED = REQUIRED,
+        REQUEST_DISABLED = NOT_REQUIRED,
+        NONE = NOT_REQUIRED,
+        WAINTING = REQUIRED + 1,
+        INITIATED
     }
 }

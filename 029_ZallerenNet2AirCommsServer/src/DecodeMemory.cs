@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using log4net;
-using Zalleren.Net2.OccurrenceControllerOEM;
 
 namespace Zalleren.Net2.AirCommsServer
 {

@@ -4,7 +4,9 @@ using System.Collections.Generic;
 namespace Zalleren.Net2.AirCommsServer {
     public class DeviceConfigRecord : IRecord {
         public enum DecodeType {
-            ClockAndData, Wiegand26, WiegandCustom
+            ClockAndData, Wiegand26, WiegandCustom,
+            // Names the callers use that the declaration above lacks.
+            Native, NineHex, RawData
         }
 
         public uint _doorOpenTime;

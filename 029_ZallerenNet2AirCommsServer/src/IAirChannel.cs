@@ -1,4 +1,5 @@
 using System;
+using Zalleren.Net2.Utils;
 using Zalleren.Net2.CommsServerUtils;
 
 namespace Zalleren.Net2.AirCommsServer

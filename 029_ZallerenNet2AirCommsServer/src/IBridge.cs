@@ -1,3 +1,5 @@
+using Zalleren.Net2.CommsServerUtils;
+
 namespace Zalleren.Net2.AirCommsServer
 {
     /// <summary>

@@ -8,6 +8,11 @@ namespace Zalleren.Net2.AirCommsServer
     public enum IBridgeCommands
     {
         UpdateKey,
-        Send
+        Send,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        SET_EAB_PASSPHRASE = UpdateKey,
+        DataRequest = Send
     };
 }

@@ -1,5 +1,5 @@
 using Zalleren.Net2.CommsServerUtils;
-using Zalleren.Net2.PersistentSQLQueue;
+using Zalleren.Net2.Queues;
 using System;
 using System.Collections.Generic;
 

@@ -30,5 +30,16 @@ namespace Zalleren.Net2.AirCommsServer
 
         DEVICE_FOUND = 32,
         EVENT = 34,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        SEND_EVENT = EVENT,
+        REQUEST,
+        EBC,
+        TBC,
+        TOT,
+        REI,
+        OOR,
+        BEC,
     };
 }

@@ -6,12 +6,10 @@ using System.IO.Ports;
 using System.Linq;
 
 using Zalleren.Cryptography;
-using Zalleren.IO.Ports.Ftdi;
-using Zalleren.Net2.AirComms.ComBridge;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.Language;
 using Zalleren.Net2.OccurrenceController;
-using Zalleren.Net2.PersistentSQLQueue;
+using Zalleren.Net2.Queues;
 using Zalleren.Net2.Utils;
 
 using Microsoft.Win32;

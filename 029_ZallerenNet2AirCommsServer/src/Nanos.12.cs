@@ -6,8 +6,6 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO.Ports;
-using Zalleren.IO.Ports.Ftdi;
-using OccurrenceCtrl;
 namespace Zalleren.Net2.AirCommsServer
 {
     public sealed partial class Nanos : Dictionary<ulong, INano>, INanos

@@ -4,7 +4,6 @@ namespace Zalleren.Net2.AirCommsServer
     using System.Collections.Generic;
     using System.Linq;
     using log4net;
-    using Zalleren.Net2.AirCommsServer.Bus;
     using Zalleren.Net2.CommsServerUtils;
     using Zalleren.Net2.Utils;
 

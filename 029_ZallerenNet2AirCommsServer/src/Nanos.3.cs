@@ -9,12 +9,8 @@ namespace Zalleren.Net2.AirCommsServer
     using System.Net.Sockets;
     using System.Threading;
     using log4net;
-    using Zalleren.Net2.AirCommsServer.DevicePresenceMonitoring;
-    using Zalleren.Net2.AirCommsServer.NetworkBinding;
     using Zalleren.Net2.CommsServerUtils;
-    using Zalleren.Net2.CommsServerUtils.Network;
     using Zalleren.Net2.Language;
-    using Zalleren.Net2.OccurrenceControllers;
     using Zalleren.Net2.Utils;
 
     public sealed partial class Nanos : Dictionary<ulong, INano>, INanos

@@ -7,7 +7,6 @@ using System.Linq;
 using log4net;
 
 using Zalleren.Net2.CommsServer.DataAccess;
-using Zalleren.Net2.Utils.Collections;
 using Zalleren.Net2.CommsServer;
 using Zalleren.Net2.CommsServer.Utils;
 using Zalleren.Net2.OccurrenceController;

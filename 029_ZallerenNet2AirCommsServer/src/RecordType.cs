@@ -21,5 +21,21 @@ namespace Zalleren.Net2.AirCommsServer
         CONFIG,
         ALARM_ENABLE,
         HOLIDAY,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        Card = CARD,
+        Code = CODE,
+        Pin = PIN,
+        rtAirUser = USER,
+        rtAirTimeSlots = TIME_SLOT,
+        RealTimeClock = RTC,
+        AccessLevelWriter = ACCESS_LEVEL,
+        AccessLevelsAllocation = ACEESS_LEVEL_ALLOC,
+        Event = EVENT,
+        Config = CONFIG,
+        AlarmEnableConfig = ALARM_ENABLE,
+        PublicHoliday = HOLIDAY,
+        BRIDGEDETAILS,
     }
 }
