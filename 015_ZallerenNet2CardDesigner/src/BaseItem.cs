@@ -1225,7 +1225,9 @@ namespace Zalleren.Net2.CardDesigner
             BottomRight,
             LeftCentre,
             RightCentre,
-            None
+            None,
+            Top = TopCentre,
+            Bottom = BottomCentre
         };
 
         public enum GrabType
@@ -1234,6 +1236,8 @@ namespace Zalleren.Net2.CardDesigner
             Highlight,
             SingleSelect,
             AddSelect,
+            Primary,
+            Secondary
         }
 
         public enum Shape
@@ -1242,7 +1246,9 @@ namespace Zalleren.Net2.CardDesigner
             /// Note, the differece between a rectangle and an ellipse is only relevant for the outline drawn, not the area
             /// </summary>
             Ellipse = 300107,
-            Rectangle = 300108
+            Rectangle = 300108,
+            Elliptical = Ellipse,
+            Rectangular = Rectangle
         }
     }
 }

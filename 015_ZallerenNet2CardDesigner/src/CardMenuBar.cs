@@ -140,17 +140,17 @@ public class CardMenuBar : ContextMenuBar, IControlPanel
 
         // Only the base item is added to the bar; every command hangs under it, and GetBaseItem
         // returns it so a caller can pop the menu up.
-        Items.AddRange(new BaseItem[] { _baseButton });
+        Items.AddRange(new DevComponents.DotNetBar.BaseItem[] { _baseButton });
 
         //
         // BaseButton
         //
-        _baseButton.SubItems.AddRange(new BaseItem[] { _cutButton, _copyButton, _pasteButton, _deleteButton, _lockedButton, _layerButton, _propertiesButton });
+        _baseButton.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] { _cutButton, _copyButton, _pasteButton, _deleteButton, _lockedButton, _layerButton, _propertiesButton });
 
         //
         // LayerButton sub items
         //
-        _layerButton.SubItems.AddRange(new BaseItem[] { _sendBackwardsButton, _sendForwardsButton, _sendToBackButton, _sendToFrontButton });
+        _layerButton.SubItems.AddRange(new DevComponents.DotNetBar.BaseItem[] { _sendBackwardsButton, _sendForwardsButton, _sendToBackButton, _sendToFrontButton });
 
         //
         // Common properties

@@ -22,7 +22,10 @@ namespace Zalleren.Net2.CardDesigner
             ItemDragSizeBottomLeft,
             ItemDragSizeBottomRight,
             ItemDragSizeTopLeft,
-            ItemDragSizeTopRight
+            ItemDragSizeTopRight,
+            None = NoDrag,
+            Move = ItemDragPosition,
+            Content
         };
 
         private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);

@@ -8,6 +8,7 @@ using System.Drawing.Design;
 using System.Drawing.Drawing2D;
 using System.Drawing.Imaging;
 using System.Reflection;
+using Zalleren.ApplicationShared;
 
 namespace Zalleren.Net2.CardDesigner
 {
@@ -568,7 +569,8 @@ namespace Zalleren.Net2.CardDesigner
     {
       Fit = 300112,
       Stretch = 300113,
-      Tile = 300114
+      Tile = 300114,
+      Zoom
     }
   }
 }

@@ -7,7 +7,6 @@ using System.Reflection;
 using System.Windows.Forms;
 using log4net;
 using Zalleren.Net2.CardDesigner.Handlers;
-using Zalleren.Net2.File.LiveData;
 
 namespace Zalleren.Net2.CardDesigner
 {
