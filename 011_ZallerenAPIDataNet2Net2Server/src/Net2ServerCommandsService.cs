@@ -583,7 +583,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             var prodType = Zalleren.Net2.Utils.Licencing.GetProductType();
 
-            if (prodType == Licencing.Types.Distributor)
+            if (prodType == Licencing.ProductType.Distributor)
             {
                 var errors = new Dictionary<string, string[]>()
                 {

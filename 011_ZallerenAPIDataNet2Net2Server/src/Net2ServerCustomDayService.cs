@@ -3,10 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Zalleren.APIData.DataAccess;
-using Zalleren.APIData.DataAccess.CriteriaParsers;
-using Zalleren.APIData.DataService;
-using Zalleren.APIData.Interfaces;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
 using Zalleren.APIData.Net2.Net2Server.Sql;
 using Zalleren.Net2.Core;
@@ -30,7 +26,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         private void CheckForNet2Pro()
         {
-            if (Licencing.GetProductType() != Zalleren.Net2.Language.ProductTypes.Net2Pro)
+            if (Licencing.GetProductType() != Licencing.ProductType.Net2Pro)
             {
                 var errors = new Dictionary<string, string[]>();
                 errors.Add("General", new[] { "FEATURE_NOT_AVAILABLE" });

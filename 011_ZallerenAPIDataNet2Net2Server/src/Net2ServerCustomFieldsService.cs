@@ -4,7 +4,6 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Threading;
 using System.Threading.Tasks;
-using Zalleren.APIData.Interfaces;
 using Zalleren.APIData.Net2.Services;
 using Zalleren.Data.SqlClient;
 using Zalleren.Net2.Utils;

@@ -224,6 +224,34 @@ namespace Zalleren.APIData.Net2.Net2Server
             };
         }
 
+        /// <summary>
+        /// Every door as an entity carrying its door group (AccessAreas); a door in no group has
+        /// no group id. Grouped, the doors come back per door group.
+        /// </summary>
+        public async Task<IEnumerable<IGroup>> GetDoorEntitiesAsync(bool? grouped)
+        {
+            var doorGroups = await _sqlClient.GetCollectionAsync<DoorGroup>(@"SELECT [nID] as [ID], [szName] as [Name]
+                        FROM [AccessAreas]", _abortToken).ConfigureAwait(false);
+            var entities = new List<EntityBase>();
+            foreach (var doorGroup in doorGroups)
+            {
+                var doors = await GetDoorsInDoorGroupAsync(doorGroup.Id.Value).ConfigureAwait(false);
+                entities.AddRange(doors.Select(d => new EntityBase { Id = d.Id, Name = d.Name, GroupId = doorGroup.Id, GroupName = doorGroup.Name }));
+            }
+            var ungrouped = await GetDoorsInNoDoorGroupAsync().ConfigureAwait(false);
+            entities.AddRange(ungrouped.Select(d => new EntityBase { Id = d.Id, Name = d.Name }));
+
+            return grouped.Value ? DoorDataGroupingService.ToGroup(entities) : entities;
+        }
+
+        /// <summary>
+        /// The Net2 server database holds no access-point entities, so none is found.
+        /// </summary>
+        public Task<IEnumerable<IGroup>> GetAccessPointEntitiesAsync(bool? grouped)
+        {
+            throw new DataServiceDataNotFoundException();
+        }
+
         public async Task<bool> SetDoorOpenTimeAsync(int doorAddress, int newOpenTime, bool safeLimitOverride = true)
         {
             // Limits are checked only when the caller passes false; the default of true skips

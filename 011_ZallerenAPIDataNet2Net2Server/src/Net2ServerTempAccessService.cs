@@ -1,8 +1,6 @@
 using AutoMapper;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Converters;
-using Zalleren.APIData.DataModelFactories;
-using Zalleren.APIData.DataServices;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
 using Zalleren.APIData.Net2.Net2Server.MappingProfiles;
 using Zalleren.Data.SqlClient;

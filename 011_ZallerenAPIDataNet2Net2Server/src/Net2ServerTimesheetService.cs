@@ -1,4 +1,3 @@
-using Zalleren.APIData.Net2.Net2Server.Utils;
 using Zalleren.Net2.Core;
 using Zalleren.Net2.Utils;
 using System;

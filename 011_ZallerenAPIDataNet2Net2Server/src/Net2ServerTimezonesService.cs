@@ -9,8 +9,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
 using Zalleren.APIData.Net2.Net2Server.Sql;
-using Zalleren.Comms.Protocol;
-using Zalleren.Comms.Protocol.Transport;
 using Zalleren.Data.SqlClient;
 using Zalleren.Net2.Core;
 using Zalleren.Net2.Utils;

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Net2;
 using Zalleren.APIData;
 using Zalleren.APIData.Net2;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
@@ -25,8 +24,6 @@ namespace Zalleren.APIData.Net2.Net2Server
     IRemoveDataService<User, int?>,
     IUpdateDataService<User, int?>
   {
-    private readonly int _pinLength;
-
     public async Task<User> AddAsync(User item)
     {
       Net2ServerUsersService serverUsersService = this;

@@ -1,13 +1,7 @@
-using Zalleren.APIData.Companies.DataQueryExtensions;
-using Zalleren.APIData.Net2.Core.Entitlements;
-using Zalleren.APIData.Net2.Core.EntitlementServices;
 using AutoMapper;
 using Newtonsoft.Json;
-using Zalleren.APIData.Net2.DataQueryExtensions;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
 using Zalleren.APIData.Net2.Services;
-using Zalleren.APIData.Net2.UserAccess;
-using Zalleren.APIData.UniversalAccess.DataQueryExtensions;
 using Zalleren.Data.SqlClient;
 using Zalleren.Net2.Core;
 using System;

@@ -1,25 +1,14 @@
 using AutoMapper;
 using Newtonsoft.Json;
-using Zalleren.APIData.Net2.Extensions;
-using Zalleren.APIData.Net2.Constants;
-using Zalleren.APIData.Net2.Context;
-using Zalleren.APIData.Net2.Helpers;
-using Zalleren.APIData.Net2.Models.Base;
-using Zalleren.APIData.Net2.Models.Doors;
-using Zalleren.APIData.Net2.Models.Tokens;
-using Zalleren.APIData.Net2.Models.Users;
-using Zalleren.APIData.Net2.Models.UserTokens;
 using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
 using Zalleren.APIData.Net2.Services;
 using Zalleren.Net2.Core;
-using Zalleren.APIData.Net2.Net2Server.Utils;
 using Zalleren.Net2.Utils;
 using System;
 using System.Linq.Expressions;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using UserModel = Zalleren.APIData.Net2.Models.Users.User;
-using Access = Zalleren.Net2.Core.Access;
+using UserModel = Zalleren.APIData.Net2.User;
 using Zalleren.APIData.Net2.Net2Server.MappingProfiles;
 
 namespace Zalleren.APIData.Net2.Net2Server

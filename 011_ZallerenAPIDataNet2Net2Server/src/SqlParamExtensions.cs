@@ -1,10 +1,7 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Zalleren.APIData.Net2.Models.Doors;
-using Zalleren.APIData.Net2.Models.DoorTimezones;
-using Zalleren.APIData.Net2.Models.Users;
-using UserModel = Zalleren.APIData.Net2.Models.Users.User;
+using UserModel = Zalleren.APIData.Net2.User;
 
 namespace Zalleren.APIData.Net2.Net2Server
 {
@@ -19,7 +16,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// </summary>
         public static void AddPermissionParameters(
             this Dictionary<string, object> sqlParams,
-            Models.DoorAccessPermissions.DoorAccessPermissionSet permissionSet)
+            DoorAccessPermissionSet permissionSet)
         {
             // With a null set, neither permission parameter is added.
             if (permissionSet is not null)

@@ -1,5 +1,4 @@
 using AutoMapper;
-using Zalleren.APIData.Net2.Net2Server.Repositories;
 using System.Data;
 
 namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles

@@ -2,7 +2,6 @@ using System.Data;
 
 using AutoMapper;
 
-using Zalleren.APIData.Core;
 
 namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
 {

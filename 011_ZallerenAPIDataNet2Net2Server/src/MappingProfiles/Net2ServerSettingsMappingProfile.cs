@@ -1,4 +1,5 @@
 using Zalleren.APIData.Net2.Net2Server.Adapters;
+using Zalleren.APIData.Net2.Net2Server.LanguageService.Contract;
 using AutoMapper;
 using System;
 using System.Collections.Generic;

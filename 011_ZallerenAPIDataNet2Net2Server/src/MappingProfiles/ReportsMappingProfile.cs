@@ -16,7 +16,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
             
             // RawData is filled column by column by the resolver, in the record's field order.
             CreateMap<IDataRecord, ReportItems>()
-            .ForMember(o => o.RawData, options => options.ResolveUsing<ReportRowItemsResolver>());
+            .ForMember(o => o.RawData, options => options.MapFrom<ReportRowItemsResolver>());
 
             // The DateRange cast to int? lets a DBNull column fail the cast rather than map to
             // null.

@@ -1,4 +1,3 @@
-using Zalleren.APIData.Net2.Net2Server.Mapping;
 
 namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
 {

@@ -3,7 +3,6 @@ using System;
 namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
 {
   using System.Data;
-  using Zalleren.APIData.Net2.Net2Server.Mapping;
 
   public class RollCallReportsMappingProfile : AutoMapper.Profile
   {
@@ -12,7 +11,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
       CreateMap<IDataRecord, RollCallReport>()
         .ForMember(vmp => vmp.Id, options => options.MapFrom(data => (int)data["RollCallReportID"]))
         .ForMember(vmp => vmp.DateTimeCreated, options => options.MapFrom(data => (DateTime)data["CreateTime"]))
-        .ForMember(vmp => vmp.AreaGroup, options => options.ResolveUsing<AreaGroupResolver>());
+        .ForMember(vmp => vmp.AreaGroup, options => options.MapFrom<AreaGroupResolver>());
     }
     /// <summary>
     /// Builds the area group from columns of the same report row, so each report gets its own

@@ -23,7 +23,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
                     // Allowing null keeps a missing photo as a null Value rather than a created
                     // empty ImageData.
                     options.AllowNull();
-                    options.ResolveUsing<ImageDataResolver>();
+                    options.MapFrom<ImageDataResolver>();
                 })
             ;
         }

@@ -90,7 +90,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
                     // throw, so the column must always hold a value.
                     opt.MapFrom(dr => (bool)dr["HasImage"]);
                 })
-                .ForMember(u => u.CustomFields, opt => opt.ResolveUsing<CustomFieldsValueResolver>());
+                .ForMember(u => u.CustomFields, opt => opt.MapFrom<CustomFieldsValueResolver>());
         }
 
         /// <summary>
