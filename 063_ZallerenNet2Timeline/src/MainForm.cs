@@ -35,7 +35,7 @@ namespace Zalleren.Net2.Timeline
             InitializeComponent();
 
             Icon = Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);
-            this.Text = Language.GetText("TimelineTitle");
+            this.Text = Zalleren.Net2.Timeline.Control.Language.GetText("TimelineTitle");
         }
 
         private void MainForm_FormClosing(object sender, FormClosingEventArgs e)
@@ -80,7 +80,7 @@ namespace Zalleren.Net2.Timeline
                 _serverConfig = serverConnection.Connect(host, applicationName);
                 if (!_serverConfig.IsLicenced)
                 {
-                    MessageBox.Show(Language.GetText("MsgNoLicence"));
+                    MessageBox.Show(Zalleren.Net2.Timeline.Control.Language.GetText("MsgNoLicence"));
                     Environment.Exit(0);
                 }
             }
@@ -143,7 +143,7 @@ namespace Zalleren.Net2.Timeline
                     }
 
                     splashscreen.Hide();
-                    throw new Exception(Language.GetText("ProblemConnectingSql"));
+                    throw new Exception(Zalleren.Net2.Timeline.Control.Language.GetText("ProblemConnectingSql"));
                 }
 
                 Application.DoEvents();
@@ -191,7 +191,7 @@ namespace Zalleren.Net2.Timeline
             }
             catch (UnauthorizedAccessException)
             {
-                MessageBox.Show(Language.GetText("MsgNoAccess"));
+                MessageBox.Show(Zalleren.Net2.Timeline.Control.Language.GetText("MsgNoAccess"));
                 Environment.Exit(0);
             }
             catch (Exception ex)

@@ -18,9 +18,9 @@ namespace Zalleren.Net2.Timeline
             {
                 // Parse out the arg name
                 string sArg = sArgs[i];
-                // The first seven characters, lowercased, are matched as the switch name. The
-                // value is whatever follows them.
-                string sArgName = sArg.Substring(0, 7).ToLowerInvariant();
+                // The first seven characters are the switch; its first six, lowercased, name it.
+                // The value is whatever follows the seven. Shorter arguments are no switch.
+                string sArgName = sArg.Length < 7 ? string.Empty : sArg.Substring(0, 6).ToLowerInvariant();
 
                 if (sArgName == "server" || sArgName == "person")
                 {

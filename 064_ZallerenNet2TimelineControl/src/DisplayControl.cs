@@ -78,7 +78,7 @@ namespace Zalleren.Net2.Timeline.Control
 
 				// The tooltip object is prepared here but kept disabled and hidden until a hover
 				// shows a cell tooltip.
-				DevComponents.DotNetBar.SuperTooltipInfo info = new DevComponents.DotNetBar.SuperTooltipInfo(Language.Language.GetText(21), Language.Language.GetText("title_24hr_row_help"), "", null, null, DevComponents.DotNetBar.eTooltipColor.Gray);
+				DevComponents.DotNetBar.SuperTooltipInfo info = new DevComponents.DotNetBar.SuperTooltipInfo(Language.GetText(21), Language.GetText("title_24hr_row_help"), "", null, null, DevComponents.DotNetBar.eTooltipColor.Gray);
 				superTooltip.SetSuperTooltip(this, info);
 				superTooltip.Enabled = false;
 
@@ -133,16 +133,16 @@ namespace Zalleren.Net2.Timeline.Control
 
 		private void SetMenuLabels()
 		{
-			cmdGotoToday.Text = Language.Language.GetText("title_goto_today");
-			cmdGotoNextSickness.Text = Language.Language.GetText("title_goto_next_sickness");
-			cmdGotoStart.Text = Language.Language.GetText("title_goto_start");
-			cmdTooltipsVisible.Text = Language.Language.GetText("title_show_cell_tooltips");
-			cmdGotoNextHoliday.Text = Language.Language.GetText("title_goto_next_holiday");
-			cmdGoto.Text = Language.Language.GetText("title_goto");
-			cmdGotoNextIncompleteEntry.Text = Language.Language.GetText("title_goto_next_incompleteentry");
-			cmdNavigator.Text = Language.Language.GetText("title_show_navigator");
-			cmdCursorVisible.Text = Language.Language.GetText("title_show_cursor");
-			cmdCalender.Text = Language.Language.GetText("title_goto_dates");
+			cmdGotoToday.Text = Language.GetText("title_goto_today");
+			cmdGotoNextSickness.Text = Language.GetText("title_goto_next_sickness");
+			cmdGotoStart.Text = Language.GetText("title_goto_start");
+			cmdTooltipsVisible.Text = Language.GetText("title_show_cell_tooltips");
+			cmdGotoNextHoliday.Text = Language.GetText("title_goto_next_holiday");
+			cmdGoto.Text = Language.GetText("title_goto");
+			cmdGotoNextIncompleteEntry.Text = Language.GetText("title_goto_next_incompleteentry");
+			cmdNavigator.Text = Language.GetText("title_show_navigator");
+			cmdCursorVisible.Text = Language.GetText("title_show_cursor");
+			cmdCalender.Text = Language.GetText("title_goto_dates");
 		}
 
 		private void InitialiseEventHandlers()
@@ -888,7 +888,7 @@ namespace Zalleren.Net2.Timeline.Control
 				// is shown instead.
 				if (_dataDocument.HasMissingLowPriorityData(false) == true)
 				{
-					DisplayMessageEvent( Language.Language.GetText("msg_moving_window"), null);
+					DisplayMessageEvent( Language.GetText("msg_moving_window"), null);
                 }
                 else
                 {
@@ -916,7 +916,7 @@ namespace Zalleren.Net2.Timeline.Control
                     else
                     {
                         if (DisplayMessageEvent != null)
-                            DisplayMessageEvent(Language.Language.GetText("msg_no_next_occurance"), new EventArgs());
+                            DisplayMessageEvent(Language.GetText("msg_no_next_occurance"), new EventArgs());
                     }
                 }
 

@@ -1590,6 +1590,18 @@ namespace Zalleren.Net2.Timeline.Control
             _updatingDetailButton = false;
         }
 
+        /// <summary>
+        /// The detail button shows checked while either panel it opens is expanded; changes made
+        /// by the button itself are left alone.
+        /// </summary>
+        private void UpdateDetailButtonState()
+        {
+            if (!_updatingDetailButton)
+            {
+                cmdDetail.Checked = panelFilter.Expanded || panelDetail.Expanded;
+            }
+        }
+
         /// <summary>Sets up the environment</summary>
         private void EventTimelineControl_Load(object sender, EventArgs e)
         {

@@ -67,6 +67,21 @@ namespace Zalleren.Net2.Timeline.Control
                 return description;
             }
         }
+
+        /// <summary>
+        /// The same for a string key, as the timeline's own texts are named.
+        /// </summary>
+        public static string GetText(string key)
+        {
+            string description = Zalleren.Net2.Language.Lang.LoadString(key);
+            if (description == null)
+            {
+                _logger.Info(string.Format("Language string {0} not found", key));
+                return string.Empty;
+            }
+
+            return description;
+        }
         #endregion
     }
 }

@@ -358,6 +358,13 @@ namespace DevComponents.DotNetBar
             ComboBoxEx.DropDownStyle = ComboBoxStyle.DropDownList;
         }
 
+        /// <summary>An entry of another combo box (064's department list), shown by its Text.</summary>
+        public ComboBoxItem(string text)
+        {
+            ComboBoxEx.DropDownStyle = ComboBoxStyle.DropDown;
+            Text = text;
+        }
+
         public Controls.ComboBoxEx ComboBoxEx { get; } = new Controls.ComboBoxEx();
         public ComboBox.ObjectCollection Items => ComboBoxEx.Items;
         public int ComboWidth { get => ComboBoxEx.Width; set => ComboBoxEx.Width = value; }
