@@ -51,12 +51,45 @@ namespace Zalleren.Net2.IOBoardInterface
             /// <summary>Device requires configuring though no longer has AES key, so can no longer be configured</summary>
             REQUIRES_CONFIG = 1002,
             /// <summary>Device is unable to be contacted via TCP</summary>
-            DEVICE_UNREACHABLE_VIA_TCP = 1003
+            DEVICE_UNREACHABLE_VIA_TCP = 1003,
+
+            // Names the IP IO board code uses.
+            /// <summary>Device is not bound to this server</summary>
+            UNBOUND = 1,
+            /// <summary>Device system and network information is being read</summary>
+            READING_IOBOARD_INFO = 30,
+            /// <summary>Device heartbeats and IO are being set up; a configured board keeps this status</summary>
+            INITIALISING = 90,
+            /// <summary>Device has been identified (beeped) and its status synchronised</summary>
+            SYNCHRONISED = 110,
+            /// <summary>Firmware on device is being updated</summary>
+            FIRMWARE_UPDATED = UPDATING_FIRMWARE,
+            /// <summary>Bootloader image is being uploaded</summary>
+            UPLOADING_BOOTFIRMWARE = UPDATING_BOOTLOADER,
+            /// <summary>Application image is being uploaded</summary>
+            UPLOADING_APPFIRMWARE = UPDATING_MAIN_APP,
+            /// <summary>Flash blocks are being erased before an upload</summary>
+            ERASING_FLASH_BLOCKS = 205,
+            /// <summary>Configuration stopped because the hardware could not be reached</summary>
+            ERROR_PROCESSING = UNABLE_TO_CONFIGURE,
+            /// <summary>Device did not come back at its static address</summary>
+            UNREACHABLE = DEVICE_UNREACHABLE_VIA_TCP,
+            /// <summary>A configuration step failed</summary>
+            COMMS_INCIDENT = 1004
+        }
+
+        /// <summary>Configuration status values that tell how a device is running</summary>
+        public static class DEVICE_STATUS
+        {
+            /// <summary>A configured board: the status a successful configuration ends with</summary>
+            public const CONFIGURATION_STATUS ONLINE = CONFIGURATION_STATUS.INITIALISING;
         }
 
         // Reserve IP ports for our devices (not all devices might support them all)
         /// <summary>default TCP port for device connections</summary>
         public const int DEFAULT_CONNECTION_PORT = 6480;
+        /// <summary>TCP port of an IP IO board (as IOBoardsCollection.Add creates boards)</summary>
+        public const uint DEFAULT_IO_BOARD_PORT = 10;
         /// <summary>default UDP port for heartbeats from device</summary>
         public const uint DEFAULT_HEARTBEAT_PORT = 6481;
         /// <summary>default rate for heartbeats from device in milliseconds</summary>

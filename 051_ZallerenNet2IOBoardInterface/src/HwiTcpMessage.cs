@@ -30,6 +30,7 @@ namespace Zalleren.Net2.IOBoardInterface
         private string _hash = "";
         private string _error = "";
         private bool _isHashOK;
+        private messageResponse _responseCode = messageResponse.RESP_NONE;
 
         private byte[] _aesKey = new byte[16];
         private byte[] _aesIV = new byte[16];
@@ -115,7 +116,7 @@ namespace Zalleren.Net2.IOBoardInterface
             String unencryptedPartialMessage = "<message><body><encryption type=\"AES\" format=\"BASE64\"><data>" + unencryptedMsg + "</data></encryption></body></message>";
             _xmlDoc = null;
             _xmlDoc = new XmlDocument();
-            _xmlDoc.LoadXml(unencryptedPartialMessage);
+            _xmlDoc.LoadXml(unencryptedMsg); // the device's own <message>, which the paths below read
 
             if ((_xmlDoc.SelectNodes(@"/message/body/error").Count == 1) && (GetUintValue(@"/message/body/error") > 0))
             {
@@ -151,9 +152,11 @@ namespace Zalleren.Net2.IOBoardInterface
                 throw new MessageHashException();
 
             _isHashOK = true;
+            _responseCode = messageResponse.RESP_SUCCESS;
         }
 
         public Boolean HashOK { get { return _isHashOK; } }
+        public messageResponse ResponseCode { get { return _responseCode; } }
         public uint MessageID { get { return _messageID; } set { _messageID = value; } }
         public fnCode Function { get { return _function; } set { _function = value; } }
         public String Data { get { return _data; } set { _data = value; } }
@@ -475,7 +478,7 @@ namespace Zalleren.Net2.IOBoardInterface
                                     messageReceivedFromIOBoard = ASCIIEncoding.ASCII.GetString(buffer, 0, numBytesRead);
                                     _logger.InfoFormat("message received on {0}: {1}", localAddress, messageReceivedFromIOBoard);
                                     response.EnableAES = EnableAES;
-                                    response.Load(messageReceivedFromIOBoard);
+                                    response.Load(messageReceivedFromIOBoard.Substring(0, numBytesRead - 4)); // without the "*f#g" end mark, which is not XML
                                     isMessageComplete = true;
                                     break;
                                 }

@@ -169,7 +169,7 @@ namespace Zalleren.Net2.IOBoardInterface
         /// <summary>Port device is on</summary>
         uint Port { get; set;}
         /// <summary>Type of device</summary>
-        DeviceType Type { get; set;}
+        Zalleren.Net2.CommsServerUtils.DeviceType Type { get; set;}
         /// <summary>Resets timeout for device</summary>
         void ResetOfflineTimeout();
         /// <summary>Status of configuration</summary>

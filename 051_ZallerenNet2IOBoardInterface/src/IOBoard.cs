@@ -22,8 +22,22 @@ namespace Zalleren.Net2.IOBoardInterface
 			Success = 0,
 			Fail = 1,
 			Expired = 2,
-			InvalidRequest = 3
+			InvalidRequest = 3,
+			// Names the command queue (TriggersActions) uses: it deletes an action on the first
+			// three and keeps it for another try on NotActioned.
+			Success_RemoveAction = Success,
+			Fail_DeleteAction = Fail,
+			Success_FailedDeleteAction = 4,
+			NotActioned = 5
 		}
+
+		// Firmware images: the registry value FIRMWARE_BASE_PATH_KEY under FIRMWARE_SECTION holds
+		// the folder, and a file name below is appended to it.
+		public const string FIRMWARE_SECTION = @"\Net2\IOBoard";
+		public const string FIRMWARE_BASE_PATH_KEY = "Firmware";
+		public const string FIRMWARE_FILENAME_V1 = @"\IOBoardRev1.hex";
+		public const string FIRMWARE_FILENAME_V2 = @"\IOBoardRev2.hex";
+		public const string FIRMWARE_FILENAME_BOOTSECTOR = @"\IOBoardBootSector.hex";
 
 		//-----------------------------
 		// Net10 event delegates and definitions
@@ -171,7 +185,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		public CommandHandlerStatus OpenOutput(int outputIndex)
 		{
 			var retVal = CommandHandlerStatus.Success;
-			if (OnlineStatus == OnlineStatus.Online)
+			if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 			{
 				// The index is zero-padded to two digits, so 5 becomes <o05>. Indexes of 100 or
 				// more produce three digits.
@@ -187,7 +201,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		public CommandHandlerStatus OpenOutput(int outputIndex, int duration)
 		{
 			var retVal = CommandHandlerStatus.Success;
-			if (OnlineStatus == OnlineStatus.Online)
+			if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 			{
 				// The duration is sent in milliseconds as a plain decimal number followed by "ms".
 				SendMessage(fnCode.SET_OUTPUT, Encoding.ASCII.GetBytes("<o" + outputIndex.ToString("D2") + "><data>OPEN</data><duration>" + duration.ToString() + "ms</duration></o>"));
@@ -203,7 +217,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		public CommandHandlerStatus CloseOutput(int outputIndex)
 		{
 			var retVal = CommandHandlerStatus.Success;
-			if (OnlineStatus == OnlineStatus.Online)
+			if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 			{
 				SendMessage(fnCode.CLEAR_OUTPUT, Encoding.ASCII.GetBytes("<o" + outputIndex.ToString("D2") + "><data>CLOSE</data></o>"));
 			}
@@ -218,7 +232,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		{
 			var retVal = CommandHandlerStatus.Fail;
 
-			if (OnlineStatus == OnlineStatus.Online)
+			if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 			{
 				var beforeAfter = new XmlDocument();
 				XmlNode beforeNode;
@@ -350,7 +364,7 @@ namespace Zalleren.Net2.IOBoardInterface
 			// both see false and each queue a read.
 			if (!ReadingIoState)
 			{
-				if (OnlineStatus == OnlineStatus.Online)
+				if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 				{
 					ReadingIoState = true;
 					ThreadPool.QueueUserWorkItem(GetIOStateWorker, this);
@@ -362,7 +376,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		{
 			if (!ReadingInputState)
 			{
-				if (OnlineStatus == OnlineStatus.Online)
+				if (OnlineStatus == GlobalDefs.ONLINE_STATUS.ONLINE)
 				{
 					ReadingInputState = true;
 					ThreadPool.QueueUserWorkItem(GetInputStateWorker, this);

@@ -48,6 +48,12 @@ namespace Zalleren.Net2.IOBoardInterface
 
         public const int SleepAfterDetectRequest = 12000;
 
+        /// <summary>
+        /// Setting: where the wake-up and detect requests go (UDP port 5000); the broadcast
+        /// address unless set otherwise.
+        /// </summary>
+        public static IPAddress DetectAddress = IPAddress.Broadcast;
+
         #endregion //Public Members
 
         #region Constructors
@@ -444,7 +450,7 @@ namespace Zalleren.Net2.IOBoardInterface
                                 client = new UdpClient(new IPEndPoint(na.IPAddress, 5000));
                                 client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                                 client.EnableBroadcast = true;
-                                client.Send(wakeupMessage, wakeupMessage.Length, new IPEndPoint(IPAddress.Broadcast, 5000));
+                                client.Send(wakeupMessage, wakeupMessage.Length, new IPEndPoint(DetectAddress, 5000));
                             }
                             catch (Exception ex)
                             {
@@ -475,7 +481,7 @@ namespace Zalleren.Net2.IOBoardInterface
                             client = new UdpClient(new IPEndPoint(na.IPAddress, 5000));
                             client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
                             client.EnableBroadcast = true;
-                            client.Send(wakeupMessage, wakeupMessage.Length, new IPEndPoint(IPAddress.Broadcast, 5000));
+                            client.Send(wakeupMessage, wakeupMessage.Length, new IPEndPoint(DetectAddress, 5000));
                         }
                         catch (Exception ex)
                         {

@@ -59,12 +59,18 @@ namespace Zalleren.Net2.IOBoardInterface
         private readonly object SendMessageLock = new object();
         private bool _requireConfigure;
         private readonly object _onlineStatusLock = new object();
+        private uint _activeBank;
         
         //firmware versions
         public static int GEN2_FW_VER;
         public static int REQUIRED_FIRMWARE_VERSION_REV1;
         public static int REQUIRED_FIRMWARE_VERSION_REV2;
         public static uint PCB_REV1 = 0;
+
+        /// <summary>Length of the AES key and IV block (16 + 16 bytes), and of a shared key.</summary>
+        public const int USER_SECTOR_AES_KEY_SIZE = 32;
+        /// <summary>Key container of the RSA key used to exchange the AES key with a board.</summary>
+        public const string E2E_CONTAINER_NAME = StoreKey.KS_LOCATION;
 
         // AES256 variables
         private Aes _cipherAES;
@@ -168,6 +174,34 @@ namespace Zalleren.Net2.IOBoardInterface
         public delegate void Net10NewEventHandler(object sender, EventArgs e);
         public event Net10NewEventHandler Net10NewEvent;
         #endregion
+
+        /// <summary>
+        /// A device not yet in the database (ID -1), offline, spoken to in plain text until its
+        /// AES key is read. The boards' factory AES key, IV and key-block hash are not in the
+        /// source: zero bytes stand in for them.
+        /// </summary>
+        protected IPDevice(MACAddress macAddress, IPAddress ipAddress, uint port)
+        {
+            _macAddress = macAddress;
+            _outboundMessage = new HwiTcpMessage(macAddress, null);
+            IPAddress = ipAddress;
+            Port = port;
+            _ipDeviceID = -1;
+            _onLineStatus = GlobalDefs.ONLINE_STATUS.OFFLINE;
+            _status = GlobalDefs.CONFIGURATION_STATUS.UNKNOWN;
+
+            _aesKey = new byte[16];
+            _aesIV = new byte[16];
+            _aesKeyCandidate = new byte[16];
+            _aesIVCandidate = new byte[16];
+            _aesRandDataCandidate = new byte[USER_SECTOR_AES_KEY_SIZE];
+            DEFAULT_AES_KEY = new byte[16];
+            DEFAULT_AES_IV = new byte[16];
+            DEFAULT_AES_RANDOM_DATA = new byte[USER_SECTOR_AES_KEY_SIZE];
+            DEFAULT_KEYBLOCK_HASH = new byte[20];
+
+            _bootsectorFile = RegistryFunctions.ReadStringFromRegistry(RegistryFunctions.GetRegistryKey(IOBoard.FIRMWARE_SECTION), IOBoard.FIRMWARE_BASE_PATH_KEY) + IOBoard.FIRMWARE_FILENAME_BOOTSECTOR;
+        }
 
         #region properties
         public bool Detected { get; set; }
@@ -328,6 +362,7 @@ namespace Zalleren.Net2.IOBoardInterface
 
                 using (var cmd = new SqlCommand(strSQL, conn))
                 {
+                    cmd.Parameters.Add(new SqlParameter("@serial_no", SqlDbType.NVarChar, 17) { Value = _macAddress.FormattedValue });
                     using (var rdr = cmd.ExecuteReader())
                     {
                         rdr.Read();

@@ -126,9 +126,9 @@ namespace Zalleren.Net2.IOBoardInterface
           _rxSocket.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
           _rxLocalEndPoint = new IPEndPoint(IPAddress.Any, 44332);
           _rxSocket.Bind(_rxLocalEndPoint);
-          _rxBuffer = new byte[39];
+          _rxBuffer = new byte[GlobalDefs.BUFFER_SIZE]; // a heartbeat is up to 66 characters
           _rxSocketEventArgs = new SocketAsyncEventArgs();
-          _rxSocketEventArgs.SetBuffer(_rxBuffer, 0, 39);
+          _rxSocketEventArgs.SetBuffer(_rxBuffer, 0, GlobalDefs.BUFFER_SIZE);
           _rxSocketEventArgs.Completed += new EventHandler<SocketAsyncEventArgs>(IOBoardHeartbeatReceiveComplete);
           _rxSocket.ReceiveAsync(_rxSocketEventArgs);
 
@@ -219,7 +219,7 @@ namespace Zalleren.Net2.IOBoardInterface
               {
                 ioboard._rebootTimestamp = uint.Parse(match.Groups["LASTREBOOT"].Value, NumberStyles.HexNumber);
 
-                byte[] buff = Utils.HexFunctions.HexEncStrToByteArray(match.Groups["IP"].Value);
+                byte[] buff = Zalleren.Net2.Utils.HexFunctions.HexEncStrToByteArray(match.Groups["IP"].Value);
                 IPAddress _ipAddress = IPAddress.Parse("" + buff[0] + "." + buff[1] + "." + buff[2] + "." + buff[3]);
 
                 if (!ioboard.IPAddress.Equals(_ipAddress) || !ioboard.CurrentIPAddrsSavedToDb())
@@ -297,7 +297,7 @@ namespace Zalleren.Net2.IOBoardInterface
                 }
                 else
                 {
-                  ioboard.OnlineStatus = Utils.GlobalDefs.ONLINE_STATUS.OFFLINE;
+                  ioboard.OnlineStatus = GlobalDefs.ONLINE_STATUS.OFFLINE;
                 }
               }
             }

@@ -206,7 +206,53 @@ namespace Zalleren.Net2.IOBoardInterface
       /// <summary>v9.0, minimal reset system except for critical resources such as IP and flash.</summary>
       SELF_TEST         = 0xA2A,
       /// <summary>request that a device respond to a ping</summary>
-      PING              = 0xF4246
+      PING              = 0xF4246,
+
+      // Names the IP IO board code (IPDevice, IOBoard) uses for the requests above.
+      SET_OUTPUT        = ENERGISE_OUTPUT,
+      CLEAR_OUTPUT      = DEENERGISE_OUTPUT,
+      SET_MULTIPLE_OUTPUTS = SET_OUTPUTS,
+      GET_INPUT_STATUS  = GET_INPUT_STATE,
+      /// <summary>the output state request, which the IP IO board does not support</summary>
+      NOT_SUPPORTED     = GET_OUTPUT_STATE,
+      GET_IO_STATUS     = GET_IOSTATE,
+      BUZZER            = BLEEP,
+      ADD_CARD          = ADD_CARDS,
+      ERASE_SITE_CODE   = ERASE_SITE_CARDS,
+      /// <summary>the door open time is part of the reader configuration</summary>
+      SET_DOOR_OPEN_TIME = CONFIG_READER,
+      SET_CURRENT_TIME  = SET_TIME,
+      SET_DEVICE_TIME   = SET_TIME,
+      GET_DEVICE_TIME   = GET_TIME,
+      GET_HEARTBEAT_INFO = GET_HEARTBEAT_OPTIONS,
+      SET_HEARTBEAT_INFO = SET_HEARTBEAT_OPTIONS,
+      NET_V4IP_GET      = GET_IP,
+      UPDATE_PGC_PRIVATE_1_SET_MAC = SET_MAC_ADDRESS,
+      FIRMWARE          = FLASH_PROG,
+      BOOTSECTOR_ERASE  = ERASE_BLOCKS,
+      BOOTSECTOR_FLASH  = VERIFY_FLASH,
+      RESET_HARDWARE    = RESET_UNIT,
+      /// <summary>returns the active bank and the board revision</summary>
+      HTTP_BOARD_REVISION = GET_ACTIVE_BANK,
+      BOOTSECTOR_SET_BOOTSTRAP_MODE = SET_BOOTSTRAP_MODE,
+      HTTP_SYSINFO      = GET_SYS_INFO,
+      IS_AESKEY_VALID   = GET_AES_KEY_HASH,
+      UPDATE_USER_SECTOR_KERNAL_EKPORT_PUB_RSA_REQUEST = CREATE_AES_KEY,
+      SET_SHAREDKEY     = UPDATE_SHARED_KEY,
+      SET_DEBUG_FLAGS   = DEBUG_CONFIG,
+      DATA_RESET        = SELF_TEST,
+      PING_FROM_IOB     = PING
+   }
+
+   /// <summary>
+   /// Outcome of a reply read by HwiTcpMessage.Load, which throws on an error reply.
+   /// </summary>
+   public enum messageResponse
+   {
+      /// <summary>no reply has been read</summary>
+      RESP_NONE,
+      /// <summary>the reply was read and its hash matched</summary>
+      RESP_SUCCESS
    }
     #endregion
 

@@ -9,6 +9,19 @@ namespace Zalleren.Net2.IOBoardInterface
 	///</summary>
 	public class Outputs
 	{
+		/// <summary>
+		/// Output levels as a board reports them (see Device.eDevice.INPUTStates).
+		/// </summary>
+		public enum eOutput : byte
+		{
+			OUTPUT_OFF = 0,
+			OUTPUT_ON = 1,
+			OUTPUT_RELEASE_PRESS = 0x02,
+			OUTPUT_PRESS_RELEASE = 0x06,
+			/// <summary>Number of outputs: the 4 bytes of the output part of a reply</summary>
+			OUTPUT_MAX = 4
+		}
+
 		private OutputAttribs[] outputAttributes;
 		private int numOutputs;
 		private int parentIOBoardID;

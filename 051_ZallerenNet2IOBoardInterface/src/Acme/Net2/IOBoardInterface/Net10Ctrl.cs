@@ -1,4 +1,4 @@
-using Acme.Net2.CommsServerUtils;
+using Zalleren.Net2.CommsServerUtils;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -8,10 +8,10 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using log4net;
-using Acme.Net2.Utils;
-using App = Acme.Net2.Utils.App;
+using Zalleren.Net2.Utils;
+using App = Zalleren.Net2.Utils.App;
 
-namespace Acme.Net2.IOBoardInterface
+namespace Zalleren.Net2.IOBoardInterface
 {
     /// <summary>
     /// Singleton front end for the IO boards. It runs detection, syncs boards with the HTServices

@@ -1,0 +1,11 @@
+namespace Zalleren.Net2.IOBoardInterface
+{
+    /// <summary>
+    /// Outcome carried by FWUpdateEventArgs.
+    /// </summary>
+    public enum FWUpdateStatus
+    {
+        Success,
+        FAILURE
+    }
+}
