@@ -49,6 +49,12 @@ namespace Zalleren.Net2.AirCommsServer
 
         public event Net2NanoMessageEventHandler OnRxMessage;
 
+        /// <summary>
+        /// UDP port on which bridges take Discover and Admin broadcasts (the port is not in the
+        /// source; the replies come to 7070).
+        /// </summary>
+        public static int AirbridgeMultipurposePort { get; set; } = 7071;
+
         private readonly object _sendMessageLock;
 
         private byte _command;

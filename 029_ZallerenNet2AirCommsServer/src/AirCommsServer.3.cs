@@ -138,7 +138,7 @@ namespace Zalleren.Net2.AirCommsServer
             }
             // The handler is copied to a local first, so a listener that unsubscribes between the
             // null check and the call cannot cause a null reference.
-            var handler = ba;
+            var handler = Net2EventNotificationEvent;
             if (handler == null)
             {
                 return;
@@ -160,7 +160,7 @@ namespace Zalleren.Net2.AirCommsServer
                 // another would be a duplicate.
                 if (_refreshCounter > 1)
                 {
-                    var handler = ba;
+                    var handler = Net2EventNotificationEvent;
                     // The counter is reset even when no handler is attached, so held-back notices
                     // are dropped instead of building up.
                     _refreshCounter = 0;
@@ -570,7 +570,7 @@ namespace Zalleren.Net2.AirCommsServer
                     return true;
                 }
 
-                if (DataProvider.ExecuteScalar(String.Format(Constants.XML_QUEUE_SELECT_LATEST, serialNumber), -1) == 1)
+                if (DataProvider.ExecuteScalar(Constants.XML_QUEUE_SELECT_LATEST, new System.Data.SqlClient.SqlParameter("@SerialNumber", serialNumber)) == 1)
                 {
                     _logger.WarnFormat(Messages.AIR_PROCESSING_WARN_UPDATE_BRIDGE_IP_INVALID, serialNumber, macAddress);
                 }

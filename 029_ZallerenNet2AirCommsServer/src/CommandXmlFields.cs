@@ -6,16 +6,16 @@ namespace Zalleren.Net2.AirCommsServer
     /// </summary>
     internal static class CommandXmlFields
     {
-        private const string Parameter = "/command/make-command/parameter-list/parameter[@name='{0}']";
+        internal const string ParameterXPath = "/command/make-command/parameter-list/parameter[@name='{0}']";
 
-        public static readonly string SerialNumberFieldName = string.Format(Parameter, "SerialNumber");
-        public static readonly string SerialNumberListFieldName = string.Format(Parameter, "SerialNumbers");
-        public static readonly string ChannelNumberFieldName = string.Format(Parameter, "ChannelNumber");
-        public static readonly string PowerLevelFieldName = string.Format(Parameter, "PowerLevel");
-        public static readonly string FileNameFieldName = string.Format(Parameter, "FileName");
-        public static readonly string FirmwareVersionFieldName = string.Format(Parameter, "FirmwareVersion");
-        public static readonly string MacAddressFieldName = string.Format(Parameter, "MacAddress");
-        public static readonly string UserIdFieldName = string.Format(Parameter, "UserId");
-        public static readonly string CardNumberFieldName = string.Format(Parameter, "CardNumber");
+        public static readonly string SerialNumberFieldName = string.Format(ParameterXPath, "SerialNumber");
+        public static readonly string SerialNumberListFieldName = string.Format(ParameterXPath, "SerialNumbers");
+        public static readonly string ChannelNumberFieldName = string.Format(ParameterXPath, "ChannelNumber");
+        public static readonly string PowerLevelFieldName = string.Format(ParameterXPath, "PowerLevel");
+        public static readonly string FileNameFieldName = string.Format(ParameterXPath, "FileName");
+        public static readonly string FirmwareVersionFieldName = string.Format(ParameterXPath, "FirmwareVersion");
+        public static readonly string MacAddressFieldName = string.Format(ParameterXPath, "MacAddress");
+        public static readonly string UserIdFieldName = string.Format(ParameterXPath, "UserId");
+        public static readonly string CardNumberFieldName = string.Format(ParameterXPath, "CardNumber");
     }
 }

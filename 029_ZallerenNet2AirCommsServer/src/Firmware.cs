@@ -172,6 +172,26 @@ namespace Zalleren.Net2.AirCommsServer
             return GetDataFromFile(fileName, 0, out maxAddress, out versionText).ToArray();
         }
 
+        /// <summary>A Mk1 file holds the plain image, read as a Mk2 file is.</summary>
+        private byte[] GetMk1FirmwareImage(string fileName)
+        {
+            return GetMk2FirmwareImage(fileName);
+        }
+
+        /// <summary>
+        /// A lock with the V2 bootloader takes the image from the application start of its type
+        /// (as FirmwareUpdate writes it), so the bytes before it are left out.
+        /// </summary>
+        private byte[] GetFirmwareImageV2Bootloader(string fileName, DeviceType deviceType)
+        {
+            int maxAddress;
+            string versionText;
+            var data = GetDataFromFile(fileName, 0, out maxAddress, out versionText);
+            var start = (int)((deviceType == DeviceType.EasyProxNano || deviceType == DeviceType.EasyProxNanoMifare || deviceType == DeviceType.EasyProxII
+                ? BaseImageOffsets.NANO_FLASH_APPLICATION_START : BaseImageOffsets.PAXLOCK_FLASH_APPLICATION_START) & 0x00FFFFFF);
+            return data.Count > start ? data.GetRange(start, data.Count - start).ToArray() : data.ToArray();
+        }
+
         private List<byte> GetDataFromFile(string fileName, int skipBytesBefore, out int maxAddress, out string versionText)
         {
             var byteCount = 0;

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Collections.Generic;
 using System.Reflection;
+using Zalleren.Net2.Utils;
 using UnitUtils = Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.AirCommsServer
@@ -85,6 +86,31 @@ namespace Zalleren.Net2.AirCommsServer
         }
 
         #endregion Static
+
+        /// <summary>
+        /// The local copy of one memory of a lock, kept in the AirTools folder as
+        /// &lt;serial&gt;_&lt;type&gt;.img with its session file .ses, loaded at once (ImageCorrupt tells
+        /// whether it loaded). The size is given in 4 KB sectors, as the tables at the foot of the
+        /// flash are laid out 0x1000 apart (the unit is not in the source).
+        /// </summary>
+        public Memory(IAirChannel airChannel, ulong macAddress, MEMTYPE memType, int sizeInSectors)
+        {
+            _airChannel = airChannel;
+            _memType = memType;
+            _memorySize = sizeInSectors * 0x1000;
+            _macAddress = new byte[8];
+            for (var i = 0; i < 8; i++)
+            {
+                _macAddress[i] = Convert.ToByte(macAddress >> 8 * i & 255uL);
+            }
+            SerialNumber = Zalleren.Net2.CommsServerUtils.EUI64MAC.MacAddressToSerialNumber(macAddress);
+            _memoryName = SerialNumber + "_" + memType;
+            _commandQueue = new Queue<CommandQueueData>();
+            Directory.CreateDirectory(_filePath);
+            _fileNameImage = Path.Combine(_filePath, _memoryName + ".img");
+            _fileNameSession = Path.Combine(_filePath, _memoryName + ".ses");
+            FillMemoryArraysAndOpenFiles();
+        }
 
         #region Public Properties
 

@@ -100,6 +100,21 @@ namespace Zalleren.Net2.AirCommsServer
 		}
 
 		/// <summary>
+		/// Sets every threshold and period from the database, else the registry, else the fixed
+		/// value of SafeAssignLastResort.
+		/// </summary>
+		public static void Initialise()
+		{
+			SafeAssignLastResort();
+			StrongerBridgeCheckThreshold = ExtractDefaultFromStore(nameof(StrongerBridgeCheckThreshold), StrongerBridgeCheckThreshold);
+			CurrentBridgeDeficitThreshold = ExtractDefaultFromStore(nameof(CurrentBridgeDeficitThreshold), CurrentBridgeDeficitThreshold);
+			LinkQualityMinSampleCount = ExtractDefaultFromStore(nameof(LinkQualityMinSampleCount), LinkQualityMinSampleCount);
+			LinkQualityMovingAveCount = (uint)ExtractDefaultFromStore(nameof(LinkQualityMovingAveCount), (int)LinkQualityMovingAveCount);
+			LinkQualityDbWritePeriod = (uint)ExtractDefaultFromStore(nameof(LinkQualityDbWritePeriod), (int)LinkQualityDbWritePeriod);
+			LinkQualityStatsReportPeriod = (uint)ExtractDefaultFromStore(nameof(LinkQualityStatsReportPeriod), (int)LinkQualityStatsReportPeriod);
+		}
+
+		/// <summary>
 		/// Fixed values used for every threshold and period when nothing else is assigned.
 		/// </summary>
 		private static void SafeAssignLastResort()

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Data;
 using System.Data.SqlClient;
 using System.IO.Ports;
+using Zalleren.Net2.Utils;
 namespace Zalleren.Net2.AirCommsServer
 {
     public sealed partial class Nanos : Dictionary<ulong, INano>, INanos

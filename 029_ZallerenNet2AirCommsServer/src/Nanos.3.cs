@@ -295,7 +295,7 @@ namespace Zalleren.Net2.AirCommsServer
 
                 // The scalar defaults to -1 when there is no result, and the ushort cast turns
                 // that into 65535.
-                var wOBitmap = (ushort)DataProvider.ExecuteScalar(string.Format(CultureInfo.InvariantCulture, NanoQuery.DetermineSiteFromNano, this[nanoAddress].Eui64Mac.SerialNumber, user.Key), -1);
+                var wOBitmap = (ushort)DataProvider.ExecuteScalar(NanoQuery.DetermineSiteFromNano, new SqlParameter("@SerialNumber", (long)this[nanoAddress].Eui64Mac.SerialNumber), new SqlParameter("@UserId", (long)user.Key));
 
                 _logger.DebugFormat("Dynamic O Bitmap: {0}.", wOBitmap);
 

@@ -47,13 +47,13 @@ namespace Zalleren.Net2.AirCommsServer
                 if (uint.TryParse(HexFunctions.ByteArrayToHexEncStr(credentials), out cardPinOrCodeNumber))
                 {
                     // This is our counting query. Count checks for the assigned cardPinOrCodeNumber and the lead controller serialnumber
-                    knownCredential = (DataProvider.ExecuteScalar(string.Format(CultureInfo.InvariantCulture, strQueryKnownCredential, cardPinOrCodeNumber),-1) == 1);
+                    knownCredential = (DataProvider.ExecuteScalar(strQueryKnownCredential, new SqlParameter("@CardNumber", (long)cardPinOrCodeNumber)) == 1);
 
                     // Only if the plain credential lookup does not find a match, try again with
                     // the serial number derived from the sending unit's address as well.
                     if (!knownCredential)
                     {
-                        knownCredential = (DataProvider.ExecuteScalar(string.Format(CultureInfo.InvariantCulture, strQueryKnownCredentialSN, cardPinOrCodeNumber, EUI64MAC.MacAddressToSerialNumber(deviceAddress)), -1) == 1);
+                        knownCredential = (DataProvider.ExecuteScalar(strQueryKnownCredentialSN, new SqlParameter("@CardNumber", (long)cardPinOrCodeNumber), new SqlParameter("@SerialNumber", (long)EUI64MAC.MacAddressToSerialNumber(deviceAddress))) == 1);
                     }
                 }
                 else

@@ -62,7 +62,7 @@ namespace Zalleren.Net2.AirCommsServer
                     // Communication started and stopped share one event type; subtype 3 means
                     // started, and every other subtype is logged as stopped. The console line
                     // above always says stopped.
-                    _logger.InfoFormat(net2Event.EventSubType == 3 ? "Communications started with {0}" : "Communications stopped with {0}", net2Event.Addrs);
+                    _logger.InfoFormat((int)net2Event.EventSubType == 3 ? "Communications started with {0}" : "Communications stopped with {0}", net2Event.Addrs);
                     DataProvider.ExecuteNonQuery(string.Format(CultureInfo.InvariantCulture, @"usp_AddReaderToLoggedTable {0}", net2Event.Addrs));
                     break;
                 case Utils.Net2EventTypes.INVALID_PIN_ATTEMPTS:

@@ -139,12 +139,12 @@ namespace Zalleren.Net2.AirCommsServer
 
 			public bool ChangeBridge(ulong newBridgeAddress, bool rescan)
 			{
-				return ChangeBridge(newBridgeAddress, rescan, doNotWipeFromDb: false);
+				return ChangeBridge(newBridgeAddress, rescan, false);
 			}
 
 			public void ClearFirmwareVersionCheckFlag()
 			{
-				SetCheckedVersion(value: false);
+				SetCheckedVersion(false);
 			}
 
 			public bool FirmwareVersionCheck(out bool updateRequired)
@@ -260,9 +260,7 @@ namespace Zalleren.Net2.AirCommsServer
 					{
 						updateRequired = true;
 						_logger.InfoFormat("{0} firmwareRequired: 0x{1} firmwareRead: 0x{2} firmwareFile {3} key {4}", Eui64Mac.FormattedValue, _firmwareVersion, requiredVersion, firmwareFile, EncryptionKey);
-						// Single quotes are doubled because the file name is formatted straight
-						// into the SQL text.
-						DataProvider.ExecuteNonQuery(string.Format(Queries.UPDATE_DEVICE_NEXT_FIRMWARE, Eui64Mac.SerialNumber, (firmwareFile == null) ? null : firmwareFile.Replace("'", "''")));
+						DataProvider.ExecuteNonQuery(Queries.UPDATE_DEVICE_NEXT_FIRMWARE, new SqlParameter("@SerialNumber", (long)Eui64Mac.SerialNumber), new SqlParameter("@FirmwareFile", (object)firmwareFile ?? DBNull.Value));
 					}
 					SqlParameter[] parameters = new SqlParameter[2]
 					{
@@ -277,7 +275,7 @@ namespace Zalleren.Net2.AirCommsServer
 					};
 					UpdateNanoInDb(parameters);
 					UpdateFirmwareVersionInDb(_firmwareVersion);
-					SetCheckedVersion(value: true);
+					SetCheckedVersion(true);
 					return _checkedVersion;
 				}
 				_logger.DebugFormat("FirmwareVersionCheck-skipped: checkedVersion: {0}, isConnected: {1}, SerialNumber: {2}", _checkedVersion, _airChannel.IsConnected, Eui64Mac.SerialNumber);

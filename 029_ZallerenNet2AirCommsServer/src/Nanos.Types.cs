@@ -151,7 +151,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool flag2 = flag;
                 if (flag2)
                 {
-                    bool flag3 = !this.UpdatePossible(this._codeSearch);
+                    bool flag3 = !UpdatePossible(this._codeSearch);
                     bool flag4 = flag3;
                     if (flag4)
                     {

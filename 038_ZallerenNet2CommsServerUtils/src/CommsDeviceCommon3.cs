@@ -9,7 +9,12 @@ namespace Zalleren.Net2.CommsServerUtils
 		INVALID,
 		DETECTING_BRIDGE,
 		BRIDGE_CONNECTED,
-		BRIDGE_DISCONNECTED
+		BRIDGE_DISCONNECTED,
+
+		// The names the air server (029) uses.
+		CONNECTING = DETECTING_BRIDGE,
+		CONNECTED = BRIDGE_CONNECTED,
+		DISCONNECTED = BRIDGE_DISCONNECTED
 	}
 
 	public enum DeviceType
@@ -37,7 +42,66 @@ namespace Zalleren.Net2.CommsServerUtils
 		X921N,
 		X921CM,
 		Delegate,
-		MainReader
+		MainReader,
+
+		// The names the air server (029) uses: the same value where a member above means the
+		// same lock or reader, new members otherwise (their codes are not in the source).
+		eDT_NoDevice = Unknown,
+		Reader = Nano,
+		EasyproxReader = EasyProxNano,
+		MifareEasyproxReader = EasyProxNanoMifare,
+		EP2Reader = Easyprox2,
+		EasyProxII = Easyprox2,
+		PaxLocReader = PaxLoc,
+		PaxLockDev = PaxLoc,
+		PaxLocMfReader = PaxLocMifare,
+		PaxLockMifareDev = PaxLocMifare,
+		PaxLocUsReader = PaxLocUs,
+		PaxLockUsDev = PaxLocUs,
+		PaxLocMk2DevReader = PaxLocMk2Dev,
+		PaxLockMk2Dev = PaxLocMk2Dev,
+		PaxLocMk2EuReader = PaxLocMk2Eu,
+		PaxLockMk2EuDev = PaxLocMk2Eu,
+		PaxLocMk2UsReader = PaxLocMk2Us,
+		PaxLockMk2UsDev = PaxLocMk2Us,
+		PaxLocMk2EuReaderX = PaxLocMk2EuX,
+		PaxLockMk2EuXDev = PaxLocMk2EuX,
+		PaxLocMk2UsReaderT = PaxLocMk2UsT,
+		PaxLockMk2UsTDev = PaxLocMk2UsT,
+		UnifiedGen2 = UnifiedPaxlockGen2,
+		PaxLockMk2DevIndoor = MainReader + 1,
+		EnforcerEu,
+		EnforcerUs,
+		EnforcerCombinedChannelDev,
+		Peripheral,
+		PdcNano,
+		Easyprox,
+		Easylock,
+		AirElite_Wifi,
+		AirElite_Wireless,
+		LightningMK3,
+		Site,
+		SiteWireless,
+		SiteWIFI,
+		SiteWIFIPOE,
+		EasyProx,
+		EasyProxWIFI,
+		EasyEntranceKit,
+		NT1,
+		NT2,
+		NT3,
+		NT4,
+		NTk,
+		TablePro,
+		NX4,
+		NX4S,
+		NX8W8R,
+		Uno2,
+		Uno2S,
+		Artemis,
+		Artemis2,
+		Ares,
+		Ares2
 	}
 
 	public enum ExDeviceType
@@ -49,6 +113,17 @@ namespace Zalleren.Net2.CommsServerUtils
 		PaxLocMk2EuX			= 13,
 		PaxLocMk2UsT			= 14,
 		UnifiedPaxlockV1		= 20,
-		UnifiedPaxlockGen2		= 21
+		UnifiedPaxlockGen2		= 21,
+
+		// The names the air server (029) uses (EasyLatchPro's code is not in the source).
+		ExCT_NoDevice = Unknown,
+		PaxlocMk2Development = PaxLocMk2Dev,
+		PaxlocMk2EU = PaxLocMk2Eu,
+		PaxlocMk2US = PaxLocMk2Us,
+		PaxlocMk2EuX = PaxLocMk2EuX,
+		PaxlocMk2UsT = PaxLocMk2UsT,
+		PaxlocUnified = UnifiedPaxlockV1,
+		PaxlocUnifiedGen2 = UnifiedPaxlockGen2,
+		EasyLatchPro
 	}
 }

@@ -529,7 +529,20 @@ namespace Zalleren.Net2.CommsServerUtils
         UPLOAD_COUNTS,
         DEVICE_ONLINE,
         DEVICE_ONLINE_CHANGED,
-        FUNCTION_SCHEMA_CHANGED
+        FUNCTION_SCHEMA_CHANGED,
+
+        // The kinds the air server (029) raises.
+        NANO_LIBRARY_CALL_FAILURE,
+        DOOR_STATE_SYNCHRONISATION_COMPLETE,
+        ENGINE_MANAGER_ACTION_FAILED,
+        RESTART_BACKEND_COMMAND,
+        UPDATE_ALV_NANO,
+        NET2_EVENT,
+        STATUS,
+        Net2Comms,
+        AirComms,
+        AirCommsServerStatusChange,
+        NET2_EASYPROX_MULTI_MODE_READER_DIAG_NOTIFICATION
     };
 
     #endregion Notifications

@@ -92,6 +92,15 @@ namespace Zalleren.Net2.CommsServerUtils
 				_macAddress = value;
 			}
 		}
+		/// <summary>True once an address is set (a new EUI64MAC holds 0).</summary>
+		public bool HasValue
+		{
+			get
+			{
+				return _macAddress != 0;
+			}
+		}
+
 		public uint SerialNumber
 		{
 			get

@@ -5,7 +5,6 @@ using System.Data.SqlClient;
 using System.Linq;
 using Zalleren.Net2.Interfaces;
 using Zalleren.Net2.OemClientLibrary;
-using Zalleren.Net2.Utils.ColourScheme;
 using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.Core

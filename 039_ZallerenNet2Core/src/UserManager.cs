@@ -13,6 +13,7 @@ using Zalleren.Net2.OemClientLibrary;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.CommsServer;
+using ImageFunctions = Zalleren.Net2.CommsServerUtils.ImageFunctions;
 
 namespace Zalleren.Net2.Core
 {
