@@ -17,6 +17,8 @@ namespace Zalleren.Net2.CommsServer
 		private static readonly StringBuilder _sb = new StringBuilder();
 		private static Guid _siteId = Guid.Empty;
 		private static readonly object _siteLock = new object();
+		// Firmware version from which encrypted comms are supported (as FtdiComms: 5600 and above).
+		internal const int FIRMWARE_FOR_ENCRYPTED_COMMS = 5600;
 
 		internal static void SecureAcu(IPAddress remoteAddr)
 		{

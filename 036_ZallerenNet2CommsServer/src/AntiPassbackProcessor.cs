@@ -249,8 +249,8 @@ VALUES ({0},{3},{2},{4},GETDATE())",
                                     {
                                         _logger.Info("Occupancy Manager grants access.  Changing to AccessPermitted event");
                                         DeviceLockStatus lockStatus = new DeviceLockStatus(
-                                            Convert.ToUInt32(Event.Address),
-                                            Convert.ToByte(Event.SubAddress),
+                                            Convert.ToUInt32(Event.Addrs),
+                                            Convert.ToByte(Event.SubAddrs),
                                             DeviceLockActionCode.DeviceLockNonVolatileCancelLockdown,
                                             null);
 

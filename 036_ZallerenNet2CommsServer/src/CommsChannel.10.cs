@@ -274,11 +274,6 @@ namespace Zalleren.Net2.CommsServer
 	}
 
     /// <summary>
-    /// Handler for Comms Channel events such as anti passback and fire alarm actions.
-    /// </summary>
-    public delegate void Net2EventHandler(object sender, Net2EventArgs e);
-
-    /// <summary>
     /// Anti passback modes
     /// </summary>
     public enum AntiPassback
@@ -290,7 +285,14 @@ namespace Zalleren.Net2.CommsServer
         None = 0,
         Logical = 1,
         Timed = 2,
-        TimedLogical = 3
+        TimedLogical = 3,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        apEntryGrant,
+        apExitGrant,
+        apNoDirection,
+        LogicalAndTimed = TimedLogical
     }
 
     /// <summary>
@@ -373,8 +375,25 @@ namespace Zalleren.Net2.CommsServer
         /// <summary>
         /// Flag that indicates that the client is updating an ACU only 2 ACUs are updated per batch
         /// </summary>
-        PauseUpdateACUBatch
+        PauseUpdateACUBatch,
 
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        CONNECT,
+        DISCONNECT,
+        FIRMWARE_COMPLETE,
+        FailedEstablish,
+        NotActive,
+        OFFLINE,
+        RESTARTING,
+        Running,
+        Stopped,
+        EXITING = Exit,
+        IDLE = Idle,
+        OPENING_PORT = OpenPort,
+        POLLING = Poll,
+        SENDING_MESSAGES = SendMessages,
+        UPDATING = UpdateACUFirmware
     }
 
 	/// <summary>
@@ -412,7 +431,16 @@ namespace Zalleren.Net2.CommsServer
         /// Values are implicit, Serial 0 through Net2Plus 5. Removing Modem or RemotePoll would
         /// renumber every member after them.
         /// </summary>
-        Net2Plus
+        Net2Plus,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        COMMS_CHANNEL_TYPE_NONE,
+        Interlogix,
+        SecureCommissionChannel,
+        TCPLine,
+        XNeoSerial,
+        FTDI = Ftdi
     }
 
 	/// <summary>
@@ -442,7 +470,19 @@ namespace Zalleren.Net2.CommsServer
         /// </summary>
         PENDING = -1,
         NOT_REQUIRED,
-        REQUIRED
+        REQUIRED,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        DURING,
+        FIRMWARE_NOT_REQUIRED = NOT_REQUIRED,
+        FIRMWARE_UPDATE_REQUIRED = REQUIRED,
+        NONE = NOT_REQUIRED,
+        No = NOT_REQUIRED,
+        None = NOT_REQUIRED,
+        REQUIRE_UPDATE = REQUIRED,
+        Required = REQUIRED,
+        Yes = REQUIRED
     }
 
     /// <summary>
@@ -492,7 +532,35 @@ namespace Zalleren.Net2.CommsServer
         DOWNLOAD_MODE_UPDATING_APPLICATION,
         DOWNLOAD_MODE_NEW_APPLICATION_LOADED,
         VERIFY_DOWNLOAD_OKAY,
-        AWAITING_START
+        AWAITING_START,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it. The new members count
+        // on from AWAITING_START (7 and up), so they too are greater than 0.
+        ACCEPTED_FIRMWARE,
+        ACU_DEVICE_READY_REQUEST,
+        ACU_FIRMWARE_MODE,
+        ACU_START_UPDATE_MODE,
+        ACU_START_UPDATE_MODE_REQUEST_SENT,
+        ACU_WAIT_ACCEPT_FIRMWARE_MODE,
+        ACU_WAIT_READY_MODE,
+        DOWNLOADING,
+        FIRMWARE_COMPLETE,
+        FIRMWARE_VERSION_REQUEST,
+        IN_GATEWAY_PROGRESS,
+        NotSet,
+        RESET,
+        SEND_SIZE,
+        SETTING_ACCESS_MODE_COMPLETE,
+        SETTING_ACCESS_MODE_REQUEST,
+        SUCCESSFULLY_UPDATED,
+        UPDATED_FIRMWARE,
+        UPDATE_FAILED,
+        UPDATE_START,
+        UPDATING_FIRMWARE,
+        ModeCheck,
+        IN_DOWNLOAD_MODE = DOWNLOAD_MODE_APPLICATION_PRESENT,
+        Bootloader = DOWNLOAD_MODE_APPLICATION_PRESENT
     }
 
     /// <summary>
@@ -546,7 +614,19 @@ namespace Zalleren.Net2.CommsServer
         /// After pressing update or with a DIP switched unit we enable the write to the trigger.
         /// </summary>
         ENABLE_WRITE_TO_FLASH,
-        ACK_ENABLE_WRITE_TO_FLASH
+        ACK_ENABLE_WRITE_TO_FLASH,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        Halt,
+        Handshake,
+        INTERSECTOR_CAT,
+        NetworkBroadcast,
+        Reset,
+        AcuTransferStart,
+        Erase = ERASE,
+        SRecord = S_RECORD,
+        WhoIsInDownloadMode = WHOS_IN_DOWNLOAD_MODE
     }
 
     /// <summary>
@@ -559,7 +639,12 @@ namespace Zalleren.Net2.CommsServer
         /// </summary>
         INVALID = 0,
         START,
-        STOP
+        STOP,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        Start = START,
+        Stop = STOP
     }
 
     /// <summary>
@@ -614,7 +699,51 @@ namespace Zalleren.Net2.CommsServer
         PaxLocMifareRev1,
         PlusRev2,
         PaxLocUsRev1,
-        PlusRev3
+        PlusRev3,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        ACU100,
+        AR100,
+        AR200,
+        ART3,
+        ASTRA,
+        ASTRAINDPLUS,
+        BASELINE_IO_BOARD_RS232_AND_485,
+        BASELINE_IO_BOARD_RS485_ONLY,
+        CompactSEva2Enabled,
+        CompactSucPegasusEnabled,
+        EAC,
+        EACM,
+        EACS,
+        EXTERNAL_IO_BOARD_R3,
+        Gateway,
+        INTEGRATED_READER_1_A,
+        INTEGRATED_READER_1_B,
+        INTEGRATED_READER_1_C,
+        INTEGRATED_READER_2_B,
+        INTEGRATED_READER_5_A,
+        INTEGRATED_READER_7_A,
+        INTEGRATED_READER_8_A,
+        JuniorEva2,
+        Lift,
+        MCF5373,
+        MOTORS,
+        Minus,
+        NET2CE,
+        NET2JR,
+        NET2PLUS,
+        NETCOM,
+        Plus,
+        RPE,
+        Rosslare,
+        SEva2,
+        SEva2Enabled,
+        SucPegasus,
+        UHF,
+        Undefined,
+        VEND,
+        UNKNOWN = Unknown
     }
 
 	public interface ICommsServer : IDisposable
@@ -846,8 +975,22 @@ namespace Zalleren.Net2.CommsServer
 		actRunAtSpecificTime = 400,
 
 		[Description("Dummy")]
-		actDummy = 1000
-	}
+		actDummy = 1000,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        CheckpointControl,
+        DeleteExpiredUsers,
+        DoorModeTestAllDoors,
+        PurgeSingleEvents,
+        PurgeUnInitialisedEvents,
+        RecallEventRecordPointer,
+        eHubHRT_SetPagingTemplateAction,
+        ClearAntiPassback = actResetAntiPassback,
+        DeviceReInstate = actReinstateACU,
+        ResetLockdown = actEndLockdown,
+        TimeAndAttendanceManager = actRefreshTAReports
+    }
 
     /// <summary>
     /// Numbering starts at 1, so default(DbBackgroundTaskTypes), which is 0, matches no member and

@@ -14,12 +14,6 @@ namespace Zalleren.Net2.CommsServer
     public abstract partial class CommsChannel : ICommsChannel, IDisposable
     {
         /// <summary>
-        /// Writes the specified message to the web enabled ACU.
-        /// </summary>
-        /// <param name="msg">The message to send.</param>
-        protected abstract void Write(byte[] msg);
-
-        /// <summary>
         /// Handles the update ACU firmware.
         /// </summary>
         /// <param name="lastUpdatedACUAddress">The last updated ACU address.</param>
@@ -63,7 +57,7 @@ namespace Zalleren.Net2.CommsServer
 
                     // The update is attempted only when no associated ACU is still waiting in
                     // PENDING mode.
-                    bool noAssociatedACUsPendingUpdate = AssociatedACUs.Values.Count((acu) => acu.FirmwareUpdateMode == FirmwareUpdateRequiredMode.PENDING) == 0;
+                    bool noAssociatedACUsPendingUpdate = AssociatedACUs.Values.Count((acu) => acu.FirmwareUpdatePending == FirmwareUpdateRequiredMode.PENDING) == 0;
                     // After a forced reset the update step is skipped, so OpenPort is returned and
                     // lastUpdatedACUAddress keeps its incoming value.
                     if (newStatus != CommsChannelStatus.OpenPort && noAssociatedACUsPendingUpdate)
@@ -91,9 +85,9 @@ namespace Zalleren.Net2.CommsServer
                 if (commsChannelType == CommsChannelType.XNeoSerial)
                 {
                     _logger.InfoFormat("No ACUs detected on serial comms channel No. {0}", ID);
-                    if (OnNoAssociatedACUsOnLine != null)
+                    if (NoACUsDetected != null)
                     {
-                        OnNoAssociatedACUsOnLine(this, new EventArgs());
+                        NoACUsDetected(this, new EventArgs());
                     }
                 }
             }

@@ -340,7 +340,7 @@ namespace Zalleren.Net2.CommsServer
             waitTimeMs = FIRMWARE_REPLY_TIMEOUT / 100;
             // AcuTransferStart waits only 128 ms plus the network delay; other firmware messages
             // wait the full reply timeout plus the delay.
-            if (net2FWMsg.MsgType == FirmwareMessageType.AcuTransferStart)
+            if (net2FWMsg.MsgType == Net2FirmwareMessageType.AcuTransferStart)
             {
                 timeoutTicks = (128 + _networkDelayCoefficientMs) * TimeSpan.TicksPerMillisecond;
             }

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Text;
 using System.Globalization;
 using log4net;
-using Zalleren.Net2.Utils.FirmwareUpdate;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.CommsServer.Exceptions;
@@ -261,7 +260,7 @@ namespace Zalleren.Net2.CommsServer
                     }
 
                     // A controller in the bootloader gives no detect request here.
-                    if (acu.FirmwareUpdateMode == AcuMode.Bootloader)
+                    if (acu.FirmwareUpdateMode == FirmwareUpdateMode.Bootloader)
                         return false;
 
                     // A version of zero means none could be read; the controller stays not

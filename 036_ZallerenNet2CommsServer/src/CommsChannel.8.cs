@@ -2,7 +2,7 @@ using Zalleren.Net2.Comms.N2CE;
 using Zalleren.Net2.CommsServer.DataAccess;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.Language;
-using Zalleren.Net2.PersistentSQLQueue;
+using Zalleren.Net2.Queues;
 using Zalleren.Net2.Telemetry;
 using Zalleren.Net2.Utils;
 using log4net;

@@ -6,26 +6,15 @@ using System.Reflection;
 using System.Text.RegularExpressions;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.Utils;
-using Zalleren.Net2.Utils.Caching;
 using System.Data.SqlClient;
 using System.Threading;
-using Zalleren.Net2.CommsServer.Analytics;
 using log4net;
-using CallbackActionTypes = Zalleren.Net2.CommsServerUtils.CallbackActionTypes;
 using Zalleren.Net2.Comms.N2CE;
-using Zalleren.Net2.BusinessFunctionality.DataConverter;
-using Zalleren.Net2.CommsServer.ApbOnDeviceServices;
 using Zalleren.Net2.Language;
-using Zalleren.Net2.CommsServer.TelemetryObservers;
 using Zalleren.Net2.Telemetry;
 using Zalleren.Services.Notifications;
 using Zalleren.Net2.BusinessFunctionality;
-using Zalleren.Net2.CommsServer.Controller;
-using Zalleren.Net2.CommsServer.ReaderConfig;
 using Zalleren.Net2.TelbenorReaderComms;
-using Zalleren.Net2.CommsServer.ReaderConfig.Utils;
-using Zalleren.Net2.CommsServer.FirmwareUpdate;
-using Zalleren.Net2.CommsServer.CloudServices;
 
 
 namespace Zalleren.Net2.CommsServer
@@ -33,7 +22,7 @@ namespace Zalleren.Net2.CommsServer
     /// <summary>
     /// Abstract base class implementing all the common functionality across IChannel types
     /// </summary>
-    public abstract partial class CommsChannel : CommsServerUtils.ICommsChannel, IDisposable
+    public abstract partial class CommsChannel : ICommsChannel, IDisposable
     {
         private void CheckHealerMessagesRequired(Net2Event net2Event)
         {
@@ -137,7 +126,7 @@ namespace Zalleren.Net2.CommsServer
         private void SendACUHealerMessagesThreadWorker(object net2Event)
         {
             Net2Event evt = (Net2Event)net2Event;
-            CommsServer.DataAccess.ACUHealerDAO.FixUserRecord(evt.Addrs, evt.CardNumber);
+            DataAccess.ACUHealerDAO.FixUserRecord(evt.Addrs, evt.CardNumber);
         }
 
         /// <summary>
@@ -249,6 +238,10 @@ namespace Zalleren.Net2.CommsServer
         #endregion // Nested Types
 
         #region >>>>>>>>>>>>>>>>>>>>>>>>>> Events
+
+        // Backing fields of FireAlarmEvent (jh) and AntiPassbackEvent (ji).
+        private Net2EventHandler jh;
+        private Net2EventHandler ji;
 
         /// <summary>
         /// Event fire when a fire alarm is detected

@@ -232,7 +232,7 @@ namespace Zalleren.Net2.CommsServer
                 // revision, it is not in ModeCheck, and the firmware file for its signature
                 // reports a different version. FirmwareFiles must hold an entry for the unit's
                 // signature or the lookup fails.
-                if (acuFirmwareMode != 0 && acu.Revision != null && acu.FirmwareUpdateMode != ACUFirmwareMode.ModeCheck && FirmwareFiles[acu.Signature].IsFirmwareVersionDifferent(acuFirmwareMode))
+                if (acuFirmwareMode != 0 && acu.Revision != null && acu.FirmwareUpdateMode != FirmwareUpdateMode.ModeCheck && FirmwareFiles[acu.Signature].IsFirmwareVersionDifferent(acuFirmwareMode))
                 {
                     _logger.InfoFormat("init to version [{0}]", acu.Version);
                     UpdateFirmware();

@@ -1,10 +1,12 @@
 using System.ComponentModel;
 using System.Reflection;
 using log4net;
-using bm = Zalleren.Net2.Language.BilingualMessage;
 
 namespace Zalleren.Net2.CommsServer
 {
+    // Inside the namespace, so it does not clash with the global hidden-string helper bm.
+    using bm = Zalleren.Net2.Language.BilingualMessage;
+
     public static class CommsChannelFactory
     {
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);

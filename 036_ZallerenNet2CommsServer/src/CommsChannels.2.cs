@@ -5,7 +5,6 @@ using System.Linq;
 using System.Threading;
 using log4net;
 using Zalleren.Net2.Comms.N2CE;
-using Zalleren.Net2.CommsServer.CommsChannels;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.CommsServer.Exceptions;
 using Zalleren.Net2.CommsServer.DataAccess;

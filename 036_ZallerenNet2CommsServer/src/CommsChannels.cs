@@ -9,12 +9,8 @@ using System.Reflection;
 using System.Text;
 using System.Threading;
 using log4net;
-using Zalleren.Net2.Telemetry.Diagnostics;
-using Zalleren.Net2.Comms.N2CE.CoreStandard;
-using Zalleren.Net2.Comms.N2CE.CoreStandard.Diagnostics;
 using Zalleren.Net2.CommsServer.DataAccess;
 using Zalleren.Net2.CommsServerUtils;
-using Zalleren.Net2.CommsServerInterface;
 using Zalleren.Net2.Utils;
 #pragma warning disable 1591
 

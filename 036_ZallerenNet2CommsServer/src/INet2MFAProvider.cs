@@ -15,7 +15,11 @@ namespace Zalleren.Net2.CommsServer
         /// <summary>
         /// App TOTP multi-factor authentication type.
         /// </summary>
-        App
+        App,
+
+        // Names the callers use that the declaration above lacks: new members, or the same
+        // value under the caller's name where one member already means it.
+        ThirdPartyApp = App
     }
 
     /// <summary>

@@ -16,6 +16,11 @@ namespace Zalleren.Net2.CommsServer
 {
     class Net2PlusComms : TcpComms
     {
+        // Firmware version from which encrypted comms are supported (as FtdiComms: 5600 and above).
+        private const int MinSupportedEncryptionVersion = 5600;
+        // Time given to an ACU to boot after a reset.
+        private const int ACU_BOOT_SLEEP_TIME = 5000;
+
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
         private enum PlusFaultingFirmwareStatus
@@ -274,7 +279,7 @@ namespace Zalleren.Net2.CommsServer
                                 _logger.InfoFormat("CC:[{0}] Sending device state/version request acu {1}", ID, nextACUInChannel.Address);
                                 // A version of 0 means no reply; that path below keeps the unit
                                 // marked for update and reconnects.
-                                var version = ReadACUFirmwareVersion(nextACUInChannel.Address, FirmwareMsgSendAttempts);
+                                var version = ReadACUFirmwareVersion(nextACUInChannel.Address, FirmwareMsgSendAttempts, PauseBetweenReadAttemptsFwUpdate);
                                 if (version != 0 && nextACUInChannel.Revision.HasValue)
                                 {
                                     // The version still differs after the upload, so the update

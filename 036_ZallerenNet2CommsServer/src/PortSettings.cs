@@ -31,6 +31,37 @@ namespace Zalleren.Net2.CommsServer
         int _portReopenDelay;
 
         #endregion
+
+        /// <summary>Wait before a failed port is opened again.</summary>
+        private const int PORT_REOPEN_DELAY_MS = 5000;
+
+        /// <summary>
+        /// Loads the settings of a port: COM ports 1 to 19 are the serial port of that number, and
+        /// ethernet ports 228 to 244 take their device's details (virtual port = port - 227).
+        /// </summary>
+        public PortSettings(uint port)
+        {
+            _port = port;
+            _commPort = port;
+            _active = true;
+            _portType = Settings.GetPortType(port);
+            _portReopenDelay = PORT_REOPEN_DELAY_MS;
+
+            int virtualPort = (int)port - 227;
+            if (port >= 228 && EthernetInterfaces.IsTcpPort(virtualPort))
+            {
+                _remoteAddress = EthernetInterfaces.GetRemoteAddress(virtualPort);
+                _remotePort = EthernetInterfaces.GetRemotePort(virtualPort);
+                _macAddress = EthernetInterfaces.GetMacAddress(virtualPort);
+                _gatewayAddress = EthernetInterfaces.GetGatewayAddress(virtualPort);
+                _firmwareVersion = EthernetInterfaces.GetFirmwareVersion(virtualPort);
+                _name = EthernetInterfaces.GetDeviceName(virtualPort);
+                _active = EthernetInterfaces.GetActiveState(virtualPort);
+                _networkDelayCoefficientMs = EthernetInterfaces.GetNetworkLatency(virtualPort);
+                _downloadEvents = EthernetInterfaces.GetDownloadEvents(virtualPort);
+            }
+        }
+
         #region Attributes
 
         public int PortReopenDelay => _portReopenDelay;

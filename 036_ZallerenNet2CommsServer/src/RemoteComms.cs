@@ -135,13 +135,13 @@ namespace Zalleren.Net2.CommsServer
             _logger.Info("Sending message Enable Polling.");
             // Polling on and off are bridge commands with an empty payload; only the command code
             // differs.
-            _bridgeClient.Write(new byte[0], NetworkBridgeSrvCommands.CHANNELPOLL);
+            _bridgeClient.Write(new byte[0], NetworkBridgeSrvCommands.EnablePolling);
         }
 
         protected override void DisablePolling()
         {
             _logger.Info("Sending message Disable Polling. ");
-            _bridgeClient.Write(new byte[0], NetworkBridgeSrvCommands.CHANNELSTOPCHANGE);
+            _bridgeClient.Write(new byte[0], NetworkBridgeSrvCommands.DisablePolling);
         }
 
         private void _bridgeClient_DeviceStatusChanged(byte[] data)

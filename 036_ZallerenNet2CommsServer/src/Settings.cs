@@ -314,6 +314,18 @@ namespace Zalleren.Net2.CommsServer
         /// This should be approximately 6 times the polling period.
         /// </summary>
         public static uint OfflineCounterLimit { get { return 50; } }
+
+        // Members the callers use that the source does not declare; the values are not in the source.
+        /// <summary>Loopback address of the server GUI that receives the outstanding message count.</summary>
+        public static string LocalHostAddress { get { return "127.0.0.1"; } }
+        /// <summary>UDP port of the server GUI that receives the outstanding message count.</summary>
+        public static int ACUMessagingPortNum { get { return 8027; } }
+        /// <summary>Seconds a high priority message stays valid before it expires.</summary>
+        public static int MaxMessageProcessingTimeForAvgSevereAlarm { get { return 30; } }
+        /// <summary>Highest ID of a shared access level; higher IDs are individual levels.</summary>
+        public static int MaximumLevels { get { return 1000; } }
+        /// <summary>Anti-passback follows the user (the ANPR_APBUserBased system setting).</summary>
+        public static bool UserBasedAPB { get { return IsANPR_APBUserBased; } }
         /// <summary>
         /// The minimum time, in microseconds, between the end of one poll to all managed comms channels
         /// and the start of the next.

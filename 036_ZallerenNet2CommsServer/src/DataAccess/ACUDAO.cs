@@ -1,8 +1,5 @@
 using log4net;
-using Zalleren.Net2.Comms.Events;
 using Zalleren.Net2.CommsServer.DealerServices;
-using Zalleren.Net2.CommsServer.Transactions.ControlMessageTransaction;
-using Zalleren.Net2.DAL;
 using Zalleren.Net2.Language;
 using Zalleren.Net2.Queues;
 using Zalleren.Net2.Utils;

@@ -1,0 +1,91 @@
+using System;
+using System.Xml;
+using Xunit;
+using Zalleren.Net2.Utils;
+
+namespace Zalleren.Net2.CommsServer.Tests
+{
+    /// <summary>
+    /// Points the data code at the SQL Server stand-in on a free 127.0.0.1 port, and gives the server
+    /// an empty firmware manifest where Settings looks for it (the install directory from the
+    /// registry, empty here, followed by \Common\Communications\FirmwareVersions.xml).
+    /// </summary>
+    public sealed class StandInFixture : IDisposable
+    {
+        private readonly SqlServerStandIn.TdsServer _server;
+        private readonly string _manifest = System.IO.Path.Combine(Environment.CurrentDirectory, "\\Common\\Communications\\FirmwareVersions.xml");
+
+        public StandInFixture()
+        {
+            System.IO.File.WriteAllText(_manifest, "<DeviceFirmwareManifest xmlns=\"http://www.zalleren-access.co.uk\" />");
+            _server = new SqlServerStandIn.TdsServer(0);
+            _server.Start();
+            DataProvider.ConnectionString = "Data Source=127.0.0.1," + _server.Port + ";User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=5";
+        }
+
+        public void Dispose()
+        {
+            _server.Dispose();
+            System.IO.File.Delete(_manifest);
+        }
+    }
+
+    [CollectionDefinition("server")]
+    public class ServerCollection : ICollectionFixture<StandInFixture>
+    {
+    }
+
+    [Collection("server")]
+    public class CommsServerTests
+    {
+        private const string Error = "<Net2>error</Net2>";
+
+        private static string Command(string functionCode, string more = "")
+        {
+            return "<Net2><CommsServer><FunctionCode>" + functionCode + "</FunctionCode></CommsServer>" + more + "</Net2>";
+        }
+
+        // Start applies the database updates first; against the stand-in they stop at
+        // DatabaseUpdater.UpdatePeripheralSuffixes (its query text is in the string table that is not
+        // in the source, so no result set comes back), which Start logs. Stop then ends the jobs.
+        [Fact]
+        public void START_and_STOP_commands_start_and_stop_the_server()
+        {
+            using (var server = new CommsServer())
+            {
+                Assert.Equal("<Net2>yes</Net2>", server.DoCommand(Command("START")));
+                Assert.Equal("<Net2>no</Net2>", server.DoCommand(Command("STOP")));
+                Assert.False(FingerprintWorker.Listening);
+            }
+        }
+
+        [Fact]
+        public void A_partition_command_reaches_partition_management()
+        {
+            using (var server = new CommsServer())
+            {
+                var evt = new Zalleren.Net2.CommsServerUtils.Net2Event(1u);
+                Assert.False(new PartitionManagement(evt).Verification());
+
+                server.DoCommand(Command("ADDPARTITIONS", "<Partition>0</Partition>"));
+                Assert.True(new PartitionManagement(evt).Verification());
+
+                server.DoCommand(Command("DELETEPARTITIONS", "<Partition>0</Partition>"));
+                Assert.False(new PartitionManagement(evt).Verification());
+            }
+        }
+
+        // Malformed XML, a document without a function code and an unknown function code are refused.
+        [Theory]
+        [InlineData("<Net2><CommsServer>")]
+        [InlineData("<Net2><Other/></Net2>")]
+        [InlineData("<Net2><CommsServer><FunctionCode>NOSUCHCODE</FunctionCode></CommsServer></Net2>")]
+        public void A_malformed_command_is_refused(string command)
+        {
+            using (var server = new CommsServer())
+            {
+                Assert.Equal(Error, server.DoCommand(command));
+            }
+        }
+    }
+}
