@@ -12,6 +12,7 @@ namespace Zalleren.Net2.CardDesigner
         private Zalleren.Net2.CardDesigner.CardEventType _cardEventType;
         private Rectangle _visibleRect;
         private UndoEvent _undoEvent;
+        private MenuEventType _menuEvent;
 
         public CardEventArgs(CardEventType type)
         {
@@ -24,6 +25,12 @@ namespace Zalleren.Net2.CardDesigner
             _cardEventType = type;
         }
 
+        public CardEventArgs(CardEventType type, MenuEventType menuEvent)
+        {
+            _cardEventType = type;
+            _menuEvent = menuEvent;
+        }
+
         public CardEventArgs(CardEventType type, Rectangle rect)
         {
             _cardEventType = type;
@@ -31,6 +38,8 @@ namespace Zalleren.Net2.CardDesigner
         }
 
         public UndoEvent UndoEvent { get { return _undoEvent; } }
+
+        public MenuEventType MenuEvent { get { return _menuEvent; } }
 
         public Rectangle VisibleRect {  get { return _visibleRect; } }
 

@@ -119,6 +119,10 @@ namespace Zalleren.Net2.CardDesigner
 		}
 
 
+		/// <summary>Where the image chooser starts; not serialised.</summary>
+		[XmlIgnore]
+		public string ImageBrowseDirectory { get; set; } = string.Empty;
+
 		public string ActivePrinter
 		{
 			get
@@ -615,7 +619,7 @@ namespace Zalleren.Net2.CardDesigner
 				// An empty string here means the file did not exist or did not load.
 				if (sXML.Equals(String.Empty)) 
 				{
-					sXML = new Zalleren.Net2.CardDesigner.SQLOperation.DataAccess().GetSetting("ActiveEditorData",false);
+					sXML = new DataAccess().GetSetting("ActiveEditorData",false);
 
 					if (sXML.Equals(String.Empty)) 
 					{
@@ -643,7 +647,7 @@ namespace Zalleren.Net2.CardDesigner
 
 			try
 			{
-				new Zalleren.Net2.CardDesigner.SQLOperation.DataAccess ();
+				new DataAccess ();
 
 				Config.Serialize(ref xml,config);
 

@@ -97,22 +97,24 @@ namespace Zalleren.Net2.CardDesigner
 	/// <summary>What a card item tells its card handler.</summary>
 	public enum CardEventType
 	{
-		CardModified,
 		ClearSelection,
 		ControlDown,
 		InvalidateAll,
-		InvalidateRectangle,
 		ItemChanged,
 		Menu,
 		PrintDocument,
 		PrintPreviewDocument,
-		PropertiesChanged,
-		Redraw,
 		SelectionCtrl,
 		SelectionMouse,
 		SelectionNone,
 		SingleSelectItem,
-		TogStateSelectionItem
+		TogStateSelectionItem,
+		// The items name the same two events otherwise: a repaint of their area (which the card
+		// handler passes to the visual) and a property change carrying its undo step.
+		InvalidateRectangle = InvalidateAll,
+		Redraw = InvalidateAll,
+		CardModified = InvalidateAll,
+		PropertiesChanged = ItemChanged
 	}
 
 	/// <summary>The format painter: off, for the next click only, or until switched off.</summary>

@@ -33,6 +33,7 @@ namespace Zalleren.Net2.CardDesigner
 
 		public const string CARD_TEMPLATE_NAME_FIELD = "TemplateName";
 		public const string CARD_TEMPLATE_ID_FIELD = "CardId";
+		public const string NAME = CARD_TEMPLATE_NAME_FIELD;
 
 		private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 		private SqlConnection _connection;

@@ -23,7 +23,7 @@ namespace Zalleren.Net2.CardDesigner
 
         public override object EditValue(ITypeDescriptorContext context, IServiceProvider provider, object value)
         {
-            Image returnValue = null;
+            string returnValue = null;
             // Without the Windows Forms editor service no dialog can be shown, so the value
             // becomes null.
             var edSvc = (IWindowsFormsEditorService)provider.GetService(typeof(IWindowsFormsEditorService));

@@ -57,10 +57,6 @@ namespace Zalleren.Net2.CardDesigner
 		DataType,
 		DataValue,
 		Dock,
-		ENUM_GRADIENT_ANGLE,
-		ENUM_IMAGE_FILLTYPE,
-		ENUM_SHAPETYPE,
-		ENUM_TEXT_ALIGNMENT,
 		FieldLabelID,
 		Filename,
 		Fit,
@@ -78,6 +74,12 @@ namespace Zalleren.Net2.CardDesigner
 		TextFormat,
 		Top,
 		UnitX,
-		UnitY
+		UnitY,
+		Name,
+		// The enum-valued properties: the converter lists are keyed by the property itself.
+		ENUM_GRADIENT_ANGLE = GradientFill,
+		ENUM_IMAGE_FILLTYPE = ImageFill,
+		ENUM_SHAPETYPE = ShapeType,
+		ENUM_TEXT_ALIGNMENT = TextAlignment
 	}
 }

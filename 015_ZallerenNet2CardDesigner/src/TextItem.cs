@@ -17,6 +17,8 @@ namespace Zalleren.Net2.CardDesigner
   /// </summary>
   class TextItem : BaseItem
   {
+    /// <summary>The extra height a "Code 128" barcode font gets over one line of text.</summary>
+    private const float ZoomPixelShiftUp = 1.5f;
     protected String _fontName;
     protected int _fontSize;
     protected bool _fontBold;

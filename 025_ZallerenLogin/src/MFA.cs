@@ -195,7 +195,7 @@ namespace Zalleren.Login
             Enabled = false;
             Message result = null;
             result = new Message();
-            result.SetValue(Tags.Command, (int)MessageType.GetTOTPSecret);
+            result.SetValue(Tags.Command, ((int)MessageType.GetTOTPSecret).ToString());
             result.SetValue(Tags.UserId, _loginServerMessage.UserId.ToString());
 
             result = _connection.SendSync(result);
@@ -220,7 +220,7 @@ namespace Zalleren.Login
             Message result = null;
 
             result = new Message();
-            result.SetValue(Tags.Command, (int)MessageType.GenerateMFA);
+            result.SetValue(Tags.Command, ((int)MessageType.GenerateMFA).ToString());
             result.SetValue(Tags.UserId, (_loginServerMessage.UserId).ToString());
             result.SetValue(Tags.ChallengeToken, _challengeToken);
             result.SetValue(Tags.MFTType, ((int)mfaType).ToString());

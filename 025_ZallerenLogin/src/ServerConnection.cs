@@ -13,7 +13,7 @@ namespace Zalleren.Login
     /// Holds two secure connections to one host: the master on port 10001 carries requests, and the
     /// slave is on port 10002.
     /// </summary>
-    public class ServerConnection
+    public partial class ServerConnection
     {
         private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodInfo.GetCurrentMethod().DeclaringType);
 

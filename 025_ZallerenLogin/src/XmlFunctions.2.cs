@@ -20,6 +20,7 @@ namespace Zalleren.Login
             var node = xmlDoc as System.Xml.XmlNode;
             if (node == null)
                 return null;
+            node = StartNode(xmlDoc, path);
             // Each segment picks the first child element with that name, so "a/b" on
             // <a><b/><b/></a> yields the first b.
             foreach (var childElementName in path.Split('/'))
@@ -81,6 +82,7 @@ namespace Zalleren.Login
             var node = xmlDoc as System.Xml.XmlNode;
             if (node == null)
                 return null;
+            node = StartNode(xmlDoc, path);
             foreach (var childElementName in path.Split('/'))
             {
                 if (node[childElementName] == null)
@@ -98,14 +100,26 @@ namespace Zalleren.Login
             if (IsXmlFragment(value))
             {
                 var docFragment = xmlDoc.CreateDocumentFragment();
-                node.AppendChild(docFragment);
                 docFragment.InnerXml = value;
+                node.AppendChild(docFragment);
             }
             else
             {
                 node.InnerText = value;
             }
 
+            return xmlDoc;
+        }
+
+        /// <summary>
+        /// A path may name the root ("Net2/Data/MachineAffinity") or start below it ("action"), as
+        /// the callers' messages do; a document holds one root, so the latter is read and written
+        /// under it.
+        /// </summary>
+        private static System.Xml.XmlNode StartNode(System.Xml.XmlDocument xmlDoc, string path)
+        {
+            if (xmlDoc.DocumentElement != null && xmlDoc[path.Split('/')[0]] == null)
+                return xmlDoc.DocumentElement;
             return xmlDoc;
         }
 

@@ -8,7 +8,6 @@ using log4net;
 
 using Zalleren.Net2.CommsServer.DataAccess;
 using Zalleren.Net2.CommsServer;
-using Zalleren.Net2.CommsServer.Utils;
 using Zalleren.Net2.OccurrenceController;
 
 namespace Zalleren.Net2.AirCommsServer

@@ -13,6 +13,8 @@ using System.Drawing;
 using System.Globalization;
 using System.Reflection;
 using System.Windows.Forms;
+using Message = System.Windows.Forms.Message;
+using BaseItem = DevComponents.DotNetBar.BaseItem;
 
 namespace Zalleren.Framework
 {

@@ -986,10 +986,17 @@ namespace Zalleren.Net2.CommsServer
         PurgeUnInitialisedEvents,
         RecallEventRecordPointer,
         eHubHRT_SetPagingTemplateAction,
+        // ToString may give an alias's name, so each alias carries its member's attributes too.
+        [Description("Reset APB")]
         ClearAntiPassback = actResetAntiPassback,
+        [Description("Reinstate ACU")]
         DeviceReInstate = actReinstateACU,
+        [Description("END_LOCKDOWN"), LangRef(5590)]
         ResetLockdown = actEndLockdown,
-        TimeAndAttendanceManager = actRefreshTAReports
+        [Description("Refresh TA Reports")]
+        TimeAndAttendanceManager = actRefreshTAReports,
+        [Description("Reset APB")]
+        ANTIPASSBACK_CLEAR = actResetAntiPassback
     }
 
     /// <summary>

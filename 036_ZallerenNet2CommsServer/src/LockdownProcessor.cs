@@ -10,7 +10,7 @@ namespace Zalleren.Net2.CommsServer
     /// Keeps the local lockdown state of each ACU: set from the ACU's local lockdown events, and
     /// reset for an ACU whose firmware has just been updated.
     /// </summary>
-    internal static class LockdownProcessor
+    public static class LockdownProcessor
     {
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private static readonly ConcurrentDictionary<uint, int> _lockdownStatus = new ConcurrentDictionary<uint, int>();
@@ -32,6 +32,19 @@ namespace Zalleren.Net2.CommsServer
         public static int GetACULockdownStatus(uint acuAddress)
         {
             return _lockdownStatus.TryGetValue(acuAddress, out int status) ? status : 0;
+        }
+
+        /// <summary>The recorded states: 0 none, 1 set by a local lockdown event.</summary>
+        public enum LockdownStatusEnum
+        {
+            Unlocked = 0,
+            LockedDown = 1
+        }
+
+        /// <summary>The last lockdown state recorded for an ACU (Unlocked when none was).</summary>
+        public static LockdownStatusEnum DeviceLockdownStatus(uint acuSerialNumber)
+        {
+            return (LockdownStatusEnum)GetACULockdownStatus(acuSerialNumber);
         }
     }
 }

@@ -10,6 +10,7 @@ using log4net;
 using Zalleren.Net2.CommsServer.DataAccess;
 using Zalleren.Net2.CommsServer.Exceptions;
 using Zalleren.Net2.CommsServerUtils;
+using Zalleren.Net2.IOBoardInterface;
 using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.CommsServer

@@ -101,7 +101,35 @@ namespace Zalleren.Net2.CommsServerUtils
 		Artemis,
 		Artemis2,
 		Ares,
-		Ares2
+		Ares2,
+
+		// The names the comms server (036) and the core managers (039) use; their codes are not
+		// in the source. They stay below 256, as the device type goes in a byte.
+		ACU,
+		BASE_LINE_IO_BOARD,
+		EXTERNAL_IO_BOARD,
+		INTEGRATED_READER_1,
+		INTEGRATED_READER_2,
+		INTEGRATED_READER_5,
+		INTEGRATED_READER_7,
+		INTEGRATED_READER_8,
+		Minus,
+		MultiFunction,
+		N2Panel,
+		OmnicrediACU,
+		ServerInterface,
+		TelbenorPanel,
+		TriSec1,
+		ZallerenIOBoard,
+		Acu100,
+		Acu500,
+		AC5000,
+		NC3200,
+		IO2,
+		Nano8,
+		Nano20,
+		CommsACU,
+		NANO = Nano
 	}
 
 	public enum ExDeviceType

@@ -402,7 +402,75 @@ namespace Zalleren.Net2.CommsServerUtils
         /// The reply that carries a block of events (to REQUEST_EVENT_II); its second data byte
         /// tells whether more events are waiting (MultipleEventResponse).
         /// </summary>
-        GetEvent = SEND_BLOCK_EVENTS
+        GetEvent = SEND_BLOCK_EVENTS,
+
+        // The names the comms server (036) uses. Where a name means a code above it is that code;
+        // the others' wire codes are not in the source, so they take a block of their own from
+        // 7000 (their plus-128 replies, which CommsChannel also accepts, stay clear of every code
+        // here).
+        AcuDisconnectedHanshakeOrStatusReponse = 7000,
+        AcuReportsAcuDisconnected,
+        Add8Events,
+        AddCardToAllowedList,
+        AlarmNonContiguous,
+        AlarmNonContiguousDateTime,
+        AssortedReset,
+        AssortedSetDownloadFirmwareMode,
+        ClearAllowedCardlist,
+        DataDownload,
+        EncryptedAcuDisconnectedHandshakeOrStatusReponse,
+        EventPollRequestHasNoTrafficToSend,
+        EventPollRequestHasTrafficToSend,
+        EventsAvailable,
+        ExtendedAcuDisconnectedHandshakeOrStatusReponse,
+        FirmwareNackInvalidFirmwareVersion,
+        FirmwareNackOutOfStepSetDownloadBlock,
+        FirmwareUpdateResponseEnd,
+        FirmwareUpdateResponseStart,
+        GetExtendedAcuStatus,
+        HostReportAcuDisconnected,
+        NotAcknowledge,
+        OLREG_PORT_INFO_0,
+        REQUEST_DEVICE_INFO,
+        ReadAcCs,
+        ReadStat,
+        RemoteFirmwareDownloadTransferRecovery,
+        RemotePasswordAccepted,
+        RemotePasswordChallenge,
+        RemotePasswordDenied,
+        RemoveCardFromAllowedList,
+        SetEncryptionKey,
+        SetSerialAddress,
+        SetStat,
+        SetterminalMode,
+        TimeZoneSet,
+        UpdatePcConnectionStatus,
+        cmdSetOOLMode,
+        cmdSetOpenList,
+        cmdSetPinAndCard,
+        fcGetEvents,
+        fcSetFireState,
+        fcSetFireStateExtended,
+
+        /// <summary>A local status result like those from 9995 up: no reply came.</summary>
+        NO_ACU_RESPONSE = 9994,
+
+        Poll = STATUS_ENQUIRY,
+        PollEvent = REQUEST_EVENT,
+        Acknowledge = ACK_MESSAGE,
+        B_NAK = NotAcknowledge,
+        Detect = WHOS_THERE,
+        OPENDOOR = OPEN_DOOR,
+        OPENDOOR_EX = OPEN_DOOR_EX,
+        cmdOpenDoor = OPEN_DOOR,
+        SetRemoteTime = SET_TIME,
+        SetDSTStatus = SET_DAYLIGHT_SAVING_TIME,
+        GetACUVersionDetail = ACU_DETAIL_ENQUIRY,
+        SendACUVersionDetail = ACU_DETAIL_DATA,
+        GetAndUpdateEvents = REQUEST_EVENT_II,
+        GetFirmwareVersion = ACU_GETFIRMWARE_DETAILS,
+        AcuVersion = ACU_FIRMWARE_DATA,
+        SoftwareReset = RESET_ACU
     }
 
     /// <summary>
@@ -542,7 +610,33 @@ namespace Zalleren.Net2.CommsServerUtils
         Net2Comms,
         AirComms,
         AirCommsServerStatusChange,
-        NET2_EASYPROX_MULTI_MODE_READER_DIAG_NOTIFICATION
+        NET2_EASYPROX_MULTI_MODE_READER_DIAG_NOTIFICATION,
+
+        // The kinds the comms server (036) raises: the same value where a kind above means the
+        // same, new members otherwise.
+        ACTION_ADDED,
+        ACU_DETECTED,
+        ALERT_COMMS_ALREADY_IN_USE,
+        AcuOffline,
+        BRIDGE_CONNECTED,
+        FIRE_ALARM,
+        FIRMWARE_UPDATE,
+        Free,
+        NOTIFICATION_TYPE_ASSOC_CONFIG_CHANGED,
+        NOTIFICATION_TYPE_DEVICE_EVENT,
+        NOTIFICATION_TYPE_DOOR_EVENT,
+        NOTIFICATION_TYPE_FIRE_POLL,
+        NOTIFICATION_TYPE_POLL,
+        NOTIFICATION_TYPE_TA_AW,
+        Online,
+        UploadAbort,
+        ACUStatus = AcuStatus,
+        DETECT_COMPLETE = CommsServerDetectComplete,
+        NOTIFICATION_TYPE_TA = TimeAndAttendance,
+        Status = STATUS,
+        [Description("Firmware update was Successful")]
+        FirmwareUpdated = UpdateSuccess,
+        UploadNotice = UPLOAD_COUNTS
     };
 
     #endregion Notifications

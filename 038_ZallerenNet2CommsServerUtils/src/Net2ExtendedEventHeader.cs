@@ -191,6 +191,8 @@ namespace Zalleren.Net2.CommsServerUtils
 
                 case TlvType.Text:
                 case TlvType.Text_2:
+                case TlvType.AreaName:
+                case TlvType.Details:
                     return TlvType.Text;
                 
                 default:

@@ -30,6 +30,13 @@ namespace Zalleren.Net2.CommsServerUtils
 		public const int BROADCAST_ADDR = 0;
 		public const int ACK_OFFSET = 0x1388; // 5000 decimal
 
+		/// <summary>Direction of a message; the anti-passback processor sends it as the sub address.</summary>
+		public enum MessageDirections
+		{
+			mtSend,
+			mtReceive
+		}
+
         private bool _responseRequired;
 
         public bool SendFailed

@@ -27,6 +27,10 @@ namespace Zalleren.Net2.CommsServerUtils
         Numeric_4 = 27,
         Numeric_5 = 28,
         Text_2 = 29,
+        // Text fields the comms server (036) reads from extended events; their codes are not in
+        // the source.
+        AreaName = 30,
+        Details = 31,
     }
 
     /// <summary>

@@ -59,7 +59,7 @@ namespace Zalleren.Net2.Net2SvrComms
             LoadDocument();
             // Any unparsed bytes are loaded first, so the edit applies to the received content
             // rather than replacing it.
-            _xmlDoc = XmlFunctions.SetValue(_xmlDoc, path, value);
+            XmlFunctions.SetValue(ref _xmlDoc, path, value);
         }
 
         #endregion

@@ -43,9 +43,11 @@ namespace Zalleren.Net2.Net2SvrComms
             if (node == null)
                 return null;
 
+            string[] segments = path.Split(XmlConsts.Delimiter.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            node = StartNode(xmlDoc, segments);
             // Every character of Delimiter acts as a separator. Each segment must name a child
             // element, and the first missing one makes the result null.
-            foreach (string p in path.Split(XmlConsts.Delimiter.ToCharArray()))
+            foreach (string p in segments)
             {
                 if (node == null || null == node[p])
                 {
@@ -182,9 +184,11 @@ namespace Zalleren.Net2.Net2SvrComms
             if (!path.StartsWith(XmlConsts.Delimiter))
                 path = XmlConsts.Delimiter + path;
 
+            string[] segments = path.Split(XmlConsts.Delimiter.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            node = StartNode(xmlDoc, segments);
             // Missing segments are created as new child elements, and existing ones are reused
             // (first match only).
-            foreach (string p in path.Split(XmlConsts.Delimiter.ToCharArray()))
+            foreach (string p in segments)
             {
                 if (null == node[p])
                 {
@@ -196,7 +200,7 @@ namespace Zalleren.Net2.Net2SvrComms
                 }
                 // The value is written only at the last segment. For a path that splits into 3
                 // segments, it goes on the third.
-                if (++found == path.Split(XmlConsts.Delimiter.ToCharArray()).Length)
+                if (++found == segments.Length)
                 {
                     // Markup is appended after any existing children, while plain text set through
                     // InnerText replaces them all.
@@ -239,7 +243,9 @@ namespace Zalleren.Net2.Net2SvrComms
             if (!path.StartsWith(XmlConsts.Delimiter))
                 path = XmlConsts.Delimiter + path;
 
-            foreach (string p in path.Split(XmlConsts.Delimiter.ToCharArray()))
+            string[] segments = path.Split(XmlConsts.Delimiter.ToCharArray(), StringSplitOptions.RemoveEmptyEntries);
+            node = StartNode(xmlDoc, segments);
+            foreach (string p in segments)
             {
                 if (null == node[p])
                 {
@@ -265,6 +271,18 @@ namespace Zalleren.Net2.Net2SvrComms
             }
             typeAttribute.Value = XmlConsts.TypeBase64Binary;
             return node;
+        }
+
+        /// <summary>
+        /// A path may name the root ("Net2/Data/MachineAffinity") or start below it ("messageType"),
+        /// as the client's messages do (part 025 reads and writes them the same way); a document
+        /// holds one root, so the latter is read and written under it.
+        /// </summary>
+        private static XmlNode StartNode(XmlDocument xmlDoc, string[] segments)
+        {
+            if (xmlDoc.DocumentElement != null && segments.Length > 0 && xmlDoc[segments[0]] == null)
+                return xmlDoc.DocumentElement;
+            return xmlDoc;
         }
 
         /// <summary>

@@ -8,16 +8,21 @@ namespace Zalleren.Net2.CommsServer.Tests
     /// <summary>
     /// Points the data code at the SQL Server stand-in on a free 127.0.0.1 port, and gives the server
     /// an empty firmware manifest where Settings looks for it (the install directory from the
-    /// registry, empty here, followed by \Common\Communications\FirmwareVersions.xml).
+    /// registry's Directory value, set here to a temporary folder, followed by
+    /// \Common\Communications\FirmwareVersions.xml).
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {
         private readonly SqlServerStandIn.TdsServer _server;
-        private readonly string _manifest = System.IO.Path.Combine(Environment.CurrentDirectory, "\\Common\\Communications\\FirmwareVersions.xml");
+        private readonly string _directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "net2-" + Guid.NewGuid().ToString("N"));
 
         public StandInFixture()
         {
-            System.IO.File.WriteAllText(_manifest, "<DeviceFirmwareManifest xmlns=\"http://www.zalleren-access.co.uk\" />");
+            var folder = System.IO.Path.Combine(_directory, "Common", "Communications");
+            System.IO.Directory.CreateDirectory(folder);
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryFunctions.GetRegistryKey("Zalleren.NET2")))
+                key.SetValue("Directory", _directory);
+            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "FirmwareVersions.xml"), "<DeviceFirmwareManifest xmlns=\"http://www.zalleren-access.co.uk\" />");
             _server = new SqlServerStandIn.TdsServer(0);
             _server.Start();
             DataProvider.ConnectionString = "Data Source=127.0.0.1," + _server.Port + ";User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=5";
@@ -26,7 +31,7 @@ namespace Zalleren.Net2.CommsServer.Tests
         public void Dispose()
         {
             _server.Dispose();
-            System.IO.File.Delete(_manifest);
+            System.IO.Directory.Delete(_directory, true);
         }
     }
 

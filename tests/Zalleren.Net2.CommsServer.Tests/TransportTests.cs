@@ -6,6 +6,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
+using Zalleren.Net2.IOBoardInterface;
 
 namespace Zalleren.Net2.CommsServer.Tests
 {

@@ -2,7 +2,7 @@ namespace Zalleren.Net2.CardDesigner.Properties {
     [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
-    internal class Resources {
+    internal partial class Resources {
         /// <summary>
         /// Created on first use and then reused for the life of the process; the null check has no
         /// lock, so two threads racing here may each build a manager, but both load the same

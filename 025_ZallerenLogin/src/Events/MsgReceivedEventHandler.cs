@@ -1,0 +1,4 @@
+namespace Zalleren.Login.Events
+{
+    public delegate void MsgReceivedEventHandler(object sender, MsgReceivedEventArgs e);
+}

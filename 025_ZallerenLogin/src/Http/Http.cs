@@ -1,0 +1,4 @@
+// Logon names this namespace but uses nothing from it.
+namespace Zalleren.Login.Http
+{
+}
