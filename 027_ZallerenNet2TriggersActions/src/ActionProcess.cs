@@ -141,7 +141,7 @@ namespace Zalleren.Net2.TriggersActions
                 {
                     // CommandHandler writes its failure text into this node. The node is read
                     // afterwards and logged when it is non-empty.
-                    mandatoryNode = actionInfo.ActionXmlNode.SelectSingleNode(StoredProc.CommandsCommand);
+                    mandatoryNode = actionInfo.ActionXmlNode.SelectSingleNode(StoredProc.CommandsReported);
 
                     result = CommandHandler(actionInfo.ActionXmlNode);
                     _logger.InfoFormat("Command ID {0} reported", commandId);
@@ -937,7 +937,7 @@ namespace Zalleren.Net2.TriggersActions
             try
             {
                 _logger.Info("ActionProcess.HandleSendSMS called");
-                var smsService = new Zalleren.Net2.TriggersActions.Textanywhere.Service();
+                var smsService = new Zalleren.Net2.CommsServer.TextAnywhere.Service();
                 string phonenumber = cmdNode.SelectSingleNode(StoredProc.CommandsActionSms_PhoneNumber).InnerText;
                 string message = cmdNode.SelectSingleNode(StoredProc.CommandsActionSms_Message).InnerText;
 

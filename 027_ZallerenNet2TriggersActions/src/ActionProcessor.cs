@@ -11,7 +11,7 @@ using System.Xml;
 using log4net;
 using Zalleren.Net2.CommsServer;
 using Zalleren.Net2.IOBoardInterface;
-using Zalleren.Net2.TriggersActions.Textanywhere;
+using Zalleren.Net2.CommsServer.TextAnywhere;
 using Zalleren.Net2.Utils;
 
 #endregion

@@ -710,7 +710,7 @@ namespace Zalleren.Net2.TriggersActions
                               new SqlParameter("@EventId", SqlDbType.Int)
                                   {Direction = ParameterDirection.ReturnValue},
                               new SqlParameter("@UserId", SqlDbType.Int)
-                                  {Value = (trigger.RuleType == TriggerTypeEnum.Tag) ? trigger.UserId : -1}
+                                  {Value = ((int)trigger.RuleType == (int)TriggerTypeEnum.Tag) ? trigger.UserId : -1}
                           };
 
             DataProvider.ExecuteNonQuery("AddTriggerAction", prm);
@@ -807,12 +807,12 @@ namespace Zalleren.Net2.TriggersActions
 
             switch (deleteactionresult)
             {
-                case 0:
+                case 1:
                     _logger.InfoFormat("Deleted Action:{0} Reason={1}.",
                                        ActionDescription.GetDescription(action.ActionType), reason);
                     break;
 
-                case 1:
+                case 0:
                     _logger.ErrorFormat("Error deleting Action:{0} it has already been deleted.",
                                         ActionDescription.GetDescription(action.ActionType));
                     break;

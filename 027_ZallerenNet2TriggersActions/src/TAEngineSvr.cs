@@ -107,6 +107,18 @@ namespace Zalleren.Net2.TriggersActions
             }
         }
 
+        /// <summary>
+        /// Stops what Worker started, last started first. Not in the source; the engine manager
+        /// calls it on shutdown. Parts that Worker never reached are skipped.
+        /// </summary>
+        public void Stop()
+        {
+            _taEngine?.stop();
+            _taactprocessor?.Stop();
+            _actionProcessor?.Stop();
+            _actProcess?.Stop();
+        }
+
         void _actProcess_CommandExecutedEvent(object sender, EventArgs e)
         {
             // With no subscribers, the notification is only logged and then dropped.

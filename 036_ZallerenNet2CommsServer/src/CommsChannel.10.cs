@@ -996,7 +996,83 @@ namespace Zalleren.Net2.CommsServer
         [Description("Refresh TA Reports")]
         TimeAndAttendanceManager = actRefreshTAReports,
         [Description("Reset APB")]
-        ANTIPASSBACK_CLEAR = actResetAntiPassback
+        ANTIPASSBACK_CLEAR = actResetAntiPassback,
+
+        // The names the triggers and actions (027) and the data services (011) use for the
+        // actions above.
+        [Description("Update card")]
+        UpdateCard = actUpdateCard,
+        [Description("Update timezone")]
+        UpdateTimezone = actUpdateTimezone,
+        [Description("Update access level")]
+        UpdateAccessLevel = actUpdateAccessLevel,
+        [Description("Update public holidays")]
+        UpdatePublicHolidays = actUpdatePublicHolidays,
+        [Description("Refresh TA Reports")]
+        RefreshTimeAndAttendance = actRefreshTAReports,
+        [Description("TA Cleanup")]
+        TimeAndAttendanceCleanup = actTACleanUp,
+        [Description("Refresh Occupancy Management Reports")]
+        RefreshOccupancy = actRefreshOMReports,
+        [Description("Reset occupancy")]
+        ResetOccupancy = actResetOccupancy,
+        [Description("Custom day maintenance")]
+        RecurringCustomDayMaintenance = actCustomDayMaintenance,
+        [Description("Silence Alarm")]
+        SilenceAlarm = actSilenceAlarm,
+        [Description("Check daylight saving")]
+        CheckDaylightSaving = actCheckDaylightSaving,
+        [Description("Reset APB")]
+        ResetAntipassback = actResetAntiPassback,
+        [Description("Chechpoint Control Validate User")]
+        ValidateUserForCheckpointControl = actCheckpointControlValidateUser,
+        [Description("Chechpoint Control Revoke Validation")]
+        RevokeUserValidationForCheckpointControl = actCheckpointControlRevokeValidation,
+        [Description("SEND_EMAIL"), LangRef(5552)]
+        EmailFor = actSendEmail,
+        [Description("SEND_SMS"), LangRef(5553)]
+        SMSFor = actSendSMS,
+        [Description("PLAY_WAV"), LangRef(5551)]
+        SoundFor = actPlaySound,
+        [Description("RUN_EXE"), LangRef(5556)]
+        RunExe = actExecuteCommand,
+        [Description("ENTER_LOCKDOWN"), LangRef(5589)]
+        StartLockdown = actStartLockdown,
+        [Description("END_LOCKDOWN"), LangRef(5590)]
+        EndLockdown = actEndLockdown,
+        [Description("ControlDoor"), LangRef(5555)]
+        ControlDoor = actControlDoor,
+        [Description("SET_OUTPUT"), LangRef(5550)]
+        OutputFor = actSetOutputs,
+        [Description("PLAY_SOUND_ON_SERVER")]
+        SoundOnServerFor = actPlaySoundOnServer,
+        Xml = actRaiseCommand,
+        [Description("ALLOW_TEMP_ACCESS"), LangRef(5558)]
+        SetTempAccess = actTempAccess,
+        [Description("ALLOW_TEMP_ACCESS"), LangRef(5558)]
+        GrantTemporaryAccess = actTempAccess,
+        [Description("CANCEL_TEMP_ACCESS")]
+        RevokeTemporaryAccess = actCancelTempAccess,
+        [Description("Close Fire Doors")]
+        FirePanel = actCloseFireDoors,
+
+        // Actions of the triggers and actions (027) that no member above means; their codes are
+        // not in the source, so they follow on from the block at 1001.
+        ActivateRelay = eHubHRT_SetPagingTemplateAction + 1,
+        DeactivateRelay,
+        ActivateOutput,
+        DeactivateOutput,
+        ReturnDoorToModeAll,
+        ReturnDoorToMode,
+        SetDoorMode,
+        CreateEvent,
+        PostEvent,
+        AddAccessLevel,
+        SetTemporaryAccessExpiryInterval,
+        Net2ControllCategory,
+        Net2Wireless_OpenDoor,
+        Net2Wireless_CloseDoor,
+        Net2Wireless_Keep_Unlocked
     }
 
     /// <summary>

@@ -129,7 +129,13 @@ namespace Zalleren.Net2.CommsServerUtils
 		Nano8,
 		Nano20,
 		CommsACU,
-		NANO = Nano
+		NANO = Nano,
+
+		// The device kinds the triggers and actions (027) pick doors and wireless locks by;
+		// their codes are not in the source.
+		VariableReaderInfo = CommsACU + 1,
+		NonBioMetricInfo,
+		Lock
 	}
 
 	public enum ExDeviceType

@@ -7,6 +7,11 @@ namespace Zalleren.Net2.Net2Server.Events
 {
     public class EventsProxyServer
     {
+        /// <summary>
+        /// Control message property that asks for the status of all devices.
+        /// </summary>
+        public const string RSubscribeAllDevices = "SubscribeAllDevices";
+
         private readonly INotificationService _notificationService;
         private readonly List<IEventsFilter> _eventFilters = new List<IEventsFilter>();
 

@@ -46,13 +46,13 @@ namespace Zalleren.Net2.Net2Server.Events
         {
             try
             {
-                if (args.ControlMessage.EventTopic == Zalleren.APIData.Net2.Notifications.EventTopics.RollCallTopic
+                if (args.ControlMessage.EventTopic == Zalleren.APIData.Net2.Notifications.EventTopics.RollCallEvents
                     && args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.Subscribe)
                 {
                     IncreaseClientRollCallRegistrations(Convert.ToInt32(args.ControlMessage.MessageProperties["RollCallReportId"]));
                 }
 
-                if (args.ControlMessage.EventTopic == Zalleren.APIData.Net2.Notifications.EventTopics.RollCallTopic
+                if (args.ControlMessage.EventTopic == Zalleren.APIData.Net2.Notifications.EventTopics.RollCallEvents
                     && args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.Unsubscribe)
                 {
                     DecreaseClientRollCallRegistrations(Convert.ToInt32(args.ControlMessage.MessageProperties["RollCallReportId"]));

@@ -13,6 +13,7 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Serialization;
 
 using Zalleren.APIData.Net2.Notifications;
+using Zalleren.Auth.Net2;
 using Zalleren.Net2.CommsServer;
 
 

@@ -106,7 +106,7 @@ namespace Zalleren.Net2.Net2Server.Events
 
                     // Only door notifications with the contact-closed or intruder-alarm bit set
                     // are forwarded; an AcuStatus of 0x08 or 0x01 qualifies, 0x20 alone does not.
-                    if (trueNotification.NotificationType == NotificationTypes.Door &&
+                    if (trueNotification.NotificationType == NOTIFICATION_TYPE.ACUStatus &&
                         (((DoorStatusFlags)trueNotification.AcuStatus & DoorStatusFlags.DoorContactClosed) != 0 || 
                          ((DoorStatusFlags)trueNotification.AcuStatus & DoorStatusFlags.IntruderAlarm) != 0
                         ))

@@ -62,7 +62,7 @@ namespace Zalleren.Net2.Net2Server.Events
             {
                 // Notifications of other types are ignored; the forwarded event is retyped as
                 // DoorStatus with Addrs used as the door id.
-                if (net2NotificationEventArgs.Notification.NotificationType == NotificationTypes.DeviceStatus)
+                if (net2NotificationEventArgs.Notification.NotificationType == NOTIFICATION_TYPE.ACUStatus)
                     await _notifyService.NotifyEventAsync(new DoorStatusNotificationEvent
                     {
                         DoorId = (int) net2NotificationEventArgs.Notification.Addrs,

@@ -7,7 +7,7 @@ using Microsoft.AspNet.SignalR.Client;
 using Zalleren.APIData.Net2.Services;
 using Zalleren.Net2.CommsServerUtils;
 using Newtonsoft.Json;
-using Zalleren.Net2.Utils.Extensions;
+using Zalleren.Auth.Net2;
 
 namespace Zalleren.Net2.Net2Server.Events
 {

@@ -79,12 +79,12 @@ namespace Zalleren.Net2.Net2Server.Events
 
                 // Only events report notifications are relayed; every other notification type is
                 // dropped without logging.
-                if (net2NotificationEventArgs.Notification.NotificationType == NotificationTypes.EventsReportNotificationEvent)
+                if (net2NotificationEventArgs.Notification.NotificationType == NOTIFICATION_TYPE.NOTIFICATION_TYPE_DOOR_EVENT)
                 {
                     //Create object to send up signalR connection
                     var msg = new EventsReportNotificationEvent
                     {
-                        NotificationType = NotificationTypes.EventsReportNotificationEvent,
+                        NotificationType = NotificationTypes.EventsReportEvent,
                         EventTime = net2NotificationEventArgs.Notification.EventDateTime,
                         EventType = net2NotificationEventArgs.Notification.EventType,
                         EventSubType = (int)net2NotificationEventArgs.Notification.EventSubType,
@@ -105,7 +105,7 @@ namespace Zalleren.Net2.Net2Server.Events
         {
             try
             {
-                if (args.ControlMessage.EventTopic != Zalleren.APIData.Net2.Notifications.EventTopics.Lockdown)
+                if (args.ControlMessage.EventTopic != Zalleren.APIData.Net2.Notifications.EventTopics.LockdownEvents)
                     return;
 
                 //if lockdown activated, store active listeners
@@ -115,9 +115,9 @@ namespace Zalleren.Net2.Net2Server.Events
                     if (_clientListeners == -1)
                         _clientListeners = 0;
 
-                    if (args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.StartControlMessage)
+                    if (args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.Start)
                         _clientListeners++;
-                    else if (args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.EndControlMessage)
+                    else if (args.ControlMessage.ControlMessageType == Zalleren.APIData.Net2.Notifications.ControlMessageTypes.Stop)
                     {
                         // The count never goes below zero, so an end message without a matching
                         // start leaves it at zero.

@@ -8,14 +8,22 @@ namespace Zalleren.APIData.Net2.Notifications
         /// </summary>
         Start,
         Stop,
-        Ack
+        Ack,
+        // The messages the event filters (054) and the local event hub (053) act on.
+        Subscribe,
+        Unsubscribe,
+        ClientConnected,
+        ClientDisconnected,
+        SubscriberInit,
+        SubscriberExit
     }
 
     public enum NotificationTypes
     {
         DoorStatus,
         EventsReportEvent,
-        UpdateLockdownEvent
+        UpdateLockdownEvent,
+        DoorEvent
     }
 
     public enum EventTopics
@@ -27,7 +35,13 @@ namespace Zalleren.APIData.Net2.Notifications
         LiveEvents,
         DeviceEvents,
         RollCallEvents,
-        LockdownEvents
+        LockdownEvents,
+        // The topics the event filters (054) listen on; Rollcall is the local event hub's (053)
+        // name for RollCallEvents.
+        Client,
+        Doors,
+        Net2DeviceStatus,
+        Rollcall = RollCallEvents
     }
 
     public enum TokenCategory
