@@ -48,6 +48,14 @@ public class RouteTests
         Assert.Equal("1.6.102", await Call(Verb.GET, "/Net2/System/Version"));
     }
 
+    [Fact]
+    public void NamedUserPathsAreNotTakenForAUserId()
+    {
+        Assert.Equal("3", Find(Verb.GET, "/v1/users/3").UriParams[RouteMappings.USER_KEY]);
+        Assert.DoesNotContain(RouteMappings.USER_KEY, Find(Verb.GET, "/v1/users/summary").UriParams.Keys);
+        Assert.DoesNotContain(RouteMappings.USER_KEY, Find(Verb.GET, "/v1/users/noDepartment").UriParams.Keys);
+    }
+
     [Theory]
     [InlineData(Verb.GET, "doors/unknown")]
     [InlineData(Verb.GET, "/v1/users/3/tokens/55/extra")]

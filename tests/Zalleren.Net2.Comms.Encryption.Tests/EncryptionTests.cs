@@ -66,7 +66,10 @@ public class RsaTests
         var owner = new Rsa();
         var cipher = new Rsa().Encrypt("aes key", owner.CreateKeys());
         owner.CreateKeys();
-        Assert.ThrowsAny<CryptographicException>(() => owner.Decrypt(cipher));
+        // PKCS#1 padding usually refuses a wrong key, but random bytes can pass its check now and then.
+        string plain;
+        try { plain = owner.Decrypt(cipher); } catch (CryptographicException) { plain = null; }
+        Assert.NotEqual("aes key", plain);
     }
 }
 

@@ -94,7 +94,7 @@ namespace Zalleren.Comms.HttpMessage.Routes
 
         /// <summary>
         /// Route patterns are path templates ("doors/id/:id", "/departments/{department_id}",
-        /// "{id:int}"): each parameter segment becomes a named group, the rest is literal, and the
+        /// "{id:int}"): each parameter segment becomes a named group (digits only for ":int"), the rest is literal, and the
         /// whole path (leading slash and query string optional) must match.
         /// </summary>
         private static string ToRegexPattern(string routePattern)
@@ -102,9 +102,9 @@ namespace Zalleren.Comms.HttpMessage.Routes
             var segments = routePattern.TrimStart('/').Split('/');
             for (var i = 0; i < segments.Length; i++)
             {
-                var param = Regex.Match(segments[i], @"^(?::(\w+)|\{(\w+)(?::[^}]*)?\})$");
+                var param = Regex.Match(segments[i], @"^(?::(\w+)|\{(\w+)(?::([^}]*))?\})$");
                 segments[i] = param.Success
-                    ? "(?<" + param.Groups[1].Value + param.Groups[2].Value + ">[^/?]+)"
+                    ? "(?<" + param.Groups[1].Value + param.Groups[2].Value + ">" + (param.Groups[3].Value == "int" ? @"\d+" : "[^/?]+") + ")"
                     : Regex.Escape(segments[i]);
             }
 

@@ -11,15 +11,15 @@ namespace Zalleren.APIData.Net2.Routes
     public static class RoutePath
     {
         public const string V1_USERS = "/v1/users";
-        public const string V1_USER_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}";
-        public const string V1_USER_PURGE_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}/purge";
+        public const string V1_USER_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}";
+        public const string V1_USER_PURGE_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/purge";
         public const string V1_USERS_SUMMARY = "/v1/users/summary";
-        public const string V1_USERS_FULL = "/v1/users/{" + RouteMappings.USER_KEY + "}/full";
-        public const string V1_USER_DOOR_ACCESS_RIGHTS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}/doorAccessRights";
-        public const string V1_USER_IMAGE_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}/image";
-        public const string V1_USER_DEPARTMENTS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}/department";
-        public const string V1_USER_TOKENS = "/v1/users/{" + RouteMappings.USER_KEY + "}/tokens";
-        public const string V1_USER_TOKENS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + "}/tokens/{" + RouteMappings.USER_TOKEN_KEY + "}";
+        public const string V1_USERS_FULL = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/full";
+        public const string V1_USER_DOOR_ACCESS_RIGHTS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/doorAccessRights";
+        public const string V1_USER_IMAGE_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/image";
+        public const string V1_USER_DEPARTMENTS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/department";
+        public const string V1_USER_TOKENS = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/tokens";
+        public const string V1_USER_TOKENS_BY_ID = "/v1/users/{" + RouteMappings.USER_KEY + ":int}/tokens/{" + RouteMappings.USER_TOKEN_KEY + "}";
         public const string V1_USERS_NO_DEPARTMENT = "/v1/users/noDepartment";
         public const string V1_USERS_IN_DEPARTMENT = "/v1/users/{" + RouteMappings.DEPARTMENT_KEY + "}/department";
     }
