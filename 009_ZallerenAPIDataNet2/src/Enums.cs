@@ -27,7 +27,10 @@ namespace Zalleren.APIData.Net2
         Card = 13,
         Phone = 14,
         Biometric = 15,
-        PC_Barcode = 16
+        PC_Barcode = 16,
+        // Added for the data services (011): a biometric PIN card token; its number is not in
+        // the source.
+        BiometricPinCard = 17
     }
 
     public enum SystemEventTypes
@@ -73,7 +76,13 @@ namespace Zalleren.APIData.Net2
         LockdownInitiatedByUser = 590,
         LockdownEndedByUser = 591,
 
-        EventTableCorrupted = 700
+        EventTableCorrupted = 700,
+        // Added for the data services (011); the numbers are not in the source, so they follow
+        // the highest one.
+        OperatorsAPI = 701,
+        UserCreate = 702,
+        UserModify = 703,
+        UserDelete = 704
     }
 
     public enum SystemEventSubTypes
@@ -108,6 +117,13 @@ namespace Zalleren.APIData.Net2
         UserEventsDeleted = 593,
         FirmwareRefresh = 598,
         Reinstated = 599,
+        // Added for the data services (011); the numbers are not in the source, so they follow
+        // the highest one.
+        APILogin = 600,
+        APILogoff = 601,
+        UserCreate = 602,
+        UserModifyTokenAdded = 603,
+        UserDeleteIndividual = 604,
     }
 
     /// <summary>

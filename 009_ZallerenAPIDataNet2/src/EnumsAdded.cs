@@ -124,5 +124,53 @@ namespace Zalleren.APIData.Net2
     /// </summary>
     public enum IoBoardSettingStates
     {
+        // 0 is closed and 1 is open on the board (as 057's copy of this enum gives); a momentary
+        // output follows them.
+        MomentaryOutput = 2
+    }
+
+    /// <summary>
+    /// Date range a saved report criteria row holds (ReportCriteria.DateRange); the stored numbers
+    /// are not in the source, so they run from 0 in the order the callers name them.
+    /// </summary>
+    public enum ReportCriteriaDateRange
+    {
+        None = 0,
+        NextDay = 1,
+        Tomorrow = 2,
+        ThisWeek = 3,
+        NextWeek = 4
+    }
+
+    /// <summary>
+    /// Ids of the fourteen user custom fields, 1 to 14 as the @c1..@c14 parameters take them, in
+    /// the order UserMappingProfile builds them.
+    /// </summary>
+    public enum CustomFieldTypes
+    {
+        Title = 1,
+        Department = 2,
+        Company = 3,
+        MobileTelephone = 4,
+        Email = 5,
+        SecondaryEmail = 6,
+        Radius = 7,
+        User2 = 8,
+        EscortedBy = 9,
+        Address = 10,
+        Address2 = 11,
+        Address3 = 12,
+        Town = 13,
+        Country = 14
+    }
+
+    /// <summary>
+    /// Status flags of a user record.
+    /// </summary>
+    [System.Flags]
+    public enum UserStatus
+    {
+        None = 0,
+        Deleted = 1
     }
 }

@@ -53,5 +53,8 @@ namespace Zalleren.APIData.Net2
         public CustomFieldValue[] CustomFields { get; set; }
 
         public DoorAccessPermissionSet DoorAccessPermissionSet { get; set; }
+
+        // Read by the server's user delete (011), which refuses a user already marked Deleted.
+        public UserStatus UserStatus { get; set; }
     }
 }

@@ -138,7 +138,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 sb.AppendFormat(CultureInfo.InvariantCulture, "{0:X2}{1:X2}", relaySetting.RelayIndex,
                                                                               (short) relaySetting.RelaySetting);
 
-                if (relaySetting.RelaySetting == IoBoardSettingCommand.MomentaryOutput)
+                if (relaySetting.RelaySetting == IoBoardSettingStates.MomentaryOutput)
                 {
                     // Only a momentary output carries a real open duration. "X2" pads to at least
                     // two digits, but a value above 255 gives more digits and shifts every later

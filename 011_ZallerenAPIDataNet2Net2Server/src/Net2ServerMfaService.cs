@@ -72,7 +72,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 if (info == null)
                     throw Exception(ErrorCodesMFA.MfaChallengeWrongToken);
                 // Update operator MfaChallengeInfo with client selected MfaType
-                info.MfaType = authorizationResponse.ChallengeType;
+                info.MfaType = (MfaType)authorizationResponse.ChallengeType;
             }
             catch
             {
@@ -81,7 +81,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
             if (_mfaProvider.IsOperatorLockedOut(info.OperatorId))
                 throw Exception(ErrorCodesMFA.MfaUserLockedOut);
-            if (info.MfaType == ApiData.Net2.ChallengeType.ChallengeTypeEmail && !_mfaProvider.OperatorHasEmail(info.OperatorId))
+            if (info.MfaType == MfaType.Email && !_mfaProvider.OperatorHasEmail(info.OperatorId))
                 throw Exception(ErrorCodesMFA.MfaNotAuthorizedToSendMfaToNoEmail);
             // Type value 1 may only be sent while the operator is still on first-time app
             // authentication; otherwise it is refused as already registered.
@@ -95,7 +95,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 return new MfaAcceptedResponse
                 {
                     ChallengeType = authorizationResponse.ChallengeType,
-                    ObfuscatedEmail = info.MfaType == ApiData.Net2.ChallengeType.ChallengeTypeEmail ? codeHashProtected : String.Empty
+                    ObfuscatedEmail = info.MfaType == MfaType.Email ? codeHashProtected : String.Empty
                 };
 
             }

@@ -74,7 +74,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 { BindingNames.User.Telephone, item.Telephone != null ? (object) item.Telephone : DBNull.Value},
                 { BindingNames.User.Extension, item.Extension != null ? (object) item.Extension : DBNull.Value},
                 { BindingNames.User.IsAntiPassbackUser, item.IsAntiPassbackUser ?? (object) DBNull.Value},
-                { BindingNames.User.IsAlarmUser, item.IsAlarmUser ?? (object) DBNull.Value},
+                { BindingNames.User.IsAlarmUser, item.IsAlarmUser},
                 { BindingNames.User.IsLockdownExempt, item.IsLockdownExempt ?? (object) DBNull.Value},
                 { BindingNames.User.IsIndividualPermissionsSet, item.DoorAccessPermissionSet != null ? true : (object) DBNull.Value },//Always true here, if false an access level is wanted to be set
                 { BindingNames.User.Fax, item.Fax != null ? (object) item.Fax : DBNull.Value},
@@ -172,7 +172,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 UserToken newToken;
 
                 //validate access credential
-                if (token.TokenType == TokenTypes.BiometricPinCard)
+                if (token.TokenType == UserTokenTypes.BiometricPinCard)
                 {
                     //Biometric card numbers should be 14 alphanumeric characters, but we can just strip any hyphens
                     string tokenId = token.TokenValue.ToUpperInvariant().Replace("-", string.Empty);
@@ -298,7 +298,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
                 // Any other SQL failure is hidden behind a generic database error, with the
                 // original kept as the inner exception.
-                throw new DataServiceException(DataConstants.AccessToDatabaseErrorText, ex: e);
+                throw new DataServiceException(DataConstants.AccessToDatabaseErrorText, e);
             }
         }
 

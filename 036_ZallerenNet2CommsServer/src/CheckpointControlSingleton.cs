@@ -126,6 +126,12 @@ WHERE [UserID] = {0}
             }
         }
 
+        /// <summary>Re-reads the checkpoint settings, as Init does; with the feature off the validated users are recovered.</summary>
+        public void Checkpoint()
+        {
+            Init();
+        }
+
         public bool ToggleValidity(UInt32 userid)
         {
             if (!FeatureEnabled)

@@ -2,12 +2,21 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 {
     public static class Authentication
     {
+        // Parameter names of the queries below.
+        public const string Username = "@Username";
+        public const string Operator = "@OperatorID";
+        public const string RefreshToken = "@RefreshToken";
+        public const string OldRefreshToken = "@RefreshToken";
+        public const string NewRefreshToken = "@NewRefreshToken";
+        public const string LastUsed = "@NewIssuedUtcValue";
+        public const string Expires = "@NewExpiresUtcValue";
+
         public static readonly string GetOperatorByUsername = @"SELECT OpID, LoginName, Password, IsSuperUser, Timestamp, IsActivated, IsAccountClosed, IsSetOperators, IsSetModes FROM Operator WHERE (LoginName = @Username OR HISUsername = @Username)";
         /// <summary>
         /// The token id is the only key. Expiry and IsRevoked are not checked here, so those checks
         /// must be done on the result.
         /// </summary>
-        public static readonly string GetOperatorByRefreshToken = @"SELECT Operator.OpID, Operator.LoginName, Operator.Password, Operator.IsSuperUser, Operator.Timestamp, Operator.IsActivated, Operator.IsAccountClosed, Operator.IsSetOperators, Operator.IsSetModes FROM Operator INNER JOIN OperatorRefreshToken ON Operator.OpID = OperatorRefreshToken.OperatorId WHERE (OperatorRefreshToken.OperatorRefreshTokenID = @OperatorRefreshTokenID)";
+        public static readonly string GetOperatorByRefreshToken = @"SELECT Operator.OpID, Operator.LoginName, Operator.Password, Operator.IsSuperUser, Operator.Timestamp, Operator.IsActivated, Operator.IsAccountClosed, Operator.IsSetOperators, Operator.IsSetModes FROM Operator INNER JOIN OperatorRefreshToken ON Operator.OpID = OperatorRefreshToken.OperatorId WHERE (OperatorRefreshToken.OperatorRefreshTokenID = @RefreshToken)";
         public static readonly string GetOperatorByUserId = @"SELECT OpID, LoginName, Password, IsSuperUser, Timestamp, IsActivated, IsAccountClosed, IsSetOperators, IsSetModes FROM Operator WHERE OpID=@OperatorID";
 
         public static readonly string AddNewRefreshToken = @"INSERT INTO [OperatorRefreshToken]

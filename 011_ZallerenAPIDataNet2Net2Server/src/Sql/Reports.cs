@@ -9,6 +9,10 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
     /// </summary>
     public static class Reports
     {
+        // Names of the saved reports (ReportCriteria.SQL) that take only a start date or no date.
+        public static readonly string AuditViewer = "AuditViewer";
+        public static readonly string Receipts = "Receipts";
+
         // Used to get definitions of single reports from tables
         public static readonly string GetById = "SELECT * FROM Reports WHERE ReportID = @ReportID "+
             "AND (@IsAdmin = 1 OR ReportTypeID IN (SELECT ReportTypeID FROM ReportTypeSettings rts "+

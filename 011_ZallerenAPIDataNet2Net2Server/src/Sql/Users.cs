@@ -288,5 +288,31 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "WHILE (@Count < @UserCount) BEGIN SET @Count = @Count + 1; SET @UserID = (SELECT ID FROM TVPListOfIDs WHERE RowNum = @Count) " +
             "EXECUTE NetTwo.Users_DeleteUser(@UserID); " +
             "END";
+
+        // Queries the user service's token, department and full-user members take (added: not in
+        // the first commit). All values are parameters.
+        public static readonly string GetUsersByUserId = "SELECT * FROM TemporaryUserState WHERE IsCardHolder = 1 AND UserID = @UserID";
+
+        public static readonly string GetUsersWithAccessPermissions = GetUsersByUserId;
+
+        public static readonly string UserTokensOfUser = UserTokens + " WHERE tkns.UserID = @UserID";
+
+        public static readonly string UserTokenOfUserById = UserTokens + " WHERE tkns.UserID = @UserID AND tkns.TokenID = @TokenID";
+
+        public static readonly string AddUserToken =
+            "INSERT INTO Tokens (UserID, SerialNumber, TokenType) VALUES (@UserID, @TokenValue, @TokenType); " +
+            UserTokens + " WHERE tkns.TokenID = SCOPE_IDENTITY()";
+
+        public static readonly string AddUserBiometricPinCard =
+            "INSERT INTO Tokens (UserID, SerialNumber, TokenType, BiometricID, WiegandFacility, WiegandCardNumber) " +
+            "VALUES (@UserID, @TokenValue, 17, @TokenID, @WiegandFacility, @WiegandCardNumber); " +
+            UserTokens + " WHERE tkns.TokenID = SCOPE_IDENTITY()";
+
+        public static readonly string UpdateUserToken =
+            "UPDATE Tokens SET IsLost = @IsLost, TokenType = @TokenType WHERE TokenID = @TokenID AND UserID = @UserID";
+
+        public static readonly string DeleteUserToken = "DELETE FROM Tokens WHERE TokenID = @TokenID AND UserID = @UserID";
+
+        public static readonly string SetUserDepartment = "UPDATE UsersIndividual SET DepartmentID = @DepartmentID WHERE UserID = @UserID";
     }
 }
