@@ -49,7 +49,7 @@ public class AuthorizationController : ApiController
     [ResponseType(typeof(JsonWebToken))]
     public async Task<IHttpActionResult> CreateAccessToken(AccessTokenRequest tokenRequest)
     {
-		AuthorizationResponse response = await AuthorizationService.GetAccessTokenAsync(tokenRequest);
+		AuthorizationResponse response = await AuthorizationService.RequestApiAccessAsync(new AuthorizationRequest { Username = tokenRequest.username, PasswordHash = tokenRequest.password, RefreshToken = tokenRequest.refresh_token, ClientId = tokenRequest.client_id, ChallengeToken = tokenRequest.challenge_token });
         return Ok(response);
     }
 

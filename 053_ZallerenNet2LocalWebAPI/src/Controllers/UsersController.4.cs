@@ -9,7 +9,6 @@ using System.Web.Http;
 namespace Zalleren.Net2.LocalWebAPI.Controllers
 {
 	[LocalWebApiAuthorize]
-	[RoutePrefix("api/v1/users")]
 	public partial class UsersController : ApiController
 	{
 		[Route("")]

@@ -15,7 +15,6 @@ using Zalleren.Net2.LocalWebApi.Auth;
 namespace Zalleren.Net2.LocalWebAPI.Controllers
 {
     [LocalWebApiAuthorize]
-    [RoutePrefix("api/v1/users")]
     public partial class UsersController : ApiController
     {
         ///<summary>

@@ -7,13 +7,11 @@ using System.Web.Http;
 using Zalleren.APIData;
 using Zalleren.APIData.Net2;
 using Zalleren.APIData.Net2.Services;
-using Zalleren.APIData.Transports;
 using Zalleren.Net2.LocalWebApi.Auth;
 
 namespace Zalleren.Net2.LocalWebAPI.Controllers
 {
     [LocalWebApiAuthorize]
-    [RoutePrefix("api/v1/users")]
     public partial class UsersController : ApiController
     {
         

@@ -16,7 +16,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
     /// </summary>
     [RoutePrefix("api/v1/users")]
     [LocalWebApiAuthorize]
-    public class UsersController : ApiController
+    public partial class UsersController : ApiController
     {
 
         /// <summary>

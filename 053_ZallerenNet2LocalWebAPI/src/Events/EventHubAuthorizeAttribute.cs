@@ -9,11 +9,8 @@ using Microsoft.AspNet.SignalR.Hubs;
 using Microsoft.AspNet.SignalR.Owin;
 using Microsoft.IdentityModel.Tokens;
 using Zalleren.Auth.Net2;
-using Zalleren.Auth.Net2.WebTokens;
-using Zalleren.Auth.Tokens;
 using Zalleren.Net2.LocalWebApi.Dependencies;
 using Zalleren.Net2.LocalWebApi.Models;
-using Zalleren.Net2.Utils.Log;
 
 namespace Zalleren.Net2.LocalWebApi.Events
 {
