@@ -1097,7 +1097,7 @@ namespace Zalleren.Remoting.Engine
 
                 result = ePerms.UserTicket;
                 _connectedUsers.Remove(userId);
-                ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermsProperty")).RemoveUserWithTicket(ePerms.UserTicket);
+                ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).RemoveUserWithTicket(ePerms.UserTicket);
             }
             return result;
         }
@@ -1113,17 +1113,17 @@ namespace Zalleren.Remoting.Engine
                 _connectedUsers.Remove(iPerm.UserDisplayName);
             }
 
-            ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermsProperty")).RemoveUserWithTicket(iPerm.UserTicket);
+            ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).RemoveUserWithTicket(iPerm.UserTicket);
             Net2.Core.EventManager.WriteConnectionEvent(iPerm.UserId, false);
         }
         public IPermissionLevel GetPermissionsForUser(Guid userTicket)
         {
-            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermsProperty")).GetPermLevelForGuid(userTicket);
+            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).GetPermLevelForGuid(userTicket);
         }
 
         public IPermissionLevel GetPermissionsForUser(string userId)
         {
-            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermsProperty")).GetPermLevelForUser(userId);
+            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).GetPermLevelForUser(userId);
         }
 
         public void Dispose(IPermissionLevel ePerms)

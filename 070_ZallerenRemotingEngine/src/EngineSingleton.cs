@@ -99,6 +99,12 @@ namespace Zalleren.Remoting.Engine
                         ["ssl"] = false,
                         ["name"] = "https",
                         ["port"] = int.Parse(EngineTcpRemotingPortNo, CultureInfo.InvariantCulture),
+                        // ZallerenChannel listens only with "listen"; its server side binds "listenPort" when "exclusiveAddressUse" is set.
+                        ["listen"] = true,
+                        ["exclusiveAddressUse"] = true,
+                        ["listenPort"] = int.Parse(EngineTcpRemotingPortNo, CultureInfo.InvariantCulture),
+                        // ZallerenChannel reads the bound port back as "ListenPort".
+                        ["ListenPort"] = int.Parse(EngineTcpRemotingPortNo, CultureInfo.InvariantCulture),
                         ["keepAlive"] = false,
                         ["connectionTimeout"] = 900000,
                         ["cacheDomain"] = "localhost"
@@ -118,8 +124,8 @@ namespace Zalleren.Remoting.Engine
                 Permissions u = null;
                 
                 RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemotingLayer), "NCPabRemotingLayer", WellKnownObjectMode.Singleton);
-                _remotingLayer = (RemotingLayer)Activator.GetObject(typeof(RemotingLayer), "ipc://NCPabChannel/RemotingLayer");
-                u = (Permissions)Activator.GetObject(typeof(Permissions), "ipc://NCPabChannel/Permissions");
+                _remotingLayer = (RemotingLayer)Activator.GetObject(typeof(RemotingLayer), "ipc://PabChannel/NCPabRemotingLayer");
+                u = (Permissions)Activator.GetObject(typeof(Permissions), "ipc://PabChannel/NCPabPermissions");
                 this._eEnginePermissions = (PaPermissionLevel) u.AuthenticateUser(-1, this.GetType().FullName);
                 EngineStartDelegate engineStarter = new EngineStartDelegate(_remotingLayer.StartEngine);
                 engineStarter.BeginInvoke(this._eEnginePermissions, OnEngineRunning, null);
@@ -288,7 +294,7 @@ namespace Zalleren.Remoting.Engine
                 }
 
                 _logger.Info("Unregistering (dead) channels");
-                _remotingLayer = (RemotingLayer)Activator.GetObject(typeof(RemotingLayer), "ipc://NCPabChannel/RemotingLayer");
+                _remotingLayer = (RemotingLayer)Activator.GetObject(typeof(RemotingLayer), "ipc://PabChannel/NCPabRemotingLayer");
                 ConnectToIpcChannel();
 
                 _logger.Info("Unregistering secure channel");

@@ -5,7 +5,6 @@ using System.Reflection;
 using log4net;
 using Zalleren.Remoting.RemotingLayerInterfaces;
 using Zalleren.RemotingLayer.Channel;
-using Zalleren.Services.Common.Threading;
 using Zalleren.Remoting.UserManagement;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Activation;

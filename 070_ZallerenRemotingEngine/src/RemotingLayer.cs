@@ -27,14 +27,13 @@ using Zalleren.Net2.Net2SvrComms;
 using Zalleren.Net2.CommsServer;
 using Zalleren.Net2.Utils;
 using Zalleren.Net2.Core;
-using Zalleren.Net2.ActionProcessor;
 using Zalleren.Net2.CommsServerUtils;
 using Zalleren.Net2.OccurrenceController;
 
 namespace Zalleren.Remoting.Engine
 {
     [VerifyPermissions]
-    public class RemotingLayer : ContextBoundObject, IRemotingLayer, IOEMServices, IDisposable
+    public partial class RemotingLayer : ContextBoundObject, IRemotingLayer, IOEMServices, IDisposable
     {
         private static EngineManager _remoteEngineManager;
         private static readonly log4net.ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
@@ -2464,19 +2463,19 @@ namespace Zalleren.Remoting.Engine
         // This function returns the context user id.  The context is set by the VerifyPermissionProperty class
         internal static int GetContextUserId()
         {
-            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPerms")).GetPermLevelForCurrentUser().UserId;
+            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).GetPermLevelForCurrentUser().UserId;
         }
 
         // This function returns the context user name.  The context is set by the VerifyPermissionProperty class
         private static string GetContextUserName()
         {
-            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPerms")).GetPermLevelForCurrentUser().UserDisplayName;
+            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).GetPermLevelForCurrentUser().UserDisplayName;
         }
 
         // This function returns the context user ticket.  The context is set by the VerifyPermissionProperty class
         private static Guid GetContextUserTicket()
         {
-            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPerms")).GetPermLevelForCurrentUser().UserTicket;
+            return ((VerifyPermsProperty)Thread.CurrentContext.GetProperty("VerifyPermissions")).GetPermLevelForCurrentUser().UserTicket;
         }
 
         /// <summary>
@@ -3490,7 +3489,7 @@ namespace Zalleren.Remoting.Engine
 
             Net2Action actionFireDoor = new Net2Action
                                             {
-                                                ActionType = ActionTypeEnum.Apb,
+                                                ActionType = ActionTypeEnum.actCloseFireDoors,
                                                 ActionPriority = ActionPriorityEnum.User,
                                                 DeleteCurrent = true,
                                                 AcuAddr = new List<uint> { Address }

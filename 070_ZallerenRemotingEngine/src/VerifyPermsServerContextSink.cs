@@ -6,7 +6,6 @@ using System.Security.Principal;
 using log4net;
 using Zalleren.Remoting.RemotingLayerInterfaces;
 using Zalleren.RemotingLayer.Channel;
-using Zalleren.Services.Common.Threading;
 using Zalleren.Remoting.UserManagement;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Contexts;
