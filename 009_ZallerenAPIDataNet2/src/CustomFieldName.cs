@@ -13,5 +13,9 @@ namespace Zalleren.APIData.Net2
         public string Name { get; set; }
         public CustomFieldType Type { get; set; }
         public int? MaxLength { get; set; }
+        /// <summary>
+        /// Whether the field is shown with the user's photo (set through the Local API's custom field names).
+        /// </summary>
+        public bool ShowOnPhoto { get; set; }
     }
 }

@@ -90,6 +90,17 @@ namespace Zalleren.APIData.Net2.Net2Server
             return success;
         }
         /// <summary>
+        /// Renames the field and reads it back, as the Local API's custom field rename does
+        /// (UsersController.6). Where show-on-photo is stored is not in the source: the given SQL
+        /// and upd_setFieldname set the name only, so showOnPhoto is not written.
+        /// </summary>
+        public async Task<CustomFieldName> SetCustomFieldName(int fieldId, string newName, bool showOnPhoto)
+        {
+            SetFieldName(fieldId, newName);
+            return await GetByIdAsync(fieldId);
+        }
+
+        /// <summary>
         /// Handles setting a custom field name in the database
         /// </summary>
         /// <param name="fieldId"> Id relating to the custom field </param>

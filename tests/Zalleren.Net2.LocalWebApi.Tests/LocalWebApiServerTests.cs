@@ -121,6 +121,31 @@ namespace Zalleren.Net2.LocalWebApi.Tests
             Assert.Equal("[]", response.Content.ReadAsStringAsync().Result);
         }
 
+        private HttpResponseMessage Send(HttpMethod method, string path, HttpContent body = null)
+        {
+            var request = new HttpRequestMessage(method, path) { Content = body };
+            request.Headers.Authorization = new AuthenticationHeaderValue("Bearer", OperatorToken());
+            return _host.Client.SendAsync(request).Result;
+        }
+
+        [Fact]
+        public void Authorised_users_read_reaches_the_users_service()
+        {
+            var response = Send(HttpMethod.Get, "api/v1/users");
+
+            Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+            Assert.Equal("[]", response.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void Users_service_validation_error_is_mapped_to_422_by_the_exception_filter()
+        {
+            // A PIN that is not of the configured length (4 with no setting) fails the users service's check.
+            var response = Send(HttpMethod.Post, "api/v1/users", new StringContent("{\"FirstName\":\"Ann\",\"PIN\":\"1\"}", System.Text.Encoding.UTF8, "application/json"));
+
+            Assert.Equal(422, (int)response.StatusCode);
+        }
+
         [Fact]
         public void Missing_record_from_the_data_service_gives_404()
         {

@@ -23,7 +23,10 @@ namespace Zalleren.APIData.Net2.Notifications
         DoorStatus,
         EventsReportEvent,
         UpdateLockdownEvent,
-        DoorEvent
+        DoorEvent,
+        // The system status streams the local event hub (053) groups by.
+        SystemStatusEventsRaw,
+        SystemStatusPreProcessed
     }
 
     public enum EventTopics

@@ -9,5 +9,10 @@ namespace Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces
         /// Returns false when the rename did not take place.
         /// </summary>
         bool SetFieldName(int fieldId, string newName);
+
+        /// <summary>
+        /// Renames the field and returns it as stored.
+        /// </summary>
+        System.Threading.Tasks.Task<CustomFieldName> SetCustomFieldName(int fieldId, string newName, bool showOnPhoto);
     }
 }

@@ -39,5 +39,15 @@ namespace Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces
         /// </summary>
         Task PurgeMultipleAsync(int[] userIds);
         Task RemoveMultipleAsync(int[] userIds);
+
+        /// <summary>
+        /// The forms the Local API's users controller (053) calls: the user lists as arrays, an
+        /// update that returns the stored user, a create, and the tokens of a user.
+        /// </summary>
+        Task<User[]> GetUsersInDepartment(int departmentId);
+        Task<User[]> GetUsersInNoDepartment();
+        Task<User> UpdateUsers(int id, User user);
+        Task<User> PostUser(User user);
+        Task<System.Collections.Generic.IEnumerable<UserToken>> GetUserTokensByUserIdAsync(int userId);
     }
 }

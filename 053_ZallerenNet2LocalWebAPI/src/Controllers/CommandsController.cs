@@ -10,6 +10,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
     using System.Web.Http.Description;
     using Zalleren.APIData;
     using Zalleren.APIData.Net2;
+    using FlashAccessReaderInput = Zalleren.APIData.Net2.Commands.FlashAccessReaderInput;
     using Zalleren.APIData.Net2.Net2Server.LocalApiInterfaces;
     using Zalleren.Net2.LocalWebApi.Auth;
     using Zalleren.Net2.Utils;

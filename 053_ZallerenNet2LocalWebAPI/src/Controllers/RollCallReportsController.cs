@@ -200,13 +200,11 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
             {
                 return NotFound();
             }
-            // The report item's own Id is passed, not the caller's userId. The route pair (report
-            // id, userId) is resolved to that row first.
-            await _rollCallReportsService.MarkUserSafe(rollCallReportUserId: rollCallReportItem.Id, safeUser: safeUser);
+            await _rollCallReportsService.AddSafeUserRecordAsync(id, userId, safeUser);
 
-            // The notification is sent only after MarkUserSafe has finished, so listeners hear
+            // The notification is sent only after AddSafeUserRecordAsync has finished, so listeners hear
             // about a change that is already stored. If the save throws, no event goes out.
-            await NotifyRollCallEvent(RollCallEventType.UserMarkedSafe, id, userId, safeUser);
+            await NotifyRollCallEvent(RollCallEventType.MarkedSafeRecordAdded, id, userId, safeUser);
 
             return Ok();
         }
@@ -226,13 +224,12 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
             {
                 return NotFound();
             }
-            // safeById picks which marker's record is removed. The route's userId is only used to
-            // find the report item.
-            await _rollCallReportsService.UnmarkUserSafe(rollCallReportUserId: rollCallReportItem.Id, safeById: safeById);
+            // safeById picks which marker's record is removed.
+            await _rollCallReportsService.DeleteSafeUserRecordAsync(id, userId, safeById);
 
             // The event carries no marker for unmarking, so listeners get MarkedSafeBy as null.
             // Consumers must not take that null to mean the data is missing.
-            await NotifyRollCallEvent(RollCallEventType.UserUnmarkedSafe, id, userId, null);
+            await NotifyRollCallEvent(RollCallEventType.MarkedSafeRecordRemoved, id, userId, null);
 
             return Ok();
         }

@@ -47,43 +47,6 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         }
 
         /// <summary>
-        /// Updates the specified User Token for the specified User
-        /// </summary>
-        /// <remarks>
-        /// When deselecting a user above a specified number of cards at a site, if the system is also set to purge credentials, it will
-        /// clear all the card data from that user - as if you had clicked Purge.
-        /// </remarks>
-        /// <param name="userId">ID of any existing User.</param>
-        /// <param name="tokenId">ID of User Token</param>
-        /// <param name="item">Updated User Token data</param>
-        [Route("{userId}/tokens/{tokenId}")]
-        [HttpPut]
-        public async Task<IHttpActionResult> UpdateUserToken(int userId, int tokenId, [FromBody]UserToken item)
-        {
-            try
-            {
-                await _net2UserService.UpdateUserTokenAsync(userId, tokenId, item, false);
-                return StatusCode(System.Net.HttpStatusCode.NoContent);
-            }
-            catch (DataServiceValidationException ex)
-            {
-                // Only the first message of the first validation entry reaches the client, even
-                // when the service reports several.
-                return BadRequest(ex.ValidationErrors.First().Value.First());
-            }
-            catch (DataServiceDataNotFoundException)
-            {
-                return NotFound();
-            }
-            catch (Exception ex)
-            {
-                // Any failure that is not a validation or not-found error is still reported as 400
-                // with its message, not as a server error.
-                return BadRequest(ex.Message);
-            }
-        }
-
-        /// <summary>
         /// Adds a new token for the collection for the specified user
         /// </summary>
         /// <remarks>
@@ -200,6 +163,13 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
             // Take stops early on a short array, so an empty or too-short array never matches. A
             // null array throws instead.
             return data.Take(jpegSignature.Length).SequenceEqual(jpegSignature);
+        }
+
+        private bool IsPng(byte[] data)
+        {
+            // The eight-byte PNG file signature.
+            byte[] pngSignature = { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+            return data.Take(pngSignature.Length).SequenceEqual(pngSignature);
         }
 
         private bool IsGif(byte[] data)

@@ -144,7 +144,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
                 // this user.
                 response.Headers.Add("Location", Request.RequestUri.ToString());
                 
-                return this.gh(response);            
+                return ResponseMessage(response);            
             }
             catch (DataServiceDataNotFoundException)
             {
@@ -154,33 +154,5 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
 
         
 
-        /// <summary>
-        /// Update an existing user department data
-        /// </summary>
-        [Route("{id:int}")]
-        public async Task<IHttpActionResult> UpdateItemAsync(Zalleren.APIData.Net2.Department item, int id)
-        {
-            // The department id in the body must equal the id in the url, otherwise the request is
-            // rejected before any update is attempted.
-            if (!item.Id.Equals(id))
-                return BadRequest("Identifier in url doesn't match item identifier");
-            
-            try
-            {
-                await _departmentsService.UpdateAsync(id, item);
-                return StatusCode(System.Net.HttpStatusCode.NoContent);
-            }
-            catch (DataServiceDataValidationException ex)
-            {
-                // Only the first validation error is reported, and only its first message; the
-                // other messages are dropped from the response.
-                var firstError = ex.ValidationErrors.ToArray()[0];
-                return BadRequest(firstError.Value[0]);
-            }
-            catch (DataServiceDataNotFoundException)
-            {
-                return NotFound();
-            }
-        }
     }
 }

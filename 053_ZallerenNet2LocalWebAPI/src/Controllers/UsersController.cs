@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Security.Claims;
 using System.Threading.Tasks;
 using System.Web.Http;
@@ -75,7 +76,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         [ResponseType(typeof(CustomFieldName[]))]
         public async Task<IHttpActionResult> GetCustomFieldNames()
         {
-            CustomFieldName[] customFieldNames = await _customFieldsService.GetCustomFieldNames();
+            CustomFieldName[] customFieldNames = (await _customFieldsService.GetAllAsync()).ToArray();
 
             return Ok(customFieldNames);
         }
@@ -88,9 +89,9 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         [ResponseType(typeof(CustomFieldName))]
         public async Task<IHttpActionResult> GetCustomFieldNameById(int id)
         {
-            // Whatever the service returns is passed straight to Ok, so if the id is not found the
-            // response is still 200, not 404.
-            CustomFieldName customFieldName = await _customFieldsService.GetCustomFieldName(id);
+            // An unknown id throws DataServiceDataNotFoundException, which the exception filter
+            // answers with 404.
+            CustomFieldName customFieldName = await _customFieldsService.GetByIdAsync(id);
 
             return Ok(customFieldName);
         }
@@ -105,8 +106,8 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         [ResponseType(typeof(CustomFieldName))]
         public async Task<IHttpActionResult> SetFieldName(int id, [FromBody] CustomFieldName data)
         {
-            // Only Name and ShowOnPhoto are taken from the body. The field to change is chosen by
-            // the route id, not by anything in the body.
+            // Only Name and ShowOnPhoto are taken from the body (the service stores the name only).
+            // The field to change is chosen by the route id, not by anything in the body.
             var customFieldName = await _customFieldsServiceLocal.SetCustomFieldName(
                 id,
                 data.Name,
@@ -114,19 +115,6 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
             );
 
             return Ok(customFieldName);
-        }
-
-        /// <summary>
-        /// Gets all users
-        /// </summary>
-        [HttpGet]
-        [Route("")]
-        [ResponseType(typeof(User[]))]
-        public async Task<IHttpActionResult> GetAllUsers()
-        {
-            User[] users = await _net2UserService.GetUsers();
-
-            return Ok(users);
         }
 
         /// <summary>
@@ -162,20 +150,6 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         }
 
         /// <summary>
-        /// Gets a user
-        /// </summary>
-        [HttpGet]
-        [Route("{id:int}", Name = "GetUserById")]
-        [ResponseType(typeof(User))]
-        public virtual async Task<IHttpActionResult> GetUserById(int id)
-        {
-            // As with custom field names, the result is returned with Ok and no not-found check.
-            User user = await _net2UserService.GetUser(id);
-
-            return Ok(user);
-        }
-
-        /// <summary>
         /// Updates a user
         /// </summary>
         [HttpPut]
@@ -204,67 +178,13 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
 
 
         /// <summary>
-        /// Deletes a user
-        /// </summary>
-        /// <param name="id"></param>
-        /// <param name="purge">Whether to purge the user or not</param>
-        [HttpDelete]
-        [Route("{id}")]
-        public async Task<IHttpActionResult> DeleteUser(int id, bool purge = false)
-        {
-            // Starts as true, but the awaited result always replaces it, and the catch replaces it
-            // if the call throws.
-            bool operationSuccessful = true;
-            try
-            {
-                // Whatever the service returns decides the response: true gives 200 and false
-                // gives 400.
-                operationSuccessful = await _net2UserService.DeleteUser(id, purge);
-            }
-            catch
-            {
-                // Any exception from the service is swallowed here, so the client gets a bare 400
-                // Bad Request with no details instead of an error response.
-                operationSuccessful = false;
-            }
-
-            if (operationSuccessful)
-            {
-                return Ok();
-            }
-
-            // The same 400 covers both a service call that returned false and one that threw, so a
-            // client cannot tell the two apart.
-            return BadRequest();
-        }
-
-        /// <summary>
-        /// Deletes multiple users
-        /// </summary>
-        /// <param name="userIds"></param>
-        /// <param name="purge">Whether to purge the users or not</param>
-        [HttpDelete]
-        [Route("")]
-        public async Task<IHttpActionResult> DeleteUsers([FromBody] int[] userIds, bool purge = false)
-        {
-            // The id list comes from the request body of a DELETE. Unlike DeleteUser, exceptions
-            // here are not caught and are left to Web API's normal error handling.
-            await _net2UserService.DeleteUsers(userIds, purge);
-
-            return Ok();
-        }
-
-        /// <summary>
         /// Updates a user's department
         /// </summary>
         [HttpPut]
         [Route("{userId}/departments", Name = "UpdateUserDepartments")]
         public async Task<IHttpActionResult> UpdateUserDepartments(int userId, [FromBody] Department department)
         {
-            // The department service takes the user id as a string, so the integer route value is
-            // converted first. Only the Id of the posted department is used; its other fields are
-            // ignored.
-            await _departmentsService.UpdateUserDepartments(userId.ToString(), department.Id);
+            await _net2UserService.UpdateUserDepartmentsAsync(userId, department);
 
             return Ok();
         }
@@ -278,7 +198,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         public async Task<IHttpActionResult> DeleteUserDepartment(int userId)
         {
             // Only the user id is passed here, so this action takes no department in the body.
-            await _departmentsService.DeleteUserDepartments(userId.ToString());
+            await _net2UserService.DeleteUserDepartmentAsync(userId);
 
             return Ok();
         }

@@ -76,7 +76,7 @@ namespace Zalleren.Net2.LocalWebApi.Events
 				EventTopic = EventTopics.Rollcall,
 				MessageProperties = new Dictionary<string, object>
 				{
-					{"rollCallReportId", rollCallReportId}
+					{"RollCallReportId", rollCallReportId}
 				}
 			};
 
@@ -93,7 +93,7 @@ namespace Zalleren.Net2.LocalWebApi.Events
 				EventTopic = EventTopics.Rollcall,
 				MessageProperties = new Dictionary<string, object>
 				{
-					{"rollCallReportId", rollCallReportId}
+					{"RollCallReportId", rollCallReportId}
 				}
 			};
 

@@ -1,0 +1,20 @@
+using Newtonsoft.Json;
+
+namespace Zalleren.Net2.LocalWebAPI.Controllers
+{
+    /// <summary>
+    /// Stands in for an obfuscator-renamed type that UsersController.6 wraps a value in (a
+    /// one-member anonymous type). The real type and its member name are not in the source, so the
+    /// value goes out under the type's own key, "i".
+    /// </summary>
+    internal sealed class i<T>
+    {
+        public i(T value)
+        {
+            Value = value;
+        }
+
+        [JsonProperty("i")]
+        public T Value { get; }
+    }
+}
