@@ -26,6 +26,13 @@ namespace Zalleren.Net2.AirCommsServer
     private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
     private static AirChannels _instance;
     public static bool HasBeenInited { get; private set; }
+
+    /// <summary>
+    /// Setting: where Discover and Admin go from a non-loopback adaptor; the broadcast address
+    /// unless set otherwise.
+    /// </summary>
+    public static IPAddress DiscoverAddress = IPAddress.Broadcast;
+
     private Thread _detectListeningThread;
     private Thread _connectionMaintenanceWorker;
     private bool _disposed;
@@ -178,7 +185,7 @@ namespace Zalleren.Net2.AirCommsServer
       {
         string message = AirChannel.CreateUpdOutboundMessage(UdpAirBridgeCommands.Discover);
         byte[] sendBytes = Encoding.ASCII.GetBytes(message);
-        var remoteEndPoint = new IPEndPoint(IPAddress.IsLoopback(networkAdaptor.IPAddress) ? IPAddress.Loopback : IPAddress.Broadcast, AirChannel.AirbridgeMultipurposePort);
+        var remoteEndPoint = new IPEndPoint(IPAddress.IsLoopback(networkAdaptor.IPAddress) ? IPAddress.Loopback : DiscoverAddress, AirChannel.AirbridgeMultipurposePort);
         try
         {
           _logger.Info("Detect Air Bridges Using Current Key: Sends 'Discover' now");

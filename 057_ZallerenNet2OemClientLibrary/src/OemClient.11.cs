@@ -221,7 +221,7 @@ namespace Zalleren.Net2.OemClientLibrary
         #region SetUpPermissionsObject()
         private void SetUpPermissionsObject()
         {
-            var strRemotingObjRef = _channelUrl + "/PermissionsLayer.rem";
+            var strRemotingObjRef = _channelUrl + "/NCPabPermissions";
 
             // The URI is registered on the channel data before the proxy is created, so the proxy
             // can be bound to it.

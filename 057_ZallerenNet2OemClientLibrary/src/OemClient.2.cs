@@ -104,12 +104,11 @@ namespace Zalleren.Net2.OemClientLibrary
                 // is found or registered, so a failed lookup never bumps the count.
                 UpdateChannelRefCount(1);
 
-                // The URL scheme is the channel name, so the reused or newly created channel must
-                // be known before the URL is built; e.g. host "srv", port 8025 gives
-                // "<name>://srv:8025/SessionBroker.rem".
+                // The URL is the channel's own scheme, host and port; e.g. host "srv", port 8025
+                // gives "paxip://srv:8025", to which the server's object names are appended.
                 _channelUrl = string.Format(CultureInfo.CurrentCulture,
-                    "{0}://{1}:{2}/SessionBroker.rem",
-                    ClientSessionName, _remotingHost,
+                    "paxip://{0}:{1}",
+                    _remotingHost,
                     _remotingPort.ToString(CultureInfo.CurrentCulture));
 
                 _logger.Info("");

@@ -57,9 +57,9 @@ namespace Zalleren.Net2.OemClientLibrary
     internal static class RemotingConstants
     {
         /// <summary>
-        /// Appended to the session URL to reach the server's remoting layer.
+        /// Appended to the channel URL to reach the server's remoting layer (published by 070's EngineSingleton).
         /// </summary>
-        internal const string RemotingSessionURI = "/RemotingLayer.rem";
+        internal const string RemotingSessionURI = "/NCPabRemotingLayer";
     }
 
     /// <summary>

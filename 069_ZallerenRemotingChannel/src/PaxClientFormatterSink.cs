@@ -89,7 +89,8 @@ namespace Zalleren.Remoting.Channel
         /// <param name="responseStream"></param>
         private static IMessage DeserialiseStreamToMessage(IMessage msg, Stream responseStream)
         {
-            MethodCall callMsg = new PaxSerialisor(msg).ConvertMessagePropertiesToMethodCall();
+            // The reply is built on the original call, as .NET's formatter sinks do (a rebuilt MethodCall needs a local receiver).
+            IMethodCallMessage callMsg = (IMethodCallMessage)msg;
             BinaryFormatter formatter = new BinaryFormatter();
             formatter.SurrogateSelector = null; //This must be used to circumvent the surrogate selector set in the Serialisatoin code. 
 

@@ -104,7 +104,7 @@ namespace Zalleren.Remoting.Channel
 			return new MethodCall ((IMessage)paxMessage);
 		}	
 		
-		public MethodResponse ConvertMessagePropertiesToMethodResponse (MethodCall mc)
+		public MethodResponse ConvertMessagePropertiesToMethodResponse (IMethodCallMessage mc)
 		{
 			 PaxSerialisor requestMessageAsPaxMessage = new PaxSerialisor ();
 			

@@ -205,7 +205,7 @@ namespace Zalleren.Remoting.Channel
             Trace.WriteLine("Start with Server Channel");
             m_ServerChannel = new PaxServerChannel(m_Props, null);
 
-            serverPort = (int)m_ServerChannel.Properties["ListenPort"];
+            serverPort = (int)m_ServerChannel.Properties["listenPort"];
 
             if (notify) {
                Trace.WriteLine("Start with Client Channel");

@@ -103,8 +103,6 @@ namespace Zalleren.Remoting.Engine
                         ["listen"] = true,
                         ["exclusiveAddressUse"] = true,
                         ["listenPort"] = int.Parse(EngineTcpRemotingPortNo, CultureInfo.InvariantCulture),
-                        // ZallerenChannel reads the bound port back as "ListenPort".
-                        ["ListenPort"] = int.Parse(EngineTcpRemotingPortNo, CultureInfo.InvariantCulture),
                         ["keepAlive"] = false,
                         ["connectionTimeout"] = 900000,
                         ["cacheDomain"] = "localhost"

@@ -119,7 +119,7 @@ namespace Zalleren.Remoting.Engine
                 allowable[name] = 1;
             }
 
-            return new PaPermissionLevel
+            var level = new PaPermissionLevel
             {
                 UserId = userId,
                 UserDisplayName = displayName,
@@ -128,6 +128,8 @@ namespace Zalleren.Remoting.Engine
                 AllowableMethods = allowable,
                 PermissionErrorMessage = string.Empty
             };
+            VerifyPermsProperty.StoreUserTicket(level);
+            return level;
         }
 
         private static PaPermissionLevel Refuse(string reason)

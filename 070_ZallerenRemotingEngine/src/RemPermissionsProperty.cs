@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
+using System.Linq;
 using System.Reflection;
 using log4net;
 using Zalleren.Remoting.RemotingLayerInterfaces;
@@ -131,12 +132,19 @@ namespace Zalleren.Remoting.Engine
                     case "LogoutOf":
                     case "GetWorkGroup":
                     case "GetAllUsers":
+                    // Mono creates a well-known singleton through its proxy, so its lifetime call passes this sink (.NET calls the object itself).
+                    case "InitializeLifetimeService":
                         _logger.InfoFormat("Method {0} has permission set.", methodName);
                         permission = true;
                         break;
 
                     default:
                         _logger.DebugFormat("Method {0} has restricted permissions.  Comparing with the remote caller's priviledges.", methodName);
+                        // The engine's own calls (StartEngine, Dispose) carry its permissions as an argument, not a ticket:
+                        // they are the caller's when Permissions issued that ticket.
+                        IPermissionLevel issued = (msg as IMethodCallMessage)?.Args.OfType<IPermissionLevel>().Select(p => VerifyPermsProperty.GetIssuedLevel(p.UserTicket)).FirstOrDefault(p => p != null);
+                        if (issued != null && !message.Properties.Contains(Constants.Message.ClientUserKey))
+                            message.Properties.Add(Constants.Message.ClientUserKey, issued);
                         if (message.Properties.Contains(Constants.Message.ClientUserKey))
                         {
                             IPermissionLevel permLevel = (IPermissionLevel)message.Properties[Constants.Message.ClientUserKey];
@@ -170,7 +178,7 @@ namespace Zalleren.Remoting.Engine
 
         private IMessageSink _serverSink;
         private IMessageSink _objectSink;
-        private static Dictionary<Guid, IPermissionLevel> m_ValidList;
+        private static Dictionary<Guid, IPermissionLevel> m_ValidList = new Dictionary<Guid, IPermissionLevel>();
 
         public VerifyPermsProperty(string name)
         {
@@ -202,6 +210,25 @@ namespace Zalleren.Remoting.Engine
                 return null;
             }
             return m_ValidList[userTicket];
+        }
+
+        /// <summary>
+        /// Permissions adds each operator (and the engine) it authenticates to the permitted users.
+        /// </summary>
+        internal static void StoreUserTicket(IPermissionLevel permLevel)
+        {
+            lock (_validListLock)
+            {
+                m_ValidList[permLevel.UserTicket] = permLevel;
+            }
+        }
+
+        internal static IPermissionLevel GetIssuedLevel(Guid userTicket)
+        {
+            lock (_validListLock)
+            {
+                return m_ValidList.TryGetValue(userTicket, out IPermissionLevel level) ? level : null;
+            }
         }
 
         /// <summary>

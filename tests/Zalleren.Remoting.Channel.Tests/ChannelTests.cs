@@ -4,6 +4,8 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Serialization;
+using System.Threading;
 using Xunit;
 using Zalleren.Remoting.Channel;
 
@@ -84,11 +86,11 @@ namespace Zalleren.Remoting.Channel.Tests
         public void CallReachesServiceThroughKeyExchangeAndEncryptedChain()
         {
             // The request crosses the client formatter, the RSA-then-AES session set-up, the AES-encrypted
-            // transport and the server sinks to the service. Building the reply message on the client side then
-            // stops under Mono, whose MethodCall resolves its method through a server object at the call's uri.
-            try { Proxy().Echo("hello"); } catch (RemotingException) { }
+            // transport and the server sinks to the service, and the reply comes back the same way.
+            var reply = Proxy().Echo("hello");
 
             Assert.Equal("hello", _server.Host.LastText);
+            Assert.Equal("hello", reply);
         }
 
         [Fact]
@@ -97,6 +99,36 @@ namespace Zalleren.Remoting.Channel.Tests
             var channel = new PaxClientChannel(new Dictionary<string, object> { ["ChannelGuid"] = Guid.NewGuid() }, null);
 
             Assert.Throws<SocketException>(() => PaxConnection.GetConnection($"127.0.0.1:{ServerFixture.FreePort()}", channel));
+        }
+
+        [Fact]
+        public void PeerThatClosesBeforeChannelInfoRefusesAndIsNotKept()
+        {
+            var peer = new TcpListener(IPAddress.Loopback, 0);
+            peer.Start();
+            var accepted = new List<Socket>();
+            // The peer accepts and ends its side at once, sending no channel info.
+            new Thread(() => { try { while (true) { accepted.Add(peer.AcceptSocket()); accepted[accepted.Count - 1].Shutdown(SocketShutdown.Send); } } catch (SocketException) { } }) { IsBackground = true }.Start();
+            string address = $"127.0.0.1:{((IPEndPoint)peer.LocalEndpoint).Port}";
+            var channel = new PaxClientChannel(new Dictionary<string, object> { ["ChannelGuid"] = Guid.NewGuid() }, null);
+
+            // Refused twice: the failed connection is not kept under its address.
+            Assert.Throws<SerializationException>(() => PaxConnection.GetConnection(address, channel));
+            Assert.Throws<SerializationException>(() => PaxConnection.GetConnection(address, channel));
+            peer.Stop();
+            accepted.ForEach(s => s.Close());
+        }
+
+        [Fact]
+        public void SecondConnectionToAConnectedServerReusesTheFirst()
+        {
+            // The channel info names a server already connected: both sides drop the new socket
+            // (DuplicateConnectionException) and the established connection serves the new address too.
+            PaxConnection first = PaxConnection.GetConnection($"127.0.0.1:{_server.Port}", _server.Client);
+            PaxConnection second = PaxConnection.GetConnection($"localhost:{_server.Port}", _server.Client);
+
+            Assert.Same(first, second);
+            Assert.Contains($"localhost:{_server.Port}", PaxConnection.GetAddresses(first));
         }
     }
 }

@@ -1,6 +1,14 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.Remoting;
+using System.Runtime.Remoting.Channels;
+using System.Runtime.Remoting.Channels.Ipc;
+using System.Runtime.Serialization.Formatters;
+using log4net;
+using log4net.Appender;
+using log4net.Config;
 using System.Runtime.Remoting.Messaging;
 using Xunit;
 using Zalleren.Net2.CommsServerUtils;
@@ -36,17 +44,47 @@ namespace Zalleren.Remoting.Engine.Tests
         }
 
         [Fact]
-        public void EngineStartThroughRemotingLayerIsStoppedByTheObjectSink()
+        public void EngineStartThroughRemotingLayerRunsUntilTheSqlServiceCheck()
         {
-            // The engine authenticates as user -1 and calls StartEngine on RemotingLayer. The call
-            // enters RemotingLayer's VerifyPermissions context carrying no ClientUserKey (the
-            // engine's permissions are an argument), so the object sink refuses StartEngine and
-            // replies with a MessageWrapper, which the proxy cannot read as a return message.
-            var perms = (PaPermissionLevel)new Permissions().AuthenticateUser(Permissions.EngineUserId, typeof(EngineSingleton).FullName);
+            // As EngineSingleton.Start: the engine authenticates as user -1 through Permissions and
+            // calls StartEngine with its permissions over the IPC channel into RemotingLayer's
+            // VerifyPermissions context. The engine manager starts and stops at the SQL service
+            // check: Mono's ServiceController is not implemented.
+            var log = new MemoryAppender();
+            BasicConfigurator.Configure(log);
+            var ipc = new IpcChannel(new Dictionary<string, object> { ["portName"] = "PabChannelTest", ["name"] = "NCPabChannelTest" }, null, new BinaryServerFormatterSinkProvider { TypeFilterLevel = TypeFilterLevel.Full });
+            ChannelServices.RegisterChannel(ipc, false);
+            try
+            {
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(Permissions), "NCPabPermissions", WellKnownObjectMode.Singleton);
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(RemotingLayer), "NCPabRemotingLayer", WellKnownObjectMode.Singleton);
+                var layer = (RemotingLayer)Activator.GetObject(typeof(RemotingLayer), "ipc://PabChannelTest/NCPabRemotingLayer");
+                var permissions = (Permissions)Activator.GetObject(typeof(Permissions), "ipc://PabChannelTest/NCPabPermissions");
+                var perms = (PaPermissionLevel)permissions.AuthenticateUser(Permissions.EngineUserId, typeof(EngineSingleton).FullName);
+
+                Assert.False(layer.StartEngine(perms));
+                Assert.Equal(new[] { "Starting Net2 Remoting Engine", "Attempting to start Net2 SQL Server", "Waiting for MSSQL$Net2 service" },
+                    log.GetEvents().Where(e => e.LoggerName == typeof(EngineManager).FullName).Select(e => e.RenderedMessage));
+                Assert.Contains(log.GetEvents(), e => e.LoggerName == typeof(RemotingLayer).FullName && e.ExceptionObject is NotImplementedException);
+            }
+            finally
+            {
+                ChannelServices.UnregisterChannel(ipc);
+                LogManager.ResetConfiguration();
+            }
+        }
+
+        [Fact]
+        public void PermissionsPassedAsArgumentCountOnlyWhenPermissionsIssuedThem()
+        {
+            var forged = new PaPermissionLevel { UserTicket = Guid.NewGuid(), HasAuthenticatedOk = true, AllowableMethods = new Dictionary<string, int> { ["StartEngine"] = 1 } };
+            var issued = (PaPermissionLevel)new Permissions().AuthenticateUser(Permissions.EngineUserId, typeof(EngineSingleton).FullName);
             var layer = new RemotingLayer();
 
-            Assert.True(perms.AllowableMethods.ContainsKey("StartEngine"));
-            Assert.Throws<InvalidCastException>(() => layer.StartEngine(perms));
+            // Refused by the object sink: its reply is no return message, so the proxy can't read it.
+            Assert.Throws<InvalidCastException>(() => layer.StartEngine(forged));
+            // Let through: the start then stops at the SQL service check (not implemented under Mono).
+            Assert.False(layer.StartEngine(issued));
         }
 
         [Fact]
