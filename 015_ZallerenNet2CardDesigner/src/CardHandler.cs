@@ -124,12 +124,12 @@ namespace Zalleren.Net2.CardDesigner
 
 		public void PrintDocument()
 		{
-			_cardVisualEvent(this, new CardEventArgs(CardEventType.PrintDocument));
+			_cardVisualEvent(this, new CardEventArgs(CardEventType.Menu, MenuEventType.Menu_Print_To_File));
 		}
 
 		public void PrintPreviewDocument()
 		{
-			_cardVisualEvent(this, new CardEventArgs(CardEventType.PrintPreviewDocument));
+			_cardVisualEvent(this, new CardEventArgs(CardEventType.Menu, MenuEventType.Menu_Print));
 		}
 
 		private void SetAggregatePropertyValue(PropertyType type, string value)

@@ -80,22 +80,22 @@ namespace Zalleren.Net2.CardDesigner
                         Config.Save(Config);
                         break;
                     case MainEventType.Close:
-                        // The close request is relayed by sender: from the main component it
-                        // closes only the current page, from the office container it asks the page
+                        // The close request is relayed by sender: from the main component it is
+                        // passed on to the page control, from the office container it asks the page
                         // control to close every card and exits the application only if the page
-                        // control leaves args.Data true.
+                        // control leaves args.Data false.
                         if (sender.Equals(_mainComponent))
                         {
                             _pageControl.MainCommand(this, args);
                         }
                         else if (sender.Equals(_officeContainer))
                         {
-                            // Preset to true so the page control can veto the exit by setting it
-                            // to false, for example when the user cancels a prompt to save; the
+                            // Preset to false so the page control can veto the exit by setting it
+                            // to true, for example when the user cancels a prompt to save; the
                             // value is read back after the call returns.
-                            args.Data = true;
+                            args.Data = false;
                             _pageControl.MainCommand(this, args);
-                            if (!(bool)args.Data)
+                            if ((bool)args.Data)
                                 break;
 
                             // Throws NullReferenceException if no handler has been registered
@@ -198,7 +198,7 @@ namespace Zalleren.Net2.CardDesigner
                         }
                         else if (sender.Equals(_officeContainer))
                         {
-                            _pageControl.MainCommand(this, new MainEventArgs(MainEventType.Close));
+                            _pageControl.MainCommand(this, new MainEventArgs(MainEventType.CLOSE_CURRENT_CARD));
                         }
                         break;
                     case MainEventType.ResetCurrentUserData:
@@ -240,6 +240,7 @@ namespace Zalleren.Net2.CardDesigner
                         _ribbonPanel.MainCommand(this, args);
                         _cardMenuBar.MainCommand(this, args);
                         break;
+                    case MainEventType.ControlPanelButtonPressed:
                     case MainEventType.Undo:
                         HandlePanelEvent(args);
                         break;
@@ -311,11 +312,11 @@ namespace Zalleren.Net2.CardDesigner
 
             DataTable dt = new DataAccess().GetTemplateList();
 
-            // Rows.Contains and Rows.Find search by the table's primary key, so the template list
-            // must have the template id as its primary key or these calls throw.
-            if (dt.Rows.Contains(templateId))
+            // The template list is keyed on the name, so the id is looked up in its own column.
+            DataRow row = dt.Rows.Cast<DataRow>().FirstOrDefault(r => Convert.ToInt32(r[DataAccess.CARD_TEMPLATE_ID_FIELD]) == templateId);
+            if (row != null)
             {
-                string name = dt.Rows.Find(templateId)[DataAccess.NAME].ToString();
+                string name = row[DataAccess.NAME].ToString();
 
                 // Opening does nothing if a card with this name is already open, so an existing
                 // card is reused for printing.
@@ -670,6 +671,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PanelItemType.MoveElementLeft:
                 case PanelItemType.MoveElementRight:
                 case PanelItemType.MoveElementUp:
+                case PanelItemType.Delete:
                 case PanelItemType.EditRedo:
                 case PanelItemType.EditUndo:
                     if (CardExists(_activeCardName))

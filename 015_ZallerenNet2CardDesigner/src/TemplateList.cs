@@ -52,9 +52,9 @@ namespace Zalleren.Net2.CardDesigner {
 
         private void cmdOk_Click(object sender, EventArgs e) {
             string path = null;
-            // Sends the selected row's TemplatePath, or null when nothing is selected.
+            // Sends the selected row's template name, or null when nothing is selected.
             if (listTemplate.SelectedIndex != -1)
-                path = ((DataRowView)listTemplate.SelectedItem)["TemplatePath"].ToString();
+                path = ((DataRowView)listTemplate.SelectedItem)[DataAccess.NAME].ToString();
 
             Finished(path, null);
         }
@@ -62,7 +62,7 @@ namespace Zalleren.Net2.CardDesigner {
         private void listTemplate_DoubleClick(object sender, EventArgs e) {
             string path = null;
             if (listTemplate.SelectedIndex != -1)
-                path = ((DataRowView)listTemplate.SelectedItem)["TemplateID"].ToString();
+                path = ((DataRowView)listTemplate.SelectedItem)[DataAccess.NAME].ToString();
 
             Finished(path, null);
         }
@@ -99,7 +99,7 @@ namespace Zalleren.Net2.CardDesigner {
 
                 picPreview.Visible = false;
 
-                CardDocument doc = new CardDocument(((DataRowView)listTemplate.SelectedItem)["TemplatePath"].ToString());
+                CardDocument doc = new CardDocument(((DataRowView)listTemplate.SelectedItem)[DataAccess.NAME].ToString());
                 _selectedIndex = listTemplate.SelectedIndex;
                 doc.LoadDocumentFromDB();
 

@@ -93,6 +93,8 @@ namespace DevComponents.DotNetBar
 
         public TabControl()
         {
+            // DotNetBar's tab control takes a transparent background, as the designers set it.
+            SetStyle(ControlStyles.SupportsTransparentBackColor, true);
             Tabs = new TabsCollection(this);
             Controls.Add(_strip);
         }

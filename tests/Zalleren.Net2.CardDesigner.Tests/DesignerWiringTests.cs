@@ -1,0 +1,226 @@
+using System;
+using System.Collections;
+using System.Data;
+using System.Linq;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+using DotNetBar = DevComponents.DotNetBar;
+
+// The designer keeps its configuration and data access in statics: the tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace Zalleren.Net2.CardDesigner.Tests
+{
+    /// <summary>
+    /// The designer as MainComponentObject wires it (office menu, card menu bar, pages, toolbox,
+    /// status bar and MainHandler), on the SQL Server stand-in, driven through its menus.
+    /// </summary>
+    public class DesignerWiringTests : IDisposable
+    {
+        private readonly SqlLog _sql = new SqlLog();
+        private readonly MainComponentObject _designer;
+
+        public DesignerWiringTests()
+        {
+            _designer = new MainComponentObject(_sql.ConnectionString);
+        }
+
+        public void Dispose()
+        {
+            _designer.Dispose();
+            _sql.Dispose();
+        }
+
+        private static object Field(object owner, string name)
+        {
+            return owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        private static void Click(object item)
+        {
+            item.GetType().GetMethod("OnClick", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(EventArgs) }, null)
+                .Invoke(item, new object[] { EventArgs.Empty });
+        }
+
+        private DotNetBar.ButtonItem OfficeItem(string name)
+        {
+            return Find((DotNetBar.BaseItem)_designer.GetOfficeControl(), name) as DotNetBar.ButtonItem;
+        }
+
+        private static DotNetBar.BaseItem Find(DotNetBar.BaseItem item, string name)
+        {
+            if (item.Name == name)
+                return item;
+            return item.SubItems.Cast<DotNetBar.BaseItem>().Select(sub => Find(sub, name)).FirstOrDefault(found => found != null);
+        }
+
+        /// <summary>Opens a popup of the office menu and gives back the control it shows.</summary>
+        private T OpenPopup<T>(string name) where T : Control
+        {
+            var item = OfficeItem(name);
+            typeof(DotNetBar.ButtonItem).GetMethod("RaisePopupOpen", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(item, null);
+            return (T)((DotNetBar.ControlContainerItem)item.SubItems[0]).Control;
+        }
+
+        private DotNetBar.TabControl Pages => (DotNetBar.TabControl)Field(Field(_designer, "_pageControl"), "PageController");
+
+        private Hashtable Cards => (Hashtable)Field(Field(_designer, "_mainHandler"), "_cardHandlers");
+
+        private CardHandler ActiveCard => (CardHandler)Cards[Field(Field(_designer, "_mainHandler"), "_activeCardName")];
+
+        private void NewTemplate(string name)
+        {
+            var form = OpenPopup<NewTemplate>("cmdNew");
+            ((TextBox)Field(form, "txtTemplateName")).Text = name;
+            Click(Field(form, "cmdOk"));
+        }
+
+        private TextItem AddSelectedText()
+        {
+            var text = new TextItem();
+            ActiveCard.AddItemToDocument(text);
+            ActiveCard.HandleItemSelection(text, CardEventType.SelectionMouse);
+            return text;
+        }
+
+        [Fact]
+        public void StartupInitialisesTheToolboxAndTheStatusBar()
+        {
+            Assert.True(_sql.Sent("CardContentFields"));
+            Assert.Equal(100, ((DotNetBar.SliderItem)Field(Field(_designer, "_statusBar"), "siScale")).Maximum);
+        }
+
+        [Fact]
+        public void NewTemplateOpensItsCardInATabAndMakesItActive()
+        {
+            NewTemplate("Visitor");
+
+            Assert.Equal("Visitor", Pages.SelectedTab.Text);
+            Assert.Equal("Visitor", ActiveCard.GetDocument().Name);
+        }
+
+        [Fact]
+        public void OpeningATemplateFromTheListLoadsItByNameFromTheDatabase()
+        {
+            var list = OpenPopup<TemplateList>("cmdTemplateList");
+            var table = new DataTable();
+            table.Columns.Add(DataAccess.CARD_TEMPLATE_ID_FIELD, typeof(int));
+            table.Columns.Add(DataAccess.CARD_TEMPLATE_NAME_FIELD);
+            table.Rows.Add(7, "Contractor");
+            var listBox = (ListBox)Field(list, "listTemplate");
+            listBox.BindingContext = new BindingContext();
+            listBox.DataSource = table;
+            listBox.SelectedIndex = 0;
+
+            Click(Field(list, "cmdOk"));
+
+            Assert.True(_sql.Sent("select TemplateValue from PredefinedCardTemplate where TemplateName"));
+            Assert.True(_sql.Sent("Contractor"));
+        }
+
+        [Fact]
+        public void SaveStoresTheActiveTemplateUnderItsName()
+        {
+            NewTemplate("Visitor");
+            AddSelectedText();
+
+            Click(OfficeItem("cmdSave"));
+
+            Assert.True(_sql.Sent("pda_SavePredefinedCardTemplate"));
+            Assert.True(_sql.Sent("Visitor"));
+            Assert.False(ActiveCard.HasOutstandingChanges());
+        }
+
+        [Fact]
+        public void SaveAsRenamesTheCardAndItsTabAndStoresItUnderTheNewName()
+        {
+            NewTemplate("Visitor");
+            var form = OpenPopup<SaveAsTemplate>("cmdSaveAs");
+            ((TextBox)Field(form, "txtTemplateName")).Text = "Contractor";
+
+            Click(Field(form, "cmdOk"));
+
+            Assert.Equal("Contractor", Pages.SelectedTab.Text);
+            Assert.Equal("Contractor", ActiveCard.GetDocument().Name);
+            Assert.True(_sql.Sent("Contractor"));
+        }
+
+        [Fact]
+        public void PrintPrintsTheActiveCardAtPrintScale()
+        {
+            NewTemplate("Visitor");
+
+            Click(OfficeItem("cmdPrint"));
+
+            // The card's visual sets the card to its print scale (8) before printing and restores it
+            // after; no printer is installed here, so the job stops in between.
+            Assert.Equal(8f, ActiveCard.GetZoomScale());
+        }
+
+        [Fact]
+        public void PrintPreviewShowsTheActiveCardInAPreviewDialog()
+        {
+            NewTemplate("Visitor");
+            bool previewShown = false;
+            // The preview is modal (with Mono's printing progress and message boxes over it): the
+            // timer notes it and closes what is open.
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                previewShown |= Application.OpenForms.OfType<PrintPreviewDialog>().Any();
+                foreach (var form in Application.OpenForms.Cast<Form>().Reverse().ToList())
+                    form.Close();
+            };
+            timer.Start();
+
+            Click(OfficeItem("cmdPrintPreview"));
+            timer.Dispose();
+
+            Assert.True(previewShown);
+        }
+
+        [Fact]
+        public void CloseClosesOnlyTheActiveCard()
+        {
+            NewTemplate("Visitor");
+            NewTemplate("Contractor");
+
+            Click(OfficeItem("cmdClose"));
+
+            Assert.Equal(new[] { "Visitor" }, Pages.Tabs.Cast<DotNetBar.TabItem>().Select(t => t.Text));
+            Assert.Equal(1, Cards.Count);
+        }
+
+        [Fact]
+        public void ExitClosesEveryCardAndAsksTheHostToExit()
+        {
+            bool exitAsked = false;
+            _designer.SubscribeToCloseEvent((s, e) => exitAsked = true);
+            NewTemplate("Visitor");
+            NewTemplate("Contractor");
+
+            Click(OfficeItem("cmdExit"));
+
+            Assert.True(exitAsked);
+            Assert.Equal(0, Pages.Tabs.Count);
+            Assert.Equal(0, Cards.Count);
+        }
+
+        [Theory]
+        [InlineData("_sendToBackButton")]
+        [InlineData("_sendToFrontButton")]
+        public void CardMenuLayerCommandsChangeTheSelectedItemsPlace(string button)
+        {
+            NewTemplate("Visitor");
+            var text = AddSelectedText();
+            var other = new TextItem();
+            ActiveCard.AddItemToDocument(other);
+            var before = ActiveCard.GetDocument().GetDisplayItems().IndexOf(text);
+
+            Click(Field(Field(_designer, "_cardMenuBar"), button));
+
+            Assert.NotEqual(before, ActiveCard.GetDocument().GetDisplayItems().IndexOf(text));
+        }
+    }
+}
