@@ -562,6 +562,14 @@ namespace Zalleren.Net2.CardDesigner
             }
             _canSetList.Add(PropertyBehaviour.Fixed.ToString());
             _canSetList.Add(PropertyBehaviour.RightJustified.ToString());
+            // The behaviours every item has unless a subclass removes them: cut, copy and delete,
+            // the stacking moves, printing, zoom and locked contents.
+            _canSetList.Add(PropertyBehaviour.Delete.ToString());
+            _canSetList.Add(PropertyBehaviour.MOVEABLE.ToString());
+            _canSetList.Add(PropertyBehaviour.MOVEABLESIZEABLE.ToString());
+            _canSetList.Add(PropertyBehaviour.ShowinPrint.ToString());
+            _canSetList.Add(PropertyBehaviour.IgnoreZoom.ToString());
+            _canSetList.Add(PropertyBehaviour.LockedContents.ToString());
         }
         /// <summary>
         /// Returns true if the item allows setting of the targetted property

@@ -48,7 +48,7 @@ namespace Zalleren.Net2.CardDesigner
         public override string ToString()
         {
             return string.Format("CardEventType: {0} VisibleRect: {1} UndoEvent: {2}", _cardEventType.ToString(),
-                _visibleRect.ToString(), _undoEvent.ToString());
+                _visibleRect.ToString(), _undoEvent);
         }
     }
 }

@@ -46,6 +46,7 @@ namespace Zalleren.Net2.CardDesigner
             hashtable.Add(PanelItemType.DocumentClose, true.ToString());
             hashtable.Add(PanelItemType.DocumentSave, true.ToString());
             hashtable.Add(PanelItemType.DocumentPrint, true.ToString());
+            hashtable.Add(PanelItemType.Locked, (GetAggregatePropertyValue(PropertyType.Locked) == bool.TrueString).ToString());
 
             return hashtable;
         }

@@ -35,6 +35,10 @@ namespace Zalleren.Net2.CardDesigner
             _canSetList.Add(PropertyBehaviour.IgnoreHandling.ToString());
             _canSetList.Remove(PropertyType.UnitX.ToString());
             _canSetList.Remove(PropertyType.UnitY.ToString());
+            // The card stays behind the items on it (CardDocument.AddDisplayItem and ChangeZOrder
+            // stop at an item that is not MOVEABLE) and is not cut, copied or deleted.
+            _canSetList.Remove(PropertyBehaviour.MOVEABLE.ToString());
+            _canSetList.Remove(PropertyBehaviour.Delete.ToString());
         }
 
         public CardItem()

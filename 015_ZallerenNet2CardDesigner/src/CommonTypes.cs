@@ -145,8 +145,7 @@ namespace Zalleren.Net2.CardDesigner
 		ConfigShowSnapBorder = SnapBorder,
 		ConfigShowSnapText = SnapText,
 		ConfigShowSnapCentre = SnapCentres,
-		Active = 300200,
-		AlignXCentre,
+		AlignXCentre = 300201,
 		AlignYCentre,
 		AlignScreenCentreX,
 		AlignScreenCentreY,
@@ -168,6 +167,8 @@ namespace Zalleren.Net2.CardDesigner
 		ConfigWorkedMmActive,
 		ConfigWorkedInchActive,
 		ConfigGridOffsetX,
-		ConfigGridOffsetY
+		ConfigGridOffsetY,
+		// The card menu's lock toggle.
+		Active = Locked
 	}
 }

@@ -37,7 +37,6 @@ namespace Zalleren.Net2.CardDesigner
 		MainCommand,
 		NewDocument,
 		OpenDocument,
-		PanelItemStatusChanged,
 		ParentClose,
 		ParentCopy,
 		ParentCut,
@@ -57,8 +56,6 @@ namespace Zalleren.Net2.CardDesigner
 		ParentUndo,
 		PrintDocument,
 		PrintPreviewDocument,
-		PropertiesCalled,
-		ReEvaluatePanel,
 		Redo,
 		RemoveFromRecentUsed,
 		RemovedFromMainPanel,
@@ -66,18 +63,11 @@ namespace Zalleren.Net2.CardDesigner
 		Repaint,
 		ResetCurrentUserData,
 		Save,
-		SetActiveControlPanel,
 		SetZoomScale,
 		SetZoomScaleConfig,
-		ShowDialogParent,
-		StatusMessage,
 		Undo,
 		UnitChanged,
-		UnselectItem,
 		UpdateMainPanel,
-		ZOOM_CHANGED,
-		ZoomControlSetZoom,
-		ZoomScaleChanged,
 		// The panels raise or read the same events under other names: a panel's start, a new or
 		// stored template to open (the page control shows the card handler it is given), a save
 		// (a name saves as), printing, a card closed (from the office menu: close the current one;
@@ -96,13 +86,28 @@ namespace Zalleren.Net2.CardDesigner
 		Exit = Close,
 		CLOSE_APPLICATION = Close,
 		TAB_SELECTION_CHANGED = ActivateCard,
-		FIRST_EVT_NAME_CHANGED = RenameDocument
+		FIRST_EVT_NAME_CHANGED = RenameDocument,
+		// A card's re-evaluated command states: MainHandler adds the paste state and passes the
+		// table to the ribbon and the card menu bar.
+		ReEvaluatePanel = AddedToMainPanel,
+		PanelItemStatusChanged = AddedToMainPanel,
+		// The card's selected item (null for none) for the properties popup and the status bar,
+		// and the popup shown from the card menu's Properties.
+		SetActiveControlPanel = ItemSelection,
+		StatusMessage = ItemSelection,
+		UnselectItem = ItemSelection,
+		PropertiesCalled = MainCommand,
+		ShowDialogParent = MainCommand,
+		// The zoom: the status bar's slider and the active card's scale, then the configured
+		// scale the toolbox and the page control read.
+		ZoomControlSetZoom = SetZoomScale,
+		ZOOM_CHANGED = SetZoomScaleConfig,
+		ZoomScaleChanged = SetZoomScaleConfig
 	}
 
 	/// <summary>What a card item tells its card handler.</summary>
 	public enum CardEventType
 	{
-		ClearSelection,
 		ControlDown,
 		InvalidateAll,
 		ItemChanged,
@@ -110,14 +115,16 @@ namespace Zalleren.Net2.CardDesigner
 		SelectionCtrl,
 		SelectionMouse,
 		SelectionNone,
-		SingleSelectItem,
-		TogStateSelectionItem,
 		// The items name the same two events otherwise: a repaint of their area (which the card
 		// handler passes to the visual) and a property change carrying its undo step.
 		InvalidateRectangle = InvalidateAll,
 		Redraw = InvalidateAll,
 		CardModified = InvalidateAll,
-		PropertiesChanged = ItemChanged
+		PropertiesChanged = ItemChanged,
+		// The visual's clicks: a plain click, a Ctrl click and a click on empty space.
+		SingleSelectItem = SelectionMouse,
+		TogStateSelectionItem = SelectionCtrl,
+		ClearSelection = SelectionNone
 	}
 
 	/// <summary>The format painter: off, for the next click only, or until switched off.</summary>

@@ -27,8 +27,12 @@ namespace Zalleren.Net2.CardDesigner
         private readonly OfficeControlObject _officeControl;
         private readonly RibbonPanelObject _ribbonPanel;
 
-        /// <summary>The connection string is the one the host logged in with; data access is set up with it first.</summary>
-        public MainComponentObject(string connectionString)
+        /// <summary>
+        /// The connection string is the one the host logged in with; data access is set up with it
+        /// first. Each "templateId:userId" among the host's command-line arguments prints that
+        /// template for that user once the designer is initialised.
+        /// </summary>
+        public MainComponentObject(string connectionString, string[] args = null)
         {
             if (!DataAccess.Initialise(connectionString))
                 _logger.Error("Data access could not open its connection");
@@ -59,6 +63,12 @@ namespace Zalleren.Net2.CardDesigner
             _mainHandler.SetPageControl(_pageControl);
             _mainHandler.SetCardMenuBar(_cardMenuBar);
             _mainHandler.Initialise();
+
+            foreach (string arg in args ?? new string[0])
+            {
+                if (arg.Contains(":"))
+                    _mainEvent?.Invoke(this, new MainEventArgs(MainEventType.ConsolePrint, arg));
+            }
         }
 
         public object GetRibbonPanel()

@@ -118,6 +118,10 @@ namespace Zalleren.Net2.CardDesigner
                     case MainEventType.MainCommand:
                         _popup.MainCommand(this, args);
                         break;
+                    case MainEventType.ItemSelection:
+                        _popup.MainCommand(this, args);
+                        _statusBar.MainCommand(this, args);
+                        break;
                     case MainEventType.NewDocument:
                         HandleNewDocument(args.Data);
                         break;
@@ -125,7 +129,8 @@ namespace Zalleren.Net2.CardDesigner
                         HandleOpenDocument(args.Data);
                         break;
                     case MainEventType.ParentClose:
-                        HandlePanelEvent(args);
+                        // The ribbon's close: the current card, as from the office menu.
+                        _pageControl.MainCommand(this, new MainEventArgs(MainEventType.CLOSE_CURRENT_CARD));
                         break;
                     case MainEventType.ParentDisplayProximityGap:
                         HandlePanelEvent(args);
@@ -220,6 +225,8 @@ namespace Zalleren.Net2.CardDesigner
                             GetActiveCardHandler().SetZoomScale((float) args.Data);
                         }
 
+                        // The configured scale follows, for the toolbox and the card's page.
+                        MainEvent_Handler(sender, new MainEventArgs(MainEventType.SetZoomScaleConfig, args.Data));
                         break;
                     case MainEventType.SetZoomScaleConfig:
                         // Stores the scale in the configuration before notifying the panels so
@@ -672,6 +679,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PanelItemType.MoveElementRight:
                 case PanelItemType.MoveElementUp:
                 case PanelItemType.Delete:
+                case PanelItemType.Locked:
                 case PanelItemType.EditRedo:
                 case PanelItemType.EditUndo:
                     if (CardExists(_activeCardName))

@@ -11,7 +11,7 @@ namespace Zalleren.Net2.CardDesigner
 {
     /// <summary>
     /// The designer's ribbon panel: the edit and document commands. A click is
-    /// raised to MainHandler as the Parent* event it relays; UpdateMainPanel and AddedToMainPanel
+    /// raised to MainHandler as the Parent* event it relays (save and print as the office menu's); UpdateMainPanel and AddedToMainPanel
     /// bring a table of PanelItemType to "True"/"False" that enables or disables the buttons.
     /// </summary>
     public class RibbonPanelObject : RibbonPanel, IControlPanel
@@ -33,8 +33,8 @@ namespace Zalleren.Net2.CardDesigner
             AddButton(flow, PanelItemType.EditCut, MainEventType.ParentCut);
             AddButton(flow, PanelItemType.EditCopy, MainEventType.ParentCopy);
             AddButton(flow, PanelItemType.EditPaste, MainEventType.ParentPaste);
-            AddButton(flow, PanelItemType.DocumentSave, MainEventType.ParentSave);
-            AddButton(flow, PanelItemType.DocumentPrint, MainEventType.ParentPrint);
+            AddButton(flow, PanelItemType.DocumentSave, MainEventType.SaveTemplate);
+            AddButton(flow, PanelItemType.DocumentPrint, MainEventType.Print);
             AddButton(flow, PanelItemType.DocumentClose, MainEventType.ParentClose);
         }
 

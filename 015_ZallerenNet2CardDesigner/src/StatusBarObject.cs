@@ -94,9 +94,9 @@ namespace Zalleren.Net2.CardDesigner
             float zoom = siScale.Value + 100;
 
             lblScale.Text = ((int)zoom).ToString() + "%";
-            _mainEvent(this, new MainEventArgs(MainEventType.ZoomControlSetZoom, _zoomScale));
-
             _zoomScale = zoom / 100;
+
+            _mainEvent(this, new MainEventArgs(MainEventType.ZoomControlSetZoom, _zoomScale));
         }
 
         // When an Office Control is selected on the layout surface, write the Office Control's label text into the status bar

@@ -266,7 +266,7 @@ namespace Zalleren.Framework
         switch (componentId)
         {
           case 28:
-            control = (Control) new MainComponentObject(this.serverConnection.SQLConnectionString);
+            control = (Control) new MainComponentObject(this.serverConnection.SQLConnectionString, this._args);
             break;
         }
       }

@@ -207,20 +207,168 @@ namespace Zalleren.Net2.CardDesigner.Tests
             Assert.Equal(0, Cards.Count);
         }
 
+        private object CardMenu => Field(_designer, "_cardMenuBar");
+
+        private ArrayList Clipboard => (ArrayList)Field(Field(_designer, "_mainHandler"), "_clipboard");
+
+        /// <summary>Adds a text item and selects it as a click on it in the card does.</summary>
+        private TextItem AddClickedText()
+        {
+            var text = new TextItem();
+            ActiveCard.AddItemToDocument(text);
+            ActiveCard.EventFromVisual_Handler(text, new CardEventArgs(CardEventType.SingleSelectItem));
+            return text;
+        }
+
         [Theory]
-        [InlineData("_sendToBackButton")]
-        [InlineData("_sendToFrontButton")]
-        public void CardMenuLayerCommandsChangeTheSelectedItemsPlace(string button)
+        [InlineData("_sendToBackButton", 1)]
+        [InlineData("_sendToFrontButton", 3)]
+        public void CardMenuLayerCommandsMoveTheSelectedItemButKeepItAboveTheCard(string button, int place)
         {
             NewTemplate("Visitor");
-            var text = AddSelectedText();
-            var other = new TextItem();
-            ActiveCard.AddItemToDocument(other);
-            var before = ActiveCard.GetDocument().GetDisplayItems().IndexOf(text);
+            ActiveCard.AddItemToDocument(new TextItem());
+            var text = AddClickedText();
+            ActiveCard.AddItemToDocument(new TextItem());
 
-            Click(Field(Field(_designer, "_cardMenuBar"), button));
+            Click(Field(CardMenu, button));
 
-            Assert.NotEqual(before, ActiveCard.GetDocument().GetDisplayItems().IndexOf(text));
+            Assert.Equal(place, ActiveCard.GetDocument().GetDisplayItems().IndexOf(text));
+        }
+
+        [Theory]
+        [InlineData("_cutButton", false, 1)]
+        [InlineData("_copyButton", true, 1)]
+        [InlineData("_deleteButton", false, 0)]
+        public void CardMenuEditCommandsActOnTheClickedItem(string button, bool staysOnCard, int onClipboard)
+        {
+            NewTemplate("Visitor");
+            var text = AddClickedText();
+
+            Click(Field(CardMenu, button));
+
+            Assert.Equal(staysOnCard, ActiveCard.GetDocument().GetDisplayItems().Contains(text));
+            Assert.Equal(onClipboard, Clipboard.Count);
+        }
+
+        [Fact]
+        public void TheCardItselfIsNeitherCutNorDeleted()
+        {
+            NewTemplate("Visitor");
+            var card = ActiveCard.GetDocument().GetDisplayItemsOnlyCards()[0];
+            ActiveCard.EventFromVisual_Handler(card, new CardEventArgs(CardEventType.SingleSelectItem));
+
+            Click(Field(CardMenu, "_cutButton"));
+            Click(Field(CardMenu, "_deleteButton"));
+
+            Assert.Contains(card, ActiveCard.GetDocument().GetDisplayItems());
+            Assert.Empty(Clipboard);
+        }
+
+        [Fact]
+        public void CardMenuCommandsFollowTheSelection()
+        {
+            NewTemplate("Visitor");
+            var cut = (DotNetBar.ButtonItem)Field(CardMenu, "_cutButton");
+
+            AddClickedText();
+            Assert.True(cut.Enabled);
+
+            ActiveCard.EventFromVisual_Handler(null, new CardEventArgs(CardEventType.ClearSelection));
+            Assert.False(cut.Enabled);
+        }
+
+        [Fact]
+        public void CardMenuPropertiesShowsThePopupForTheSelectedItem()
+        {
+            NewTemplate("Visitor");
+            var text = AddClickedText();
+            var popup = (PropertiesPopup)Field(_designer, "_propertiesPopup");
+
+            Click(Field(CardMenu, "_propertiesButton"));
+
+            Assert.True(popup.Visible);
+            Assert.Same(text, Field(popup, "_baseItem"));
+            popup.Hide();
+        }
+
+        [Fact]
+        public void CardMenuLockTogglesTheSelectedItem()
+        {
+            NewTemplate("Visitor");
+            var text = AddClickedText();
+
+            Click(Field(CardMenu, "_lockedButton"));
+            Assert.True(text.Locked);
+
+            Click(Field(CardMenu, "_lockedButton"));
+            Assert.False(text.Locked);
+        }
+
+        [Fact]
+        public void StatusBarZoomScalesTheActiveCardAndItsPage()
+        {
+            NewTemplate("Visitor");
+
+            ((DotNetBar.SliderItem)Field(Field(_designer, "_statusBar"), "siScale")).Value = 50;
+
+            Assert.Equal(1.5f, ActiveCard.GetZoomScale());
+            var page = (PagePanel)Pages.SelectedTab.AttachedControl.Controls["PagePanel"];
+            Assert.Equal(1.5f, (float)Field(page, "_zoomScale"));
+        }
+
+        private Control RibbonButton(PanelItemType type)
+        {
+            var buttons = (System.Collections.Generic.Dictionary<PanelItemType, DotNetBar.ButtonX>)Field(_designer.GetRibbonPanel(), "_buttons");
+            return buttons[type];
+        }
+
+        [Fact]
+        public void RibbonSaveStoresTheActiveTemplate()
+        {
+            NewTemplate("Visitor");
+
+            Click(RibbonButton(PanelItemType.DocumentSave));
+
+            Assert.True(_sql.Sent("pda_SavePredefinedCardTemplate"));
+        }
+
+        [Fact]
+        public void RibbonCloseClosesTheActiveCard()
+        {
+            NewTemplate("Visitor");
+            NewTemplate("Contractor");
+
+            Click(RibbonButton(PanelItemType.DocumentClose));
+
+            Assert.Equal(new[] { "Visitor" }, Pages.Tabs.Cast<DotNetBar.TabItem>().Select(t => t.Text));
+        }
+
+        [Fact]
+        public void ATemplateAndUserOnTheCommandLineArePrinted()
+        {
+            const string templateList = "SELECT CardId, TemplateName FROM dbo.PredefinedCardTemplate";
+            Assert.False(_sql.Sent(templateList));
+            var console = Console.Out;
+            var output = new System.IO.StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                // The stand-in holds no templates, so the print stops at the template lookup.
+                new MainComponentObject(_sql.ConnectionString, new[] { "server=127.0.0.1", "7:5" }).Dispose();
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
+
+            Assert.True(_sql.Sent(templateList));
+            Assert.Contains("ExecutingPrintTemplateId7", output.ToString());
+        }
+
+        [Fact]
+        public void CardEventArgsWithoutAnUndoStepDescribeThemselves()
+        {
+            Assert.Contains("VisibleRect", new CardEventArgs(CardEventType.InvalidateAll, System.Drawing.Rectangle.Empty).ToString());
         }
     }
 }
