@@ -361,7 +361,7 @@ namespace Zalleren.Net2.Net2SvrComms
             // cannot tell them apart.
             if (loginUserDetails == null)
             {
-                clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS).ToString());
+                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS).ToString());
                 // A failed attempt is recorded only when a matching operator's rights parsed.
                 if (validOpertorFoundUserID >= 0)
                 {
@@ -380,7 +380,7 @@ namespace Zalleren.Net2.Net2SvrComms
             // right password gets USER_DISABLED instead of invalid details.
             if (_mfaProvider.IsOperatorLockedOut(loginUserDetails.userId))
             {
-                clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_USER_DISABLED).ToString());
+                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_USER_DISABLED).ToString());
 
                 var clientLoginResultB = new ClientLoginResult
                 {
@@ -394,15 +394,15 @@ namespace Zalleren.Net2.Net2SvrComms
             {
                 int operatorLevel = GetOperatorLevel(loginUserDetails.userId, loginUserDetails.dbRights);
 
-                clientInfo.SetValue("operatorID", loginUserDetails.userId.ToString());
-                clientInfo.SetValue("GUID", loginUserDetails.userGuid);
-                clientInfo.SetValue("Username", username);
-                clientInfo.SetValue("firstname", loginUserDetails.firstname);
-                clientInfo.SetValue("middlename", loginUserDetails.middlename);
-                clientInfo.SetValue("surname", loginUserDetails.surname);
-                clientInfo.SetValue("emailAddress", loginUserDetails.EmailAddress);
-                clientInfo.SetValue("accessLevel", operatorLevel.ToString());
-                clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_OK).ToString());
+                clientInfo.SetValue("UserId", loginUserDetails.userId.ToString());
+                clientInfo.SetValue("USER_GUID", loginUserDetails.userGuid);
+                clientInfo.SetValue("USERNAME", username);
+                clientInfo.SetValue("FIRST_NAME", loginUserDetails.firstname);
+                clientInfo.SetValue("MIDDLE_NAME", loginUserDetails.middlename);
+                clientInfo.SetValue("SURNAME", loginUserDetails.surname);
+                clientInfo.SetValue("EMAIL_ADDRESS", loginUserDetails.EmailAddress);
+                clientInfo.SetValue("OperatorLevel", operatorLevel.ToString());
+                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_OK).ToString());
 
                 // The failure counter is cleared only on this successful path.
                 ResetFailedLoginAttempts(loginUserDetails.userId);
@@ -439,17 +439,17 @@ namespace Zalleren.Net2.Net2SvrComms
 
                         int operatorLevel = GetOperatorLevel(loginUserDetails.userId, newRights);
 
-                        clientInfo.SetValue("operatorID", loginUserDetails.userId.ToString());
-                        clientInfo.SetValue("GUID", loginUserDetails.userGuid);
-                        clientInfo.SetValue("Username", username);
-                        clientInfo.SetValue("firstname", loginUserDetails.firstname);
-                        clientInfo.SetValue("middlename", loginUserDetails.middlename);
-                        clientInfo.SetValue("surname", loginUserDetails.surname);
+                        clientInfo.SetValue("UserId", loginUserDetails.userId.ToString());
+                        clientInfo.SetValue("USER_GUID", loginUserDetails.userGuid);
+                        clientInfo.SetValue("USERNAME", username);
+                        clientInfo.SetValue("FIRST_NAME", loginUserDetails.firstname);
+                        clientInfo.SetValue("MIDDLE_NAME", loginUserDetails.middlename);
+                        clientInfo.SetValue("SURNAME", loginUserDetails.surname);
                         // On a new install, the address just stored is returned instead of the one
                         // read before setup.
-                        clientInfo.SetValue("emailAddress", isNewSystem ? emailAddress : loginUserDetails.EmailAddress);
-                        clientInfo.SetValue("accessLevel", operatorLevel.ToString());
-                        clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_OK).ToString());
+                        clientInfo.SetValue("EMAIL_ADDRESS", isNewSystem ? emailAddress : loginUserDetails.EmailAddress);
+                        clientInfo.SetValue("OperatorLevel", operatorLevel.ToString());
+                        clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_OK).ToString());
 
                         ResetFailedLoginAttempts(loginUserDetails.userId);
 
@@ -464,8 +464,8 @@ namespace Zalleren.Net2.Net2SvrComms
                     {
                         bool isLocked = _mfaProvider.IsOperatorLockedOut(loginUserDetails.userId);
 
-                        clientInfo.SetValue("accountLocked", isLocked.ToString());
-                        clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_MFA_INVALID).ToString());
+                        clientInfo.SetValue("LOCKEDOUT", isLocked ? "Y" : "N");
+                        clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_MFA_INVALID).ToString());
 
                         var clientLoginResultE = new ClientLoginResult
                         {
@@ -484,16 +484,16 @@ namespace Zalleren.Net2.Net2SvrComms
                 Guid newChallengeToken = MfaChallengeTokenManager.Instance.GenerateToken(loginUserDetails.userId);
                 MfaSettings mfaSettings = _mfaProvider.GetMFASettings();
 
-                clientInfo.SetValue("accountLocked", accountLocked.ToString());
-                clientInfo.SetValue("mfa_isFirstTimeApp", isFirstTimeAppAuth.ToString());
-                clientInfo.SetValue("operatorID", loginUserDetails.userId.ToString());
-                clientInfo.SetValue("Username", username);
-                clientInfo.SetValue("mfa_EmailEnabled", mfaSettings.EmailMFA_Enabled.ToString());
-                clientInfo.SetValue("mfa_AppEnabled", mfaSettings.AppMFA_Enabled.ToString());
-                clientInfo.SetValue("challengeToken", newChallengeToken.ToString());
+                clientInfo.SetValue("LOCKEDOUT", accountLocked ? "Y" : "N");
+                clientInfo.SetValue("FIRST_TIME_APP_AUTH", isFirstTimeAppAuth ? "Y" : "N");
+                clientInfo.SetValue("UserId", loginUserDetails.userId.ToString());
+                clientInfo.SetValue("USERNAME", username);
+                clientInfo.SetValue("MFA_EMAIL_ENABLED", mfaSettings.EmailMFA_Enabled ? "Y" : "N");
+                clientInfo.SetValue("MFA_APP_ENABLED", mfaSettings.AppMFA_Enabled ? "Y" : "N");
+                clientInfo.SetValue("CHALLENGE_TOKEN", newChallengeToken.ToString());
                 bool doesOperatorHaveMfaEmail = _mfaProvider.OperatorHasEmail(loginUserDetails.userId);
-                clientInfo.SetValue("mfa_OperatorHasEmail", doesOperatorHaveMfaEmail.ToString());
-                clientInfo.SetValue("loginResult", ((int)LoginResult.LOGIN_RESULT_MFA_REQUIRED_BY_OPERATOR).ToString());
+                clientInfo.SetValue("EMAIL_SET_UP", doesOperatorHaveMfaEmail ? "Y" : "N");
+                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_MFA_REQUIRED_BY_OPERATOR).ToString());
 
                 var mFARequired = new ClientLoginResult
                 {

@@ -8,6 +8,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 using log4net;
 using Zalleren.Net2.Net2SvrComms.Messages;
+using Zalleren.Net2.Utils;
 
 namespace Zalleren.Net2.Net2SvrComms
 {
@@ -16,7 +17,10 @@ namespace Zalleren.Net2.Net2SvrComms
     /// accept them: a client's master connection (requests and their replies) and its slave
     /// connection (messages the server sends on its own). Requests come framed as the client's
     /// Message.GetMessage writes them; replies go out as its reader expects: an 8-digit total
-    /// length, an action character and the payload.
+    /// length, an action character and the payload. The client first agrees an AES key with the
+    /// server (KeyExchange), after which requests and replies are encrypted; each reply of that
+    /// exchange carries this connection's "004" challenge, which the client answers when it
+    /// authenticates.
     /// </summary>
     public class SocketConnection
     {
@@ -33,6 +37,9 @@ namespace Zalleren.Net2.Net2SvrComms
         private readonly bool _isSlave;
         private readonly byte[] _buffer = new byte[4096];
         private readonly StringBuilder _received = new StringBuilder();
+        private readonly KeyExchange _keyExchange = new KeyExchange();
+        private readonly string _authDateTime = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff");
+        private bool _isSecure;
 
         /// <summary>
         /// A request that is neither an authentication nor a login, for the owner (the
@@ -159,10 +166,21 @@ namespace Zalleren.Net2.Net2SvrComms
                 while ((match = _frame.Match(_received.ToString())).Success)
                 {
                     _received.Remove(0, match.Index + match.Length);
-                    // Flag 1 is an encrypted payload, which needs the key exchange this server does not hold.
+                    // Flag 1 is a payload encrypted with the key this connection's exchange agreed.
                     if (match.Groups[2].Value == "1")
                     {
-                        _logger.Warn("Encrypted message received; no key exchanged with this client");
+                        if (_keyExchange.Aes == null)
+                        {
+                            _logger.Warn("Encrypted message received; no key exchanged with this client");
+                            continue;
+                        }
+                        string xml;
+                        lock (_keyExchange)
+                        {
+                            xml = _keyExchange.Aes.Decrypt(match.Groups[3].Value);
+                            _isSecure = true;
+                        }
+                        ProcessMessage(new XmlMessage(xml));
                         continue;
                     }
                     ProcessMessage(new XmlMessage(Convert.FromBase64String(match.Groups[3].Value)));
@@ -179,9 +197,18 @@ namespace Zalleren.Net2.Net2SvrComms
         private void ProcessMessage(XmlMessage message)
         {
             string messageType = message.GetValue(MessageTags.MessageType);
-            if (message.GetValue(MessageTags.Action) == MessageTags.ActionAuthenticate)
+            if (message.GetValue(MessageTags.Action) == MessageTags.ActionAuth)
             {
-                SendMessage(Authenticate(message.GetValue(MessageTags.EncAuth, "")));
+                // The client takes the challenge from any message whose Action is "004". Sent on
+                // its own it could arrive while a request waits and be taken for the reply.
+                var reply = _keyExchange.Answer(message);
+                reply.SetValue(MessageTags.ChallengeAction, MessageTags.ActionChallenge);
+                reply.SetValue(MessageTags.AuthDateTime, _authDateTime);
+                SendMessage(reply);
+            }
+            else if (message.GetValue(MessageTags.Action) == MessageTags.ActionAuthenticate)
+            {
+                SendMessage(Authenticate(message));
             }
             else if (messageType == MessageTags.LoginRequest)
             {
@@ -204,18 +231,26 @@ namespace Zalleren.Net2.Net2SvrComms
         }
 
         /// <summary>
-        /// A master connection gets a new master key; a slave connection names its master's key and
-        /// joins that client connection.
+        /// The client's clientData must be its encoding of this connection's challenge followed by
+        /// this machine's authentication password. Then a master connection gets a new master key;
+        /// a slave connection names its master's key and joins that client connection.
         /// </summary>
-        private XmlMessage Authenticate(string masterKey)
+        private XmlMessage Authenticate(XmlMessage message)
         {
             var reply = new XmlMessage();
+            string masterKey = message.GetValue(MessageTags.EncAuth, "");
+            if (message.GetValue(MessageTags.ClientData) != Encoding.ASCII.GetString(Encoding.ASCII.GetBytes(LegacyEncode(_authDateTime + Net2Settings.AuthenticationPassword))))
+            {
+                _logger.WarnFormat("Client {0} did not answer the challenge", ClientIP);
+                reply.SetValue(MessageTags.Status, MessageTags.StatusFailed);
+                return reply;
+            }
             lock (_lock)
             {
                 if (!_isSlave)
                 {
                     masterKey = Guid.NewGuid().ToString();
-                    _clientConnections.Add(masterKey, new ClientConnection(masterKey, this) { LastCommunication = DateTime.Now });
+                    _clientConnections.Add(masterKey, new ClientConnection(masterKey, this) { LastCommunication = DateTime.Now, ClientName = message.GetValue(MessageTags.Client) });
                 }
                 else if (_clientConnections.TryGetValue(masterKey, out var clientConnection))
                 {
@@ -223,7 +258,7 @@ namespace Zalleren.Net2.Net2SvrComms
                 }
                 else
                 {
-                    reply.SetValue(MessageTags.Status, "failed");
+                    reply.SetValue(MessageTags.Status, MessageTags.StatusFailed);
                     return reply;
                 }
             }
@@ -231,15 +266,48 @@ namespace Zalleren.Net2.Net2SvrComms
             reply.SetValue(MessageTags.SessionKey, masterKey);
             return reply;
         }
+
+        /// <summary>
+        /// The two-pass XOR encoding the client (part 025's SocketConnection) applies to its answer.
+        /// </summary>
+        private static string LegacyEncode(string text)
+        {
+            byte[] ba = Encoding.UTF8.GetBytes(text);
+            byte keyLength = (byte)text.Length;
+            byte firstByte = (byte)(keyLength * keyLength % 255);
+            for (int i = 0; i < keyLength; i++)
+            {
+                byte x = (byte)(keyLength ^ ba[i]);
+                x = i == 0 ? (byte)(firstByte ^ x) : (byte)(ba[i - 1] ^ (byte)(i ^ x));
+                ba[i] = x;
+            }
+            if (keyLength > 1)
+            {
+                for (int i = keyLength - 1; i >= 0; i--)
+                {
+                    byte y = (byte)(keyLength ^ ba[i]);
+                    y = i == keyLength - 1 ? (byte)(firstByte ^ y) : (byte)(ba[i + 1] ^ (byte)(i ^ y));
+                    ba[i] = y;
+                }
+            }
+            return Encoding.UTF8.GetString(ba);
+        }
         #endregion
 
         #region Sending
         /// <summary>
-        /// Sends the message framed as the client reads it: "{total length:D8}2{base64 XML}".
+        /// Sends the message framed as the client reads it: "{total length:D8}2{base64 XML}", or,
+        /// once the client sends encrypted requests, "{total length:D8}1{AES text}".
         /// </summary>
         public void SendMessage(XmlMessage message)
         {
-            string payload = MessageTags.FramePlain + Convert.ToBase64String(Encoding.UTF8.GetBytes(message.XmlString()));
+            string payload;
+            lock (_keyExchange)
+            {
+                payload = _isSecure
+                    ? MessageTags.FrameEncrypted + _keyExchange.Aes.Encrypt(message.XmlString())
+                    : MessageTags.FramePlain + Convert.ToBase64String(Encoding.UTF8.GetBytes(message.XmlString()));
+            }
             byte[] bytes = Encoding.UTF8.GetBytes($"{payload.Length + 8:D8}{payload}");
             try
             {

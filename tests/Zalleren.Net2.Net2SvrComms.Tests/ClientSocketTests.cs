@@ -27,7 +27,14 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
         }
     }
 
-    public class ClientSocketTests : IClassFixture<ServerFixture>
+    /// <summary>The server's sockets are static: one fixture for every class that uses them.</summary>
+    [CollectionDefinition("Client sockets")]
+    public class ClientSocketsCollection : ICollectionFixture<ServerFixture>
+    {
+    }
+
+    [Collection("Client sockets")]
+    public class ClientSocketTests
     {
         [Theory]
         [InlineData("admin", "wrong")]
@@ -40,44 +47,8 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
 
                 // The client (part 025) reads "result" as its LoginResult: 2 is Failed.
                 Assert.Equal("2", TestClient.Value(reply, "result"));
-                Assert.Equal(((int)LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS).ToString(), TestClient.Value(reply, "loginResult"));
-                Assert.Null(TestClient.Value(reply, "operatorID"));
-            }
-        }
-
-        [Fact]
-        public void Slave_connection_joins_its_masters_client_connection()
-        {
-            var master = new TestClient(SocketConnection.MasterPort);
-            using (var slave = new TestClient(SocketConnection.SlavePort))
-            {
-                var masterReply = master.SendSync("action", "authenticate", "encAuth", "<clientData></clientData>");
-                string key = TestClient.Value(masterReply, "sessionKey");
-                Assert.Equal("success", TestClient.Value(masterReply, "status"));
-
-                var slaveReply = slave.SendSync("action", "authenticate", "encAuth", "<clientData>" + key + "</clientData>");
-
-                Assert.Equal("success", TestClient.Value(slaveReply, "status"));
-                Assert.Equal(key, TestClient.Value(slaveReply, "sessionKey"));
-                var clientConnection = SocketConnection.ClientConnections.Single(c => c.MasterKey == key);
-                Assert.Equal("127.0.0.1", clientConnection.ClientIP);
-                Assert.False(clientConnection.ClientDisconnected);
-
-                // Either connection dropping counts as the client disconnecting.
-                master.Dispose();
-                Assert.True(SpinWait.SpinUntil(() => clientConnection.ClientDisconnected, 5000));
-            }
-        }
-
-        [Fact]
-        public void Slave_connection_with_an_unknown_master_key_is_refused()
-        {
-            using (var slave = new TestClient(SocketConnection.SlavePort))
-            {
-                var reply = slave.SendSync("action", "authenticate", "encAuth", "<clientData>" + Guid.NewGuid() + "</clientData>");
-
-                Assert.Equal("failed", TestClient.Value(reply, "status"));
-                Assert.Null(TestClient.Value(reply, "sessionKey"));
+                Assert.Equal(((int)LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS).ToString(), TestClient.Value(reply, "LoginResult"));
+                Assert.Null(TestClient.Value(reply, "UserId"));
             }
         }
     }

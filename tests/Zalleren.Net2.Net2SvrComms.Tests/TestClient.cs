@@ -34,7 +34,11 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
             string base64 = Convert.ToBase64String(Encoding.UTF8.GetBytes(doc.OuterXml));
             byte[] frame = Encoding.UTF8.GetBytes(string.Format("<Net2 xmlns=\"urn:schemas-microsoft-com:xml-data\" length=\"{0}\"{2} type=\"array\">{1}</Net2>", base64.Length + 37, base64, 0));
             _client.GetStream().Write(frame, 0, frame.Length);
+            return ReadReply();
+        }
 
+        private XmlDocument ReadReply()
+        {
             var received = new StringBuilder();
             var buffer = new byte[4096];
             while (received.Length < 9 || received.Length < int.Parse(received.ToString(0, 8)))

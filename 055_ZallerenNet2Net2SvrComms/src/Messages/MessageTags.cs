@@ -13,7 +13,31 @@ namespace Zalleren.Net2.Net2SvrComms.Messages
         public const string EncAuth = "encAuth/clientData";
         public const string Status = "status";
         public const string StatusSuccess = "success";
+        public const string StatusFailed = "failed";
         public const string SessionKey = "sessionKey";
+        public const string Client = "client";
+        public const string ClientData = "clientData";
+
+        // The challenge the key exchange's replies carry; the client answers it in clientData.
+        public const string ChallengeAction = "Action";
+        public const string ActionChallenge = "004";
+        public const string AuthDateTime = "AuthDateTime";
+
+        // The key exchange (action "auth").
+        public const string ActionAuth = "auth";
+        public const string ClientID = "clientID";
+        public const string UserID = "userID";
+        public const string PkHash = "pkHash";
+        public const string Roaming = "roaming";
+        public const string Salt = "salt";
+        public const string AuthKeyHash = "authKeyHash";
+        public const string AuthPasswordHash = "authPasswordHash";
+        public const string EncPassword = "encPassword";
+        public const string XmlTags = "xmlTags";
+        public const string Guid = "guid";
+        public const string PublicKeyHash = "publicKeyHash";
+        public const string EncData = "encData";
+        public const string MachineKey = "machineKey";
 
         public const string MessageType = "messageType";
         public const string LoginRequest = "loginRequest_V2";
