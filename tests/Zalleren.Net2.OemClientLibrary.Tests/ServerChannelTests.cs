@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Runtime.Remoting;
 using System.Runtime.Remoting.Channels;
 using SqlServerStandIn;
@@ -9,6 +10,7 @@ using Xunit;
 using Zalleren.Net2.Utils;
 using Zalleren.Remoting.Channel;
 using Zalleren.Remoting.Engine;
+using Zalleren.RemotingLayer.Channel;
 using EngineRemotingLayer = Zalleren.Remoting.Engine.RemotingLayer;
 
 namespace Zalleren.Net2.OemClientLibrary.Tests
@@ -83,6 +85,22 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             Assert.Null(client.AuthenticateUser(1, "secret"));
             Assert.Equal("The operator or password is not valid.", client.LastErrorMessage);
             Assert.False(client.IsOperatorLoggedOn);
+        }
+
+        [Fact]
+        public void LoginReplyIsCapturedOnTheClientChannelAndARefusalLeavesNoTicket()
+        {
+            var client = new OemClient("127.0.0.1", _server.Port);
+
+            client.AuthenticateUser(1, "secret");
+
+            // The channel's client side keeps the level of the last login reply; later proxies send its ticket.
+            var channel = (ZallerenChannel)ChannelServices.GetChannel(client.ClientSessionName);
+            var sender = (PaxClientChannel)typeof(ZallerenChannel).GetField("m_ClientChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
+            PaPermissionLevel held = ((PaxChannelData)sender.ChannelData).ClientPermissions;
+            Assert.Equal("The operator or password is not valid.", held.PermissionErrorMessage);
+            Assert.False(held.HasAuthenticatedOk);
+            Assert.Equal(Guid.Empty, held.UserTicket);
         }
 
         [Fact]

@@ -97,7 +97,7 @@ namespace Zalleren.RemotingLayer.Channel
 
       switch (returnMsg.MethodName)
       {
-        case @"LoginUser":
+        case @"AuthenticateUser":
           var client = channel as PaxClientChannel;
           if (client != null)
             ((PaxChannelData)client.ChannelData).ClientPermissions = null;
