@@ -27,12 +27,14 @@ namespace Zalleren.Services.Notifications.Tests
             public readonly List<(HttpRequestMessage request, string body)> Received = new List<(HttpRequestMessage, string)>();
 
             public readonly ManualResetEventSlim Open = new ManualResetEventSlim(true);
+            public readonly ManualResetEventSlim Entered = new ManualResetEventSlim(false);
 
             public Gateway(params HttpStatusCode[] answers) { _answers = new Queue<HttpStatusCode>(answers); }
 
             protected override async Task<HttpResponseMessage> SendAsync(HttpRequestMessage request, CancellationToken cancellationToken)
             {
                 var body = await request.Content.ReadAsStringAsync();
+                Entered.Set();
                 await Task.Run(() => Open.Wait(TimeSpan.FromSeconds(10)));
                 lock (Received)
                     Received.Add((request, body));
@@ -171,6 +173,7 @@ namespace Zalleren.Services.Notifications.Tests
             gateway.Open.Reset();
             var service = Service(gateway, Config(("ProcessingSettings:DebounceTimeThreshold", "60000")));
             await Email(service, "first@example.com").SendAsync();
+            Assert.True(gateway.Entered.Wait(TimeSpan.FromSeconds(10)));
             await Email(service, "a@example.com", "b@example.com").SendAsync();
 
             await Assert.ThrowsAsync<InvalidOperationException>(() => Email(service, "b@example.com", "a@example.com").SendAsync());
