@@ -95,7 +95,8 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             client.AuthenticateUser(1, "secret");
 
             // The channel's client side keeps the level of the last login reply; later proxies send its ticket.
-            var channel = (ZallerenChannel)ChannelServices.GetChannel(client.ClientSessionName);
+            // Read from the client itself: another test's client, when finalised, unregisters channels of its name.
+            var channel = (ZallerenChannel)typeof(OemClient).GetField("_remotingChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
             var sender = (PaxClientChannel)typeof(ZallerenChannel).GetField("m_ClientChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
             PaPermissionLevel held = ((PaxChannelData)sender.ChannelData).ClientPermissions;
             Assert.Equal("The operator or password is not valid.", held.PermissionErrorMessage);
