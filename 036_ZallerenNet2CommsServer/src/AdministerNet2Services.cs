@@ -20,6 +20,9 @@ namespace Zalleren.Net2.CommsServer
 
 		public static void Start()
 		{
+			_running = true;
+			_updateStatusThread = new Thread(UpdateStatusThread) { IsBackground = true };
+			_updateStatusThread.Start();
 		}
 
 		public static void Dispose()

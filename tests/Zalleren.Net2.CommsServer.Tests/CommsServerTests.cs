@@ -64,6 +64,43 @@ namespace Zalleren.Net2.CommsServer.Tests
             }
         }
 
+        private static T Field<T>(Type type, string name)
+        {
+            return (T)type.GetField(name, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
+        }
+
+        // Start stops at the database update (above), so the jobs it starts after that update are
+        // started here with its own calls in its order; Stop must end each of them.
+        [Fact]
+        public void STOP_ends_the_jobs_that_START_launches()
+        {
+            using (var server = new CommsServer())
+            using (var channels = new CommsChannels())
+            {
+                EmailSpooler.StartWorkers(false);
+                DbBackgroundTasks.Start();
+                CheckpointControlSingleton.Instance.Init();
+                OccupancyManagementSingleton.Instance.Start(channels);
+                AdministerNet2Services.Start();
+                FingerprintWorker.StartListener();
+                Zalleren.Net2.DisclosureService.DisclosureSrv.Start();
+
+                var monitor = Field<System.Threading.Thread>(typeof(EmailSpooler), "_queueMonitorThread");
+                var status = Field<System.Threading.Thread>(typeof(AdministerNet2Services), "_updateStatusThread");
+                Assert.True(monitor.IsAlive);
+                Assert.True(status.IsAlive);
+                Assert.True(FingerprintWorker.Listening);
+
+                server.Stop();
+
+                Assert.True(monitor.Join(5000));
+                Assert.False(Field<bool>(typeof(AdministerNet2Services), "_running"));
+                Assert.Null(Field<System.Threading.Thread>(typeof(DbBackgroundTasks), "_dbBackroundTasksThread"));
+                Assert.Null(Field<System.Threading.Thread>(typeof(Zalleren.Net2.DisclosureService.DisclosureSrv), "_disclosureServiceThread"));
+                Assert.False(FingerprintWorker.Listening);
+            }
+        }
+
         [Fact]
         public void A_partition_command_reaches_partition_management()
         {
