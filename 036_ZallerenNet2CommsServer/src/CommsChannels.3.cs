@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using Zalleren.Net2.Utils;
@@ -49,6 +50,12 @@ namespace Zalleren.Net2.CommsServer
                         }
                     }
                 }
+
+                // After each pass the server hears whether a channel is updating firmware and how
+                // many messages are still waiting (OutstandingMsgsEvent).
+                List<ICommsChannel> channels = Values.ToList();
+                _updatingFirmware = channels.Any(c => c.UpdatingFirmware);
+                RaiseMessageSendStatusEvent((uint)channels.Sum(c => (long)c.MsgsToSendCount));
 
                 App.SafeSleep(MESSAGE_PUMP_PERIOD_MS);
             }

@@ -255,7 +255,7 @@ namespace Zalleren.Net2.CommsServer
 				// and caches the mapping, so later lookups skip the scan.
 				foreach (ICommsChannel channel2 in Values)
 				{
-					foreach (ACU theACU in AssociatedACUs.Values)
+					foreach (ACU theACU in channel2.AssociatedACUs.Values)
 					{
 						if (acuAddress == theACU.Address)
 						{

@@ -322,6 +322,7 @@ namespace Zalleren.Net2.CommsServer
                 _commsChannels.StartMessagePump();
                 FingerprintWorker.StartListener();
                 DisclosureSrv.Start();
+                TelemetryDataShare.Start();
             }
             catch (Exception ex)
             {

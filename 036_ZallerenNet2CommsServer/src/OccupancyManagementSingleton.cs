@@ -167,7 +167,7 @@ where a.AreaID > 1000000";
             if (occupancyStatusOutArea != null)
             {
                 var restrict = Convert.ToInt32(occupancyStatusOutArea["CurrentOccupancy"]) >= Convert.ToInt32(occupancyStatusOutArea["MaximumOccupancy"]) ? true : false;
-                SendLockMessage(evt.Addrs, 1, restrict);
+                SendLockMessage(evt.Addrs, 2, restrict);
             }
         }
 
