@@ -221,7 +221,7 @@ namespace Zalleren.Net2.DisclosureService
 					parameters[2] = new SqlParameter("Zalleren_Net2Installer_RAM", System.Data.SqlDbType.Text, 0);
 					parameters[2].Value = GetRam();
 					parameters[3] = new SqlParameter("Zalleren_Net2Installer_DriveInfo1", System.Data.SqlDbType.Text, 0);
-					parameters[3].Value = string.Format("{0}:{1}:{2}", systemInfo.DriveLetter, systemInfo.CapacityBytes.ToString(), systemInfo.SpaceRemainingBytes.ToString());
+					parameters[3].Value = string.Format("{0}^{1}^{2}", systemInfo.DriveLetter, systemInfo.CapacityBytes.ToString(), systemInfo.SpaceRemainingBytes.ToString());
 
 					DataProvider.ExecuteNonQuery(DisclosureQuery[(int)Query.SiteDisclosureInfo], parameters);
 				}
@@ -443,8 +443,7 @@ namespace Zalleren.Net2.DisclosureService
 					return null;
 				}
 
-				// The stored format uses '^' while the details written by AddSystemDisclosureInfo
-				// use ':', so the two are not read back by this parser as written.
+				// The stored format is "letter^capacity^free", as AddSystemDisclosureInfo writes it.
 				parts = driveInfo.Split('^');
 				if (parts.Length < 3)
 				{

@@ -203,15 +203,15 @@ namespace Zalleren.Net2.DisclosureService
                 return new byte[0];
             }
             requestDoc.Save(scriber);
-            // The MemoryStream length is read after Save. Save flushes the writer, so the length
-            // includes all written bytes.
+            // Save leaves the bytes in the writer's buffer; closing the writer (which leaves the
+            // stream open) flushes them, so the length read next includes all written bytes.
+            scriber.Close();
             var outReqData = new byte[outStream.Length];
 
             outStream.Position = 0;
             var nWritten = outStream.Read(outReqData, 0, outReqData.Length);
             
             outStream.Close();
-            scriber.Close();
 
             // This check only warns; the array is returned even if fewer bytes were read than it
             // holds.
@@ -328,11 +328,10 @@ namespace Zalleren.Net2.DisclosureService
                                                            short deviceType, 
                                                            string elementName)
         {
-            // Operation is upper-cased before an ordinal Equals, so callers must pass the
-            // operation name in upper case ("AddDisclosure" never matches any element). A null
+            // Both sides are upper-cased, so the operation matches whatever its case. A null
             // disclosureInfos, or an entry with a null Operation, throws here. That throw is
             // caught by UpdateDisclosureInfo, which then returns false.
-            var filteredInfos = disclosureInfos.Where(ds => ds.Operation.ToUpper().Equals(operation) && ds.DeviceTypeId.Equals(deviceType));
+            var filteredInfos = disclosureInfos.Where(ds => ds.Operation.ToUpper().Equals(operation.ToUpper()) && ds.DeviceTypeId.Equals(deviceType));
             // An empty match still yields the wrapper element with no UnitSerials children, so the
             // four serial groups are always present in the request.
             return AddXElement(elementName, 
