@@ -836,7 +836,7 @@ namespace Zalleren.Net2.CardDesigner
                     // in SetProperty, so callers must pass numeric strings for the five unit
                     // cases.
                     var val = float.Parse(value);
-                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.Pixels, val * _zoomScale);
+                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.pixel, val * _zoomScale);
                     // The pixel field is written before HandleSetProperty compares the rounded
                     // unit value, so the pixel position can change even when no undo entry is
                     // raised.
@@ -847,7 +847,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PropertyType.LocationY:
                 {
                     var val = float.Parse(value);
-                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.Pixels, val * _zoomScale);
+                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.pixel, val * _zoomScale);
                     _locationYPx = v + originLocation.Y;
                     HandleSetProperty(val, ref _displayLocationYUn, PropertyType.LocationY);
                     break;
@@ -855,7 +855,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PropertyType.Width:
                 {
                     var val = float.Parse(value);
-                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.Pixels, val * _zoomScale);
+                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.pixel, val * _zoomScale);
                     // Width and height must exceed four pixels after zoom and still leave room for
                     // the border; otherwise the value is dropped and the method still returns
                     // true.
@@ -869,7 +869,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PropertyType.Height:
                 {
                     var val = float.Parse(value);
-                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.Pixels, val * _zoomScale);
+                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.pixel, val * _zoomScale);
                     if (v > MINIMUM_DIMENSION_PX && ValidBorder(v, _borderSizePx))
                     {
                         _heightPx = v;
@@ -880,7 +880,7 @@ namespace Zalleren.Net2.CardDesigner
                 case PropertyType.BorderSize:
                 {
                     var val = float.Parse(value);
-                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.Pixels, val * _zoomScale);
+                    var v = Config.ConvertUnits(MainHandler.Config.ActiveUnitType, Config.UnitType.pixel, val * _zoomScale);
                     //Still allowing case of Zero border to work (this will ensure that _heightPx, and _widthPX are large enough)
                     if (ValidBorder(_heightPx, v) && ValidBorder(_widthPx, v))
                     {
@@ -987,7 +987,7 @@ namespace Zalleren.Net2.CardDesigner
                             // The stored pixel border is converted back to display units by
                             // dividing out the zoom and rounding to two places, keeping the pixel
                             // and unit fields in step.
-                            var result = (float) Math.Round((Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, someFloat) /_zoomScale), 2);
+                            var result = (float) Math.Round((Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, someFloat) /_zoomScale), 2);
                             HandleSetProperty(result, ref _displayBorderSizeUn, type);
                         }
                     }
@@ -1011,7 +1011,7 @@ namespace Zalleren.Net2.CardDesigner
                             if (ValidBorder(someFloat, _borderSizePx))
                             {
                                 _widthPx = someFloat;
-                                var fResult = (float) Math.Round((Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, someFloat) /_zoomScale), 2);
+                                var fResult = (float) Math.Round((Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, someFloat) /_zoomScale), 2);
                                 HandleSetProperty(fResult, ref _displayWidthUn, type);
                             }
                         }
@@ -1025,7 +1025,7 @@ namespace Zalleren.Net2.CardDesigner
                             if (ValidBorder(someFloat, _borderSizePx))
                             {
                                 _heightPx = someFloat;
-                                var fResult = (float) Math.Round((Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, someFloat) / _zoomScale), 2);
+                                var fResult = (float) Math.Round((Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, someFloat) / _zoomScale), 2);
                                 HandleSetProperty(fResult, ref _displayHeightUn, type);
                             }
                         }
@@ -1044,7 +1044,7 @@ namespace Zalleren.Net2.CardDesigner
                         // so one move can add two entries when it crosses origins.
                         HandleSetProperty(index, ref _originIndex, PropertyType.OriginIndex);
                         //Convert to unit value
-                        var fResult = (float) Math.Round(Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, ((someFloat - CardRef.Location(_originIndex).X) / _zoomScale)), 2);
+                        var fResult = (float) Math.Round(Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, ((someFloat - CardRef.Location(_originIndex).X) / _zoomScale)), 2);
                         HandleSetProperty(fResult, ref _displayLocationXUn, PropertyType.LocationX);
                     }
                     break;
@@ -1056,7 +1056,7 @@ namespace Zalleren.Net2.CardDesigner
                         index = CardRef.GetOriginIndex(_locationXPx, _locationYPx);
                         HandleSetProperty(index, ref _originIndex, PropertyType.OriginIndex);
                         //Convert to unit value
-                        var fResult = (float) Math.Round(Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, ((someFloat - CardRef.Location(_originIndex).Y) / _zoomScale)), 2);
+                        var fResult = (float) Math.Round(Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, ((someFloat - CardRef.Location(_originIndex).Y) / _zoomScale)), 2);
                         HandleSetProperty(fResult, ref _displayLocationYUn, PropertyType.LocationY);
                     }
                     break;
@@ -1254,9 +1254,7 @@ namespace Zalleren.Net2.CardDesigner
             /// Note, the differece between a rectangle and an ellipse is only relevant for the outline drawn, not the area
             /// </summary>
             Ellipse = 300107,
-            Rectangle = 300108,
-            Elliptical = Ellipse,
-            Rectangular = Rectangle
+            Rectangle = 300108
         }
     }
 }

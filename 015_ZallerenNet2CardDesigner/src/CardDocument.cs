@@ -354,10 +354,10 @@ namespace Zalleren.Net2.CardDesigner
         {
             // Converting each edge from pixels keeps the item in the same units as items loaded
             // from a file.
-            item.DisplayHeight = Config.ConvertUnits(Config.UnitType.PIXELS, MainHandler.Config.ActiveUnitType, rect.Height);
-            item.DisplayWidth = Config.ConvertUnits(Config.UnitType.PIXELS, MainHandler.Config.ActiveUnitType, rect.Width);
-            item.DisplayLocationX = Config.ConvertUnits(Config.UnitType.PIXELS, MainHandler.Config.ActiveUnitType, rect.Left);
-            item.DisplayLocationY = Config.ConvertUnits(Config.UnitType.PIXELS, MainHandler.Config.ActiveUnitType, rect.Top);
+            item.DisplayHeight = Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, rect.Height);
+            item.DisplayWidth = Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, rect.Width);
+            item.DisplayLocationX = Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, rect.Left);
+            item.DisplayLocationY = Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, rect.Top);
             // Each new item must share this document's card reference, and its location is
             // recorded there before it joins the stacking order.
             item.CardRef = this._cardReference;
@@ -381,7 +381,7 @@ namespace Zalleren.Net2.CardDesigner
             BaseItem item;
 
             // Set to default
-            Config.UnitType docUnitType = Config.UnitType.PIXELS;
+            Config.UnitType docUnitType = Config.UnitType.pixel;
 
             try
             {

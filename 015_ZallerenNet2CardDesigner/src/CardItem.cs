@@ -62,14 +62,14 @@ namespace Zalleren.Net2.CardDesigner
                     // The unit value is measured from the work area's centre: half the work area
                     // in pixels plus the converted offset, then scaled by zoom.
                     _locationXPx = (((Size)MainHandler.Config.GetWorkArea()).Width / 2 + Config.ConvertUnits(MainHandler.Config.ActiveUnitType,
-                        Config.UnitType.Pixel, fx)) * _zoomScale;
+                        Config.UnitType.pixel, fx)) * _zoomScale;
                     HandleSetProperty(fx, ref _displayLocationXUn, PropertyType.UnitX);
                     break;
 
                 case PropertyType.UnitY:
                     float fy = float.Parse(value);
                     _locationYPx = (((Size)MainHandler.Config.GetWorkArea()).Height / 2 + Config.ConvertUnits(MainHandler.Config.ActiveUnitType,
-                        Config.UnitType.Pixel, fy)) * _zoomScale;
+                        Config.UnitType.pixel, fy)) * _zoomScale;
                     HandleSetProperty(fy, ref _displayLocationYUn, PropertyType.UnitY);
                     break;
 

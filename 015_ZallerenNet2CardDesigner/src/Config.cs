@@ -18,9 +18,6 @@ namespace Zalleren.Net2.CardDesigner
         mm = 300265,
         inch = 300266,
         pixel = 300267,
-        Pixels = pixel,
-        PIXELS = pixel,
-        Pixel = pixel,
         Centimeter
       }
 

@@ -66,7 +66,6 @@ namespace Zalleren.Net2.CardDesigner
 		SetZoomScale,
 		SetZoomScaleConfig,
 		Undo,
-		UnitChanged,
 		UpdateMainPanel,
 		// The panels raise or read the same events under other names: a panel's start, a new or
 		// stored template to open (the page control shows the card handler it is given), a save
@@ -102,7 +101,10 @@ namespace Zalleren.Net2.CardDesigner
 		// scale the toolbox and the page control read.
 		ZoomControlSetZoom = SetZoomScale,
 		ZOOM_CHANGED = SetZoomScaleConfig,
-		ZoomScaleChanged = SetZoomScaleConfig
+		ZoomScaleChanged = SetZoomScaleConfig,
+		// The configuration's unit change (carrying the previous unit) is the one MainHandler
+		// converts the open cards on.
+		UnitChanged = ActiveUnitTypeChanged
 	}
 
 	/// <summary>What a card item tells its card handler.</summary>

@@ -121,7 +121,7 @@ namespace Zalleren.Net2.CardDesigner
       _text = string.Empty;
       _sourceBitmap = null;
       _foreColour = Color.FromArgb(MainHandler.Config.DefaultImageColour);
-      _shapeType = Shape.Rectangular;
+      _shapeType = Shape.Rectangle;
       _imageFill = ImageFillType.Tile;
       _gradientFill = GradientFillAngle.Left_Right;
     }
@@ -180,7 +180,7 @@ namespace Zalleren.Net2.CardDesigner
       else
       {
         // With no label id and no picture, the shape name is used as the label.
-        s = Language.GetText(_shapeType.Equals(Shape.Elliptical) ? (int)Shape.Elliptical : (int)Shape.Rectangular);
+        s = Language.GetText(_shapeType.Equals(Shape.Ellipse) ? (int)Shape.Ellipse : (int)Shape.Rectangle);
       }
       return s;
     }
@@ -427,7 +427,7 @@ namespace Zalleren.Net2.CardDesigner
       // Only elliptical shapes change the clip. The region is the item's bounds grown by 2 pixels
       // on each side, minus the ellipse inside the border. Excluding that region leaves only the
       // ellipse drawable.
-      if (_shapeType == Shape.Elliptical)
+      if (_shapeType == Shape.Ellipse)
       {
         GraphicsPath grpPath = new GraphicsPath();
         grpPath.AddEllipse(new Rectangle(RoundInt(_locationXPx + _borderSizePx), RoundInt(_locationYPx + _borderSizePx),

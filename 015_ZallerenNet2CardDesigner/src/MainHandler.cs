@@ -584,7 +584,7 @@ namespace Zalleren.Net2.CardDesigner
 
         /// <summary>
         /// The order matters: the database files are synchronised first, the config subscription is
-        /// made before Config.Initialise so the loaded values reach ConfigDataChanged_Handler, and
+        /// made after Config.Initialise so the loaded values reach ConfigDataChanged_Handler, and
         /// live data is initialised last with live mode off. Any failure is logged as fatal and the
         /// remaining steps are skipped.
         /// </summary>
@@ -596,7 +596,6 @@ namespace Zalleren.Net2.CardDesigner
                 FileInterface.DownloadDBFilesIfRequired();
 
                 _mainComponent.MainCommand(this, new MainEventArgs(MainEventType.Initialise));
-                _config.SubscribeToConfigData(ConfigDataChanged_Handler);
                 _statusBar.MainCommand(this, new MainEventArgs(MainEventType.Initialise));
                 _toolbox.MainCommand(this, new MainEventArgs(MainEventType.Initialise));
 
@@ -607,6 +606,8 @@ namespace Zalleren.Net2.CardDesigner
                 // Passed by reference so initialisation can replace the instance; the static
                 // Config property then returns the replacement.
                 Config.Initialise(ref _config);
+                // Subscribed on the loaded instance: the one replaced above keeps no subscriber.
+                _config.SubscribeToConfigData(ConfigDataChanged_Handler);
 
                 _liveData.SubscribeToLiveData(LiveDataChanged_Handler);
                 _liveData.LiveDataActive = false;

@@ -12,13 +12,16 @@ namespace Zalleren.Net2.CardDesigner;
 internal class SizeFieldConverter : StringConverter
 {
   /// <summary>
-  /// Must be filled before the grid asks for standard values, since Initialise does not populate
-  /// it.
+  /// Filled by Initialise, which MainHandler runs at start before the grid, the options or the
+  /// properties popup ask for the sizes.
   /// </summary>
   public static int[] FontSizes;
 
   public static void Initialise()
   {
+    // The sizes the font dialogs offer; the defaults (9 for a text item, 10 in the options) are
+    // among them.
+    FontSizes = new int[] { 8, 9, 10, 11, 12, 14, 16, 18, 20, 22, 24, 26, 28, 36, 48, 72 };
   }
 
   public override bool CanConvertFrom(

@@ -198,7 +198,7 @@ namespace Zalleren.Net2.CardDesigner
           {
             Single newValue = Single.Parse(value);
             Single borderSize = Config.ConvertUnits(MainHandler.Config.ActiveUnitType,
-              Config.UnitType.Pixels, newValue * _zoomScale);
+              Config.UnitType.pixel, newValue * _zoomScale);
             if (!ValidBorder(_widthPx, borderSize))
             {
               return true;
@@ -445,7 +445,7 @@ namespace Zalleren.Net2.CardDesigner
           }
 
           // The display height is stored in the active unit, unzoomed, and rounded to 2 decimals.
-          _displayHeightUn = (Single)(Math.Round(Config.ConvertUnits(Config.UnitType.Pixels, MainHandler.Config.ActiveUnitType, _heightPx) / _zoomScale, 2));
+          _displayHeightUn = (Single)(Math.Round(Config.ConvertUnits(Config.UnitType.pixel, MainHandler.Config.ActiveUnitType, _heightPx) / _zoomScale, 2));
 
           UpdateRectDimensions();
           RaiseEvent(new CardEventArgs(CardEventType.Redraw, GetVisibleRect()));

@@ -305,6 +305,35 @@ namespace Zalleren.Net2.CardDesigner.Tests
         }
 
         [Fact]
+        public void StartupFillsTheShapeChoicesOfTheProperties()
+        {
+            Assert.Equal(2, EnumFieldConverter.GetEnumValues(PropertyType.ENUM_SHAPETYPE).Length);
+        }
+
+        [Fact]
+        public void OptionsShowTheCurrentUnitAndSettings()
+        {
+            string unit = null, timeout = null;
+            var timer = new Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (var form in Application.OpenForms.OfType<Options>().ToList())
+                {
+                    unit = ((DotNetBar.ComboBoxItem)Field(form, "comboUnitTypes")).Text;
+                    timeout = ((Control)Field(form, "txtMessageTimeout")).Text;
+                    form.Close();
+                }
+            };
+            timer.Start();
+
+            Click(OfficeItem("cmdOptions"));
+            timer.Dispose();
+
+            Assert.Equal(ApplicationShared.Language.GetText((int)Config.UnitType.mm), unit);
+            Assert.Equal("0", timeout);
+        }
+
+        [Fact]
         public void StatusBarZoomScalesTheActiveCardAndItsPage()
         {
             NewTemplate("Visitor");
