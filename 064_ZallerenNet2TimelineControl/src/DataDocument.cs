@@ -342,8 +342,8 @@ namespace Zalleren.Net2.Timeline.Control
 		}
 
 		/// <summary>
-		/// A deptId of -1 shows every department. searchName is matched case-insensitively against
-		/// "Surname, FirstName", and null or empty matches everyone.
+		/// A deptId of EventTimelineControl.ALL_DEPARTMENTS_ID shows every department. searchName is
+		/// matched case-insensitively against "Surname, FirstName", and null or empty matches everyone.
 		/// </summary>
 		public void SetupUsersToDisplay(int deptId, string searchName)
 		{
@@ -362,7 +362,7 @@ namespace Zalleren.Net2.Timeline.Control
 			foreach (DataRow dr in dataAccess.GetAllUsers().Rows)
 			{
 				string surName = dr["Surname"].ToString();
-				if (deptId != (int)dr["dep"] && deptId != -1)
+				if (deptId != (int)dr["dep"] && deptId != EventTimelineControl.ALL_DEPARTMENTS_ID)
 				{
 					continue;
 				}

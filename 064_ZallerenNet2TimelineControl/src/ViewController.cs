@@ -842,7 +842,7 @@ namespace Zalleren.Net2.Timeline.Control
             //calculate central location for data document use, doc needs new update call each move
             Single centreUserLocation = (StartRowIndex + EndRowIndex) / 2;
             Single centreDayLocation = GetCentreDay();
-            Single viewableUsers = _displayWidth / ControlTimeline.CELL_HEIGHT;
+            Single viewableUsers = _displayHeight / ControlTimeline.CELL_HEIGHT;
 
             //Check values have changed and then update doc
             if ((Int32)centreUserLocation != _lastCentreUserLocation || (Int32)centreDayLocation != _lastCentreDayLocation)
