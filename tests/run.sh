@@ -12,7 +12,7 @@ mkdir -p TestResults
 for dll in tests/*/bin/Debug/net48/*.Tests.dll; do
   name=$(basename "$dll" .dll)
   echo "== $name"
-  timeout 900 xvfb-run -a mono "$runner" "$dll" -noshadow -nologo -xml "TestResults/$name.xml" > "TestResults/$name.log" 2>&1
+  timeout 300 xvfb-run -a mono "$runner" "$dll" -noshadow -nologo -xml "TestResults/$name.xml" > "TestResults/$name.log" 2>&1
   r=$?
   tail -n 30 "TestResults/$name.log" | grep -vE "^\s*$" | grep -E "FAIL|Total|Error|Exception|\[" | head -40
   p=$(grep -o 'passed="[0-9]*"' "TestResults/$name.xml" 2>/dev/null | head -1 | grep -o '[0-9]*')
