@@ -282,10 +282,11 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
                 // goes out as "abc123". A client that echoes that header back in If-None-Match
                 // sends the quoted form, so the service receives the tag with its quotes.
                 result.Headers.ETag = new EntityTagHeaderValue($"\"{image.ETag}\"");
-                // The content type is worked out from the decoded bytes, not from a fixed value.
+                // The content type is worked out from the decoded bytes, not from a fixed value:
+                // the media type inside ImgContentType's data URI prefix ("data:image/png;base64,").
                 // It is set on the content headers, where Content-Type belongs; ETag goes on the
                 // response headers.
-                result.Content.Headers.ContentType = new MediaTypeHeaderValue(ImgContentType(bytes));
+                result.Content.Headers.ContentType = new MediaTypeHeaderValue(ImgContentType(bytes).Substring("data:".Length).Split(';')[0]);
 
                 // ResponseMessage sends the prepared message exactly as built, so the headers set
                 // above reach the client unchanged.
@@ -319,7 +320,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         /// <response code="500">An internal server error occurred while processing the request.</response>
         /// <response code="501">The server does not support the functionality required to fulfill the request.</response>
         /// <response code="503">The server is temporarily unable to fulfill the request due to external factors.</response>
-        [Route("{userId:int}/tokens/{tokenId:int}")]
+        [Route("{userId:int}/tokens/{tokenId:int}", Name = "UserGetUserToken")]
         [ResponseType(typeof(UserToken))]
         public async Task<IHttpActionResult> GetTokenByUserIdAndTokenId(int userId, int tokenId)
         {
