@@ -176,11 +176,15 @@ namespace Zalleren.MilestoneControl
 
                 _matrix.Items.Clear();
 
-                // Only one empty matrix item is created per camera id; the ids set the grid size
-                // and nothing else here.
-                foreach (var _ in cameras)
+                // Each item gets its camera, server and credentials as in playback.
+                foreach (var camera in cameras)
                 {
                     var matrixCameraItem = new VideoViewerMatrixItem();
+                    matrixCameraItem.Camera = Configuration.Instance.GetItem(((IConfigurationChildItem)camera.CameraInfo).ServerId, new Guid(camera.CameraInfo.Id), Kind.Camera);
+                    matrixCameraItem.Password = _systemInfo.Password;
+                    matrixCameraItem.ServerAddress = ((IConfigurationChildItem)camera.CameraInfo).ServerId.ServerHostname;
+                    matrixCameraItem.UserName = _systemInfo.UserName;
+                    matrixCameraItem.AuthenticationType = camera.AuthenticationType;
                     _matrix.Items.Add(matrixCameraItem);
                 }
 

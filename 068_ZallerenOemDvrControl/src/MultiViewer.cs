@@ -240,6 +240,16 @@ namespace Zalleren.OemDvrControl
         /// <param name="imageData">The image data.</param>
         public void ShowPicture(string imageData)
         {
+            try
+            {
+                // The stream stays open for the image's lifetime; bad data clears the picture.
+                picUser.Image = Image.FromStream(new System.IO.MemoryStream(Convert.FromBase64String(imageData)));
+            }
+            catch (Exception e)
+            {
+                _logger.Error(e);
+                picUser.Image = null;
+            }
         }
 
         /// <summary>

@@ -438,10 +438,10 @@ namespace Zalleren.OemDvrControl
                         _playbackSpeed = 100;
                         break;
                     }
-                case "_playReversePictureBox":
+                case "_stopPictureBox":
                     {
-                        // The reverse button sets speed to zero, the same state the pause label
-                        // and stop highlight describe.
+                        // Stop sets speed to zero, the state the pause label and stop highlight
+                        // describe.
                         _playbackSpeed = 0;
                         break;
                     }
