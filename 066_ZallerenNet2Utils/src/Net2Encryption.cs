@@ -19,8 +19,11 @@ namespace Zalleren.Net2.Utils
         /// </summary>
         private const string KeyLabel = "Zalleren.Net2.Utils.Net2Encryption";
 
-        /// <summary>Characters of salt at the front of a salted hash (Base64 of six bytes).</summary>
-        private const int SaltLength = 8;
+        /// <summary>
+        /// Characters of salt at the front of a salted hash: as many as the hash itself (the Base64
+        /// of a SHA-256 is 44), since the password lookups split a stored value at its midpoint.
+        /// </summary>
+        private const int SaltLength = 44;
 
         private static byte[] Key
         {

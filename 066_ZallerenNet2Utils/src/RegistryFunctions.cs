@@ -523,9 +523,9 @@ namespace Zalleren.Net2.Utils
 
                         case RegistryValueKind.DWord:
                             if (string.IsNullOrEmpty(keyArray[i]))
-                                sb.AppendLine("@=dword:" + string.Format(CultureInfo.InvariantCulture, "{0:00000000}", valObj));
+                                sb.AppendLine("@=dword:" + string.Format(CultureInfo.InvariantCulture, "{0:x8}", valObj));
                             else
-                                sb.AppendLine("\"" + keyArray[i] + "\"=dword:" + string.Format(CultureInfo.InvariantCulture, "{0:00000000}", valObj));
+                                sb.AppendLine("\"" + keyArray[i] + "\"=dword:" + string.Format(CultureInfo.InvariantCulture, "{0:x8}", valObj));
                             break;
 
                         case RegistryValueKind.String:

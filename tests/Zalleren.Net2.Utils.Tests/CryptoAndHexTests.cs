@@ -27,6 +27,17 @@ namespace Zalleren.Net2.Utils.Tests
             Assert.NotEqual(stored, extracted + Net2Encryption.SHA256CreatePasswordHash(extracted, "Secret"));
             Assert.NotEqual(salt, Net2Encryption.SHA256CreateSalt());
         }
+
+        [Fact]
+        public void Salted_hash_splits_at_its_midpoint_into_salt_and_hash()
+        {
+            // The operator logins of parts 055 and 070 split the stored value in half.
+            string salt = Net2Encryption.SHA256CreateSalt();
+            string stored = salt + Net2Encryption.SHA256CreatePasswordHash(salt, "secret");
+
+            Assert.Equal(salt, stored.Substring(0, stored.Length / 2));
+            Assert.Equal(Net2Encryption.SHA256CreatePasswordHash(salt, "secret"), stored.Substring(stored.Length / 2));
+        }
     }
 
     public class CrcAndHexTests

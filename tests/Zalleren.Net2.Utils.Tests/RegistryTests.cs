@@ -76,6 +76,14 @@ namespace Zalleren.Net2.Utils.Tests
             Assert.True(text.IndexOf(@"\Child]", StringComparison.OrdinalIgnoreCase) > text.IndexOf("\"Path\""));
             Assert.Equal(string.Empty, RegistryFunctions.ExportKey(Registry.LocalMachine, _key + @"\Absent"));
         }
+
+        [Fact]
+        public void Export_writes_dwords_in_hex()
+        {
+            RegistryFunctions.WriteIntToRegistry(Registry.LocalMachine, _key, "D", 255);
+
+            Assert.Contains("\"D\"=dword:000000ff", RegistryFunctions.ExportKey(Registry.LocalMachine, _key));
+        }
     }
 
     [Collection("Registry")]
