@@ -45,9 +45,10 @@ namespace Zalleren.Net2.FingerprintRegistration
 
             var timeout = GetDefaultEthernetReaderTimeout();
 
+            // The form reads the user (name, templates, enrolment) while it is built.
+            _detail.UserID = userId;
             ef = new EnrollmentForm(timeout, dbCnn, ref _detail);
             ef.FormClosed += SetFormClosed;
-            _detail.UserID = userId;
         }
 
         /// <summary>
