@@ -2,7 +2,9 @@ namespace Zalleren.Net2.IOBoardInterface
 {
     /// <summary>
     /// Kind of a hardware event: the board's own input/output changes, and the kinds TAEngine
-    /// writes as input, tamper, output or output-indicator states.
+    /// writes as input, tamper, output or output-indicator states. TAEngine writes the state
+    /// true for Input and Output and false for the other two, so the board's events are those
+    /// kinds under its own names.
     /// </summary>
     public enum EventType
     {
@@ -11,10 +13,10 @@ namespace Zalleren.Net2.IOBoardInterface
         InputReleased,
         OutputEnergised,
         OutputDeenergised,
-        Input,
-        Tamper,
-        Output,
-        OutputIndicator
+        Input = InputPressed,
+        Tamper = InputReleased,
+        Output = OutputEnergised,
+        OutputIndicator = OutputDeenergised
     }
 
     /// <summary>
