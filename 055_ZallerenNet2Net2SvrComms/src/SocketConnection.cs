@@ -324,9 +324,19 @@ namespace Zalleren.Net2.Net2SvrComms
         public void Close()
         {
             ClientDisconnected = true;
+            ClientConnection clientConnection = null;
             lock (_lock)
             {
                 _connections.Remove(this);
+                // A client whose master or slave connection has dropped is gone: its pair leaves the list.
+                if (MasterKey != null && _clientConnections.TryGetValue(MasterKey, out clientConnection) && clientConnection.ClientDisconnected)
+                {
+                    _clientConnections.Remove(MasterKey);
+                }
+                else
+                {
+                    clientConnection = null;
+                }
             }
             try
             {
@@ -336,6 +346,7 @@ namespace Zalleren.Net2.Net2SvrComms
             {
                 _logger.Debug("Close", e);
             }
+            clientConnection?.Close();
         }
     }
 }

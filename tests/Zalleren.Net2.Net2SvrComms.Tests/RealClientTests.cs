@@ -1,7 +1,11 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace Zalleren.Net2.Net2SvrComms.Tests
@@ -14,33 +18,59 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
     [Collection("Client sockets")]
     public class RealClientTests
     {
-        private static string RunClient(string testCase)
+        /// <summary>Runs the client; whileConnected sees its output while its sockets are still open.</summary>
+        private static string RunClient(string testCase, Action<string> whileConnected = null)
         {
             var host = Path.Combine(Path.GetDirectoryName(typeof(RealClientTests).Assembly.Location), "SvrCommsClientHost.exe");
             var start = new ProcessStartInfo("mono", $"\"{host}\" {SocketConnection.MasterPort} {SocketConnection.SlavePort} {testCase}")
             {
                 UseShellExecute = false,
-                RedirectStandardOutput = true
+                RedirectStandardOutput = true,
+                RedirectStandardInput = true
             };
             using (var child = Process.Start(start))
             {
-                var output = child.StandardOutput.ReadToEndAsync();
-                Assert.True(child.WaitForExit(60000), "client did not finish");
-                return output.Result;
+                var output = new StringBuilder();
+                var read = Task.Run(() =>
+                {
+                    string line;
+                    while ((line = child.StandardOutput.ReadLine()) != null && line != "done")
+                        output.AppendLine(line);
+                });
+                Assert.True(read.Wait(60000), "client did not finish");
+                whileConnected?.Invoke(output.ToString());
+                child.StandardInput.Close();
+                Assert.True(child.WaitForExit(60000), "client did not exit");
+                return output.ToString();
             }
         }
 
         [Fact]
         public void Client_secures_pairs_its_sockets_and_is_refused_a_login()
         {
-            var output = RunClient("login");
+            string[] keys = null;
+            var output = RunClient("login", connected =>
+            {
+                keys = Regex.Matches(connected, "^authenticated True (\\S+)", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
+                Assert.Equal(2, keys.Length);
+                Assert.Contains(SocketConnection.ClientConnections, c => c.MasterKey == keys[0] && c.ClientName == System.Environment.MachineName);
+            });
 
             Assert.Equal(2, Regex.Matches(output, "^secured True", RegexOptions.Multiline).Count);
-            var keys = Regex.Matches(output, "^authenticated True (\\S+)", RegexOptions.Multiline).Cast<Match>().Select(m => m.Groups[1].Value).ToArray();
-            Assert.Equal(2, keys.Length);
             Assert.Equal(keys[0], keys[1]);
-            Assert.Contains(SocketConnection.ClientConnections, c => c.MasterKey == keys[0] && c.ClientName == System.Environment.MachineName);
             Assert.Contains("result Failed Failed", output);
+        }
+
+        [Fact]
+        public void A_client_that_has_gone_leaves_the_client_list()
+        {
+            string masterKey = null;
+            RunClient("login", connected => masterKey = Regex.Match(connected, "^authenticated True (\\S+)", RegexOptions.Multiline).Groups[1].Value);
+
+            var deadline = DateTime.Now.AddSeconds(10);
+            while (SocketConnection.ClientConnections.Any(c => c.MasterKey == masterKey) && DateTime.Now < deadline)
+                Thread.Sleep(50);
+            Assert.DoesNotContain(SocketConnection.ClientConnections, c => c.MasterKey == masterKey);
         }
 
         [Theory]

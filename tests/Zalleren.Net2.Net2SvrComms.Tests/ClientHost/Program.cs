@@ -58,7 +58,10 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
                     Console.WriteLine("authenticated " + Secure(slavePort, out challenge).Authenticate(challenge()));
                     break;
             }
+            // The sockets stay open until the test closes this process's input.
+            Console.WriteLine("done");
             Console.Out.Flush();
+            Console.ReadLine();
             // The client's receive loops would keep the process alive.
             Environment.Exit(0);
         }
