@@ -757,9 +757,10 @@ namespace Zalleren.Remoting.Engine
             // milliseconds. Nothing in this class resets it.
             _net2OnlineRetryTimeElapsed += Convert.ToInt32(_net2OnlineRetryTimer.Interval);
 
-            CreateNet2OnlineServices(_net2OnlineRegistrationId);
+            // Disarmed before the retry, so a failed retry's re-arm stays in force.
             _net2OnlineRetryTimer.Elapsed -= OnNet2OnlineRetryTimerElapsedEvent;
             _net2OnlineRetryTimer.Stop();
+            CreateNet2OnlineServices(_net2OnlineRegistrationId);
             StartNet2OnlineServices();
         }
 

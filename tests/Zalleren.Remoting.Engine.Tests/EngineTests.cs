@@ -10,6 +10,9 @@ using log4net;
 using log4net.Appender;
 using log4net.Config;
 using System.Runtime.Remoting.Messaging;
+using System.Reflection;
+using System.Timers;
+using Net2OnlineLibrary;
 using Xunit;
 using Zalleren.Net2.CommsServerUtils;
 using Constants = Zalleren.Remoting.UserManagement.Constants;
@@ -139,6 +142,67 @@ namespace Zalleren.Remoting.Engine.Tests
             new VerifyPermsServerContextSink(new Dictionary<Guid, IPermissionLevel>(), next).SyncProcessMessage(Call("GetAllUsers"));
 
             Assert.NotNull(next.Received);
+        }
+
+        private static readonly Type Manager = typeof(EngineManager);
+        private static object Field(string name) => Manager.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+        /// <summary>
+        /// Runs with a stored registration id too long for a URI, so fetching its settings fails
+        /// at once (no network); afterwards the retry timer is disarmed and its handler removed.
+        /// </summary>
+        private static void WithFailingRegistration(Action run)
+        {
+            Manager.GetField("_net2OnlineRegistrationId", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, new string('r', 70000));
+            var timer = (Timer)Field("_net2OnlineRetryTimer");
+            var retry = (ElapsedEventHandler)Delegate.CreateDelegate(typeof(ElapsedEventHandler), Manager.GetMethod("OnNet2OnlineRetryTimerElapsedEvent", BindingFlags.NonPublic | BindingFlags.Static));
+            try
+            {
+                run();
+            }
+            finally
+            {
+                timer.Stop();
+                for (int i = 0; i < 5; i++) timer.Elapsed -= retry;
+            }
+        }
+
+        [Fact]
+        public void AFailedNet2OnlineRetryLeavesTheRetryTimerArmed()
+        {
+            WithFailingRegistration(() =>
+            {
+                var timer = (Timer)Field("_net2OnlineRetryTimer");
+                timer.Interval = 15000;
+
+                Manager.GetMethod("OnNet2OnlineRetryTimerElapsedEvent", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new object[] { null, null });
+
+                Assert.True(timer.Enabled);
+                Assert.Equal(15000, timer.Interval);
+            });
+        }
+
+        [Theory]
+        [InlineData(NotificationType.RegistrationSuccessful, "Creating Net2Online services...")]
+        [InlineData(NotificationType.NET2_ONLINE_REGISTRATION_CANCELLED, "Stopping Net2Online services...")]
+        public void RegistrationEventsReachTheEnginesNet2OnlineServers(NotificationType type, string logged)
+        {
+            var log = new MemoryAppender();
+            BasicConfigurator.Configure(log);
+            var handler = (Net2OnlineRegistrationEventHandler)Delegate.CreateDelegate(typeof(Net2OnlineRegistrationEventHandler),
+                Manager.GetMethod("_net2Online_Net2OnlineNotification", BindingFlags.NonPublic | BindingFlags.Static));
+            Net2OnlineFunctions.Net2OnlineRegistrationEvent += handler;
+            try
+            {
+                WithFailingRegistration(() => Net2OnlineFunctions.OnNet2OnlineRegistrationEvent(new Net2OnlineRegistrationEventArgs(type, new string('r', 70000))));
+
+                Assert.Contains(log.GetEvents(), e => e.RenderedMessage == logged);
+            }
+            finally
+            {
+                Net2OnlineFunctions.Net2OnlineRegistrationEvent -= handler;
+                LogManager.ResetConfiguration();
+            }
         }
 
         [Fact]
