@@ -806,7 +806,7 @@ namespace Zalleren.Net2.OemClientLibrary
                 // There is no empty-response check here, unlike the other view methods, so an
                 // empty string goes straight into DeriveSimpleList; any exception ends up in
                 // LastErrorMessage and null is returned.
-                list = (AccessLevels)DeriveSimpleList(data, "AccessLevels", typeof(AccessLevelsSet), typeof(AccessLevels));
+                list = (AccessLevels)DeriveSimpleList(data, OemXmlConstants.ACCESS_LEVELS_TABLE, typeof(AccessLevelsSet), typeof(AccessLevels));
             }
             catch (System.Exception e)
             {

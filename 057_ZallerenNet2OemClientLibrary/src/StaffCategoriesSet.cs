@@ -61,7 +61,8 @@ namespace Zalleren.Net2.OemClientLibrary {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public StaffCategoryDataTable() {
-                this.TableName = "StaffCategory";
+                // Named as ViewStaffCategories asks for it (its resource name; the resource table is not in the source).
+                this.TableName = "GetStaffCategoriesFailed";
                 this.BeginInit();
                 this.InitClass();
                 this.EndInit();

@@ -62,7 +62,8 @@ namespace Zalleren.Net2.OemClientLibrary {
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
             public TimesheetCategoryDataTable() {
-                this.TableName = "TimesheetCategory";
+                // Named as ViewTimesheetCategories asks for it (its resource name; the resource table is not in the source).
+                this.TableName = "GetTimesheetCategoriesFailed";
                 this.BeginInit();
                 this.InitClass();
                 this.EndInit();

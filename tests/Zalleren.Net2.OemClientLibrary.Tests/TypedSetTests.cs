@@ -130,5 +130,29 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             Assert.Equal(DateTime.MinValue, card.LastUsedDate);
             Assert.Null(card.WiegandVehicleIndex);
         }
+
+        [Fact]
+        public void ViewUserAccessLevelsAdvancedPermissions_FillsTheAccessLevelList()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewUserAccessLevelsAdvancedPermissions"] = "<NewDataSet><Table><AccessLevelID>6</AccessLevelID><Name>Staff</Name></Table></NewDataSet>"
+            });
+
+            Assert.Equal("Staff", client.ViewUserAccessLevelsAdvancedPermissions(42).AccessLevelsDictionary()[6]);
+        }
+
+        [Fact]
+        public void TimesheetAndStaffCategoryListsFillFromServerXml()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewTimesheetCategories"] = "<NewDataSet><Table><CategoryID>2</CategoryID><Name>Overtime</Name></Table></NewDataSet>",
+                ["ViewStaffCategories"] = "<NewDataSet><Table><StaffCategoryID>3</StaffCategoryID><StaffCategoryName>Part time</StaffCategoryName></Table></NewDataSet>"
+            });
+
+            Assert.Equal("Overtime", client.ViewTimesheetCategories().TimesheetCategoriesDictionary()[2]);
+            Assert.Equal("Part time", client.ViewStaffCategories().StaffCategoriesDictionary()[3]);
+        }
     }
 }
