@@ -547,7 +547,7 @@ namespace Zalleren.Net2.CommsServer
             {
                 // Null means no status has been stored yet; any stored value is a 4-byte int made
                 // from PlusFaultingFirmwareStatus.
-                return DataProvider.GetApplicationSetting("Network2", _faultingFirmwareSettingName, string.Empty);
+                return DataProvider.GetApplicationSetting("Comms", _faultingFirmwareSettingName, string.Empty);
             }
         }
 
