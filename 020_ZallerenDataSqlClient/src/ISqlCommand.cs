@@ -12,6 +12,7 @@ namespace Zalleren.Data.SqlClient
     public interface ISqlCommand : IDisposable
     {
         string CommandText { get; set; }
+        System.Data.CommandType CommandType { get; set; }
         IDictionary<string, object> Parameters { set; }
         Task<ISqlDataReader> ExecuteReaderAsync(CancellationToken cancellationToken);
         Task<int> ExecuteNonQueryAsync(CancellationToken cancellationToken);

@@ -374,7 +374,7 @@ namespace Zalleren.Data.SqlClient
 
 		/// <summary>
 		/// The parameter dictionary is handed to the command as is. Overloads without parameters
-		/// pass null.
+		/// pass null. A query without spaces is a stored procedure name and runs as a procedure call.
 		/// </summary>
 		private ISqlCommand CreateCommand(
 			ISqlConnection connection,
@@ -384,6 +384,7 @@ namespace Zalleren.Data.SqlClient
 		{
 			var command = connection.CreateCommand();
 			command.CommandText = query;
+			command.CommandType = query.Trim().IndexOfAny(new[] { ' ', '\t', '\r', '\n' }) < 0 ? System.Data.CommandType.StoredProcedure : System.Data.CommandType.Text;
 			command.Parameters = parameters;
 
 			return command;

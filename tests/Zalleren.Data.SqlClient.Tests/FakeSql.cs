@@ -21,6 +21,7 @@ namespace Zalleren.Data.SqlClient.Tests
         public ISqlCommand CreateCommand() => this;
         public string ConnectionString => "";
         public string CommandText { get; set; }
+        public CommandType CommandType { get; set; }
         public IDictionary<string, object> Parameters { set => GivenParameters = value; }
 
         public Task<ISqlDataReader> ExecuteReaderAsync(CancellationToken cancellationToken) =>

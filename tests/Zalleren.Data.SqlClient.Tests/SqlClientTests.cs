@@ -64,6 +64,16 @@ namespace Zalleren.Data.SqlClient.Tests
         }
 
         [Theory]
+        [InlineData("Op_Reinstate_Doors", CommandType.StoredProcedure)]
+        [InlineData("SELECT * FROM Doors WHERE DoorID = @doorId", CommandType.Text)]
+        public async Task ProcedureNameRunsAsProcedureCall(string query, CommandType expected)
+        {
+            await Client().ExecuteNonQueryAsync(query, new Dictionary<string, object> { { "@doorId", 1 } }, CancellationToken.None);
+
+            Assert.Equal(expected, _sql.CommandType);
+        }
+
+        [Theory]
         [InlineData(-2, typeof(TimeoutException))]
         [InlineData(18456, typeof(UnauthorizedAccessException))]
         [InlineData(18452, typeof(UnauthorizedAccessException))]

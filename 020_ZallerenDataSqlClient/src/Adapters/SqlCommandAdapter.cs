@@ -26,6 +26,12 @@ namespace Zalleren.Data.SqlClient.Adapters
             set => _command.CommandText = value;
         }
 
+        public CommandType CommandType
+        {
+            get => _command.CommandType;
+            set => _command.CommandType = value;
+        }
+
         public IDictionary<string, object> Parameters
         {
             // A null or empty dictionary clears all parameters. Any other dictionary adds to the
