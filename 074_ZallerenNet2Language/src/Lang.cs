@@ -14,6 +14,8 @@ namespace Zalleren.Net2.Language
     {
         private static CultureInfo _culture;
 
+        private const int EnglishLcid = 2057;
+
         public static string LoadString(int id)
         {
             return LoadString(id.ToString(CultureInfo.InvariantCulture));
@@ -86,14 +88,14 @@ namespace Zalleren.Net2.Language
         }
 
         /// <summary>
-        /// The members of <see cref="Net2Languages"/> are Windows locale ids; a value that is not
-        /// a member gives the English culture.
+        /// The members of <see cref="Net2Languages"/> are Windows locale ids, but for English (0);
+        /// English and a value that is not a member give the en-GB culture.
         /// </summary>
         public static CultureInfo GetCultureInfoFromLanguage(Net2Languages language)
         {
-            if (!Enum.IsDefined(typeof(Net2Languages), language))
+            if (!Enum.IsDefined(typeof(Net2Languages), language) || language == Net2Languages.LangEnglish)
             {
-                language = Net2Languages.LangEnglish;
+                return new CultureInfo(EnglishLcid);
             }
 
             return new CultureInfo((int)language);
@@ -101,7 +103,8 @@ namespace Zalleren.Net2.Language
 
         public static Net2Languages GetLanguage()
         {
-            return (Net2Languages)GetCulture().LCID;
+            var lcid = GetCulture().LCID;
+            return lcid == EnglishLcid ? Net2Languages.LangEnglish : (Net2Languages)lcid;
         }
 
         public static void SetLanguage(Net2Languages language)

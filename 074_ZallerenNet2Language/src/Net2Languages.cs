@@ -5,7 +5,8 @@ namespace Zalleren.Net2.Language
     /// "Net2LegacyClientLanguage") and the database ("NET2LanguageID"). The first commit does not
     /// give the members; these are the languages the e-mail service supports (EmailHandler in
     /// part 036), each valued with its Windows locale id, named with the "Lang" prefix that the
-    /// telemetry (part 062) strips.
+    /// telemetry (part 062) strips. English is 0: the Local Web API reads a missing
+    /// "NET2LanguageID" as language 0 and accepts only ids that are members; its culture is en-GB.
     /// </summary>
     public enum Net2Languages
     {
@@ -19,7 +20,7 @@ namespace Zalleren.Net2.Language
         LangEstonian = 1061,
         LangLatvian = 1062,
         LangLithuanian = 1063,
-        LangEnglish = 2057,
+        LangEnglish = 0,
         LangPortuguese = 2070,
         LangSpanish = 3082,
     }

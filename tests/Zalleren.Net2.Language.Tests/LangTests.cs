@@ -21,7 +21,17 @@ namespace Zalleren.Net2.Language.Tests
         [Fact]
         public void AnIdThatIsNoLanguageGivesEnglish()
         {
-            Assert.Equal("en-GB", Lang.GetCultureInfoFromLanguage((Net2Languages)0).Name);
+            Assert.Equal("en-GB", Lang.GetCultureInfoFromLanguage((Net2Languages)1).Name);
+        }
+
+        [Fact]
+        public void LanguageZeroIsEnglishAndRoundTrips()
+        {
+            // The Local Web API reads a missing NET2LanguageID as 0 and refuses ids with no member.
+            Assert.Equal("LangEnglish", System.Enum.GetName(typeof(Net2Languages), 0));
+            Lang.SetLanguage((Net2Languages)0);
+            Assert.Equal("en-GB", Lang.GetCulture().Name);
+            Assert.Equal(Net2Languages.LangEnglish, Lang.GetLanguage());
         }
 
         [Fact]
