@@ -80,7 +80,7 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
         [Fact]
         public void LoginWithUnknownOperatorIsRefusedByTheServer()
         {
-            var client = new OemClient("127.0.0.1", _server.Port);
+            using var client = new OemClient("127.0.0.1", _server.Port);
 
             Assert.Null(client.AuthenticateUser(1, "secret"));
             Assert.Equal("The operator or password is not valid.", client.LastErrorMessage);
@@ -90,12 +90,12 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
         [Fact]
         public void LoginReplyIsCapturedOnTheClientChannelAndARefusalLeavesNoTicket()
         {
-            var client = new OemClient("127.0.0.1", _server.Port);
+            using var client = new OemClient("127.0.0.1", _server.Port);
 
             client.AuthenticateUser(1, "secret");
 
             // The channel's client side keeps the level of the last login reply; later proxies send its ticket.
-            // Read from the client itself: another test's client, when finalised, unregisters channels of its name.
+            // Read from the client itself: each test disposes its client, which unregisters the shared channel.
             var channel = (ZallerenChannel)typeof(OemClient).GetField("_remotingChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(client);
             var sender = (PaxClientChannel)typeof(ZallerenChannel).GetField("m_ClientChannel", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(channel);
             PaPermissionLevel held = ((PaxChannelData)sender.ChannelData).ClientPermissions;
@@ -107,7 +107,7 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
         [Fact]
         public void OperatorListNeedsNoLogin()
         {
-            var client = new OemClient("127.0.0.1", _server.Port);
+            using var client = new OemClient("127.0.0.1", _server.Port);
 
             IOperators operators = client.GetListOfOperators();
 

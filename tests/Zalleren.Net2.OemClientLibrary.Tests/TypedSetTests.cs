@@ -35,6 +35,8 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
         public static OemClient Client(Dictionary<string, object> replies)
         {
             var client = (OemClient)FormatterServices.GetUninitializedObject(typeof(OemClient));
+            // Never set up, so never finalised: its finaliser would unregister the shared OEM channel.
+            GC.SuppressFinalize(client);
             typeof(OemClient).GetField("_remotingLayer", BindingFlags.NonPublic | BindingFlags.Instance)
                 .SetValue(client, new ServerReplies(replies).GetTransparentProxy());
             return client;
