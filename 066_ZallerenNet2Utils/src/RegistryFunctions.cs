@@ -15,7 +15,8 @@ namespace Zalleren.Net2.Utils
         /// </summary>
         public const string Net2SoftwareRegKey = @"\Net2";
         public const string UpgradeRegValueName = @"Upgrade";
-        public const string UPGRADE_ROOT_KEY = Net2SoftwareRegKey;
+        /// <summary>The key the e-mail upgrade moves its settings within: the comms server's, where they are read.</summary>
+        public const string UPGRADE_ROOT_KEY = "Comms Server";
 
         #region Registry
         /// <summary>
