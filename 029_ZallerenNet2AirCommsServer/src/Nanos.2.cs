@@ -70,7 +70,7 @@ namespace Zalleren.Net2.AirCommsServer
                     var end = ConvertMinutesSinceMidnight((DateTime)row["EndTime"]);
                     var weekday = Convert.ToInt32(row["DayID"]);
 
-                    TimeSlotRecord matchingRecord = new TimeSlotRecord(weekday, timezoneId, start, end);
+                    TimeSlotRecord matchingRecord = new TimeSlotRecord(timezoneId, weekday, start, end);
 
                     // A period already on the device is removed from deviceTimeSlots rather than
                     // added again. After this loop the array therefore holds only the device slots
@@ -81,7 +81,7 @@ namespace Zalleren.Net2.AirCommsServer
                         // the row loop stops and nothing is deleted.
                         for (byte attempts = 0; attempts < 3; attempts++)
                         {
-                            timezoneResult = this[address].AddTimeSlot(weekday, timezoneId, start, end);
+                            timezoneResult = this[address].AddTimeSlot(timezoneId, weekday, start, end);
 
                             if (timezoneResult)
                             {
@@ -94,7 +94,7 @@ namespace Zalleren.Net2.AirCommsServer
                         timezoneResult = true;
                     }
 
-                    _logger.InfoFormat("Added TimezoneID:{0} to Nano:{1}, SUCCESS:{2}", weekday, EUI64MAC.AddressToFormattedValue(address), timezoneResult);
+                    _logger.InfoFormat("Added TimezoneID:{0} to Nano:{1}, SUCCESS:{2}", timezoneId, EUI64MAC.AddressToFormattedValue(address), timezoneResult);
 
                     if (!timezoneResult)
                     {
