@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.ComponentModel;
@@ -556,7 +557,8 @@ namespace Zalleren.Net2.CardDesigner
         protected virtual void InitialiseCanSetList()
         {
             _canSetList = new List<string>();
-            foreach (PropertyType type in Enum.GetValues(typeof (PropertyType)))
+            // Distinct: an alias name gives the same value again, and one Remove must take it out.
+            foreach (PropertyType type in Enum.GetValues(typeof (PropertyType)).Cast<PropertyType>().Distinct())
             {
                 _canSetList.Add(type.ToString());
             }
@@ -606,7 +608,7 @@ namespace Zalleren.Net2.CardDesigner
             // locations from CardRef's origin.
             item.CardRef = CardRef;
 
-            foreach (PropertyType type in Enum.GetValues(typeof(PropertyType)))
+            foreach (PropertyType type in Enum.GetValues(typeof(PropertyType)).Cast<PropertyType>().Distinct())
             {
                 var value = GetUnitProperty(type);
                 item.SetUnitProperty(type, value);

@@ -2,6 +2,7 @@ namespace Zalleren.Net2.CardDesigner
 {
     using System;
     using System.Collections.Generic;
+    using System.Linq;
     using System.Drawing;
     using System.IO;
     using System.Text;
@@ -127,7 +128,8 @@ namespace Zalleren.Net2.CardDesigner
                     // END CONTENT TYPE ATTRIBUTE
 
                     // WRITE PROPERTIES
-                    foreach (PropertyType propType in Enum.GetValues(typeof(PropertyType)))
+                    // Distinct: each property once, not again under its alias names.
+                    foreach (PropertyType propType in Enum.GetValues(typeof(PropertyType)).Cast<PropertyType>().Distinct())
                     {
                         string sPropValue = item.GetUnitProperty(propType);
                         // Empty values are skipped, so a property left empty is not written and

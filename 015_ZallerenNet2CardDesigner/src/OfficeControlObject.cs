@@ -365,9 +365,8 @@ namespace Zalleren.Net2.CardDesigner
 						// of template available currently
 						DataTable templateList = dataAccess.GetTemplateList();
 
-						// for the default templates we are not interest in the file names as we will
-						// always show the caption. So the column needs to be set to the caption
-						templateList.PrimaryKey = new DataColumn[] {templateList.Columns["Caption"]};
+						// the list shows the template name as its caption, so it is keyed on that column
+						templateList.PrimaryKey = new DataColumn[] {templateList.Columns[DataAccess.CARD_TEMPLATE_NAME_FIELD]};
 
 						// get the template name without this without the extension
 						strSaveName = fileInfo.Name.Replace(fileInfo.Extension, "");

@@ -96,5 +96,25 @@ namespace Zalleren.Net2.CardDesigner.Tests
             handler.PanelEventHandler(PanelItemType.Undo, null);
             Assert.Equal(bool.FalseString, text.GetProperty(PropertyType.Locked));
         }
+
+        [Fact]
+        public void EachPropertyIsSavedOnce()
+        {
+            var doc = new CardDocument("Visitor");
+            doc.LoadNewData(new TemplateType { Name = "Visitor", Horizontal = true, Width = 100, Height = 60 });
+            var xml = new System.Xml.XmlDocument();
+            xml.LoadXml(doc.SaveDocumentToXml(false));
+
+            var names = xml.SelectNodes("//DisplayItem/Property").Cast<System.Xml.XmlElement>().Select(p => p.GetAttribute("PropertyName")).ToList();
+            Assert.Equal(names.Distinct().Count(), names.Count);
+        }
+
+        [Fact]
+        public void TheCardCannotBeMovedThroughItsProperties()
+        {
+            var card = new CardItem();
+            Assert.False(card.CanSet(PropertyType.LocationX.ToString()));
+            Assert.False(card.CanSet(PropertyType.ImageFill.ToString()));
+        }
     }
 }
