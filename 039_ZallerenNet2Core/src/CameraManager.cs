@@ -43,7 +43,7 @@ namespace Zalleren.Net2.Core
 
             // Each record is one self-closing element inside the records wrapper. The invariant
             // culture used below keeps output independent of the server locale.
-            const string RECORD_FORMAT_STRING = @"<Record SerialNo=""{0}"" IsEnabled=""{1}"" Username=""{2}"" Password=""{3}"" />";
+            const string RECORD_FORMAT_STRING = @"<Record SerialNo=""{0}"" Username=""{1}"" Password=""{2}"" IsEnabled=""{3}"" />";
 
             StringBuilder record = new StringBuilder();
             string SerialNo = "";

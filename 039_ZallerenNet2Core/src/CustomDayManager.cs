@@ -226,7 +226,7 @@ namespace Zalleren.Net2.Core
             // loop round the days between the two dates & insert them into the table
             for (int i = 0; i <= (dteEnd - dteStart).Days; i++)
             {
-                sb.AppendFormat(cXML, maxHolidayId + i + 1, dteStart.AddDays(i).ToLongDateString(), name, 1, 1, customDayType, repeating ? "1" : "0");
+                sb.AppendFormat(cXML, maxHolidayId + i + 1, dteStart.AddDays(i).ToString("dd/MM/yyyy"), name, 1, 1, customDayType, repeating ? "1" : "0");
             }
             sb.Append("</DATAPACKET>");
 
