@@ -61,12 +61,20 @@ namespace Zalleren.Net2.ImportExportManager.Tests
         [Fact]
         public void A_row_with_a_bad_token_list_is_flagged_by_its_line()
         {
-            var file = CsvFile(Header, Row("Ann", ""), Row("Bob", "{bad}"));
+            var file = CsvFile(Header, Row("Ann", ""), Row("Bob", "{Cards:[}"));
 
             var ex = Assert.Throws<ComException>(() => Importer().ImportFileForValidation(file));
 
             Assert.Equal(44, ex.HResult);
             Assert.Equal("The tokens on line 3 is invalid, the token list does not match the expected JSON format.", ex.Message);
+        }
+
+        [Fact]
+        public void A_plain_type_number_token_is_staged_not_parsed_as_json()
+        {
+            var file = CsvFile(Header, Row("Ann", "r2-1234"));
+
+            Assert.True(Importer().ImportFileForValidation(file));
         }
 
         [Fact]

@@ -172,13 +172,13 @@ namespace Zalleren.Net2.ImportExportManager
             string numberPart = "";
             int seperatorPosition = 0;
 
-            // Any slash, colon, semicolon or comma marks the plain form. The repeated commas
-            // inside the character class only add a comma to the set. Text without them is parsed
-            // as JSON.
+            // Text without a slash, colon, semicolon or comma is the plain form; text with them
+            // (a JSON card list always holds a colon) is parsed as JSON. The repeated commas
+            // inside the character class only add a comma to the set.
             Regex regex = new Regex(@"[/,\:,\;,\,]");
             XElement tokens = new XElement(@"Cards");
 
-            if (regex.IsMatch(tokenString))
+            if (!regex.IsMatch(tokenString))
             {
                 UserToken tkn = new UserToken();
 
