@@ -66,6 +66,15 @@ public class EventPoller
         {
             foreach (DataRow row in ds.Tables[0].Rows)
             {
+                int newId = Convert.ToInt32(row["EvtKey"]);
+                lock (_lockObject)
+                {
+                    // The key only ever moves forward. A row with a lower key than one already
+                    // seen leaves it unchanged.
+                    if (newId > _lastSeenEventId)
+                        _lastSeenEventId = newId;
+                }
+
                 var eventType = row["EventType"];
                 if (!ValidAccessEventType(Convert.ToInt32(eventType)))
                     continue;
@@ -79,15 +88,6 @@ public class EventPoller
                     EventDateTime = row.Field<DateTime?>("EvtTimeDate") ?? DateTime.MinValue,
                     EventType = row.Field<short?>("EventType") ?? (short)-1
                 };
-
-                int newId = Convert.ToInt32(row["EvtKey"]);
-                lock (_lockObject)
-                {
-                    // The key only ever moves forward. A row with a lower key than one already
-                    // seen leaves it unchanged.
-                    if (newId > _lastSeenEventId)
-                        _lastSeenEventId = newId;
-                }
 
                 // Copying the delegate first means a subscriber that detaches between the null
                 // check and the call cannot cause a null dereference.

@@ -17,6 +17,7 @@ namespace Zalleren.Net2.UserImageVerification.Tests
     /// its constructor's connect and log-in are skipped (no server here), and the user lookup goes
     /// through Net2Operations.GetUser to the database stand-in.
     /// </summary>
+    [Collection("database")]
     public class DoorViewerTests : IClassFixture<UserDatabase>
     {
         private const BindingFlags Private = BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static;

@@ -11,17 +11,23 @@ namespace Zalleren.Net2.UserImageVerification.Tests
     /// <summary>
     /// The SQL Server stand-in on 127.0.0.1 behind a relay. The stand-in answers every procedure with
     /// no rows; while User is set, the relay answers spNet2OpsGetUser with that one user row
-    /// (UserID int, Username nvarchar, UserImage varbinary, as Net2Operations.GetUser reads it).
+    /// (UserID int, Username nvarchar, UserImage varbinary, as Net2Operations.GetUser reads it);
+    /// while Event is set, it answers the poller's new-events query with that one row (EvtKey int,
+    /// EventType int).
     /// </summary>
     public sealed class UserDatabase : IDisposable
     {
         private static readonly byte[] GetUserCall = Encoding.Unicode.GetBytes("spNet2OpsGetUser");
+        private static readonly byte[] NewEventsCall = Encoding.Unicode.GetBytes("NET2_GET_NEW_EVENTS_SINCE_LAST_ID");
         private readonly TdsServer _server = new TdsServer(0);
         private readonly TcpListener _relay = new TcpListener(IPAddress.Loopback, 0);
 
         /// <summary>The row answered for spNet2OpsGetUser (image null: a NULL UserImage), or null for no row.</summary>
         public Tuple<int, string, byte[]> User;
         public int UserLookups;
+
+        /// <summary>The row answered for the new-events query (event key, event type), or null for no row.</summary>
+        public Tuple<int, int> Event;
 
         public UserDatabase()
         {
@@ -53,6 +59,8 @@ namespace Zalleren.Net2.UserImageVerification.Tests
                                 Interlocked.Increment(ref UserLookups);
                                 if (User != null) Interlocked.Exchange(ref replace, 1);
                             }
+                            if (Event != null && Contains(buffer, n, NewEventsCall))
+                                Interlocked.Exchange(ref replace, 2);
                             server.Write(buffer, 0, n);
                         }
                     });
@@ -63,8 +71,9 @@ namespace Zalleren.Net2.UserImageVerification.Tests
                         {
                             var body = new byte[((header[2] << 8) | header[3]) - 8];
                             Read(server, body);
-                            if (Interlocked.Exchange(ref replace, 0) == 1)
-                                body = UserReply();
+                            int reply = Interlocked.Exchange(ref replace, 0);
+                            if (reply != 0)
+                                body = reply == 1 ? UserReply() : EventReply();
                             header[2] = (byte)((body.Length + 8) >> 8);
                             header[3] = (byte)(body.Length + 8);
                             client.Write(header, 0, 8);
@@ -90,6 +99,19 @@ namespace Zalleren.Net2.UserImageVerification.Tests
             w.Write((byte)0xD1); w.Write(User.Item1); w.Write((ushort)name.Length); w.Write(name);
             if (User.Item3 == null) w.Write((ushort)0xFFFF);
             else { w.Write((ushort)User.Item3.Length); w.Write(User.Item3); }
+            w.Write((byte)0xFF); w.Write((ushort)0x11); w.Write((ushort)0xC1); w.Write(1L);
+            w.Write((byte)0x79); w.Write(0);
+            w.Write((byte)0xFE); w.Write((ushort)0); w.Write((ushort)0); w.Write(0L);
+            return ((MemoryStream)w.BaseStream).ToArray();
+        }
+
+        private byte[] EventReply()
+        {
+            var w = new BinaryWriter(new MemoryStream());
+            w.Write((byte)0x81); w.Write((ushort)2);
+            w.Write(0); w.Write((ushort)0); w.Write((byte)0x38); Name(w, "EvtKey");
+            w.Write(0); w.Write((ushort)0); w.Write((byte)0x38); Name(w, "EventType");
+            w.Write((byte)0xD1); w.Write(Event.Item1); w.Write(Event.Item2);
             w.Write((byte)0xFF); w.Write((ushort)0x11); w.Write((ushort)0xC1); w.Write(1L);
             w.Write((byte)0x79); w.Write(0);
             w.Write((byte)0xFE); w.Write((ushort)0); w.Write((ushort)0); w.Write(0L);
