@@ -151,6 +151,8 @@ namespace Zalleren.Net2.OemClientLibrary {
                 base.Columns.Add(this.columnName);
                 this.columnMasterAccessLevelInd = new global::System.Data.DataColumn("MasterAccessLevelInd", typeof(bool), null, global::System.Data.MappingType.Element);
                 base.Columns.Add(this.columnMasterAccessLevelInd);
+                // AddNewUser names the level's text column "AccessLevelName" (the other callers "Name").
+                base.Columns.Add("AccessLevelName", typeof(string));
             }
 
             [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]

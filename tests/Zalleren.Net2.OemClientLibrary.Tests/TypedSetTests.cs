@@ -156,5 +156,17 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             Assert.Equal("Overtime", client.ViewTimesheetCategories().TimesheetCategoriesDictionary()[2]);
             Assert.Equal("Part time", client.ViewStaffCategories().StaffCategoriesDictionary()[3]);
         }
+
+        [Fact]
+        public void AddNewUser_WithOneAccessLevel_ReturnsTheServersNewUserId()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["AdvancedPermissionsEnabled"] = false,
+                ["AddUserRecord"] = new Zalleren.Net2.Utils.NewOemEntityResult { EntityCreationResult = true, NewOemEntityKey = 42 }
+            });
+
+            Assert.Equal(42, client.AddNewUser(6, 1, false, false, "Ann", "", "Lee", "", "", "", null, DateTime.Today, 0, 0, true, "", DateTime.Today.AddYears(1), new[] { "", "", "", "" }));
+        }
     }
 }
