@@ -26,7 +26,9 @@ namespace Zalleren.Remoting.Engine
 
         private const string OperatorByIdSql = "SELECT * FROM NET2_Operator WHERE Deleted = 0 AND OperatorID = @OperatorID";
         private const string OperatorByGuidSql = "SELECT * FROM NET2_Operator WHERE Deleted = 0 AND UserID = @UserID";
-        private const string OperatorsSql = "SELECT OperatorID, Name FROM OperatorCurrent WHERE OperatorID > 0";
+        // The columns the OEM client reads: UserID (the id operators log on with), FirstName and Surname
+        // (OperatorSet), and OperatorID and DisplayName (the login form's list).
+        private const string OperatorsSql = "SELECT oc.OperatorID, oc.OperatorID AS UserID, o.FirstName, o.LastName AS Surname, oc.Name AS DisplayName FROM OperatorCurrent oc JOIN NET2_Operator o ON o.OperatorID = oc.OperatorID WHERE oc.OperatorID > 0 AND o.Deleted = 0";
         private const string OperatorGroupSql = "SELECT OperatorGroupID FROM OperatorCurrent WHERE OperatorID = @OperatorID";
         private const string OperatorGroupByGuidSql = "SELECT oc.OperatorGroupID FROM OperatorCurrent oc JOIN NET2_Operator o ON o.OperatorID = oc.OperatorID WHERE o.UserID = @UserID";
 
