@@ -71,12 +71,20 @@ namespace Zalleren.Auth.Net2
         /// </summary>
         /// <returns>JWK containing only public key components.</returns>
         public JsonWebKeySet GetJsonWebKeySet(string containerName)
+        {
+            return GetJsonWebKeySetOf(_rsaPublicKey);
+        }
+
+        /// <summary>
+        /// The JWK set of an RSA public key in its XML form; X509CertSigningKeyProvider builds its set here too.
+        /// </summary>
+        internal static JsonWebKeySet GetJsonWebKeySetOf(string rsaPublicKey)
         { 
             // The XML key form holds the exponent and modulus as standard Base64 text, and that
             // text is what gets Base64Url-encoded here.
-            var exponent = XDocument.Parse(_rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Exponent")?.Value;
+            var exponent = XDocument.Parse(rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Exponent")?.Value;
             var exponentEncoded = Base64UrlEncoder.Encode(exponent);
-            var modulus = XDocument.Parse(_rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Modulus")?.Value;
+            var modulus = XDocument.Parse(rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Modulus")?.Value;
             var modulusEncoded = Base64UrlEncoder.Encode(modulus);
             
 

@@ -1,13 +1,8 @@
 namespace Zalleren.Auth.Net2
 {
-    using System.Collections.Generic;
-    using System.Linq;
     using System.Security.Cryptography;
     using System.Security.Cryptography.X509Certificates;
-    using System.Text;
-    using System.Xml.Linq;
     using Microsoft.IdentityModel.Tokens;
-    using Newtonsoft.Json;
 
     /// <summary>
     /// Takes the signing key from a certificate in the LocalMachine personal store, matched by
@@ -50,26 +45,11 @@ namespace Zalleren.Auth.Net2
         }
 
         /// <summary>
-        /// The JWK set of the certificate key's public half, built as CspSigningKeyProvider builds
-        /// it; GetOrCreateKey must have run first.
+        /// The JWK set of the certificate key's public half; GetOrCreateKey must have run first.
         /// </summary>
         public JsonWebKeySet GetJsonWebKeySet(string containerName)
         {
-            var exponent = XDocument.Parse(_rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Exponent")?.Value;
-            var exponentEncoded = Base64UrlEncoder.Encode(exponent);
-            var modulus = XDocument.Parse(_rsaPublicKey).Descendants().FirstOrDefault(n => n.Name == "Modulus")?.Value;
-            var modulusEncoded = Base64UrlEncoder.Encode(modulus);
-
-            var payload = new Dictionary<string, string>{
-                {"e", exponentEncoded},
-                {"kty","RSA"},
-                {"n",modulusEncoded}
-            };
-            var kid = SHA256.Create().ComputeHash(Encoding.ASCII.GetBytes(JsonConvert.SerializeObject(payload)));
-
-            JsonWebKey jwk = new JsonWebKey { Kid = Base64UrlEncoder.Encode(kid), Kty = "RSA", E = exponentEncoded, N = modulusEncoded };
-
-            return new JsonWebKeySet() { Keys = { jwk } };
+            return CspSigningKeyProvider.GetJsonWebKeySetOf(_rsaPublicKey);
         }
     }
 }
