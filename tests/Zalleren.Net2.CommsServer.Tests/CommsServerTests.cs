@@ -6,23 +6,19 @@ using Zalleren.Net2.Utils;
 namespace Zalleren.Net2.CommsServer.Tests
 {
     /// <summary>
-    /// Points the data code at the SQL Server stand-in on a free 127.0.0.1 port, and gives the server
-    /// an empty firmware manifest where Settings looks for it (the install directory from the
-    /// registry's Directory value, set here to a temporary folder, followed by
-    /// \Common\Communications\FirmwareVersions.xml).
+    /// Points the data code at the SQL Server stand-in on a free 127.0.0.1 port, and the registry's
+    /// Directory value at this test's output folder, where the build copies the firmware manifest that
+    /// ships with the comms server (Settings reads \Common\Communications\FirmwareVersions.xml there).
     /// </summary>
     public sealed class StandInFixture : IDisposable
     {
         private readonly SqlServerStandIn.TdsServer _server;
-        private readonly string _directory = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "net2-" + Guid.NewGuid().ToString("N"));
 
         public StandInFixture()
         {
-            var folder = System.IO.Path.Combine(_directory, "Common", "Communications");
-            System.IO.Directory.CreateDirectory(folder);
+            string output = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(System.IO.Path.DirectorySeparatorChar, System.IO.Path.AltDirectorySeparatorChar);
             using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(RegistryFunctions.GetRegistryKey("Zalleren.NET2")))
-                key.SetValue("Directory", _directory);
-            System.IO.File.WriteAllText(System.IO.Path.Combine(folder, "FirmwareVersions.xml"), "<DeviceFirmwareManifest xmlns=\"http://www.zalleren-access.co.uk\" />");
+                key.SetValue("Directory", output);
             _server = new SqlServerStandIn.TdsServer(0);
             _server.Start();
             DataProvider.ConnectionString = "Data Source=127.0.0.1," + _server.Port + ";User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=5";
@@ -31,7 +27,6 @@ namespace Zalleren.Net2.CommsServer.Tests
         public void Dispose()
         {
             _server.Dispose();
-            System.IO.Directory.Delete(_directory, true);
         }
     }
 
