@@ -71,6 +71,27 @@ namespace Zalleren.Net2.Activation.Tests
             Assert.True(ActivationInfo.GetInstance.Details.HasGivenDisclosureConsent);
         }
 
+        [Fact]
+        public void OfflinePage_IsBuiltWithoutInternet_AndEachStepsLinkCoversTheTextBetweenItsMarkers()
+        {
+            WizardHelper.GetInstance.IsMachineWebEnabled = false;
+            _controller.AddPanel(new ProductKeyPanel());
+            var offline = new OfflineActivationPanel();
+            _controller.AddPanel(offline);
+            _controller.AddPanel(new FinishPanel());
+            _controller.StartWizard();
+
+            // The string table's text for each step is its key between the markers "[*" and "*]".
+            for (int step = 1; step <= 3; step++)
+            {
+                var link = (LinkLabel)offline.Controls.Find("lnkInstructions" + step, true)[0];
+                string between = "L_OFFLINE_ACTIVATION_INSTRUCTIONS_STEP_" + step;
+                Assert.Equal(between, link.Text);
+                Assert.Equal(between, link.Text.Substring(link.LinkArea.Start, link.LinkArea.Length));
+                Assert.Equal(between, link.Links[0].LinkData);
+            }
+        }
+
         [Theory]
         [InlineData("not-a-key")]
         [InlineData("")]

@@ -50,13 +50,14 @@ namespace Zalleren.Net2.Activation.Wizard
 		{
 			// The localized step text marks its link with "[*" and "*]". The link area spans the
 			// text between them, which starts at the "[*" index. Because the "[*" is removed
-			// afterwards, that index then points at the link text itself. The text must contain
-			// both markers, otherwise Substring throws.
+			// afterwards, that index then points at the link text itself; the length and the link
+			// data leave out the two characters of "[*". The text must contain both markers,
+			// otherwise building the link throws.
 			int num = label.Text.IndexOf("[*");
 			int num2 = label.Text.IndexOf("*]") - 1;
 			label.LinkBehavior = LinkBehavior.AlwaysUnderline;
-			label.LinkArea = new LinkArea(num, num2 - num + 1);
-			label.Links[0].LinkData = label.Text.Substring(num, num2 - num + 1);
+			label.LinkArea = new LinkArea(num, num2 - num - 1);
+			label.Links[0].LinkData = label.Text.Substring(num + 2, num2 - num - 1);
 			label.Text = label.Text.Replace("[*", "");
 			label.Text = label.Text.Replace("*]", "");
 		}
