@@ -19,30 +19,44 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility.Tests
     {
         private const string CommonKey = @"SOFTWARE\WOW6432Node\Zalleren Access\Common";
         private const string CommunicationsKey = @"SOFTWARE\Zalleren Access\Common\Communications";
+        private static readonly string[] CommunicationsValues = { "IsCustomCertificate", "CustomCertificateName", "CustomExpiry" };
 
         private readonly string install = Path.Combine(Path.GetTempPath(), "LocalApiConfig_" + Guid.NewGuid().ToString("N"));
-        private readonly SavedKey common = new SavedKey(CommonKey, "MainPath");
-        private readonly SavedKey communications = new SavedKey(CommunicationsKey, "IsCustomCertificate", "CustomCertificateName", "CustomExpiry");
-        private readonly ILocalApiRegistryManager registry = (ILocalApiRegistryManager)Activator.CreateInstance(
-            typeof(MainUI).Assembly.GetType("Zalleren.Net2.LocalAPI.ConfigurationUtility.LocalApiRegistryManager"));
+        private readonly Dictionary<string, object> oldValues = new Dictionary<string, object>();
+        private readonly ILocalApiRegistryManager registry = new LocalApiRegistryManager();
 
         public CertificateChangeTests()
         {
             // As the installer leaves it: the install location in the registry, no custom certificate.
             using (var key = Registry.LocalMachine.CreateSubKey(CommonKey))
+            {
+                oldValues["MainPath"] = key.GetValue("MainPath");
                 key.SetValue("MainPath", install);
+            }
             using (var key = Registry.LocalMachine.CreateSubKey(CommunicationsKey))
-                foreach (var name in new[] { "IsCustomCertificate", "CustomCertificateName", "CustomExpiry" })
+                foreach (var name in CommunicationsValues)
+                {
+                    oldValues[name] = key.GetValue(name);
                     key.DeleteValue(name, false);
+                }
             Directory.CreateDirectory(InstallPath("nginx", "certificate"));
             Directory.CreateDirectory(InstallPath("nginx", "conf"));
         }
 
         public void Dispose()
         {
-            communications.Restore();
-            common.Restore();
+            using (var key = Registry.LocalMachine.CreateSubKey(CommonKey))
+                Restore(key, "MainPath");
+            using (var key = Registry.LocalMachine.CreateSubKey(CommunicationsKey))
+                foreach (var name in CommunicationsValues)
+                    Restore(key, name);
             Directory.Delete(install, true);
+        }
+
+        private void Restore(RegistryKey key, string name)
+        {
+            if (oldValues[name] == null) key.DeleteValue(name, false);
+            else key.SetValue(name, oldValues[name]);
         }
 
         private string InstallPath(params string[] parts) =>
@@ -124,47 +138,5 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility.Tests
             + "igrYieCs7jwtilj3avSgzErM/GsDMyHPkRykz8528tGjIruqQFxCkV5EaaomPca3\n"
             + "4Hj559QYWW+mkuXQMXgmUc68T+LCRkTffSeTO6zj\n"
             + "-----END CERTIFICATE-----\n";
-
-        // A key's values as they were before the test; keys that weren't there are removed again.
-        private sealed class SavedKey
-        {
-            private readonly string path;
-            private readonly string created;
-            private readonly Dictionary<string, object> values = new Dictionary<string, object>();
-
-            public SavedKey(string path, params string[] names)
-            {
-                this.path = path;
-                var parts = path.Split('\\');
-                for (int i = 1; i <= parts.Length && created == null; i++)
-                    using (var key = Registry.LocalMachine.OpenSubKey(string.Join("\\", parts.Take(i))))
-                        if (key == null) created = string.Join("\\", parts.Take(i));
-                if (created == null)
-                    using (var key = Registry.LocalMachine.OpenSubKey(path))
-                        foreach (var name in names) values[name] = key.GetValue(name);
-            }
-
-            public void Restore()
-            {
-                if (created != null)
-                {
-                    // The key is removed, and the keys made above it while they hold nothing else
-                    // (other tests write below the same product key).
-                    Registry.LocalMachine.DeleteSubKeyTree(path, false);
-                    for (var p = path; p != created; )
-                    {
-                        p = p.Substring(0, p.LastIndexOf('\\'));
-                        using (var key = Registry.LocalMachine.OpenSubKey(p))
-                            if (key == null || key.SubKeyCount > 0 || key.ValueCount > 0) return;
-                        Registry.LocalMachine.DeleteSubKey(p, false);
-                    }
-                    return;
-                }
-                using (var key = Registry.LocalMachine.CreateSubKey(path))
-                    foreach (var value in values)
-                        if (value.Value == null) key.DeleteValue(value.Key, false);
-                        else key.SetValue(value.Key, value.Value);
-            }
-        }
     }
 }
