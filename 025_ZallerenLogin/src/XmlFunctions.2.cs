@@ -139,11 +139,14 @@ namespace Zalleren.Login
                     using (XmlReader xreader = XmlReader.Create(sreader,
                                  readSettings))
                     {
-                        // Only the first node decides; plain text also counts as a node here.
+                        // Every node is read, so text that turns into broken markup further on
+                        // (an encoded "<") is caught below; plain text counts as a node here.
+                        bool anyNode = false;
                         while (xreader.Read())
                         {
-                            return true;
+                            anyNode = true;
                         }
+                        return anyNode;
                     }
                 }
             }

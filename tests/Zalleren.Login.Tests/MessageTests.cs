@@ -62,12 +62,15 @@ namespace Zalleren.Login.Tests
         }
 
         [Fact]
-        public void MarkupValueBecomesChildElements()
+        public void MarkupValueBecomesChildElementsAndTextWithBrokenMarkupStaysText()
         {
             var message = new Message();
             message.SetValue("encPassword", "<xmlTags><tag name=\"guid\">g1</tag></xmlTags>");
+            // An encoded challenge (SocketConnection.Authenticate's clientData) may hold a "<" after plain text.
+            message.SetValue("clientData", "ab<\u0013cd");
 
             Assert.Equal("g1", message.XmlDocument().SelectSingleNode("//encPassword/xmlTags/tag").InnerText);
+            Assert.Equal("ab<\u0013cd", message.GetValue("clientData"));
         }
 
         [Fact]
