@@ -95,11 +95,8 @@ namespace Zalleren.ExacqControl
         private static void playbackTimeControl_PlaybackSpeedEvent(object sender, PlaybackSpeedEventArgs e)
         {
             ExacqApi.PlaybackSpeed = e.PlaybackSpeed;
-            // The sign of the speed sets the play direction. Integer division makes speeds between
-            // -99 and 99 count as direction 0.
-            var div = ExacqApi.PlaybackSpeed / 100;
             //Find the direction of travel
-            ExacqApi.DirectionOfPlay = Convert.ToInt16(div.CompareTo(0));
+            ExacqApi.DirectionOfPlay = Convert.ToInt16(ExacqApi.PlaybackSpeed.CompareTo(0));
             var status = UnsafeNativeMethods.EVAPI_SetPlaySpeed(ExacqApi.InstanceHandle, ExacqApi.PlaybackSpeed);
 
             if (status != 0)

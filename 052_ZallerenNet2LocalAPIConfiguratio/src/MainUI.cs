@@ -441,7 +441,6 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
         {
             string fileName = Path.GetFileName(tbLicPath.Text);
             fileManager.CopyFile(tbLicPath.Text, fullapiLicenceFolder + fileName);
-            MessageBox.Show(Lang.LoadString("LBL_FailedInstall"));
             integrations = ReadCurrentIntegrations();
         }
 

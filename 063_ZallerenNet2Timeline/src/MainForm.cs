@@ -148,7 +148,7 @@ namespace Zalleren.Net2.Timeline
 
                 Application.DoEvents();
 
-                etc = new Zalleren.Net2.Timeline.Control.EventTimelineControl() { userId = 0, Dock = DockStyle.Fill };
+                etc = new Zalleren.Net2.Timeline.Control.EventTimelineControl() { userId = userID, Dock = DockStyle.Fill };
 
                 this.Controls.Add(etc);
                 // The form's own MouseMove does not fire over child controls, so activity inside

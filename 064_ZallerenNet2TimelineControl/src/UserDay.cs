@@ -18,7 +18,7 @@ namespace Zalleren.Net2.Timeline.Control
     /// <summary>
     /// One person's day on the timeline: holds that day's door events and timesheet sessions and
     /// draws them in one of several detail levels. Positions are in minutes from midnight, scaled
-    /// against 720 minutes per day width.
+    /// against MINUTES_IN_DAY per day width.
     /// </summary>
     public class UserDay
     {
@@ -28,8 +28,7 @@ namespace Zalleren.Net2.Timeline.Control
         public const int DEFAULT_DAY_HEIGHT = 25;
 
         /// <summary>
-        /// 12 * 120 is 1440, the minutes in a full day; the drawing code divides by 720 instead, so
-        /// positions are not scaled by this value.
+        /// 12 * 120 is 1440, the minutes in a full day; the drawing code scales positions by it.
         /// </summary>
         public const int MINUTES_IN_DAY = 12 * 120;
 
@@ -238,9 +237,9 @@ namespace Zalleren.Net2.Timeline.Control
                 PointF point = hitPointWithinDay;
 
                 // An event is hit when the pointer is within 1.75 pixels of its tip; with width
-                // 18, an event at 360 minutes has its tip at x = 9, so x between 7.25 and 10.75
+                // 18, an event at 720 minutes has its tip at x = 9, so x between 7.25 and 10.75
                 // matches.
-                foreach (AccessEventData data in EventList.Select(accessData => new { accessData, tipX = (accessData.TimeMins / 720f) * width }).Where(e => point.X < e.tipX + 1.75f && point.X > e.tipX - 1.75f).Select(e => e.accessData))
+                foreach (AccessEventData data in EventList.Select(accessData => new { accessData, tipX = (accessData.TimeMins / (float)MINUTES_IN_DAY) * width }).Where(e => point.X < e.tipX + 1.75f && point.X > e.tipX - 1.75f).Select(e => e.accessData))
                 {
                     // Each key is wrapped in backslashes on both sides so that Contains checks
                     // elsewhere match whole ids only; "\12\" will not match inside "\112\".
@@ -489,9 +488,9 @@ namespace Zalleren.Net2.Timeline.Control
         {
             dc.SmoothingMode = SmoothingMode.AntiAlias;
 
-            // Minutes are scaled against 720, so with width 18 an event at 360 minutes lands at x
-            // = 9.
-            float xPos = (float)(((double)data.TimeMins / 720.0) * (double)width);
+            // Minutes are scaled against MINUTES_IN_DAY, so with width 18 an event at 720 minutes
+            // lands at x = 9.
+            float xPos = (float)(((double)data.TimeMins / MINUTES_IN_DAY) * (double)width);
 
             PointF[] points = new PointF[3];
             {
@@ -547,7 +546,7 @@ namespace Zalleren.Net2.Timeline.Control
                     {
                         Color color = Color.FromArgb(EventTimelineControl.SystemConfig.GetTimeCategoryById(timesheetData.CategoryId).ColorARGB);
 
-                        targetRect = new RectangleF(origin.X + ((timesheetData.StartMins / 720.0f) * width), origin.Y + 0, ((timesheetData.EndMins - timesheetData.StartMins) / 720.0f) * width, 8 + 8);
+                        targetRect = new RectangleF(origin.X + ((timesheetData.StartMins / (float)MINUTES_IN_DAY) * width), origin.Y + 0, ((timesheetData.EndMins - timesheetData.StartMins) / (float)MINUTES_IN_DAY) * width, 8 + 8);
 
                         Brush brush;
                         {

@@ -65,9 +65,9 @@ namespace Zalleren.Net2.ImportExportManager
             {
                 using (DataTable rawTable = CSVReader.ReadCSVFile(fileName, firstRowHasHeaders, delimiter, encoding))
                 {
-                    // Fewer than 25 columns or no data rows rejects the file. Column 26 is
+                    // Fewer than 26 columns or no data rows rejects the file. Column 26 is
                     // optional and checked later in ConvertCsvToXml.
-                    if (rawTable.Columns.Count < 25) return false;
+                    if (rawTable.Columns.Count < 26) return false;
 
                     if (rawTable.Rows.Count <= 0) return false;
                 }
@@ -98,7 +98,7 @@ namespace Zalleren.Net2.ImportExportManager
                         counter = 1;
 
                         // Column 26 is read only when the table has at least 27 columns;
-                        // IsFileLayoutValid accepts 25, so shorter files must not index it.
+                        // IsFileLayoutValid accepts 26, so shorter files must not index it.
                         extensionsPresent = rawTable.Columns.Count > (int)columnNames.user_id;
 
                         // Rows are emitted in batches of ten per XML document, so 23 rows give

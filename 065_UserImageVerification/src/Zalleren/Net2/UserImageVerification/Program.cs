@@ -22,10 +22,7 @@ namespace Zalleren.Net2.UserImageVerification
         [STAThread]
         static void Main(string[] Args)
         {
-            // Unlike Args, this array includes the executable path as its first element, and every
-            // element goes through the switch.
-            string[] SelfArgs = Environment.GetCommandLineArgs();
-            foreach (string Arg in SelfArgs)
+            foreach (string Arg in Args)
             {
                 // Only the first two characters decide the option, lower-cased so that "/N" and
                 // "-n" match.
@@ -41,13 +38,12 @@ namespace Zalleren.Net2.UserImageVerification
                         }
                         break;
 
-                    // For any other argument longer than two characters, its first two characters
-                    // are dropped and the rest becomes the token, so a later argument replaces an
-                    // earlier one.
+                    // Any other argument longer than two characters is the token, trimmed, so a
+                    // later argument replaces an earlier one.
                     default: //if no option provided, assume it's a token string
                         if (Arg.Trim().Length > 2)
                         {
-                            ClientSessionToken = Arg.Substring(2).Trim();
+                            ClientSessionToken = Arg.Trim();
                         }
                         break;
                 }
