@@ -92,7 +92,7 @@ namespace Zalleren.Net2.BusinessFunctionality
                     }
 
                     // Email the roll call if configured
-                    if (!string.IsNullOrEmpty(RegistryFunctions.ReadStringFromRegistry(RegistryFunctions.GetRegistryKey("NetServiceSender"), "EmailBody")))
+                    if ((Registry.LocalMachine.OpenSubKey(RegistryFunctions.GetRegistryKey("NetServiceSender"))?.GetValue("EmailBody") as string[])?.Length > 0)
                     {
                         EmailRollCall(ACUAddress, dte);
                     }

@@ -250,8 +250,8 @@ namespace Zalleren.Net2.CommsServer
                         // Remove an excess thread if there is one
                         if (threadCount > 1)
                         {
-                            _emailSpoolerWorkers.RemoveAt(threadCount - 1);
                             StopWorker(_emailSpoolerWorkers[threadCount - 1]);
+                            _emailSpoolerWorkers.RemoveAt(threadCount - 1);
                         }
                     }
                     else

@@ -311,7 +311,7 @@ namespace Zalleren.Net2.Queues
                                 // occurrence controller. All others run as non-queries, and their
                                 // results are discarded.
                                 if (toProcess.Sql.Contains(
-                                    "SELECT Version FROM ZALLEREN_DB.dbo.VERSION_HISTORY"))
+                                    "nsp_WriteEvent"))
                                 {
                                     aDataAdapter.SelectCommand = command;
                                     aFilledTable = new DataSet();

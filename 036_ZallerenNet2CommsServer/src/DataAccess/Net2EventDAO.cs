@@ -68,8 +68,8 @@ namespace Zalleren.Net2.CommsServer.DataAccess
             if (success == false)
             {
                 // Single quotes are doubled because details are embedded in the SQL text as a
-                // literal; e.g. O'Neil becomes 'O''Neil'.
-                string detailstring = string.IsNullOrEmpty(details) ? "NULL" : "'" + details.Replace("'", "''") + "'";
+                // literal; e.g. O'Neil becomes N'O''Neil'.
+                string detailstring = string.IsNullOrEmpty(details) ? "NULL" : "N'" + details.Replace("'", "''") + "'";
 
                 // Unlike the direct call, address, subaddress and card number are formatted
                 // without int casts, so their text comes from their own ToString.

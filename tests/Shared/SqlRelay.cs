@@ -1,0 +1,124 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
+using SqlServerStandIn;
+
+namespace Zalleren.Tests.Shared
+{
+    /// <summary>
+    /// Test helper: a relay in front of the SQL Server stand-in, which answers every request with no
+    /// rows. It keeps each packet the data code sends, and answers a request whose text holds one
+    /// of the given texts with that text's TDS tokens in place of the stand-in's reply.
+    /// </summary>
+    public sealed class SqlRelay : IDisposable
+    {
+        private readonly TdsServer _server = new TdsServer(0);
+        private readonly TcpListener _relay = new TcpListener(IPAddress.Loopback, 0);
+        private readonly List<TcpClient> _connections = new List<TcpClient>();
+        private readonly List<byte[]> _packets = new List<byte[]>();
+        private readonly Dictionary<string, byte[]> _answers = new Dictionary<string, byte[]>();
+
+        public SqlRelay()
+        {
+            _server.Start();
+            _relay.Start();
+            new Thread(Accept) { IsBackground = true }.Start();
+        }
+
+        public string ConnectionString => "Data Source=127.0.0.1," + ((IPEndPoint)_relay.LocalEndpoint).Port
+            + ";User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=5;Pooling=false";
+
+        /// <summary>Requests holding <paramref name="text"/> get <paramref name="tokens"/> as their reply.</summary>
+        public void Answer(string text, byte[] tokens)
+        {
+            lock (_answers) _answers[Latin(Encoding.Unicode.GetBytes(text))] = tokens;
+        }
+
+        /// <summary>True when one request packet held every part: texts as UTF-16, byte arrays as given.</summary>
+        public bool Sent(params object[] parts)
+        {
+            string[] wanted = parts.Select(p => p is string s ? Latin(Encoding.Unicode.GetBytes(s)) : Latin((byte[])p)).ToArray();
+            lock (_packets) return _packets.Any(p => wanted.All(Latin(p).Contains));
+        }
+
+        private void Accept()
+        {
+            try
+            {
+                while (true)
+                {
+                    TcpClient client = _relay.AcceptTcpClient();
+                    var server = new TcpClient("127.0.0.1", _server.Port);
+                    lock (_connections) _connections.AddRange(new[] { client, server });
+                    // One reply per request message; a message ends with the packet whose status has bit 0 set.
+                    var replies = new Queue<byte[]>();
+                    string request = "";
+                    new Thread(() => Pass(client, server, packet =>
+                    {
+                        lock (_packets) _packets.Add(packet);
+                        request += Latin(packet);
+                        if ((packet[1] & 1) == 0) return packet;
+                        lock (_answers) lock (replies) replies.Enqueue(_answers.FirstOrDefault(a => request.Contains(a.Key)).Value);
+                        request = "";
+                        return packet;
+                    })) { IsBackground = true }.Start();
+                    new Thread(() => Pass(server, client, packet =>
+                    {
+                        byte[] tokens = null;
+                        lock (replies) if ((packet[1] & 1) == 1 && replies.Count > 0) tokens = replies.Dequeue();
+                        if (tokens == null) return packet;
+                        var reply = packet.Take(8).Concat(tokens).ToArray();
+                        reply[2] = (byte)(reply.Length >> 8);
+                        reply[3] = (byte)reply.Length;
+                        return reply;
+                    })) { IsBackground = true }.Start();
+                }
+            }
+            catch (Exception)
+            {
+                // the relay was stopped
+            }
+        }
+
+        /// <summary>Passes TDS packets on (8-byte header, length in bytes 2 and 3), each through <paramref name="change"/>.</summary>
+        private static void Pass(TcpClient from, TcpClient to, Func<byte[], byte[]> change)
+        {
+            try
+            {
+                var header = new byte[8];
+                while (Read(from, header, 0, 8))
+                {
+                    var packet = new byte[(header[2] << 8) | header[3]];
+                    Array.Copy(header, packet, 8);
+                    if (!Read(from, packet, 8, packet.Length - 8)) return;
+                    packet = change(packet);
+                    to.GetStream().Write(packet, 0, packet.Length);
+                }
+            }
+            catch (Exception)
+            {
+                // a side closed
+            }
+        }
+
+        private static bool Read(TcpClient from, byte[] buffer, int offset, int count)
+        {
+            for (int n; count > 0; offset += n, count -= n)
+                if ((n = from.GetStream().Read(buffer, offset, count)) <= 0) return false;
+            return true;
+        }
+
+        private static string Latin(byte[] bytes) => new string(bytes.Select(b => (char)b).ToArray());
+
+        public void Dispose()
+        {
+            _relay.Stop();
+            lock (_connections) _connections.ForEach(c => c.Close());
+            _server.Dispose();
+        }
+    }
+}
