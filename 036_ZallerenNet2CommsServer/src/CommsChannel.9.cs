@@ -216,11 +216,11 @@ namespace Zalleren.Net2.CommsServer
         protected static readonly IDictionary<DeviceSignatureEnum, FirmwareUpdateFile> FirmwareFiles =
             new Dictionary<DeviceSignatureEnum, FirmwareUpdateFile>
             {
-                { DeviceSignatureEnum.AR100, new FirmwareUpdateFile(DeviceSignatureEnum.AR100) },
-                { DeviceSignatureEnum.AR200, new FirmwareUpdateFile(DeviceSignatureEnum.AR200) },
-                { DeviceSignatureEnum.ART3, new FirmwareUpdateFile(DeviceSignatureEnum.ART3) },
-                { DeviceSignatureEnum.ACU100, new FirmwareUpdateFile(DeviceSignatureEnum.ACU100) },
-                { DeviceSignatureEnum.RPE, new FirmwareUpdateFile(DeviceSignatureEnum.RPE) },
+                { DeviceSignatureEnum.Lift, new FirmwareUpdateFile(DeviceSignatureEnum.Lift) },
+                { DeviceSignatureEnum.Plus, new FirmwareUpdateFile(DeviceSignatureEnum.Plus) },
+                { DeviceSignatureEnum.Minus, new FirmwareUpdateFile(DeviceSignatureEnum.Minus) },
+                { DeviceSignatureEnum.Gateway, new FirmwareUpdateFile(DeviceSignatureEnum.Gateway) },
+                { DeviceSignatureEnum.Rosslare, new FirmwareUpdateFile(DeviceSignatureEnum.Rosslare) },
             };
         #endregion Firmware update files
 

@@ -1072,16 +1072,15 @@ namespace Zalleren.Net2.CommsServer
 
                 ActionDoor actionDoor;
 
-                // An absolute XPath (//) searches the whole document, not just this door node.
-                uint address = uint.Parse(doorNode.SelectSingleNode("//Address").InnerText); 
+                uint address = uint.Parse(doorNode.SelectSingleNode("Address").InnerText); 
                 //The Output ID isn't always passed from the ACU as it sometimes doesn't exist, so, when this is the case
                 //it is initialised to be zero
-                if (doorNode.SelectSingleNode("//OutputID") != null)
+                if (doorNode.SelectSingleNode("OutputID") != null)
                 {
-                    outputId = uint.Parse(doorNode.SelectSingleNode("//OutputID").InnerText);
+                    outputId = uint.Parse(doorNode.SelectSingleNode("OutputID").InnerText);
                 }
 
-                foreach (XmlNode doorAddressNode in doorNode.SelectNodes("//DoorAddresses/DoorAddress"))
+                foreach (XmlNode doorAddressNode in doorNode.SelectNodes("DoorAddresses/DoorAddress"))
                 {
                     uint doorId = uint.Parse(doorAddressNode.InnerText);
 
@@ -1128,8 +1127,7 @@ namespace Zalleren.Net2.CommsServer
             {
                 byte[] data = new byte[16];
 
-                // As above, these paths search from the document root rather than the current
-                // door.
+                // These paths search from the document root rather than the current door.
                 uint doorOpenTime = uint.Parse(door.SelectSingleNode("//DoorOpenTime").InnerText);
                 uint eventType = uint.Parse(door.SelectSingleNode("//Net2/EventType").InnerText);
                 uint eventSubType = uint.Parse(door.SelectSingleNode("//Net2/EventSubType").InnerText);
@@ -1143,8 +1141,8 @@ namespace Zalleren.Net2.CommsServer
                 data[6] = byte.Parse(eventType.ToString());
                 data[7] = byte.Parse(eventSubType.ToString());
 
-                uint addr = uint.Parse(door.SelectSingleNode("//Address").InnerText);
-                data[0] = byte.Parse(door.SelectSingleNode("//OutputID").InnerText);
+                uint addr = uint.Parse(door.SelectSingleNode("Address").InnerText);
+                data[0] = byte.Parse(door.SelectSingleNode("OutputID").InnerText);
                 data[8] = byte.Parse(door.SelectSingleNode("//OutputState").InnerText);        // set base state
 
                 try

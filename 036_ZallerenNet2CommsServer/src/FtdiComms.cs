@@ -256,11 +256,11 @@ namespace Zalleren.Net2.CommsServer
 
                 _logger.DebugFormat("FTDI device created on port {0}, total bytes read = {1}", _ftdiDeviceID, _totalBytesRead);
 
-                // The buffer is scanned from its end, and any byte equal to 3 (ETX) flags the
+                // The buffer is scanned from its end, and any byte equal to ETX flags the
                 // response as complete.
                 for (int j = _totalBytesRead - 1; j >= 0; j--)
                 {
-                    if (_inBuffer[j].Equals((byte)3))
+                    if (_inBuffer[j].Equals(ETX))
                     {
                         _logger.Debug("NEW - received ETX expected! Adding remaining bytes to read buffer");
                         _receivedETX = true;

@@ -200,8 +200,6 @@ namespace Zalleren.Net2.CommsServer
                         break;
                     }
                 }
-                // This sets the flag after every non-empty read whether or not the scan found ETX.
-                _receivedETX = true;
             }
             catch (TimeoutException te)
             {

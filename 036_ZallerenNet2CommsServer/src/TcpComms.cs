@@ -156,13 +156,6 @@ namespace Zalleren.Net2.CommsServer
                 // The bytes are copied out before the next BeginRead is issued, because every read
                 // refills the same _tempInBuffer.
                 Array.Copy(tcpComms._tempInBuffer, Net2Comms.kINITIALYOFFSET, tcpComms._inBuffer, tcpComms._totalBytesRead, bytesRead);
-                if (tcpComms._expectingSingleResponse) // Only allow for one response (it uses a lot of CPU power to continue looking)
-                {
-                    // Returning here also skips the next BeginRead and leaves _totalBytesRead
-                    // unchanged, so this read loop stops after the first chunk while a single
-                    // response is expected.
-                    return; // don't parse, instead just look for the ETX and exit
-                }
                 tcpComms._totalBytesRead += bytesRead;
 
                 // Only check the last 128 (+6 for the comms header) characters as that is enough to tell us if we have received
@@ -170,10 +163,7 @@ namespace Zalleren.Net2.CommsServer
                 // the entire stream.
                 for (int i = tcpComms._totalBytesRead - Net2Comms.kFINALBYTEOFFSET; i >= Net2Comms.kINITIALYOFFSET; i -= Net2Comms.kFINALBYTEOFFSET)
                 {
-                    // The scan walks _tempInBuffer from an index based on the running total and
-                    // steps back kFINALBYTEOFFSET each time, so only every kFINALBYTEOFFSET-th
-                    // position is compared with ETX.
-                    if (tcpComms._tempInBuffer[i].Equals((byte)Net2Comms.CHAR_ETX))
+                    if (tcpComms._inBuffer[i].Equals((byte)Net2Comms.CHAR_ETX))
                     {
                         _logger.DebugFormat("Got ETX");
                         // Once set, _receivedETX stays true in this method; nothing here clears
