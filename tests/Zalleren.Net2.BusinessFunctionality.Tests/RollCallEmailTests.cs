@@ -101,9 +101,10 @@ namespace Zalleren.Net2.BusinessFunctionality.Tests
                     }
                 }
             }
-            catch (SocketException) { }
-            catch (IOException) { }
-            catch (ObjectDisposedException) { }
+            catch (Exception)
+            {
+                // the listener was stopped
+            }
         }
 
         /// <summary>COLMETADATA (one varbinary column), ROW (0x01), DONEINPROC, RETURNSTATUS 0, DONEPROC (MS-TDS 2.2.7).</summary>
