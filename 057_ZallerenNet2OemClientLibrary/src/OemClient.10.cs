@@ -375,16 +375,16 @@ namespace Zalleren.Net2.OemClientLibrary
 				{
 					switch (attribute.Name)
 					{
-						case "LastChecked":
+						case "DateTime":
 							ServerLastChecked = ConvertXmlDate(attribute.InnerText);
 							break;
-						case "Host":
+						case "Net2AppHost":
 							ServerHostName = attribute.InnerText;
 							break;
-						case "LastStarted":
+						case "StartTime":
 							ServerLastStarted = ConvertXmlDate(attribute.InnerText);
 							break;
-						case "Notifications":
+						case "EventArray":
 							DispatchNotifications(attribute);
 							break;
 					}

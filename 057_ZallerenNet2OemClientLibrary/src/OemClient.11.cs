@@ -37,9 +37,9 @@ namespace Zalleren.Net2.OemClientLibrary
         #region DispatchNotifications()
         private void DispatchNotifications(XmlNode eventsNode)
         {
-            // An events node with no children returns here, so no table is built and no handler is
-            // raised.
-            var xCur = eventsNode.FirstChild;
+            // The rows sit in the events node's EngineQueue; without one (the status sent without a
+            // ticket) or with an empty queue this returns, so no table is built and no handler is raised.
+            var xCur = eventsNode.FirstChild?.FirstChild;
 
             if (xCur == null)
                 return;
@@ -75,18 +75,18 @@ namespace Zalleren.Net2.OemClientLibrary
                             case "EventSubType":
                                 nextEventRow.EventSubType = Convert.ToInt16(nd.InnerText, CultureInfo.InvariantCulture);
                                 break;
-                            case "Address":
+                            case "Addrs":
                                 nextEventRow.Address = Convert.ToInt32(nd.InnerText, CultureInfo.InvariantCulture);
                                 break;
-                            case "SubAddr":
+                            case "SubAddrs":
                                 nextEventRow.SubAddr = Convert.ToInt16(nd.InnerText, CultureInfo.InvariantCulture);
                                 break;
-                            case "EventDateTime":
+                            case "DateTime":
                                 // An unparseable date does not throw. ConvertXmlDate returns
                                 // DateTime.MinValue for it.
                                 nextEventRow.EventDateTime = ConvertXmlDate(nd.InnerText);
                                 break;
-                            case "CardNo":
+                            case "CardNumber":
                                 nextEventRow.CardNo = Convert.ToInt32(nd.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "UserID":
@@ -95,35 +95,35 @@ namespace Zalleren.Net2.OemClientLibrary
                             case "UserName":
                                 nextEventRow.UserName = nd.InnerText;
                                 break;
-                            case "OnLineInd":
+                            case "AcuOnline":
                                 // Convert.ToBoolean accepts "True" or "False" in any letter case.
                                 // Numeric text such as "1" throws a FormatException.
                                 nextEventRow.OnLineInd = Convert.ToBoolean(nd.InnerText);
                                 break;
-                            case "AcuStatus":
+                            case "AcuFault":
                                 nextEventRow.AcuStatus = Convert.ToByte(nd.InnerText);
                                 break;
-                            case "Net2NotificationType":
+                            case "NotificationType":
                                 nextEventRow.Net2NotificationType = nd.InnerText;
                                 break;
-                            case "EventID":
+                            case "EventId":
                                 // int.Parse here uses the current culture, unlike the Convert
                                 // calls above that pass the invariant culture.
                                 nextEventRow.EventID = int.Parse(nd.InnerText);
                                 break;
-                            case "Details":
+                            case "EventDetail":
                                 nextEventRow.Details = nd.InnerText;
                                 break;
-                            case "IOBoardID":
+                            case "IoBoardId":
                                 nextEventRow.IOBoardID = int.Parse(nd.InnerText);
                                 break;
-                            case "InputID":
+                            case "InputId":
                                 nextEventRow.InputID = int.Parse(nd.InnerText);
                                 break;
-                            case "OutputID":
+                            case "OutputId":
                                 nextEventRow.OutputID = int.Parse(nd.InnerText);
                                 break;
-                            case "EasyproxDiagValuesBase64":
+                            case "DiagValues":
                                 nextEventRow.Base64EasyproxDiagValues = nd.InnerText;
                                 break;
                         }
