@@ -11,7 +11,7 @@ namespace Zalleren.Tests.Shared
 {
     /// <summary>
     /// Test helper: a relay in front of the SQL Server stand-in, which answers every request with no
-    /// rows. It keeps each packet the data code sends, and answers a request whose text holds one
+    /// rows. It keeps each request the data code sends, and answers a request whose text holds one
     /// of the given texts with that text's TDS tokens in place of the stand-in's reply.
     /// </summary>
     public sealed class SqlRelay : IDisposable
@@ -19,7 +19,7 @@ namespace Zalleren.Tests.Shared
         private readonly TdsServer _server = new TdsServer(0);
         private readonly TcpListener _relay = new TcpListener(IPAddress.Loopback, 0);
         private readonly List<TcpClient> _connections = new List<TcpClient>();
-        private readonly List<byte[]> _packets = new List<byte[]>();
+        private readonly List<byte[]> _requests = new List<byte[]>();
         private readonly Dictionary<string, byte[]> _answers = new Dictionary<string, byte[]>();
 
         public SqlRelay()
@@ -38,11 +38,11 @@ namespace Zalleren.Tests.Shared
             lock (_answers) _answers[Latin(Encoding.Unicode.GetBytes(text))] = tokens;
         }
 
-        /// <summary>True when one request packet held every part: texts as UTF-16, byte arrays as given.</summary>
+        /// <summary>True when one request held every part: texts as UTF-16 (as SQL Server sends them), byte arrays as given.</summary>
         public bool Sent(params object[] parts)
         {
             string[] wanted = parts.Select(p => p is string s ? Latin(Encoding.Unicode.GetBytes(s)) : Latin((byte[])p)).ToArray();
-            lock (_packets) return _packets.Any(p => wanted.All(Latin(p).Contains));
+            lock (_requests) return _requests.Any(r => wanted.All(Latin(r).Contains));
         }
 
         private void Accept()
@@ -56,14 +56,16 @@ namespace Zalleren.Tests.Shared
                     lock (_connections) _connections.AddRange(new[] { client, server });
                     // One reply per request message; a message ends with the packet whose status has bit 0 set.
                     var replies = new Queue<byte[]>();
-                    string request = "";
+                    var request = new List<byte>();
                     new Thread(() => Pass(client, server, packet =>
                     {
-                        lock (_packets) _packets.Add(packet);
-                        request += Latin(packet);
+                        request.AddRange(packet.Skip(8));
                         if ((packet[1] & 1) == 0) return packet;
-                        lock (_answers) lock (replies) replies.Enqueue(_answers.FirstOrDefault(a => request.Contains(a.Key)).Value);
-                        request = "";
+                        byte[] message = request.ToArray();
+                        request.Clear();
+                        lock (_requests) _requests.Add(message);
+                        string text = Latin(message);
+                        lock (_answers) lock (replies) replies.Enqueue(_answers.FirstOrDefault(a => text.Contains(a.Key)).Value);
                         return packet;
                     })) { IsBackground = true }.Start();
                     new Thread(() => Pass(server, client, packet =>

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
+using Zalleren.Tests.Shared;
 using DotNetBar = DevComponents.DotNetBar;
 
 // The designer keeps its configuration and data access in statics: the tests run one at a time.
@@ -18,7 +19,7 @@ namespace Zalleren.Net2.CardDesigner.Tests
     /// </summary>
     public class DesignerWiringTests : IDisposable
     {
-        private readonly SqlLog _sql = new SqlLog();
+        private readonly SqlRelay _sql = new SqlRelay();
         private readonly MainComponentObject _designer;
 
         public DesignerWiringTests()

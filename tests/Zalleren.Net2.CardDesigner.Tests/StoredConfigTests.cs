@@ -3,6 +3,7 @@ using System.Collections;
 using System.IO;
 using System.Reflection;
 using Xunit;
+using Zalleren.Tests.Shared;
 
 namespace Zalleren.Net2.CardDesigner.Tests
 {
@@ -15,7 +16,7 @@ namespace Zalleren.Net2.CardDesigner.Tests
     {
         private readonly string _home = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
         private readonly string _oldHome = Environment.GetEnvironmentVariable("XDG_DATA_HOME");
-        private readonly SqlLog _sql = new SqlLog();
+        private readonly SqlRelay _sql = new SqlRelay();
         private readonly MainComponentObject _designer;
 
         public StoredConfigTests()
