@@ -288,6 +288,7 @@ namespace Telbenor.Base
 				return -1;
 
 			int type = index;
+			DeviceConnection mainConn = Conn;
 			for (int i = 0; i < IP_Addr.Length; i++)
 			{
 				DeviceConnection mConn = new DeviceConnection();
@@ -297,26 +298,34 @@ namespace Telbenor.Base
 				mConn.Conn.NoDelay = true;
 				mConn.Conn.ReceiveTimeout = 5000;
 				mConn.Conn.SendTimeout = 5000;
+				Conn = mConn;
 
 				// index 0 asks the device for a free slot, only on the first pass. The chosen slot
 				// is returned at the end, otherwise 0 is returned.
 				if (i == 0 && index == 0)
 				{
 					if (EnumSearchPos() != 0)
-						return Conn.LastShortResult;
+					{
+						Conn = mainConn;
+						return mConn.LastShortResult;
+					}
 					index = (int)Conn.LastLongResult;
 				}
 				// Shares the caller's array rather than copying it, so later writes into
 				// gFpTemplate reach the caller.
 				gFpTemplate = template;
-				if (TemplateEnroll(type) != 0)
-					return Conn.LastShortResult;
+				if (TemplateEnroll(index) != 0)
+				{
+					Conn = mainConn;
+					return mConn.LastShortResult;
+				}
 				
 				gFpEnumerate[index].ID = ID;
 				EnumerateOneWrite(index);
 
 				mConn.Conn.Close();
 			}
+			Conn = mainConn;
 			if (type == 0)
 				return index;
 			
