@@ -320,7 +320,7 @@ namespace Zalleren.CustomAction
                 session.Log("SetSecureFolderPermissions: Removing all explicit access rules");
                 // Only explicit rules are listed here, since inherited ones were already dropped.
                 // Rules are read as SIDs so each one matches exactly on removal.
-                foreach (FileSystemAccessRule rule in folderSecurity.GetAccessRules(false, false, typeof(SecurityIdentifier)))
+                foreach (FileSystemAccessRule rule in folderSecurity.GetAccessRules(true, false, typeof(SecurityIdentifier)))
                 {
                     folderSecurity.RemoveAccessRuleAll(rule);
                 }
