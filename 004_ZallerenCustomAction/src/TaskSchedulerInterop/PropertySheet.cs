@@ -12,7 +12,7 @@ namespace Zalleren.CustomAction.TaskSchedulerInterop
 	/// follow the process bitness, and dwSize must hold the marshalled size.
 	/// </summary>
 	[StructLayout(LayoutKind.Sequential, CharSet=CharSet.Auto)]
-	internal class PropSheetHeader 
+	internal struct PropSheetHeader 
 	{
 		public int dwSize;
 		public int dwFlags;
