@@ -95,10 +95,9 @@ namespace Net2Online
             }
             else
             {
-                // The stored PINLength value is raw bytes; it is rendered with
-                // BitConverter.ToString and then parsed as an integer, so a value that does not
-                // render as plain digits makes int.Parse throw here.
-                pinLength = int.Parse(BitConverter.ToString(pinLengthSetting, 0));
+                // The stored PINLength value is raw bytes holding a big-endian integer, as
+                // application settings store ints (6 as 06 or 00 00 00 06).
+                pinLength = pinLengthSetting.Aggregate(0, (value, b) => (value << 8) | b);
             }
 
             new MockDataStore(0);

@@ -8,6 +8,7 @@ using System.ComponentModel;
 using System.Data;
 using System.Data.SqlClient;
 using System.Globalization;
+using System.Linq;
 using System.Reflection;
 using System.Text;
 using System.Threading;
@@ -170,11 +171,9 @@ VALUES ({0},{3},{2},{4},GETDATE())",
 
             if (pinRetrieved != null)
             {
-                // BitConverter.ToString yields hex pairs joined by '-', and the result is then
-                // parsed as a decimal number. A single stored byte 0x06 gives "06", which becomes
-                // 6. More than one byte gives a string containing '-', which int.Parse rejects
-                // with an exception.
-                pinLength = int.Parse(BitConverter.ToString(pinRetrieved, 0));
+                // The stored bytes hold a big-endian integer, as application settings store
+                // ints (6 as 06 or 00 00 00 06).
+                pinLength = pinRetrieved.Aggregate(0, (value, b) => (value << 8) | b);
             }
             else
             {

@@ -104,12 +104,12 @@ namespace Zalleren.Net2.LocalWebApi.Dependencies
         }
 
         /// <summary>
-        /// The PIN length setting as 005's Setup reads it; 4 when it was never stored.
+        /// The PIN length setting, a big-endian integer as 005's Setup reads it; 4 when it was never stored.
         /// </summary>
         private static int PinLength()
         {
             var pinLengthSetting = DataProvider.GetApplicationSetting("Net2Server", "PINLength", "System");
-            return pinLengthSetting == null ? 4 : int.Parse(BitConverter.ToString(pinLengthSetting, 0));
+            return pinLengthSetting == null ? 4 : pinLengthSetting.Aggregate(0, (value, b) => (value << 8) | b);
         }
     }
 
