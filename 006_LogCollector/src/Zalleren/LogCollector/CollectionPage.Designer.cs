@@ -191,6 +191,13 @@ namespace Zalleren.LogCollector
         {
             this.SetWizardButtons((WizardButtons.Next | WizardButtons.Back));
 
+            // A failed step is shown and the page waits; Next goes on with the files found so far.
+            if (e.Error != null)
+            {
+                this.labelProgress.Text = e.Error.Message;
+                return;
+            }
+
             this.PressButton(WizardButtons.Next);
         }
 
