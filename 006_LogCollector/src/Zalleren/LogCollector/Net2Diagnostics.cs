@@ -334,9 +334,9 @@ namespace Zalleren.LogCollector
                     }
                 }
 
-                // Reads the machine-level USERPROFILE variable; if that is unset the path is null,
+                // Reads the process-level USERPROFILE variable; if that is unset the path is null,
                 // GetFiles throws, and every later step of the search is skipped.
-                foreach (var file in Directory.GetFiles(Environment.GetEnvironmentVariable(@"USERPROFILE", EnvironmentVariableTarget.Machine), @"*.txt"))
+                foreach (var file in Directory.GetFiles(Environment.GetEnvironmentVariable(@"USERPROFILE", EnvironmentVariableTarget.Process), @"*.txt"))
                 {
                     fileName = Path.GetFileName(file);
 
@@ -1667,7 +1667,7 @@ namespace Zalleren.LogCollector
                 }
             }
 
-            if (resultRead)
+            if (!resultRead)
             {
                 sysInfoWriter.WriteLine(@"Registry security in use (i.e. the user is a Standard User).");
             }
