@@ -186,29 +186,34 @@ namespace Zalleren.LogCollector
             catch (Exception ex)
             {
                 _logger.Error("Error while creating zip file", ex);
-                // This runs on the worker thread, so touching controls or showing the message box
-                // here relies on the page marshalling those calls.
-                SetWizardButtons(WizardButtons.Back | WizardButtons.Next);
+                // This runs on the worker thread, so touching controls and showing the message box
+                // are marshalled to the UI thread.
+                this.Invoke((MethodInvoker)delegate
+                {
+                    SetWizardButtons(WizardButtons.Back | WizardButtons.Next);
+                    MessageBox.Show(this, "Error while creating zip file: " + ex.Message,
+                        "Zalleren - Net2 Software", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                });
                 e.Cancel = true;
-                MessageBox.Show(this, "Error while creating zip file: " + ex.Message,
-                    "Zalleren - Net2 Software", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             finally
             {
                 // Services are restarted whether the zip succeeded or failed, in reverse order so
-                // SQL Server is not yet up when the service starts; StartService returns false
-                // rather than throwing, so a failed restart is silent.
-                if (NETSVCRunning)
-                {
-                    _logger.Info("Starting " + ServiceFunctions.NET2SERVICE);
-                    saveFiles.ReportProgress(0, Language.GetText(1011, "Starting " + ServiceFunctions.NET2SERVICE));
-                    ServiceFunctions.StartService(ServiceFunctions.NET2SERVICE);
-                }
+                // SQL Server is up when the service starts; StartService returns false
+                // rather than throwing, so a failed restart is logged.
                 if (MSSQLRunning)
                 {
                     _logger.Info("Starting " + ServiceFunctions.MSSQLSERVICE);
                     saveFiles.ReportProgress(0, Language.GetText(1012, "Starting " + ServiceFunctions.MSSQLSERVICE));
-                    ServiceFunctions.StartService(ServiceFunctions.MSSQLSERVICE);
+                    if (!ServiceFunctions.StartService(ServiceFunctions.MSSQLSERVICE))
+                        _logger.Error("Failed to start " + ServiceFunctions.MSSQLSERVICE);
+                }
+                if (NETSVCRunning)
+                {
+                    _logger.Info("Starting " + ServiceFunctions.NET2SERVICE);
+                    saveFiles.ReportProgress(0, Language.GetText(1011, "Starting " + ServiceFunctions.NET2SERVICE));
+                    if (!ServiceFunctions.StartService(ServiceFunctions.NET2SERVICE))
+                        _logger.Error("Failed to start " + ServiceFunctions.NET2SERVICE);
                 }
             }
         }
