@@ -139,7 +139,7 @@ namespace Net2OnlineLibrary
                 // Remove the Net2 Online registration ID from the registry
                 RegistryFunctions.WriteStringToRegistry(
                     Registry.LocalMachine,
-                    RegistryFunctions.GetRegistryKey(RegistryKey.SOFTWARE_ZALLEREN_NET2_ONLINE_REGISTRATION),
+                    RegistryFunctions.GetRegistryKey(RegistryKey.SOFTWARE_ZALLEREN_NET2ONLINE),
                     _registryKey, "");
                 // Raised only after a successful DELETE and the registry write. Any failure
                 // returns "ERROR" instead.
@@ -326,7 +326,9 @@ namespace Net2OnlineLibrary
 
                 try
                 {
-                    var client = new HttpClient
+                    // Site-name checks report a taken name as a redirect, so that reply is returned as is.
+                    bool keepRedirect = request.RequestUri.AbsolutePath.EndsWith("/available");
+                    var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = !keepRedirect })
                     {
                         Timeout = TimeSpan.FromSeconds(Net2OnlineRegistrationRestConstants.REST_REQUEST_TIMEOUT)
                     };
@@ -339,7 +341,10 @@ namespace Net2OnlineLibrary
                             new AuthenticationHeaderValue("Bearer", authenticationResult.AccessToken);
                     }
                     var response = await client.SendAsync(request);
-                    response.EnsureSuccessStatusCode();
+                    if (!(keepRedirect && response.StatusCode == HttpStatusCode.Redirect))
+                    {
+                        response.EnsureSuccessStatusCode();
+                    }
                     // Logs only the last path segment, e.g. ".../abc/status" logs "status".
                     _logger.Info($"Request to {request.RequestUri.Segments[request.RequestUri.Segments.Length - 1]}: {response.StatusCode}");
                     return response;
