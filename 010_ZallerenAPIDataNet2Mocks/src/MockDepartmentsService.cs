@@ -25,8 +25,8 @@ namespace Zalleren.APIData.Net2.Mocks
         public async Task<Department> AddAsync(Department item)
         {
             // New id is one above the current highest, so ids removed from the top can be reused.
-            // Max throws on an empty list, so at least one department must already exist.
-            var id = this.Datastore.Departments.Max(d => d.Id) + 1;
+            // An empty list has no highest id, so the first department gets id 1.
+            var id = this.Datastore.Departments.Max(d => (int?)d.Id).GetValueOrDefault() + 1;
             item.Id = id;
 
             // Sleep as if this call is done asynchronously
