@@ -100,8 +100,8 @@ namespace Zalleren.APIData.Net2.Mocks
             // results as soon as the filter is applied.
             var events = await Task.FromResult(Datastore.StandardEvents);
 
-            // Spaces are stripped from the phrase but not from the field values, so a phrase that
-            // still needs its spaces to match a name or event type will not find it.
+            // Spaces are stripped from the phrase and from the field values, so matching ignores
+            // spaces on both sides.
             var lcSearch = filter.SearchPhrase.ToLower().Replace(" ", "");
 
             // A phrase that is empty or only whitespace returns every standard event unfiltered,
@@ -116,25 +116,25 @@ namespace Zalleren.APIData.Net2.Mocks
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.FirstName))
             {
                 if (filter.SearchExactMatch)
-                    filteredEvents.AddRange(events.Where(e => e.FirstName != null && e.FirstName.ToLower() == lcSearch));
+                    filteredEvents.AddRange(events.Where(e => e.FirstName != null && e.FirstName.ToLower().Replace(" ", "") == lcSearch));
                 else
-                    filteredEvents.AddRange(events.Where(e => e.FirstName != null && e.FirstName.ToLower().Contains(lcSearch)));
+                    filteredEvents.AddRange(events.Where(e => e.FirstName != null && e.FirstName.ToLower().Replace(" ", "").Contains(lcSearch)));
             }
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.LastName))
             {
                 if (filter.SearchExactMatch)
-                    filteredEvents.AddRange(events.Where(e => e.LastName != null && e.LastName.ToLower() == lcSearch));
+                    filteredEvents.AddRange(events.Where(e => e.LastName != null && e.LastName.ToLower().Replace(" ", "") == lcSearch));
                 else
-                    filteredEvents.AddRange(events.Where(e => e.LastName != null && e.LastName.ToLower().Contains(lcSearch)));
+                    filteredEvents.AddRange(events.Where(e => e.LastName != null && e.LastName.ToLower().Replace(" ", "").Contains(lcSearch)));
             }
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.EventType))
             {
                 if (filter.SearchExactMatch)
                     filteredEvents.AddRange(
-                        events.Where(e => e.EventTypeDescription != null && e.EventTypeDescription.ToLower() == lcSearch));
+                        events.Where(e => e.EventTypeDescription != null && e.EventTypeDescription.ToLower().Replace(" ", "") == lcSearch));
                 else
                     filteredEvents.AddRange(
-                        events.Where(e => e.EventTypeDescription != null && e.EventTypeDescription.ToLower().Contains(lcSearch)));
+                        events.Where(e => e.EventTypeDescription != null && e.EventTypeDescription.ToLower().Replace(" ", "").Contains(lcSearch)));
             }
 
             return filteredEvents;
