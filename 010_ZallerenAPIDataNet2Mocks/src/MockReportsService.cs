@@ -113,16 +113,10 @@ namespace Zalleren.APIData.Net2.Mocks
             // entry's Id after it re-adds it.
             if (item.Id.GetValueOrDefault() == 0)
             {
-                // A new Id is one more than the highest Id among entries of the same kind. With
-                // groups 1, 2 and 5 a new group gets 6, and a report's Id never depends on group
-                // Ids. IsGroup must be set, because .Value throws on null.
-                item.Id = (item.IsGroup.Value
-                              ? (from r in Datastore.Reports
-                                 where r.IsGroup.GetValueOrDefault()
-                                 select r.Id).Max()
-                              : (from r in Datastore.Reports
-                                 where r.IsGroup == false
-                                 select r.Id).Max()) + 1;
+                // A new Id is one more than the highest Id among all entries, groups and reports
+                // alike. With Ids 1, 2 and 5 in use a new entry gets 6; an empty store gives 1.
+                item.Id = ((from r in Datastore.Reports
+                            select r.Id).Max() ?? 0) + 1;
             }
 
             Datastore.Reports.Add(item);
