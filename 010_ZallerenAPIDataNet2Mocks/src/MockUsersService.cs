@@ -147,8 +147,8 @@ namespace Zalleren.APIData.Net2.Mocks
             var user = await this.GetByIdAsync(userId);
             var doorAccessPermissions = await this.GetDoorAccessPermissionsByUser(userId);
             var tokens = await this.GetUserTokensAsync(userId);
-            // Pairs are (userId, departmentId). First below throws InvalidOperationException when
-            // the user is in no department.
+            // Pairs are (userId, departmentId). FirstOrDefault below gives null when the user is
+            // in no department.
             var userDepartments = this.Datastore.Departments.Where(d => this.Datastore.UsersDepartments.Where(x => x.Item1 == userId).Any(x => x.Item2 == d.Id));
 
             return new UserFull()
@@ -169,7 +169,7 @@ namespace Zalleren.APIData.Net2.Mocks
                 HasImage = user.HasImage,
                 CustomFields = user.CustomFields,
                 DoorAccessPermissionSet = doorAccessPermissions,
-                Department = userDepartments.First(),
+                Department = userDepartments.FirstOrDefault(),
                 UserTokens = tokens.ToArray(),
             };
         }
