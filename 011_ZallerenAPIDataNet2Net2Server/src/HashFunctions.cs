@@ -17,7 +17,9 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         public static string ToHashWithSalt(this string value)
         {
-            return Net2Encryption.SHA256CreatePasswordHash(Net2Encryption.SHA256CreateSalt(), value);
+            // Stored as the salt followed by the hash, the form VerifyHashedValueWithSalt reads.
+            var salt = Net2Encryption.SHA256CreateSalt();
+            return salt + Net2Encryption.SHA256CreatePasswordHash(salt, value);
         }
 
         public static string ToHash(this string value)
@@ -49,12 +51,12 @@ namespace Zalleren.APIData.Net2.Net2Server
             int startIdx = bytes.Length - (truncPoint / 2);
 
             bool evens = (truncPoint % 2) == 0;
-            if (!evens) ++startIdx;
+            if (!evens) --startIdx;
 
             long h = 0;
             for (int i = startIdx; i < bytes.Length; ++i)
             {
-                h = UpdateHash(h, bytes[i], evens);
+                h = UpdateHash(h, bytes[i], evens || i > startIdx);
             }
 
             string s = h.ToString();
