@@ -22,7 +22,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
             CreateMap<IDataRecord, EventLocal>()
                 .ForMember(m => m.Id, options => options.MapFrom(ird => (int)ird["puEvtLocalID"]))
                 .ForMember(m => m.DeviceName, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDbNullOrEmpty("puDeviceName") ? null : (string)ird["puDeviceName"]); })
-                .ForMember(m => m.EventTime, options => options.MapFrom(ird => new DateTimeOffset((DateTime)ird["puUTCEvtTime"])))
+                .ForMember(m => m.EventTime, options => options.MapFrom(ird => new DateTimeOffset(DateTime.SpecifyKind((DateTime)ird["puUTCEvtTime"], DateTimeKind.Utc))))
                 .ForMember(m => m.CardNo, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puCardNo")) ? (int?)null : (int)ird["puCardNo"]); })
                 .ForMember(m => m.UserID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puUserID")) ? (int?)null : (int)ird["puUserID"]); })
                 .ForMember(m => m.EventType, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puEventType")) ? (short?)null : Convert.ToInt16(ird["puEventType"])); })
@@ -38,7 +38,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
                 .ForMember(m => m.PeripheralID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puPeripheralID")) ? (int?)null : (int)ird["puPeripheralID"]); })
                 .ForMember(m => m.IOBoardID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puIOBoardID")) ? (int?)null : (int)ird["puIOBoardID"]); })
                 .ForMember(m => m.DoorGroupID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puDoorGroupID")) ? (int?)null : (int)ird["puDoorGroupID"]); })
-                .ForMember(m => m.DeviceDeleted, options => options.MapFrom(ird => (int?)ird["puDeviceDeleted"] == 1 ? true : false));
+                .ForMember(m => m.DeviceDeleted, options => options.MapFrom(ird => !ird.IsDBNull(ird.GetOrdinal("puDeviceDeleted")) && (int)ird["puDeviceDeleted"] == 1 ? true : false));
         }
     }
 }
