@@ -18,12 +18,12 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
             CreateMap<IDataRecord, ReportItems>()
             .ForMember(o => o.RawData, options => options.MapFrom<ReportRowItemsResolver>());
 
-            // The DateRange cast to int? lets a DBNull column fail the cast rather than map to
+            // The DateRange conversion to int? maps a DBNull column to
             // null.
             CreateMap<IDataRecord, ReportCriteria>()
                 .ForMember(o => o.Id, options => options.MapFrom(reader => (int)reader["ReportCriteriaID"]))
                 .ForMember(o => o.SQL, options => options.MapFrom(reader => (string)reader["SQL"]))
-                .ForMember(o => o.DateRange, options => options.MapFrom(reader => (int?)reader["RAC_DateSpan"]));
+                .ForMember(o => o.DateRange, options => options.MapFrom(reader => reader["RAC_DateSpan"] as int?));
         }
     }
 }
