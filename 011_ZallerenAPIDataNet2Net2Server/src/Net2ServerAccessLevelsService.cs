@@ -110,6 +110,8 @@ namespace Zalleren.APIData.Net2.Net2Server
 
                     throw new DataServiceDataValidationException(validationDictionary);
                 }
+
+                throw;
             }
 
         }
@@ -205,6 +207,8 @@ namespace Zalleren.APIData.Net2.Net2Server
                     };
                     throw new DataServiceDataValidationException(validationDictionary);
                 }
+
+                throw;
             }
 
             // The add command returns no id, so the new level is read back by its name. This
@@ -323,6 +327,8 @@ namespace Zalleren.APIData.Net2.Net2Server
                     };
                     throw new DataServiceDataValidationException(validationDictionary);
                 }
+
+                throw;
             }
         }
 
