@@ -140,11 +140,17 @@ namespace Zalleren.APIData.Net2.Net2Server
 					throw new DataServiceUnauthorizedException();
 				}
 
+				if (users.All(u => _mfaProvider.IsOperatorLockedOut(u.UserID)))
+				{
+					throw DataServiceValidationErrors
+						.Exception("User is temporarily locked out due to too many failed login attempts");
+				}
+
 				// go through each operator and attempt to confirm the password hash
 				foreach (var user in users)
 				{
 					// Check the hashed password matches
-					if (HashFunctions.VerifyHashedValueWithSalt(user.PasswordHash, password))
+					if (!_mfaProvider.IsOperatorLockedOut(user.UserID) && HashFunctions.VerifyHashedValueWithSalt(user.PasswordHash, password))
 					{
 						op = user;
 						break;

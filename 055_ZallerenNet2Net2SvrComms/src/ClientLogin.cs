@@ -357,6 +357,21 @@ namespace Zalleren.Net2.Net2SvrComms
                 loginUserDetails = LookupUserFromDatabase(username, password, out validOpertorFoundUserID);
             }
 
+            // Lockout is checked before the credentials, so a locked operator gets USER_DISABLED
+            // whether or not the password matched.
+            int lockoutUserId = loginUserDetails != null ? loginUserDetails.userId : validOpertorFoundUserID;
+            if (lockoutUserId >= 0 && _mfaProvider.IsOperatorLockedOut(lockoutUserId))
+            {
+                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_USER_DISABLED).ToString());
+
+                var clientLoginResultB = new ClientLoginResult
+                {
+                    XmlMessage = clientInfo,
+                    LoginResult = LoginResult.LOGIN_RESULT_USER_DISABLED
+                };
+                return clientLoginResultB;
+            }
+
             // Both an unknown name and a wrong password produce the same result, so the client
             // cannot tell them apart.
             if (loginUserDetails == null)
@@ -374,20 +389,6 @@ namespace Zalleren.Net2.Net2SvrComms
                     LoginResult = LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS
                 };
                 return clientLoginResultA;
-            }
-
-            // Lockout is checked only after the credentials match, so a locked operator with the
-            // right password gets USER_DISABLED instead of invalid details.
-            if (_mfaProvider.IsOperatorLockedOut(loginUserDetails.userId))
-            {
-                clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_USER_DISABLED).ToString());
-
-                var clientLoginResultB = new ClientLoginResult
-                {
-                    XmlMessage = clientInfo,
-                    LoginResult = LoginResult.LOGIN_RESULT_USER_DISABLED
-                };
-                return clientLoginResultB;
             }
 
             if (!_mfaProvider.IsMFARequired(loginUserDetails.userId))
