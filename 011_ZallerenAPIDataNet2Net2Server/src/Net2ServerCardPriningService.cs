@@ -110,7 +110,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                     {
                         throw new Exception(string.Format("The {0} has exited inexplicably leaving no errors", "Net2CardSpooler.exe"));
                     }
-                });
+                }).GetAwaiter().GetResult();
             }
             catch (Exception ex)
             {
