@@ -151,8 +151,9 @@ namespace Zalleren.APIData.Net2.Net2Server
                             // Controllers are de-duplicated, so each gets one fire-door action
                             // even when it has many alarms. For example, rows on controllers 5, 5
                             // and 9 give two actions.
-                            if (!doorAddrs.Exists(x => x == (uint) row[Fields.AcuAddr]))
-                                doorAddrs.Add(Convert.ToUInt32(row[Fields.AcuAddr]));
+                            var acuAddr = row[Fields.AcuAddr] == DBNull.Value ? 0 : Convert.ToUInt32(row[Fields.AcuAddr]);
+                            if (!doorAddrs.Exists(x => x == acuAddr))
+                                doorAddrs.Add(acuAddr);
                             
                             // Only fire alarms go on to silencing. Other subtypes still count
                             // toward the fire-door close above.
@@ -279,10 +280,13 @@ namespace Zalleren.APIData.Net2.Net2Server
                         var eventType = (Net2EventTypes) Convert.ToInt32(set.Tables[0].Rows[0][Fields._SubType]);
                         var doorAddr = Convert.ToUInt32(set.Tables[0].Rows[0][Fields.AcuAddr]);
 
-                        // Events with controller address 0 return without writing an operator
-                        // event or linking anything.
+                        // Events with controller address 0 are acknowledged and linked, then
+                        // return without closing doors or silencing anything.
                         if (doorAddr == 0)
                         {
+                            var zeroAddrEventId = EventManager.WriteEvent(userId.Value,
+                                Net2EventTypes.OPERATOR_EVENT, Net2EventSubTypes.oTHER, -1, -1, -1, -1, "", -1);
+                            EventManager.UpdateLinkedEvent(result, zeroAddrEventId, new List<int> {EventID});
                             return;
                         }
 

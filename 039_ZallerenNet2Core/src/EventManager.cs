@@ -527,7 +527,7 @@ namespace Zalleren.Net2.Core
             // c_Controller.DeviceID, so this set can hold fewer rows than
             // GetUnacknowledgedAlarmEvents(). The caller owns the returned DataSet and should
             // dispose it.
-            return DataProvider.GetDataSet("select EventID, ControllerID, SerialNumber from Event_NA join c_Controller on ControllerID = c_Controller.DeviceID where eventType = 3 and SubdeviceID IS NULL and LinkedID = 0");
+            return DataProvider.GetDataSet("select EventID, ControllerID, SerialNumber, EventSubType from Event_NA join c_Controller on ControllerID = c_Controller.DeviceID where eventType = 3 and SubdeviceID IS NULL and LinkedID = 0");
         }
 
         /// <summary>

@@ -3441,7 +3441,7 @@ namespace Zalleren.Remoting.Engine
                         //Close the Fire Door if the alarm was a door.
                         if (Convert.ToInt32(row["EVENT_TYPE"]) == (int)Net2EventTypes.DoorEvent)
                         {
-                            if (!deviceList.Exists(delegate(uint x) { return x == (uint)row["SUPPRESS_SOUNDER_ON_UNACK"]; }))
+                            if (!deviceList.Exists(delegate(uint x) { return x == Convert.ToUInt32(row["SUPPRESS_SOUNDER_ON_UNACK"]); }))
                                 deviceList.Add(System.Convert.ToUInt32(row["SUPPRESS_SOUNDER_ON_UNACK"]));
 
                         }
