@@ -267,9 +267,8 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
         if (timezone.Id == 2) // special case - the name of this timezone cannot be changed
         {
             // storedTimezone is only loaded when a non-blank name was given. Otherwise it still
-            // holds the empty Timezone created above, and a null Name here throws before any
-            // validation error is raised.
-            if (!timezone.Name.Equals(storedTimezone.Name)) // invalid name for this timezone
+            // holds the empty Timezone created above; a null Name leaves the stored name unchanged.
+            if (timezone.Name != null && !timezone.Name.Equals(storedTimezone.Name)) // invalid name for this timezone
             {
                 errorDictionary = new Dictionary<string, string[]>();
                 errorDictionary.Add("object", new string[] { "errorInvalidName" });
@@ -287,6 +286,13 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
             timeSlotValues.AppendFormat("<Timeslots StartTime=\"\\'{0}\\'\" EndTime=\"\\'{1}\\'\" DayID=\"{2}\"/>", SecurityElement.Escape("000000" + timeslot.StartTime), SecurityElement.Escape("000000" + timeslot.EndTime), SecurityElement.Escape(Convert.ToString(timeslot.DayID)));
         }
 
+        if (timezone.Id != id)
+        {
+            errorDictionary = new Dictionary<string, string[]>();
+            errorDictionary.Add("object", new string[] { "errorInvalidTimezoneId" });
+            throw new DataServiceDataValidationException(errorDictionary);
+        }
+
         try
         {
             // The caller's user id must be present, because .Value throws when GetUserId returns
@@ -300,9 +306,8 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
             throw new DataServiceDataValidationException(errorDictionary);
         }
 
-        // The result is re-read using the route id, not timezone.Id, which is the value validated
-        // and written above. If the two differ, the caller gets back a different timezone from the
-        // one that was updated.
+        // The result is re-read using the route id, which was checked above to match timezone.Id,
+        // the value validated and written above.
         return await GetTimezoneDetailAsync(id);
     }
 }
