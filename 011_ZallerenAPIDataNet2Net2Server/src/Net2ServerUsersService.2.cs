@@ -155,13 +155,17 @@ namespace Zalleren.APIData.Net2.Net2Server
       DoorAccessPermissionSet permissions)
     {
       Net2ServerUsersService serverUsersService = this;
-      // The whole user is reloaded and saved through UpdateAsync, so PIN, access level and
-      // department checks run again and the personnel database is recompiled.
+      // The whole user is reloaded and saved directly through the context, and the personnel
+      // database is recompiled.
       User user = await serverUsersService.GetAsync(userId);
       // Permissions are serialized into the user's Device_Access_Privilege string; the user is
       // passed to the mapper as context for that conversion.
       user.Device_Access_Privilege = serverUsersService.Context.Mapper.Map<string>(permissions, opts => opts.Items.Add(AutoMappingOption.User, user));
-      await serverUsersService.UpdateAsync(new int?(userId), user);
+      Zalleren.Net2.Core.User coreUser = await serverUsersService.Context.GetUserAsync(userId);
+      serverUsersService.MapBeforeSave(user, coreUser);
+      serverUsersService.Context.Update(coreUser);
+      await serverUsersService.Context.SaveUpdatedAsync().ConfigureAwait(false);
+      serverUsersService.CompilePersonnelDatabase(true);
     }
 
     public async Task UpdateUserDepartmentsAsync(int userId, Department department)
