@@ -130,7 +130,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 				.ExecuteScalarAsync(string.Format(Sql.Users.GetCountById, id), _abortToken)
 				.ConfigureAwait(false));
 
-			if (userCount > 0)
+			if (userCount == 0)
 			{
 				errorDictionary.Add("id", new[] { "User with ID 'id' not found." });
 				throw new DataServiceDataValidationException(errorDictionary);
@@ -208,6 +208,8 @@ namespace Zalleren.APIData.Net2.Net2Server
 							{ "profileImage", new []{ "Profile Image big enough" } }
 						});
 				}
+
+				throw;
 			}
 		}
 	}
