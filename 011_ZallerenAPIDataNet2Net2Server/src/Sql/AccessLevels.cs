@@ -25,7 +25,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         /// </summary>
         public static readonly string GetAccessLevelDetail = @"SELECT accesslevel.AccLevelID, arealist.AreaID,arealist.Name AS AreaName, AlvlArea.TimeZoneId, alvlZones.ZoneID, 
                   Zone.Name As ZoneName,accesslevel.Name, accesslevel.Description, accesslevel.Timestamp, accesslevel.TimestampSchedule,
-                   COALESCE  (0, arealist.Readerlist) AS ReaderID, COALESCE (0, arealist.PublicHolidayTimezone) AS PublicHolidayTimeZoneID, COALESCE (0, arealist.DateTimeOfEntry) AS DateTimeOfEntry, COALESCE (0, arealist.LSetTimeZone) AS LSetTimeZone, 
+                   COALESCE  (arealist.Readerlist, 0) AS ReaderID, COALESCE (arealist.PublicHolidayTimezone, 0) AS PublicHolidayTimeZoneID, COALESCE (arealist.DateTimeOfEntry, 0) AS DateTimeOfEntry, COALESCE (arealist.LSetTimeZone, 0) AS LSetTimeZone, 
                    alvlZones.TimezoneId AS ZoneTZ, alvlZones.TimezoneScheduleId AS ZoneTzScheduleId, alvlZones.Timestamp As ZoneTimestamp, arealist.Timestamp as AreaTimestamp, AlvlArea.timezoneSchedule AS ActiveAreaTimezoneSchedule, AlvlArea.timezoneScheduleId AS ActiveAreaTimeZoneScheduleId, arealist.timeZoneSchedule as ReaderTimeZoneSchedule
                  FROM AlvlArea INNER JOIN arealist ON AlvlArea.AreaID = arealist.AreaID INNER JOIN accesslevel ON AlvlArea.AccLevelID = accesslevel.AccLevelID LEFT OUTER JOIN alvlZones INNER JOIN Zone ON alvlZones.ZoneID = Zone.ID ON alvlZones.AlvlId = accesslevel.AccLevelID
                  WHERE (AlvlArea.AccLevelId = @Id) AND (AlvlArea.TimeZoneId >= 0) AND (alvlZones.TimezoneId > 0) OR
@@ -38,7 +38,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         /// The wildcards on both sides make this a substring match, so several levels can come
         /// back. A % or _ inside the name also acts as a wildcard.
         /// </summary>
-        public static readonly string GetAccessLevelByName = @"SELECT AccessLevelId, Name, TIMESTAMP, TimestampSchedule FROM accesslevel WHERE name LIKE '%' + @AccessLevelName + '%';";
+        public static readonly string GetAccessLevelByName = @"SELECT AccLevelID AS AccessLevelId, Name, TIMESTAMP, TimestampSchedule FROM accesslevel WHERE name LIKE '%' + @AccessLevelName + '%';";
 
         /// <summary>
         /// Only the name is changed. Description, operator and timestamps stay as they are.
