@@ -18,7 +18,7 @@ FROM customday INNER JOIN DayType ON customday.CustomDayTypeID = DayType.CustomD
         public static readonly string DeleteCustomDayType = @"DELETE FROM DayType WHERE CustomDayTypeID = @CustomDayTypeID;";
         public static readonly string RenameCustomDayType = @"UPDATE DayType SET Name = @Name WHERE CustomDayTypeID = @CustomDayTypeID;";
         public static readonly string GetCustomDayTypeByName = @"SELECT DayType.CustomDayTypeID, DayType.Name, DayType.OpID, DayType.DateTimeOfEntry, DayType.Timestamp, DayType.TsSchedule, operator.LoginName FROM DayType INNER JOIN Operator ON DayType.OpID = Operator.OpID WHERE (DayType.Name = @CustomDayTypeName)";
-        public static readonly string GetCustomDayByName = GetCustomDays + @"AND(customday.Name LIKE @CustomDayName);";
+        public static readonly string GetCustomDayByName = GetCustomDays.Replace("ORDER BY customday.Date", @"AND(customday.Name LIKE @CustomDayName) ORDER BY customday.Date") + ";";
         /// <summary>
         /// Uses an exact match, unlike the LIKE used for day names.
         /// </summary>
@@ -27,7 +27,7 @@ FROM customday INNER JOIN DayType ON customday.CustomDayTypeID = DayType.CustomD
         /// The start date is inclusive.
         /// </summary>
         public static readonly string GetPublicHolidays = @"SELECT * FROM PublicHoliday WHERE (PublicHolidayDate >= @FromDateGTE) ORDER BY PublicHolidayDate";
-        public static readonly string GetPublicCustomDays = GetCustomDays + "AND(customday.CustomDayTypeID = 2) ";
+        public static readonly string GetPublicCustomDays = GetCustomDays.Replace("ORDER BY customday.Date", "AND(customday.CustomDayTypeID = 2) ORDER BY customday.Date");
         public static readonly string DeleteCustomDayById = @"DELETE FROM CustomDay WHERE CustomDayID = @CustomDayID;";
         public static readonly string DeleteCustomDayByTypeId = @"DELETE FROM customday WHERE customday.CustomDayTypeID = @CustomDayTypeID;";
     }
