@@ -64,7 +64,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             {
                 return new SqlQuery { Sql = sql.ToString(), Parameters = parameters };
             }
-            if (!string.IsNullOrWhiteSpace(filter.SearchPhrase) && !filter.SearchExactMatch)
+            if (!string.IsNullOrWhiteSpace(filter.SearchPhrase) && filter.SearchExactMatch)
             {
                 // Wrapping the phrase in double quotes makes full-text CONTAINS treat it as one
                 // phrase. For example, door open becomes "door open".
@@ -104,10 +104,12 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             {
                 // Searches the door name joined with the from and to area names, in the form "door
                 // from -To- to".
-                sql.AppendLine(@" AND (CONTAINS((doorlist.DoorName + ' ' + Arealist_1.Name + ' -To- ' + Arealist.Name), @ReaderDetailsSearchTerm))
-                );");
+                sql.AppendLine(@" AND (CONTAINS((doorlist.DoorName + ' ' + Arealist_1.Name + ' -To- ' + Arealist.Name), @ReaderDetailsSearchTerm))");
                 parameters.Add("@ReaderDetailsSearchTerm", filter.SearchPhrase);
             }
+            // The search conditions go before the ORDER BY clause of the base query.
+            var orderBy = Events.GetFilteredEvents.LastIndexOf(" ORDER BY", StringComparison.Ordinal);
+            sql.Remove(orderBy, Events.GetFilteredEvents.Length - orderBy).Append(Events.GetFilteredEvents.Substring(orderBy));
             return new SqlQuery { Sql = sql.ToString(), Parameters = parameters };
         }
 
@@ -118,11 +120,11 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
     public static class Events
     {
         public static readonly string GetLatestUnknownTokens = @"SELECT Evt.EventID, Evt.Address AS Application,EvLgTyp.[EventLogTypeTypeDescription] AS Event,
-        Evt.DayCode, Evt.Blk, Evt.[Sub], Evt.UserD, Evt.EventDetail AS Details,  Door.DiD As ReaderId,EVLg.Badge AS CardNumber,
+        Evt.DayCode, Evt.Blk, Evt.[Sub], Evt.UserD, Evt.EventDetail AS Details,  Door.DiD As ReaderId,Evt.Badge AS CardNumber,
 		UD.CardType As BadgeType, operator.LoginName From Evlg AS Evt LEFT OUTER JOIN dbo.EvlgTyp AS EvLgTyp ON Evt.EventID = EvLgTyp.EventLogTypeId LEFT OUTER JOIN doorlist AS Door ON Door.DoorId = Evt.AreaId LEFT OUTER JOIN user_data AS UD ON Evt.Badge = UD.BadgeId inner join operator ON evt.opid = operator.opid WHERE (EvLgTyp.EventLogTypeId = 2) AND (NOT (Evt.Text LIKE '%pa_p_______' ESCAPE '%')) AND (Evt.UserD <= @MaxSectorId) ORDER BY Evt.TimeStamp DESC";
            
 
-        public static readonly string GetStandardEvents = @"evt.[EventID]
+        public static readonly string GetStandardEvents = @"SELECT evt.[EventID]
                   , evt.[Address]
                   , evt.[EventDetail] AS[EventDetails]
                   , evt.[HasFired]
@@ -253,7 +255,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
                   , cardSupport.[SupportInterlockEvents]
                   , cardSupport.[SupportLifts32Events]
                   , cardType.[Timestamp] As TimestampUD
-                  , user_data.Timestamp AS TimestampBT
+                  , cardType.[Timestamp] AS TimestampBT
                   , mif.[Timestamp] AS [TimestampMif]
   FROM [EvLg] AS evt WITH (NOLOCK INDEX(EvLg_Index_EventID_DESC))
   INNER JOIN [EvLgTyp] AS types ON evt.EventID = types.EventLogTypeId
@@ -312,11 +314,11 @@ WHERE  (Evt.EventID <= @LastEventID)";
                       types.SupportAlarmOutputEvents = @SupportAlarmOutputEvents OR 
                       types.SupportSystemEvents = @SupportSystemEvents OR 
                       types.SupportInterlockEvents = @SupportInterlockEvents ) 
-                  AND (Evt.EventID <= @LastEventID) ORDER BY EventID DESC OFFSET 0 ROWS FETCH FIRST @MaxRows ROWS ONLY";
+                  AND (Evt.EventID <= @LastEventID) AND (evt.TimeStamp >= @StartDate AND evt.TimeStamp <= @EndDate) ORDER BY EventID DESC OFFSET 0 ROWS FETCH FIRST @MaxRows ROWS ONLY";
 
         public static readonly string GetUnfilteredEventsNewerThan = GetStandardEvents + @" WHERE Evt.EventID > @LastEventID AND (Evt.TimeStamp > @StartDate OR evt.TimeStamp > @StartDateShort) ORDER BY Evt.EventID DESC OFFSET 0 ROWS FETCH NEXT @MaxRows ROWS ONLY";
 
-        public static readonly string GetEventsWhere = GetStandardEvents + @" WHERE EvLgTyp.EventLogTypeId = @EventTypeId AND Evt.EventID <= @LastEventID ORDER BY EventID DESC OFFSET 0 ROWS FETCH NEXT @MaxRows ROWS ONLY";
+        public static readonly string GetEventsWhere = GetStandardEvents + @" WHERE types.EventLogTypeId = @EventTypeId AND Evt.EventID <= @LastEventID ORDER BY EventID DESC OFFSET 0 ROWS FETCH NEXT @MaxRows ROWS ONLY";
 
         public static readonly string AddNewSystemEvent = @"INSERT INTO [EvLg]
                                                                ([Address], [EventDetail], [HasFired], [TSInLocalFormat], [TSInUTCFormat],
