@@ -25,7 +25,8 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "ah.TimeActivated, " +
             "ah.TimeDeactivated, " +
             "CASE WHEN LockdownCount = " +
-            "           (SELECT COUNT(DISTINCT z.zoneid) AS Count " +
+            "           (SELECT COUNT(DISTINCT u.zoneid) AS Count " +
+            "            FROM (SELECT z.zoneid " +
             "            FROM Zones z " +
             "            JOIN Areas a ON a.LockdownActivationZoneID = z.ZoneID " +
             "            WHERE(@IsAdmin = 1) OR z.AreaID IN " +
@@ -35,7 +36,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "            FROM Zones z " +
             "            JOIN Areas a ON a.LockdownDeactivationZoneID = z.ZoneID " +
             "            WHERE (@IsAdmin = 1) OR z.AreaID IN " +
-            "                (SELECT AreaID FROM TVPCurrentOperatorGroupAreas)) " +
+            "                (SELECT AreaID FROM TVPCurrentOperatorGroupAreas)) u) " +
             "     THEN 'Normal' " +
             "     WHEN LockdownCount = 0 THEN 'Empty' " +
             "     ELSE 'Custom' " +
@@ -43,11 +44,11 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "FROM LockdownZoneStatus lzs " +
             "JOIN Zones z ON z.ZoneID = lzs.ZoneId " +
             "LEFT OUTER JOIN ActivationHistory ah ON(ah.ActivationAuthorityID = lzs.ActivationActivityID) " +
-            "        AND ah.ActivationHistoryID IN " +
-            "                (SELECT histAct.ActivationHistoryID AS " +
+            "        AND ah.ActivationHistoryID = " +
+            "                (SELECT TOP 1 histAct.ActivationHistoryID " +
             "                 FROM ActivationHistory histAct " +
             "                 JOIN ActivationTypes act ON act.ActivationTypeID = histAct.ActivationTypeID " +
-            "                 LEFT OUTER JOIN ActivationHistory act2 ON(act2.ActivationTypeID = act.ActivationTypeID DIV 2) " +
+            "                 LEFT OUTER JOIN ActivationHistory act2 ON(act2.ActivationTypeID = act.ActivationTypeID / 2) " +
             "                                 AND(act2.TimeActivation < histAct.TimeActivation) " +
             "                                 AND((act2.TimeDeactivation > histAct.TimeActivation) OR (act2.TimeDeactivation IS NULL)) " +
             "                                 AND(act2.ActivationAuthorityID = histAct.ActivationAuthorityID) " +
@@ -56,7 +57,8 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "                                 AND((act3.TimeDeactivation > histAct.TimeActivation) OR (act3.TimeDeactivation IS NULL)) " +
             "                                 AND(act3.ActivationAuthorityID = histAct.ActivationAuthorityID) " +
             "                 WHERE((act.ActivationTypeID IN(23, 24)) OR ((act.ActivationTypeID IN(29, 30)) AND(act2.ActivationHistoryID IS NULL) AND(act3.ActivationHistoryID IS NULL))) " +
-            "                                 AND histAct.ActivationAuthorityID = lzs.ActivationActivityID) " +
+            "                                 AND histAct.ActivationAuthorityID = lzs.ActivationActivityID " +
+            "                 ORDER BY histAct.TimeActivation DESC, histAct.ActivationHistoryID DESC) " +
             "WHERE((@IsAdmin = 1) OR z.AreaID IN (SELECT AreaID FROM TVPCurrentOperatorGroupAreas))";
 
         /// <summary>
@@ -79,7 +81,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "'multiple' AS LockdownCountResult " +
             "FROM ActivationHistory act " +
             "JOIN ActivationTypes actTyp ON actTyp.ActivationTypeID = act.ActivationTypeID " +
-            "LEFT OUTER JOIN ActivationHistory act2 ON(act2.ActivationTypeID = actTyp.ActivationTypeID DIV 2) " +
+            "LEFT OUTER JOIN ActivationHistory act2 ON(act2.ActivationTypeID = actTyp.ActivationTypeID / 2) " +
             "                AND(act2.TimeActivation < act.TimeActivation) " +
             "                AND((act2.TimeDeactivation > act.TimeActivation) OR (act2.TimeDeactivation IS NULL)) " +
             "                AND(act2.ActivationAuthorityID = act.ActivationAuthorityID) " +
