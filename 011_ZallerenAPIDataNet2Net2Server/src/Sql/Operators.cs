@@ -11,7 +11,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
                 INNER JOIN Groups as g ON g.GroupID = oc.OperatorGroupID
                 LEFT JOIN TVPListOfIDs as t ON t.ID = g.GroupID
                 WHERE OperatorID > 0 AND g.GroupID = CASE @Role WHEN 'null' THEN g.GroupID ELSE @Role END
-                    AND oc.Name = CASE @NamePrefix WHEN 'null' THEN oc.Name ELSE @NamePrefix END
+                    AND oc.Name LIKE CASE @NamePrefix WHEN 'null' THEN '%' ELSE @NamePrefix + '%' END
                     AND (SELECT COUNT(*) FROM Logon as l where l.OperatorID = oc.OperatorID AND Success = 1) > 0
                     AND ((@IsAdmin = 1) OR oc.OperatorID IN (SELECT ID FROM TVPListOfIDs))
             FOR JSON PATH, INCLUDE_NULL_VALUES";
