@@ -151,10 +151,10 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
                     "AND CASE WHEN @DateEnd <> '1753-01-01' AND @DateEnd IS NOT NULL THEN @DateEnd ELSE (CASE WHEN @DepartureOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) END "+
                 "),  "+
                 "Total AS( SELECT Count(*) AS Total FROM Paging), "+
-                "pageInfo AS ( SELECT Total, Ceiling(Convert(real, Total) / Convert(real, @PageSize)) AS TotalPages, @RowCountParam AS RowCount FROM Total ) "+
-                "SELECT #Paging.*, pageInfo.* FROM Paging, pageInfo "+
-                "ORDER BY OperatorID, ((CASE WHEN DepartureDateTime IS NULL THEN ArrivalDateTime ELSE DepartureDateTime END) / CASE WHEN @PageNumber = TotalPages THEN 1 ELSE 0 END) ASC, OperatorId asc, ((CASE WHEN DepartureDateTime IS NULL THEN ArrivalDateTime ELSE DepartureDateTime END) / CASE WHEN @PageNumber = TotalPages THEN 1 ELSE -1 END) ASC "+
-                "OFFSET @PageNumber * @PageSize PAGE SIZE @PageSize ROWS ";
+                "pageInfo AS ( SELECT Total, Ceiling(Convert(real, Total) / Convert(real, @PageSize)) AS TotalPages, @RowCountParam AS [RowCount] FROM Total ) "+
+                "SELECT Paging.*, pageInfo.* FROM Paging, pageInfo "+
+                "ORDER BY OperatorID, (CASE WHEN DepartureDateTime IS NULL THEN ArrivalDateTime ELSE DepartureDateTime END) ASC, ArrivalDateTime ASC, OccasionID ASC "+
+                "OFFSET (@PageNumber - 1) * @PageSize ROWS FETCH NEXT @PageSize ROWS ONLY ";
 
         /// <summary>
         /// Alias of the paged query, so both names run the same text.
