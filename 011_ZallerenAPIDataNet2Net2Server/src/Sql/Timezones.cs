@@ -118,7 +118,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "INSERT INTO TimeZoneUsageList(TimeZoneID, TimeZoneUsageTypeID) values(@TimezoneID, 4);" +
 
             "INSERT INTO TimeZoneTimeSlot (TimeZoneID, SlotNum, BeginTime, EndTime, StartTime, FinishTime, SiteID, BlockIfUses) " +
-            "VALUES(@TimezoneID, 0, 683, 1384, '11:23:52', '20:37:60', 0, 0); " +
+            "VALUES(@TimezoneID, 0, 1, 0, '00:00:01', '00:00:00', 0, 0); " +
 
             "INSERT INTO TimeZoneTimeSlot (TimeZoneID, SlotNum, BeginTime, EndTime, StartTime, FinishTime, SiteID, BlockIfUses) " +
             "VALUES(@TimezoneID, 1, 1, 0, '00:00:01', '00:00:00', 0, 0); " +
