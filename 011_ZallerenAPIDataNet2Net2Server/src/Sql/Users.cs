@@ -36,7 +36,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 
         public static readonly string GetUserImage = "SELECT Photo FROM Image i WHERE (UserID = @userId)";
 
-        public static readonly string SetUserImage = "UPDATE Image SET StoredImage = @Photo WHERE (UserID = @UserID)";
+        public static readonly string SetUserImage = "UPDATE Image SET Photo = @Photo WHERE (UserID = @UserID)";
 
         public static readonly string DeleteUserImage = "DELETE FROM Image WHERE (UserID = @UserID)";
 
@@ -77,13 +77,13 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "INSERT INTO UsersIndividual(UserID, DepartmentID, UserLocationTypeID, UserLocationTypeData, GroupMask, " +
                 "APBExemptVal, APBDestinationVal, APBDestinationLevelVal, IsVisitor, IsCardHolder, " +
                 "PrimaryCard, AlertLevelCard1, AlertLevelCard2, DuressCard, OperatorGroup, CanUsePC, " +
-                "CanUsePCAttendance, UserAttribute, APBCheckLastLocation, Forename, Telephone, " +
+                "CanUsePCAttendance, UserAttribute, APBCheckLastLocation, Forename, Surname, Telephone, " +
                 "Notes, PersonalDetails, ExpiryDate, ActivationDate, DisableAPBChecks, Remote, " +
                 "ExtendedRelockDelay, APBCheckLastLocationExclusive) " +
             "VALUES(@UserID, @DepartmentID, @UserLocationTypeID, @UserLocationTypeData, @GroupMask, " +
                 "@APBExemptVal, @APBDestinationVal, @APBDestinationLevelVal, @IsVisitor, 1, " +
                 "@MasterCard, @AlertCardValue1, @AlertCardValue2, @DuressCardValue, @OperatorGroup, @CanUsePC, " +
-                "@CanUsePCAttendance, @UserAttribute, @APBCheckLastLocationVal, @Forename, @Telephone, " +
+                "@CanUsePCAttendance, @UserAttribute, @APBCheckLastLocationVal, @Forename, @Surname, @Telephone, " +
                 "@Notes, @PersonalDetails, @ExpiryDate, @ActivationDate, @DisableAPBChecksVal, @Remote, " +
                 "@ExtendedRelockDelay, @APBCheckLastLocationExclusiveVal); " +
             "/*@GETUSER*/").Replace("/*@GETUSER*/", GetById);
@@ -149,7 +149,6 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "BEGIN TRY " +
             "    DELETE FROM[Cardholder].[RelatedUser] WHERE [UserID] = @UserID " +
             "    DELETE CardUser FROM CardUser c INNER JOIN Card ON Card.Card = c.CardID WHERE Card.UserID = @UserID " +
-            "    DELETE FROM Card WHERE UserID = @UserID " +
             "    DELETE FROM " +
             "        TimeZoneCard " +
             "    WHERE " +
@@ -161,6 +160,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "         WHERE " +
             "             Card.UserID = @UserID " +
             "        ) " +
+            "    DELETE FROM Card WHERE UserID = @UserID " +
             "    DELETE FROM " +
             "        UserOneTimeTimeZone  " +
             "    WHERE " +
@@ -183,8 +183,8 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         /// Purge: the same removal steps as DeleteUser inside a rolled-back-on-error transaction.
         /// </summary>
         public static string PurgeUser =
-            "DECLARE(@UserID int) " +
-            "   SET UserID = @UserID " +
+            "DECLARE @PurgeUserID int " +
+            "   SET @PurgeUserID = @UserID " +
             "BEGIN TRANSACTION; " +
             "BEGIN TRY " +
             "    DELETE FROM " +
@@ -198,8 +198,6 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "                               Card.UserID = @UserID " +
             "                          ) " +
             "    DELETE FROM " +
-            "        Card WHERE Card.UserID = @UserID " +
-            "    DELETE FROM " +
             "        TimeZoneCard " +
             "    WHERE " +
             "        TimeZoneCard.CardPK IN " +
@@ -210,6 +208,8 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "            WHERE " +
             "                Card.UserID = @UserID " +
             "           ) " +
+            "    DELETE FROM " +
+            "        Card WHERE Card.UserID = @UserID " +
             "    DELETE FROM " +
             "        UserOneTimeTimeZone " +
             "    WHERE " +
@@ -257,7 +257,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 
             "UPDATE UsersIndividual SET DepartmentID = @DepartmentID " +
             "FROM UsersIndividual ui " +
-            "LEFT JOIN TVPListOfIDs tvp ON tvp.ID = ui.UserID " +
+            "INNER JOIN TVPListOfIDs tvp ON tvp.ID = ui.UserID " +
             "WHERE(@IsAdmin = 1 OR ui.DepartmentID IN(SELECT departmentId FROM @CurOpDeptListForDeptName)) AND " +
             "((@DepartmentID = 0 AND ui.DepartmentID > 1) OR( @DepartmentIDToChange > 0 AND @DepartmentID = 0 )) " +
             "OR(@DepartmentIDToChange = 0 AND @DepartmentID != 0) " +
@@ -268,7 +268,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "SELECT NULL status, @DepartmentIDToChange DepartmentIDFrom, @DepartmentID DepartmentIDTo, ui.UserID, c.Forename, c.Surname, c.AutoID, @DepartmentName DepartmentNameFrom, @DepartmentNameTarget DepartmentNameTarget " +
             "FROM UsersIndividual ui " +
             "INNER JOIN TemporaryUserState c ON c.UserID = ui.UserID " +
-            "LEFT JOIN TVPListOfIDs tvp ON tvp.ID = ui.UserID " +
+            "INNER JOIN TVPListOfIDs tvp ON tvp.ID = ui.UserID " +
             "WHERE(@IsAdmin = 1 OR ui.DepartmentID IN(SELECT departmentId FROM @CurOpDeptListForDeptName)) AND " +
             "((@DepartmentID = 0 AND ui.DepartmentID > 1) OR( @DepartmentIDToChange > 0 AND @DepartmentID = 0 )) " +
             "OR(@DepartmentIDToChange = 0 AND @DepartmentID != 0) " +
@@ -286,7 +286,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         public static readonly string DeleteUsersArray =
             "DECLARE @UserID int, @UserCount int, @Count int; SET @UserCount = (SELECT COUNT(*) FROM TVPListOfIDs); SET @Count = 0; " +
             "WHILE (@Count < @UserCount) BEGIN SET @Count = @Count + 1; SET @UserID = (SELECT ID FROM TVPListOfIDs WHERE RowNum = @Count) " +
-            "EXECUTE NetTwo.Users_DeleteUser(@UserID); " +
+            "EXECUTE NetTwo.Users_DeleteUser @UserID; " +
             "END";
 
         // Queries the user service's token, department and full-user members take (added: not in
