@@ -17,10 +17,10 @@ namespace Zalleren.APIData.Net2.Routes
         /// <param name="net2VersionService">The service which will be bounded to our URL.</param>
         public static void AddNet2VersionServiceRoutes(this RouteTable routeTable, INet2VersionService net2VersionService)
         {
-            // The generic argument is IEnumerable<UserToken> while the handler returns only the
-            // version result, and the matchedRoute argument is ignored, so every GET on the
+            // The generic argument is the string version result the handler returns,
+            // and the matchedRoute argument is ignored, so every GET on the
             // version path gets the same service answer.
-            routeTable.AddRouteFunction<IEnumerable<UserToken>>(Verb.GET, UrlPaths.Version, async matchedRoute => await net2VersionService.GetNet2Version());
+            routeTable.AddRouteFunction<string>(Verb.GET, UrlPaths.Version, async matchedRoute => await net2VersionService.GetNet2Version());
         }
     }
 }
