@@ -309,6 +309,11 @@ namespace Zalleren.Net2.CardDesigner
             var height = DisplayHeight;
             var width = DisplayWidth;
             var bs = DisplayBorderSize;
+            // Pixel sizes are scaled together first, so a size the new zoom rejects still matches it.
+            var ratio = scale / _zoomScale;
+            _widthPx *= ratio;
+            _heightPx *= ratio;
+            _borderSizePx *= ratio;
             _zoomScale = scale;
             DisplayWidth = width;
             DisplayHeight = height;
