@@ -166,9 +166,9 @@ namespace Zalleren.Net2.CardDesigner
             }
             catch (Exception ex)
             {
-                // Errors are logged rather than thrown, so a failed save can return partial or
-                // empty XML instead of failing.
+                // Errors are logged and then thrown again, so partial XML is never returned.
                 _logger.Error("Save Document to xml: " + this._docName, ex);
+                throw;
             }
 
             return docStringBuilder.ToString();
@@ -247,8 +247,9 @@ namespace Zalleren.Net2.CardDesigner
             }
             catch (Exception ex)
             {
-                // Failures are only logged, so callers cannot tell that nothing was saved.
+                // Failures are logged and thrown again, so callers can tell that nothing was saved.
                 _logger.Error("Save document to DB: " + this._docName, ex);
+                throw;
             }
         }
 

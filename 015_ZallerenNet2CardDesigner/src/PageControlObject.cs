@@ -150,8 +150,16 @@ namespace Zalleren.Net2.CardDesigner
 					switch (dialogResult)
 					{
 						case DialogResult.Yes:
-                            // Try to save
-                            pagePanel.GetCardPanel().GetCardHandler().SaveDocument();
+                            // Try to save; a failed save (logged by the document) keeps the tab open
+                            try
+                            {
+                                pagePanel.GetCardPanel().GetCardHandler().SaveDocument();
+                            }
+                            catch (Exception)
+                            {
+                                timerPage.Enabled = true;
+                                return false;
+                            }
 							return true;
 
 						case DialogResult.No:
