@@ -458,6 +458,17 @@ namespace Zalleren.Net2.CardDesigner
 					}
 				}//end foreach
 
+				//drop the cut items from the selection
+				foreach (BaseItem item in clipList)
+				{
+					item.SetGrabType(BaseItem.GrabType.None);
+					_selectList.Remove(item);
+					if (item == _primaryItem)
+					{
+						_primaryItem = null;
+					}
+				}
+
 				//commit the undo transaction
 				CommitUndoTransaction();
 
@@ -608,6 +619,9 @@ namespace Zalleren.Net2.CardDesigner
 			//undo/redo operation
 			StartUndoTransaction();
 
+			//items removed from the document, to be dropped from the selection afterwards
+			List<BaseItem> deletedItems = new List<BaseItem>();
+
 			//go through all active items in the card
 			foreach (BaseItem item in _selectList)
 			{
@@ -617,11 +631,23 @@ namespace Zalleren.Net2.CardDesigner
 				{
 					//remove the item from the document
 					RemoveItemFromDocument(item);
+					deletedItems.Add(item);
 
 					//call the visual to redraw the card, no need for undo just yet
 					_cardVisualEvent(item, new CardEventArgs(CardEventType.InvalidateAll, item.GetVisibleRect()));
 				}
 			}//end foreach
+
+			//drop the removed items from the selection
+			foreach (BaseItem item in deletedItems)
+			{
+				item.SetGrabType(BaseItem.GrabType.None);
+				_selectList.Remove(item);
+				if (item == _primaryItem)
+				{
+					_primaryItem = null;
+				}
+			}
 
 			//end undo transaction
 			CommitUndoTransaction();
