@@ -94,12 +94,12 @@ namespace Zalleren.Net2.CardDesigner
             // The corner radius is 14 px at zoom 1; at zoom 0.5 it rounds to 7.
             int rounding = RoundInt(_zoomScale * (float)14);
             using (Region region = new Region(RoundRect(new Rectangle(RoundInt(_locationXPx + _borderSizePx), RoundInt(_locationYPx + _borderSizePx),
-                    RoundInt(_widthPx - 1 * _borderSizePx), RoundInt(_heightPx - 1 * _borderSizePx)), rounding)))
+                    RoundInt(_widthPx - 2 * _borderSizePx), RoundInt(_heightPx - 2 * _borderSizePx)), rounding)))
             {
                 // A rectangle padded well beyond the card, minus the rounded face, is excluded
                 // from the clip so later drawing stays inside the rounded corners.
                 using (Region origRegion = new Region(new Rectangle(LocationX - 69, LocationY - 69,
-                        Width + 42, Height + 42)))
+                        Width + 138, Height + 138)))
                 {
                     origRegion.Exclude(region);
                     dc.ExcludeClip(origRegion);
@@ -145,10 +145,10 @@ namespace Zalleren.Net2.CardDesigner
                 {
                     using (Brush colourBrush = GetColourBrush())
                     {
-                        // Width and height subtract the border once, not twice, so the right and
-                        // bottom edges get no visible border band here.
+                        // Width and height subtract the border twice, so every edge keeps a
+                        // visible border band.
                         dc.FillRectangle(colourBrush, new Rectangle(RoundInt(_locationXPx + _borderSizePx), RoundInt(_locationYPx + _borderSizePx),
-                            RoundInt(_widthPx - 1 * _borderSizePx), RoundInt(_heightPx - 1 * _borderSizePx)));
+                            RoundInt(_widthPx - 2 * _borderSizePx), RoundInt(_heightPx - 2 * _borderSizePx)));
                     }
                 }
                 else
@@ -156,8 +156,8 @@ namespace Zalleren.Net2.CardDesigner
                     switch (_imageFill)
                     {
                         case ImageFillType.Stretch:
-                            // Stretch and Tile subtract 2 * BorderSize from the size, unlike the
-                            // colour fill, which subtracts _borderSizePx once.
+                            // Stretch and Tile subtract 2 * BorderSize from the size, like the
+                            // colour fill, which subtracts _borderSizePx twice.
                             DrawBitmap(dc, _sourceBitmap, new Rectangle(RoundInt(_locationXPx + _borderSizePx),
                                 RoundInt(_locationYPx + _borderSizePx), RoundInt(_widthPx - 2 * (float)BorderSize),
                                 RoundInt(_heightPx - 2 * (float)BorderSize)), new Rectangle(0, 0, _sourceBitmap.Width,
@@ -168,11 +168,11 @@ namespace Zalleren.Net2.CardDesigner
                             {
                                 float x, y;
                                 // x and y are the margins that keep the bitmap's aspect; the
-                                // position shifts by them and the size shrinks by one of each.
+                                // position shifts by them and the size shrinks by two of each.
                                 GetZoomOffsets(out x, out y, _sourceBitmap, _borderSizePx);
                                 DrawBitmap(dc, _sourceBitmap, new Rectangle(RoundInt(_locationXPx + _borderSizePx + x),
-                                     RoundInt(_locationYPx + _borderSizePx + y), RoundInt(_widthPx - 2 * (float)BorderSize - 1 * x),
-                                     RoundInt(_heightPx - 2 * (float)BorderSize - 1 * y)), new Rectangle(0, 0, _sourceBitmap.Width,
+                                     RoundInt(_locationYPx + _borderSizePx + y), RoundInt(_widthPx - 2 * (float)BorderSize - 2 * x),
+                                     RoundInt(_heightPx - 2 * (float)BorderSize - 2 * y)), new Rectangle(0, 0, _sourceBitmap.Width,
                                      _sourceBitmap.Height));
                                 break;
                             }
