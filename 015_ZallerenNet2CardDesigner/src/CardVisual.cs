@@ -67,6 +67,7 @@ namespace Zalleren.Net2.CardDesigner
 
             //add print event
             PrintPreview.Document.PrintPage += new PrintPageEventHandler(Document_PrintPage);
+            PrintPreview.Document.BeginPrint += delegate { _cardList = _cardHandler.GetDocument().GetDisplayItemsOnlyCards(); };
 
             if(preview)
             {
@@ -103,7 +104,7 @@ namespace Zalleren.Net2.CardDesigner
 		{
 		    try
 		    {
-                // _cardList is filled once in HandlePrint and consumed here one card per page. An
+                // _cardList is filled at the start of each print job and consumed here one card per page. An
                 // empty list prints one blank page, because HasMorePages stays at its default of
                 // false.
                 if (_cardList.Count > 0)
@@ -391,7 +392,7 @@ namespace Zalleren.Net2.CardDesigner
 			    if (e.Button == (MouseButtons.Left | MouseButtons.Right))
 					return;
 				Point mousePoint = new Point(e.X, e.Y);
-				if (!_dragChecked)
+				if (!_dragChecked && e.Button != MouseButtons.None)
 				{
 					// The mouse has to move 4 pixels or more on either axis before a drag starts.
 					// A move of 3,3 from the press point is still treated as a click.
@@ -416,7 +417,7 @@ namespace Zalleren.Net2.CardDesigner
 				}
 				else
 				{
-					// Moves with a button held after the check are ignored. The first move with no
+					// Moves with a button held after the check are ignored. Every move with no
 					// button resets the flag and updates the resize cursor.
 					if (e.Button != MouseButtons.None)
 						return;
