@@ -57,12 +57,17 @@ namespace Zalleren.Net2.CardDesigner
 		{
 			// Layout can fire many times, so the list is cleared first to keep each style listed
 			// once.
+			object selected = this.SelectedItem;
 			this.Items.Clear();
 			this.Items.Add(((DashStyle)DashStyle.Solid).ToString());
 			this.Items.Add(((DashStyle)DashStyle.Dot).ToString());
 			this.Items.Add(((DashStyle)DashStyle.Dash).ToString());
-			this.Items.Add(((DashStyle)DashStyle.Custom).ToString());
+			this.Items.Add(((DashStyle)DashStyle.DashDot).ToString());
 			this.Items.Add(((DashStyle)DashStyle.DashDotDot).ToString());
+			if (selected != null && this.Items.Contains(selected))
+			{
+				this.SelectedItem = selected;
+			}
 		}
 	}
 }
