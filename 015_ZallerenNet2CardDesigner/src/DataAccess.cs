@@ -61,8 +61,8 @@ namespace Zalleren.Net2.CardDesigner
 		}
 
 		/// <summary>
-		/// Drops every ';'-separated segment that begins with "integrated" or "password", ignoring
-		/// case, and keeps the rest in order. For example, "Server=a;Password=x;Database=b" becomes
+		/// Drops every ';'-separated segment that begins, after leading spaces, with "integrated",
+		/// "password" or "pwd", ignoring case, and keeps the rest in order. For example, "Server=a;Password=x;Database=b" becomes
 		/// "Server=a;Database=b". A null string is left as it is.
 		/// </summary>
 		public static void CheckConnectionString( ref string connectionString)
@@ -74,8 +74,9 @@ namespace Zalleren.Net2.CardDesigner
 				for( int i = 0; i < strings.Length; i ++)
 				{
 					string stringPart = strings[i];
-					if(!stringPart.StartsWith("integrated", StringComparison.CurrentCultureIgnoreCase))
-						if(!stringPart.StartsWith("password", StringComparison.CurrentCultureIgnoreCase))
+					string keyPart = stringPart.TrimStart();
+					if(!keyPart.StartsWith("integrated", StringComparison.CurrentCultureIgnoreCase))
+						if(!keyPart.StartsWith("password", StringComparison.CurrentCultureIgnoreCase) && !keyPart.StartsWith("pwd", StringComparison.CurrentCultureIgnoreCase))
 							newStrings.Add(stringPart);
 				}
 				connectionString = string.Join(";",newStrings);
