@@ -44,7 +44,7 @@ namespace Zalleren.Net2.CardDesigner
 
                 if (!list.Contains(sysFileName))
                 {
-                    string pathName = GetFullPath(sysFileName, XML_FILE_EXT);
+                    string pathName = GetFullPath(sysFileName, XML_FILE_EXT.TrimStart('.'));
                     if (File.Exists(pathName))
                     {
                         content = File.ReadAllText(pathName);
@@ -93,10 +93,10 @@ namespace Zalleren.Net2.CardDesigner
                         {
                             fileName = temp;
 
-                            // The match is on the whole path built with a backslash, so a
-                            // configured path that ends in a separator matches none of the four
-                            // data files, and they are uploaded as templates instead.
-                            if (temp.Equals(String.Format(@"{0}\{1}", path, CurrentTemplate.DATA_CARDSIZE_FILE)))
+                            // The match is on the whole path joined with Path.Combine, so a
+                            // configured path with or without a trailing separator matches the
+                            // four data files.
+                            if (temp.Equals(Path.Combine(path, CurrentTemplate.DATA_CARDSIZE_FILE)))
                             {
                                 data = File.ReadAllText(temp);
                                 api.SaveSetting(CurrentTemplate.DATA_CARDSIZE_FILE, data, false);
@@ -108,7 +108,7 @@ namespace Zalleren.Net2.CardDesigner
                                 continue;
                             }
 
-                            if (temp.Equals(String.Format(@"{0}\{1}", path, CurrentTemplate.DATA_TEMPLATE_FILE)))
+                            if (temp.Equals(Path.Combine(path, CurrentTemplate.DATA_TEMPLATE_FILE)))
                             {
                                 data = File.ReadAllText(temp);
                                 api.SaveSetting(CurrentTemplate.DATA_TEMPLATE_FILE, data, false);
@@ -116,7 +116,7 @@ namespace Zalleren.Net2.CardDesigner
                                 // remove the card items file from disk
                                 File.Delete(temp);
                             }
-                            else if (temp.Equals(String.Format(@"{0}\{1}", path, CurrentTemplate.DATA_OTHER_FILE)))
+                            else if (temp.Equals(Path.Combine(path, CurrentTemplate.DATA_OTHER_FILE)))
                             {
                                 data = File.ReadAllText(temp);
                                 api.SaveSetting(CurrentTemplate.DATA_OTHER_FILE, data, false);
@@ -124,7 +124,7 @@ namespace Zalleren.Net2.CardDesigner
                                 // remove the other data file from disk
                                 File.Delete(temp);
                             }
-                            else if (temp.Equals(String.Format(@"{0}\{1}", path, CurrentTemplate.DATA_LIST_ELEMENT_FILE)))
+                            else if (temp.Equals(Path.Combine(path, CurrentTemplate.DATA_LIST_ELEMENT_FILE)))
                             {
                                 data = File.ReadAllText(temp);
                                 api.SaveSetting(CurrentTemplate.DATA_LIST_ELEMENT_FILE, data, false);
