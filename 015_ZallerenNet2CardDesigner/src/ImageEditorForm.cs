@@ -326,7 +326,7 @@ namespace Zalleren.Net2.CardDesigner
 			// cmdCancel
 			// 
 			this.cmdCancel.DialogResult = System.Windows.Forms.DialogResult.Cancel;
-			this.cmdCancel.Location = new System.Drawing.Point(345, 344);
+			this.cmdCancel.Location = new System.Drawing.Point(323, 420);
 			this.cmdCancel.Margin = new System.Windows.Forms.Padding(2);
 			this.cmdCancel.Name = "cmdCancel";
 			this.cmdCancel.Size = new System.Drawing.Size(58, 59);
@@ -339,7 +339,7 @@ namespace Zalleren.Net2.CardDesigner
 			// cmdOk
 			// 
 			this.cmdOk.DialogResult = System.Windows.Forms.DialogResult.OK;
-			this.cmdOk.Location = new System.Drawing.Point(346, 344);
+			this.cmdOk.Location = new System.Drawing.Point(259, 420);
 			this.cmdOk.Margin = new System.Windows.Forms.Padding(2);
 			this.cmdOk.Name = "cmdOk";
 			this.cmdOk.Size = new System.Drawing.Size(58, 59);
@@ -351,7 +351,7 @@ namespace Zalleren.Net2.CardDesigner
 			// 
 			// cmdDelete
 			// 
-			this.cmdDelete.Location = new System.Drawing.Point(347, 344);
+			this.cmdDelete.Location = new System.Drawing.Point(112, 420);
 			this.cmdDelete.Margin = new System.Windows.Forms.Padding(2);
 			this.cmdDelete.Name = "cmdDelete";
 			this.cmdDelete.Size = new System.Drawing.Size(58, 59);
@@ -363,7 +363,7 @@ namespace Zalleren.Net2.CardDesigner
 			// 
 			// cmdMore
 			// 
-			this.cmdMore.Location = new System.Drawing.Point(48, 344);
+			this.cmdMore.Location = new System.Drawing.Point(48, 420);
 			this.cmdMore.Margin = new System.Windows.Forms.Padding(2);
 			this.cmdMore.Name = "cmdMore";
 			this.cmdMore.Size = new System.Drawing.Size(58, 59);
@@ -380,7 +380,7 @@ namespace Zalleren.Net2.CardDesigner
 			this.AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
 			this.BackColor = System.Drawing.SystemColors.InactiveCaptionText;
 			this.CancelButton = this.cmdCancel;
-			this.ClientSize = new System.Drawing.Size(348, 95);
+			this.ClientSize = new System.Drawing.Size(421, 490);
 			this.Controls.Add(this.cmdDelete);
 			this.Controls.Add(this.cmdOk);
 			this.Controls.Add(this.cmdCancel);
