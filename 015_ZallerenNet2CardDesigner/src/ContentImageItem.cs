@@ -57,6 +57,7 @@ namespace Zalleren.Net2.CardDesigner
             // The image comes only from the live field, so file, image and text inputs are
             // removed.
             _canSetList.Remove(PropertyType.Image.ToString());
+            _canSetList.Remove(PropertyType.ImageId.ToString());
             _canSetList.Remove(PropertyType.Text.ToString());
             _canSetList.Remove(PropertyType.Filename.ToString());
         }

@@ -39,7 +39,6 @@ namespace Zalleren.Net2.CardDesigner
       _canSetList.Remove(PropertyType.Fit.ToString());
       _canSetList.Remove(PropertyType.Font.ToString());
       _canSetList.Remove(PropertyType.ForeColour.ToString());
-      _canSetList.Remove(PropertyType.ImageId.ToString());
       _canSetList.Remove(PropertyType.LastText.ToString());
     }
 
@@ -355,8 +354,8 @@ namespace Zalleren.Net2.CardDesigner
       {
         DataAccess da = new DataAccess();
         DataTable dt = da.GetGeneralImage(_imageId);
-        // When no row is found, _sourceBitmap still holds whatever bitmap it had before, so the
-        // red-cross fallback below only appears if that value is null.
+        // When no row is found, _sourceBitmap stays null, so the red-cross fallback below appears.
+        _sourceBitmap = null;
         if (dt.Rows.Count > 0)
         {
           _sourceBitmap = DataAccess.BitmapFromField(dt.Rows[0]["Picture"]);
