@@ -265,7 +265,7 @@ namespace Zalleren.Net2.CardDesigner
 					// reads columns "First" and "Last". Every value is followed by
 					// FIELD_SEPARATOR, including the last one.
 					string text = _dataTable.Rows[_rowIndex][name.Trim()].ToString();
-					xml.Append(text);
+					xml.Append(System.Security.SecurityElement.Escape(text));
 					xml.Append(Constant.Card.FIELD_SEPARATOR);
 				}
 				xml.Append(Constant.Card.CLOSE_ELEMENT);
