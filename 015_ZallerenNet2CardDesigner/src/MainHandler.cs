@@ -328,6 +328,7 @@ namespace Zalleren.Net2.CardDesigner
                 // Opening does nothing if a card with this name is already open, so an existing
                 // card is reused for printing.
                 HandleOpenDocument(name);
+                SetActiveCardHandler(name);
 
                 // Live data is switched on before selecting the user so the user's data is loaded
                 // into the card before printing.
@@ -345,9 +346,7 @@ namespace Zalleren.Net2.CardDesigner
                     throw new Exception(Resources.ExecutingPrintUserId + userId);
                 }
 
-                // Relies on the opened card having become the active card, which only happens
-                // through the ActivateCard event raised as the page control shows it; otherwise
-                // GetActiveCardHandler returns null here.
+                // Relies on the card having been made the active card above.
                 GetActiveCardHandler().PrintDocument();
             }
             else
@@ -387,6 +386,8 @@ namespace Zalleren.Net2.CardDesigner
                 if(data != null)
                 {
                     CardHandler NewCard = GetActiveCardHandler();
+                    if (CardExists(data.ToString()) && _cardHandlers[data.ToString()] != NewCard)
+                        throw new ArgumentException(data.ToString());
 
                     _activeCardName = data.ToString();
                     // The handler table is keyed by document name, so a rename must remove the old
@@ -396,9 +397,8 @@ namespace Zalleren.Net2.CardDesigner
 
                     //Update and save after moving Key
                     NewCard.GetDocument().Name = data.ToString();
-                    // Hashtable.Add throws ArgumentException if another open card already uses the
-                    // new name; the old key has already been removed at that point, so the renamed
-                    // card drops out of the table.
+                    // A name already used by another open card is rejected above, before the old
+                    // key is removed, so the renamed card stays in the table.
                     _cardHandlers.Add(data.ToString(), NewCard);
 
                     _pageControl.MainCommand(this, new MainEventArgs(MainEventType.RenameDocument, data));
