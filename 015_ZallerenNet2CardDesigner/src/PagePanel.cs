@@ -103,9 +103,6 @@ namespace Zalleren.Net2.CardDesigner
             // Assign the Width and Height to the new scaled values
             _cardPanel.Width = (int)(newScale * MainHandler.Config.GetWorkArea().Width);
 
-            // Check the _cardPanel is inside the constraints of the window
-            CheckPanelInBounds();
-
             // Get the x and y coordinates of the form's centre
             var newX = (int)(newScale / _zoomScale * _origin.X);
             // Scales the stored centre point by the ratio of the new zoom to the old one. This
@@ -116,14 +113,17 @@ namespace Zalleren.Net2.CardDesigner
             // Save the new zoom scale
             _zoomScale = newScale;
 
-            // Update the stored origin
-            UpdateOrigin();
-
             // Set the new height
             _cardPanel.Height = (int)(newScale * MainHandler.Config.GetWorkArea().Height);
 
             // Update the x and y coordinates for the _cardPanel so that it is centred on the centre of the screen
             _cardPanel.Location = new Point((-1 * (newX - Width / 2)), (-1 * (newY - Height / 2)));
+
+            // Check the _cardPanel is inside the constraints of the window
+            CheckPanelInBounds();
+
+            // Update the stored origin
+            UpdateOrigin();
 
             // Update the scroller positions
             UpdateScrollers();
@@ -195,7 +195,7 @@ namespace Zalleren.Net2.CardDesigner
             var horizontal = Width - _cardPanel.Width;
 
             // Set the horizontal scroller position w.r.t. the _cardPanel position
-            hScroll.Value = (250) * _cardPanel.Location.X / horizontal;
+            hScroll.Value = horizontal == 0 ? 0 : (250) * _cardPanel.Location.X / horizontal;
 
             // Check the _cardPanel is smaller than the designer window
             if (Width < _cardPanel.Width)
@@ -207,7 +207,7 @@ namespace Zalleren.Net2.CardDesigner
             var vertical = Height - _cardPanel.Height;
 
             // Set the vertical scroller position w.r.t. the _cardPanel position
-            vScroll.Value = (250) * _cardPanel.Location.Y / vertical;
+            vScroll.Value = vertical == 0 ? 0 : (250) * _cardPanel.Location.Y / vertical;
 
             // Check the _cardPanel is smaller than the designer window
             if (Height < _cardPanel.Height)
@@ -351,6 +351,7 @@ namespace Zalleren.Net2.CardDesigner
             hScroll.Name = "hScroll";
             hScroll.Size = new Size(359, 17);
             hScroll.TabIndex = 0;
+            hScroll.Maximum = 250 + hScroll.LargeChange - 1;
             // 
             // vScroll
             // 
@@ -359,6 +360,7 @@ namespace Zalleren.Net2.CardDesigner
             vScroll.Name = "vScroll";
             vScroll.Size = new Size(17, 283);
             vScroll.TabIndex = 1;
+            vScroll.Maximum = 250 + vScroll.LargeChange - 1;
             // 
             // PagePanel
             // 
