@@ -59,7 +59,8 @@ namespace Zalleren.Net2.CardDesigner
 		TextContent,
 		TextStyle,
 		ErrorPropertyPopupSetup,
-		FormattingOptions
+		FormattingOptions,
+		ImageStyle
 	}
 
 	public static class CardSurfaceOptions

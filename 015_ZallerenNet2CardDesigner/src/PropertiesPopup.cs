@@ -97,7 +97,7 @@ namespace Zalleren.Net2.CardDesigner
             tabBorder.Text = Language.GetText((uint)LanguageReference.Border);
             tabTextContent.Text = Language.GetText((uint)LanguageReference.TextContent);
             tabTextStyle.Text = Language.GetText((uint)LanguageReference.TextStyle);
-            tabImageStyle.Text = Language.GetText((uint)LanguageReference.TextStyle);
+            tabImageStyle.Text = Language.GetText((uint)LanguageReference.ImageStyle);
 
             //Set form text and controls to the correct language
             Language.LoadStringsFromTag(this);
