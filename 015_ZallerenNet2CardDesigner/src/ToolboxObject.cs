@@ -4,6 +4,7 @@ using System.Windows.Forms;
 using System.Reflection;
 using System.Drawing;
 using System.Xml;
+using System.Runtime.InteropServices;
 
 using DevComponents.DotNetBar;
 
@@ -24,6 +25,10 @@ namespace Zalleren.Net2.CardDesigner
 			LogManager.GetLogger( MethodBase.GetCurrentMethod().DeclaringType );
 		private float _currentScale;
 		private Cursor _cursor;
+		private IntPtr _cursorIcon = IntPtr.Zero;
+
+		[DllImport("user32.dll")]
+		private static extern bool DestroyIcon( IntPtr handle );
 
 		#region IContolPanel Members
 
@@ -237,6 +242,13 @@ namespace Zalleren.Net2.CardDesigner
 				_cursor.Dispose();
 				_cursor = null;
 			}
+			if (_cursorIcon != IntPtr.Zero)
+			{
+				// user32 is only on Windows; Mono has no DestroyIcon and throws for it.
+				if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+					DestroyIcon( _cursorIcon );
+				_cursorIcon = IntPtr.Zero;
+			}
 
 			// The bitmap is twice the item's size, and the item is drawn starting at its centre.
 			// For example, a 50x20 item gives a 100x40 bitmap with the item drawn from (50,20).
@@ -249,8 +261,11 @@ namespace Zalleren.Net2.CardDesigner
 			item.Draw( objGraphics );
 
 			IntPtr ptr = b.GetHicon();
+			_cursorIcon = ptr;
 			_cursor = new Cursor( ptr);
 			_cursor.Draw(objGraphics, new Rectangle() );
+			objGraphics.Dispose();
+			b.Dispose();
 		}
 
 
