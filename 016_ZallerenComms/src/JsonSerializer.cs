@@ -53,7 +53,7 @@ namespace Zalleren.Comms
                     return (T) _newtonsoftSerializer.Deserialize(streamReader, typeof(T));
                 }
             }
-            catch (JsonSerializationException ex)
+            catch (JsonException ex)
             {
                 throw new SerializationException("Failed to deserialize message.", ex);
             }
@@ -72,7 +72,7 @@ namespace Zalleren.Comms
                     }
                 }
             }
-            catch (JsonSerializationException ex)
+            catch (JsonException ex)
             {
                 throw new SerializationException("Failed to deserialize message.", ex);
             }
@@ -106,7 +106,7 @@ namespace Zalleren.Comms
             {
                 // The writer is disposed here, which flushes the buffered JSON into the stream and
                 // also closes that stream.
-                using (var streamWriter = new StreamWriter(stream, Encoding.UTF8))
+                using (var streamWriter = new StreamWriter(stream, new UTF8Encoding(false)))
                 {
                     _newtonsoftSerializer.Serialize(streamWriter, value);
                 }
