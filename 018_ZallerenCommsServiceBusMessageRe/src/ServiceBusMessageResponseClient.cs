@@ -38,7 +38,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
             IBrokeredMessage requestMessage = CreateRequestMessage(message);
             try
             {
-                _requestClient.SendAsync(requestMessage);
+                await _requestClient.SendAsync(requestMessage);
                 string sessionId = requestMessage.ReplyToSessionId;
                 var response = await ReceiveResponse(sessionId);
                 return response;
@@ -136,6 +136,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
             {
                 throw new ServiceBusConfigurationException("The  received message for session "+first.SessionId+" but the current messageSession is "+messageSession.SessionId);
             }
+            CompleteMessagesIfRequired(new[] { first });
 
             var stringBuilder = new StringBuilder();
             bool responseReceived = false;
