@@ -122,7 +122,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                         // CommsException raised by the handler helpers is offered to the handler
                         // again here; when it returns false the original exception is rethrown and
                         // ends RunAsync.
-                        if (_exceptionHandler.HandleException(commsEx) == false)
+                        if (_exceptionHandler?.HandleException(commsEx) != true)
                         {
                             throw;
                         }
@@ -138,13 +138,13 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
         }
 
         /// <summary>
-        /// Each helper wraps the cause in a typed exception. Returning false from the handler means
-        /// "not handled" and ends the receive loop by throwing.
+        /// Each helper wraps the cause in a typed exception. Returning false from the handler, or
+        /// having no handler, means "not handled" and ends the receive loop by throwing.
         /// </summary>
         private void HandleConfigurationException(string errMsg, Exception ex)
         {
             var transienceAwareException = new ServiceBusConfigurationException(errMsg, ex);
-            if (_exceptionHandler.HandleException(transienceAwareException) == false)
+            if (_exceptionHandler?.HandleException(transienceAwareException) != true)
             {
                 throw transienceAwareException;
             }
@@ -153,7 +153,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
         private void HandleTransientException(string errMsg, Exception ex)
         {
             var transienceAwareException = new TransientCommsException(errMsg, ex);
-            if (_exceptionHandler.HandleException(transienceAwareException) == false)
+            if (_exceptionHandler?.HandleException(transienceAwareException) != true)
             {
                 throw transienceAwareException;
             }
@@ -162,7 +162,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
         private void HandleUnexplainedException(string errMsg, Exception ex)
         {
             var transienceAwareException = new CommsException(errMsg, ex);
-            if (_exceptionHandler.HandleException(transienceAwareException) == false)
+            if (_exceptionHandler?.HandleException(transienceAwareException) != true)
             {
                 throw transienceAwareException;
             }
@@ -223,9 +223,9 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                     brokeredMsg.Properties.Add("lastofsession", "true");
                 }
 
-                // The send is not awaited, so chunks are queued without waiting for each one, and
-                // send failures are not seen here.
-                _responseClient.SendAsync(brokeredMsg).ConfigureAwait(false);
+                // Each send completes before the next chunk is sent, so chunks keep their order and
+                // send failures surface to the caller.
+                _responseClient.SendAsync(brokeredMsg).GetAwaiter().GetResult();
             }
         }
 
