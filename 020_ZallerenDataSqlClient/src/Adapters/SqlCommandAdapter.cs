@@ -57,7 +57,7 @@ namespace Zalleren.Data.SqlClient.Adapters
                             sqlParameter.Value = keyValuePair.Value;
                             _command.Parameters.Add(sqlParameter);
                         }
-                        else if (keyValuePair.Value.GetType().IsArray)
+                        else if (keyValuePair.Value != null && keyValuePair.Value.GetType().IsArray)
                         {
                             var elementType = keyValuePair.Value.GetType().GetElementType();
 
@@ -90,7 +90,7 @@ namespace Zalleren.Data.SqlClient.Adapters
                         }
                         else
                         {
-                            _command.Parameters.Add(new SqlParameter(keyValuePair.Key, keyValuePair.Value));
+                            _command.Parameters.Add(new SqlParameter(keyValuePair.Key, keyValuePair.Value ?? DBNull.Value));
                         }
                     }
                 }
@@ -136,9 +136,9 @@ namespace Zalleren.Data.SqlClient.Adapters
                 sqlParameters.Add(_command.Parameters.AddWithValue(paramName, value));
             }
 
-            // Every occurrence of "(@" followed by the root is replaced with the joined names. For
-            // example, "(@ids" becomes "@ids1,@ids2".
-            _command.CommandText = _command.CommandText.Replace("(@" + paramNameRoot, String.Join(separator, parameters));
+            // Every occurrence of "(@" followed by the root is replaced with "(" and the joined names. For
+            // example, "(@ids" becomes "(@ids1,@ids2".
+            _command.CommandText = _command.CommandText.Replace("(@" + paramNameRoot, "(" + String.Join(separator, parameters));
 
             return sqlParameters.ToArray();
         }
