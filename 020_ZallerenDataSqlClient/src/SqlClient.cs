@@ -369,6 +369,9 @@ namespace Zalleren.Data.SqlClient
 					Resources.Exceptions.SimpleTypeMapping_Message
 				);
 
+			if (record.IsDBNull(0))
+				return default(T);
+
 			return (T)record.GetValue(0);
 		}
 
