@@ -405,6 +405,7 @@ namespace Zalleren.TelvoTorControl
                     _playbackSpeed = 1;
                     break;
                 case "_playForwardPictureBox":
+                case "_fastForwardPictureBox":
                     // Forward steps up from 9 and stops at 16. From stop or any reverse speed (1
                     // to 8) the first press gives 9, and each later press adds one, e.g. 9, 10,
                     // ... 16, 16.
