@@ -190,7 +190,7 @@ namespace Zalleren.DVR
             _dvrDate = meanTime;
 
             // We now use the public constructor to open our connection with the DLL
-            return OrderFootageFromServer(startStampOffset, endStampOffset, cameraIds, 1.0f);
+            return OrderFootageFromServer(startStampOffset, endStampOffset, cameraIds, 0.5f);
         }
 
         /// <summary>
@@ -241,6 +241,7 @@ namespace Zalleren.DVR
                     return false;
                 }
 
+                _startStamp = Convert.ToUInt32(startStamp);
                 _endStamp = Convert.ToUInt32(endStamp);
 
                 // This is the first frame time at which DeliverFrame treats playback as started.
@@ -508,9 +509,9 @@ namespace Zalleren.DVR
             UInt32 delta;
 
             if (DirectionOfPlay > 0)
-                delta = _endStamp - _framePlaybackPos;
+                delta = _framePlaybackPos >= _endStamp ? 0 : _endStamp - _framePlaybackPos;
             else
-                delta = _framePlaybackPos - _startStamp;
+                delta = _framePlaybackPos <= _startStamp ? 0 : _framePlaybackPos - _startStamp;
 
             // If we've reached the point when we need to stop pulling in frames, and there isn't already an order that's in progress, then kick off another one.
             if (delta <= 0)
