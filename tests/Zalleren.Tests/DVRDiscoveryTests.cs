@@ -72,11 +72,12 @@ namespace Zalleren.Tests
         }
 
         [Fact]
-        public void Connect_ToAnExacqServerOnAPortAboveShortRange_ReportsFailure()
+        public void Connect_ToAnExacqServerOnAPortAboveShortRange_ListsItsCameras()
         {
             var discovery = new DVRDiscovery { dvrTypeInt = (int)CameraServerType.ExacqCameraServer, host = "127.0.0.1", port = 40000 };
 
-            Assert.False(discovery.Connect());
+            Assert.True(discovery.Connect());
+            Assert.Equal(2, discovery.CameraCount);
         }
 
         [Fact]

@@ -29,66 +29,71 @@ namespace Zalleren.DVR
                 _logger.Warn(Resources.ExacqInitEvapiLibraryFailed);
             }
 
-            // Convert.ToInt16 throws OverflowException for a port above 32767, and nothing here
-            // catches it.
-            if(0!=UnsafeNativeMethods.EVAPI_Open(handle, host, Convert.ToInt16(port)))
+            try
             {
-                _logger.Warn(Resources.ExacqOpenEvapiConnectionFailed);
-                return;
-            }
+                // The port is passed as its 16-bit pattern, so ports above 32767 still reach the
+                // library.
+                if(0!=UnsafeNativeMethods.EVAPI_Open(handle, host, unchecked((short)port)))
+                {
+                    _logger.Warn(Resources.ExacqOpenEvapiConnectionFailed);
+                    return;
+                }
 			
-            if(0!=UnsafeNativeMethods.EVAPI_Login(handle, userName, password))
-            {
-                _logger.Warn(Resources.LoginToEvapiLibraryFailed);
-                return;
-            }
-
-            // cameraCount is unsigned, so the check below only catches zero.
-            uint cameraCount = UnsafeNativeMethods.EVAPI_NumCameras(handle);
-
-            if (0 >= cameraCount)
-            {
-                _logger.WarnFormat(Resources.NoCameraInformationOrNumberOfCamerasIsLessThanOne);
-                return;
-            }
-
-            for (uint i = 0; i < cameraCount; i++)
-            {
-                uint cameraId = UnsafeNativeMethods.EVAPI_GetCameraId(handle, i);
-
-                // A fresh buffer per camera keeps a shorter name from picking up the tail of the
-                // previous one.
-                nameBuf = new byte[255];
-                if (0 == UnsafeNativeMethods.EVAPI_GetCameraName(handle, cameraId, nameBuf, 255))
+                if(0!=UnsafeNativeMethods.EVAPI_Login(handle, userName, password))
                 {
-                    // Removing the NULs strips the terminator and the unused zero-filled tail of
-                    // the 255-byte buffer.
-                    var name = Encoding.ASCII.GetString(nameBuf).Replace("\0", "");
+                    _logger.Warn(Resources.LoginToEvapiLibraryFailed);
+                    return;
+                }
 
-                    // An empty name, with a NUL first byte, falls back to the numeric camera id so
-                    // each entry has a label.
-                    if (0 == nameBuf[0])
+                // cameraCount is unsigned, so the check below only catches zero.
+                uint cameraCount = UnsafeNativeMethods.EVAPI_NumCameras(handle);
+
+                if (0 >= cameraCount)
+                {
+                    _logger.WarnFormat(Resources.NoCameraInformationOrNumberOfCamerasIsLessThanOne);
+                    return;
+                }
+
+                for (uint i = 0; i < cameraCount; i++)
+                {
+                    uint cameraId = UnsafeNativeMethods.EVAPI_GetCameraId(handle, i);
+
+                    // A fresh buffer per camera keeps a shorter name from picking up the tail of the
+                    // previous one.
+                    nameBuf = new byte[255];
+                    if (0 == UnsafeNativeMethods.EVAPI_GetCameraName(handle, cameraId, nameBuf, 255))
                     {
-                        name = cameraId.ToString();
+                        // Removing the NULs strips the terminator and the unused zero-filled tail of
+                        // the 255-byte buffer.
+                        var name = Encoding.ASCII.GetString(nameBuf).Replace("\0", "");
+
+                        // An empty name, with a NUL first byte, falls back to the numeric camera id so
+                        // each entry has a label.
+                        if (0 == nameBuf[0])
+                        {
+                            name = cameraId.ToString();
+                        }
+
+                        var camera = new CameraDetail(cameraId.ToString(), name, "METADATA_OVERLAY");
+                        Cameras.AddCamera(camera);
+
                     }
-
-                    var camera = new CameraDetail(cameraId.ToString(), name, "METADATA_OVERLAY");
-                    Cameras.AddCamera(camera);
-
-                }
-                else
-                {
-                    _logger.Warn(Resources.ExacqCouldNotDetermineCameraName);
-                }
+                    else
+                    {
+                        _logger.Warn(Resources.ExacqCouldNotDetermineCameraName);
+                    }
                
+                }
             }
-
-            // Close and cleanup run only after a full listing; the early returns above skip them.
-            if(System.IntPtr.Zero != handle)
+            finally
             {
-                int disconnectRes = UnsafeNativeMethods.EVAPI_Close(handle);
-                _logger.InfoFormat(Resources.ExacqEVAPI_Close, disconnectRes);
-                UnsafeNativeMethods.EVAPI_Cleanup(handle);
+                // Close and cleanup run however the listing ends, early returns included.
+                if(System.IntPtr.Zero != handle)
+                {
+                    int disconnectRes = UnsafeNativeMethods.EVAPI_Close(handle);
+                    _logger.InfoFormat(Resources.ExacqEVAPI_Close, disconnectRes);
+                    UnsafeNativeMethods.EVAPI_Cleanup(handle);
+                }
             }
 
         }
