@@ -98,9 +98,10 @@ namespace Zalleren.DVR
                 this.Cameras.AddCamera(camera);
             }
 
-            // _dvrHandle is not reset after this close, so a later Connect skips
-            // DVROpenConnection2 and reuses the closed value.
+            // _dvrHandle is reset after this close, so a later Connect opens a fresh
+            // connection through DVROpenConnection2.
             NativeMethods.DVRCloseConnection(_dvrHandle);
+            _dvrHandle = 0;
 
         }
 
