@@ -186,9 +186,7 @@ namespace Zalleren.DVR
                 int error = (int)DMImportedFunctions.Initialize();
                 _logger.InfoFormat("DMImportedFunctions.Initialize returned: {0}", error);
 
-                // The library is shut down again straight after Initialize, before any slot is
-                // created. Keep this order in mind when moving either call.
-                DMImportedFunctions.CleanUp();
+                // The library stays initialised here; Connect shuts it down once it has finished.
 
                 // Created before any slot exists so Connect can reuse it; Connect creates it if
                 // this method was never called.
@@ -263,10 +261,16 @@ namespace Zalleren.DVR
                 // pulses too early, leaving Wait to run the full 30 seconds.
                 lock (_syncConnectObject)
                 {
-                    // Display mode 1 and camera mask 1 are passed as fixed values. The return
-                    // value is ignored, so a failed connect is seen only as a timeout or an error
-                    // callback.
-                    DMImportedFunctions.ConnectMulti(slot, host, 1, 1, username, password);                    
+                    // Display mode 1 and camera mask 1 are passed as fixed values. A negative
+                    // return value releases the slot and the library and is raised as a
+                    // DVRException.
+                    int connectResult = DMImportedFunctions.ConnectMulti(slot, host, 1, 1, username, password);
+                    if (connectResult < 0)
+                    {
+                        DMImportedFunctions.DestroyConnection(slot);
+                        DMImportedFunctions.CleanUp();
+                        throw new DVRException((DVRExEnum)connectResult);
+                    }
                     // Returns after a Pulse from StatusCallBackFunction or after 30 seconds. The
                     // bool result is ignored, so a timeout is not an error and Cameras may simply
                     // be empty.
@@ -378,8 +382,7 @@ namespace Zalleren.DVR
             catch (Exception ex)
             {
                 _logger.Error(ex.Message, ex);
-                // The exception is rethrown into the native library's call into managed code.
-                throw;
+                // The exception is logged only and not passed back into the native library.
             }
         }
 
