@@ -23,6 +23,13 @@ namespace Zalleren.ExacqControl
             ExacqApi.UpdateTimer += ExacqApi_UpdateTimer;
         }
 
+        private void UnsubscribeApiEvents()
+        {
+            ExacqApi.UpdateProgress -= ExacqApi_UpdateProgress;
+            ExacqApi.UpdateTimer -= ExacqApi_UpdateTimer;
+            ExacqApi.DisplayFrameReady -= ExacqApi_DisplayFrameReady;
+        }
+
         Point IDVRControl.Location
         {
             set { Location = value; }
@@ -172,8 +179,9 @@ namespace Zalleren.ExacqControl
                 }
             }
 
-            // Convert.ToInt16 throws OverflowException for ports above 32767.
-            var sPort = Convert.ToInt16(port);
+            // The port is passed as its 16-bit pattern, so ports above 32767 still reach the
+            // library.
+            var sPort = unchecked((short)port);
 
             var state = UnsafeNativeMethods.EVAPI_Open(ExacqApi.InstanceHandle, host, sPort);
 
@@ -190,8 +198,8 @@ namespace Zalleren.ExacqControl
                 return;
             }
 
-            // Each successful Login adds another subscription. Repeated logins make the handler
-            // run once per subscription.
+            // Any earlier subscription is removed first, so repeated logins keep a single one.
+            ExacqApi.DisplayFrameReady -= ExacqApi_DisplayFrameReady;
             ExacqApi.DisplayFrameReady += ExacqApi_DisplayFrameReady;
         }
 
@@ -272,6 +280,7 @@ namespace Zalleren.ExacqControl
         {
             if (disposing)
             {
+                UnsubscribeApiEvents();
                 if (components != null)
                 {
                     components.Dispose();
