@@ -130,7 +130,7 @@ namespace Zalleren.Login
                         {
 							if (!array2[num].StartsWith("user", StringComparison.CurrentCultureIgnoreCase) && array2[num].Length > 0)
 							{
-								result = result + array2[num] + ((num == array.Length) ? "" : (";database=Apep5 Options;"));
+								result = result + ((result.Length == 0) ? "" : ";") + array2[num];
 							}
                         }
 					}
