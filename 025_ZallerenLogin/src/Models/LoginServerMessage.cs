@@ -99,13 +99,13 @@ namespace Zalleren.Login.Models
 				current.FirstTimeAppAuth = strFirstTimeAppAuth == "Y";
 			}
 
-			var strMfaEmailEnabled = serverMessage.GetValue("MFA_EMAIL_ENABLED", "Unknown");
+			var strMfaEmailEnabled = serverMessage.GetValue("MFA_EMAIL_ENABLED");
 			if (!string.IsNullOrEmpty(strMfaEmailEnabled))
 			{
 				current.MfaEmailEnabled = strMfaEmailEnabled == "Y";
 			}
 
-			var strMfaAppEnabled = serverMessage.GetValue("MFA_APP_ENABLED", "Unknown");
+			var strMfaAppEnabled = serverMessage.GetValue("MFA_APP_ENABLED");
 			if (!string.IsNullOrEmpty(strMfaAppEnabled))
 			{
 				current.MfaAppEnabled = strMfaAppEnabled == "Y";
@@ -122,7 +122,7 @@ namespace Zalleren.Login.Models
 				}
 			}
 
-			var emailSetUp = serverMessage.GetValue("EMAIL_SET_UP", "Unknown");
+			var emailSetUp = serverMessage.GetValue("EMAIL_SET_UP");
 			if (!string.IsNullOrEmpty(emailSetUp))
 			{
 				current.EmailSetUp = emailSetUp == "Y";
