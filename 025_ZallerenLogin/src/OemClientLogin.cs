@@ -34,7 +34,7 @@ namespace Zalleren.Login
             OemClient = new OemClient(host, 8025);
             operators = OemClient.GetListOfOperators().OperatorsDataSource;
             // Only operators of category 0 are offered.
-            cboUsername.DataSource = operators.Tables[0].Select("OperatorCategory = 0");
+            cboUsername.DataSource = new DataView(operators.Tables[0], "OperatorCategory = 0", "", DataViewRowState.CurrentRows);
             cboUsername.DisplayMember = "DisplayName";
             cboUsername.ValueMember = "OperatorID";            
         }
@@ -93,7 +93,7 @@ namespace Zalleren.Login
             // the new host.
             OemClient = new OemClient(host, 8025);
             operators = OemClient.GetListOfOperators().OperatorsDataSource;
-            cboUsername.DataSource = operators.Tables[0].Select("OperatorCategory = 0");
+            cboUsername.DataSource = new DataView(operators.Tables[0], "OperatorCategory = 0", "", DataViewRowState.CurrentRows);
             cboUsername.ValueMember = "OperatorID";
             cboUsername.DisplayMember = "DisplayName";
         }
@@ -163,6 +163,20 @@ namespace Zalleren.Login
             while (count == 0)
             {
                 count = ReadFromServer(stream, bytes, 0, bytes.Length);
+            }
+
+            while (count < 14)
+            {
+                count += ReadFromServer(stream, bytes, count, bytes.Length - count);
+            }
+            int greetingLength = int.Parse(System.Text.Encoding.ASCII.GetString(bytes, 0, 10));
+            if (greetingLength > bytes.Length)
+            {
+                Array.Resize(ref bytes, greetingLength);
+            }
+            while (count < greetingLength)
+            {
+                count += ReadFromServer(stream, bytes, count, greetingLength - count);
             }
 
             string xml = System.Text.Encoding.ASCII.GetString(bytes, 0 , count);
