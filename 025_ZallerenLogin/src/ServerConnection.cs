@@ -50,9 +50,6 @@ namespace Zalleren.Login
                     _logger.Info("Trying to create master socket");
                     _masterSocket = CreateSecureSocketConnection(_host, 10001);
                     _logger.Info("Created Master socket successfully");
-                    // This is set once the master socket exists. A later failure still shows the
-                    // prompt, but the loop then ends instead of retrying.
-                    carryOn = true;
                     _slaveSocket = CreateSecureSocketConnection(_host, 10002);
                     _masterSocket.ReadServerConfig(_applicationName);
 
@@ -60,6 +57,8 @@ namespace Zalleren.Login
                     _masterSocket.GetServerInitialised();
                     _logger.Info("Finished with GetServerInitialised()");
                     _logger.Info("");
+                    // This is set only once every step has succeeded, so any failure retries.
+                    carryOn = true;
                 }
                 catch (Exception)
                 {
@@ -148,7 +147,7 @@ namespace Zalleren.Login
         {
             // Only the exact text "Data Source=." is replaced; other connection strings are
             // returned unchanged.
-            get { return _masterSocket.ServerConfig.ConnectionString.Replace(@"Data Source=.", _host); }
+            get { return _masterSocket.ServerConfig.ConnectionString.Replace(@"Data Source=.", @"Data Source=" + _host); }
         }
 
         /// <summary>
