@@ -70,9 +70,10 @@ namespace Zalleren.Login
         {
             lock (_lock)
             {
+                int bytesRead = 0;
                 try
                 {
-                    var bytesRead = _socket.EndReceive(ar);
+                    bytesRead = _socket.EndReceive(ar);
                     Console.WriteLine($"Bytes read = {bytesRead}");
                     if (bytesRead > 0)
                     {
@@ -141,7 +142,11 @@ namespace Zalleren.Login
                 }
                 finally
                 {
-                    _socket.BeginReceive(_buffer, 0, 200, SocketFlags.None, new AsyncCallback(ReceiveCallBack), this);
+                    var socket = _socket;
+                    if (bytesRead > 0 && socket != null)
+                    {
+                        socket.BeginReceive(_buffer, 0, 200, SocketFlags.None, new AsyncCallback(ReceiveCallBack), this);
+                    }
                 }
             }
 
@@ -287,7 +292,7 @@ namespace Zalleren.Login
                                 var saltArray = salt.Split(':');
                                 for (int idx = 0; idx < saltArray.Length; idx++)
                                 {
-                                    var hashOfHash = Net2Encryption.SHA256CreatePasswordHash(salt, password);
+                                    var hashOfHash = Net2Encryption.SHA256CreatePasswordHash(saltArray[idx], password);
                                     authPasswordHash = Net2Encryption.SHA256CreatePasswordHash(hashOfHash, publicKeyHash);
 
                                     authDoc = new Message();
@@ -305,6 +310,7 @@ namespace Zalleren.Login
                                         if (roaming)
                                         {
                                             authKeyHash = response.GetValue("authKeyHash");
+                                            break;
                                         }
 
                                     }
@@ -351,6 +357,10 @@ namespace Zalleren.Login
                 }
 
                 Console.WriteLine("74:55:20.151 -> AES KEY: ********");
+                if (string.IsNullOrEmpty(aesKey))
+                {
+                    return _isSecure;
+                }
                 _aes.InitialiseAes(aesKey);
                 _isSecure = true;
             }
@@ -498,8 +508,8 @@ namespace Zalleren.Login
             {
                 if (_clientID == String.Empty)
                 {
-                    var key = Registry.CurrentUser.OpenSubKey(
-                        RegistryFunctions.GetRegistryKey(@"Software\Zalleren Access"), true);
+                    var key = Registry.CurrentUser.CreateSubKey(
+                        RegistryFunctions.GetRegistryKey(@"Software\Zalleren Access"));
 
                     try
                     {
