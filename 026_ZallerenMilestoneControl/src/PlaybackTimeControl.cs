@@ -753,7 +753,7 @@ namespace Zalleren.MilestoneControl
 
 				// _dx is the thumb centre's signed offset from its rest point, in design units.
 				// The sign chooses forward or backward, and the size drives the speed.
-				_dx = (pb.Left / _scalex) - 8 - 3 + (pb.Width / 2) / _scalex;
+				_dx = (pb.Left / _scalex) - 3 + (pb.Width / 2) / _scalex;
 				_updateTimer.Enabled = true;
 
 				if (pb.Name == "_dragButtonPlaybackPictureBox")
@@ -929,7 +929,7 @@ namespace Zalleren.MilestoneControl
 			fV.Alignment = StringAlignment.Center;
 			// An invariant culture is used so the time of day shows the same digits under every
 			// regional setting.
-			g.DrawString(Time.ToString(@"hh:mm:ss", CultureInfo.InvariantCulture), timeOfDayFont, Brushes.Black, (RectangleF)r, fV);
+			g.DrawString(Time.ToString(@"HH:mm:ss", CultureInfo.InvariantCulture), timeOfDayFont, Brushes.Black, (RectangleF)r, fV);
 
 			g.DrawString((string)_resources.GetObject("Pause"), labelFont, Brushes.Black, 29f, 15f, fV);
 			g.DrawString((string)_resources.GetObject("Backwards"), labelFont, Brushes.Black, 34f, 15f, fV);
@@ -978,12 +978,14 @@ namespace Zalleren.MilestoneControl
 		private void _playForwardPictureBox_Click(Object sender, EventArgs e)
 		{
 			Play = PlayState.Forward;
+			_updateTimer.Enabled = true;
 			OnPlayForward(sender, e);
 		}
 
 		private void _playReversePictureBox_Click(Object sender, EventArgs e)
 		{
 			Play = PlayState.Reverse;
+			_updateTimer.Enabled = true;
 			onPlayReverse(sender, e);
 		}
 
