@@ -87,7 +87,7 @@ namespace Zalleren.Net2.TriggersActions
 		private void PollDatabaseParallelThreadWorker()
 		{
 			// The action is handed to UpdateAction only when stayOpen is false. Branches that do
-			// not assign stayOpen leave the value from the previous pass in place.
+			// not assign stayOpen leave it false, as it is reset for each action.
 			var stayOpen = true;
 
 			while (_runPollDatabaseThread && !App.ShuttingDown)
@@ -99,6 +99,7 @@ namespace Zalleren.Net2.TriggersActions
 						if (ds.Tables[0].Rows.Count > 0)
 						{
 							var action = new ActionDetail(ds.Tables[0].Rows[0]);
+							stayOpen = false;
 							switch (action.ActionType)
 							{
 								case ActionTypeEnum.UpdateCard:
@@ -299,9 +300,8 @@ namespace Zalleren.Net2.TriggersActions
 
 			using (var ds = DataProvider.GetDataSet(fetchCardSql))
 			{
-				// Any stops at the first ACU whose update reports success, so the remaining
-				// addresses are not visited after that.
-				if (ds.Tables[0].Rows.Cast<DataRow>().Any(dr => UpdateCard(Convert.ToInt32(dr["Address"].ToString()), cardid) == true))
+				// Every active ACU is visited; the result is true when any update reports success.
+				if (ds.Tables[0].Rows.Cast<DataRow>().Count(dr => UpdateCard(Convert.ToInt32(dr["Address"].ToString()), cardid) == true) > 0)
 				{
 					returnValue = true;
 				}
@@ -438,11 +438,11 @@ namespace Zalleren.Net2.TriggersActions
 				{
 					new SqlParameter("@format", SqlDbType.Int)
 					{
-						Value = 0
+						Value = action.Data
 					}
 				};
 
-				var retSql = DataProvider.ExecuteNonQuery(cardFormatSql, pMeters) > 1;
+				var retSql = DataProvider.ExecuteNonQuery(cardFormatSql, pMeters) > 0;
 
 				_logger.InfoFormat("Updating site code: {0}", (retSql ? "successful" : "failed"));
 
