@@ -190,8 +190,8 @@ namespace Zalleren.Net2.TriggersActions
                     ruleDetails.ruleType.Name = GetEnumTranslation((Net2RuleTypes)ruleDetails.ruleType.ID);
 
                     // Replaces the placeholder with the cached entry. List.Find returns null when
-                    // the timezone ID is not in Net2Timezones.
-                    ruleDetails.ruleTimezone = GetTimezone(ruleDetails.ruleTimezone.ID);
+                    // the timezone ID is not in Net2Timezones, and the placeholder is then kept.
+                    ruleDetails.ruleTimezone = GetTimezone(ruleDetails.ruleTimezone.ID) ?? ruleDetails.ruleTimezone;
                 }
             }
 		}
@@ -697,7 +697,7 @@ namespace Zalleren.Net2.TriggersActions
 			var trigger = xmldoc.CreateElement("TriggerTimezone");
             // The value attribute records whether the rule applies inside or outside its timezone,
             // and the Description holds the timezone name. That name is read from ruleTimezone,
-            // which can be null if the timezone lookup failed.
+            // whose Name stays null if the timezone lookup failed.
             attRule = xmldoc.CreateAttribute("value", ruleDetails.ruleOutsideTimezone ? LangOutsideTimezone : LangInsideTimezone);
 			trigger.Attributes.Append(attRule);
 			attRule = xmldoc.CreateAttribute("Description", ruleDetails.ruleTimezone.Name);
