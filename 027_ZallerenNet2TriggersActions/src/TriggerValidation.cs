@@ -32,8 +32,8 @@ namespace Zalleren.Net2.TriggersActions
                 case Net2RuleTypes.TRUE_INTRUDER_DISARMED:
                     return CheckIntruderAlarmStatus(trigger, false);
                 case Net2RuleTypes.TRUE_EXIT_PRESSED:
-				// Pressed and cleared share one check. That check only reports whether the button
-				// is currently pressed, whichever of the two rule types fired.
+				// Pressed and cleared share one check. That check compares the current button
+				// state with the rule type that fired.
 				case Net2RuleTypes.TRUE_EXIT_CLEARED:
                     return CheckExitButtonStatus(trigger);
                 case Net2RuleTypes.TRUE_FIRE_UNRESOLVED:
@@ -154,17 +154,19 @@ namespace Zalleren.Net2.TriggersActions
             string strExitButtonSQL = "select doorExitButtonTime, doorExitButtonState, RuleId from tblDoor join tblRule on tblDoor.doorDeviceID = tblRule.RuleDeviceID" +
                                         " and RuleDeviceType = @DoorType and doorModuleAddress = {0}";
             // The second format argument is not referenced by the query text, so only the address
-            // is substituted.
-            using (DataSet dsExitButton = DataProvider.GetDataSet(String.Format(strExitButtonSQL, trigger.Address, (int)ActionDeviceTypeEnum.ACU_DOOR)))
+            // is substituted; the door device type is passed as @DoorType.
+            using (DataSet dsExitButton = DataProvider.GetDataSet(String.Format(strExitButtonSQL, trigger.Address, (int)ActionDeviceTypeEnum.ACU_DOOR),
+                new System.Data.SqlClient.SqlParameter("@DoorType", SqlDbType.Int) { Value = (int)ActionDeviceTypeEnum.ACU_DOOR }))
             {
 				// With no matching door and rule row the trigger stays valid. It is invalidated
-				// only when a row exists and its state is not pressed.
+				// only when a row exists and its state does not match the rule type.
 				if (dsExitButton.Tables[0].Rows.Count > 0)
                 {
                     DataRow row = dsExitButton.Tables[0].Rows[0];
-                    if (Convert.ToInt32(row["doorExitButtonState"]) != (int)ExitButtonStateEnum.EXITPRESSED)
+                    bool bPressed = Convert.ToInt32(row["doorExitButtonState"]) == (int)ExitButtonStateEnum.EXITPRESSED;
+                    if (bPressed != (trigger.RuleType == Net2RuleTypes.TRUE_EXIT_PRESSED))
                     {
-                        bExitButton = false; // Exit button not pressed, delay has expired
+                        bExitButton = false; // Exit button state no longer matches the rule, delay has expired
                     }
                 }
             }
@@ -215,9 +217,9 @@ namespace Zalleren.Net2.TriggersActions
             string strOnlineSQL = "select BoardOffline from tblIOBoard where IOBoardID = {0}";
             int nOffline = Convert.ToInt32(DataProvider.ExecuteScalar(String.Format(strOnlineSQL, trigger.Address), -1));
 
-            // BoardOffline equal to 1 is what the online check accepts, and 0 is what the offline
+            // BoardOffline equal to 0 is what the online check accepts, and 1 is what the offline
             // check accepts. A missing board gives -1 and fails both.
-            return checkonline ? (nOffline == 1) : (nOffline == 0);
+            return checkonline ? (nOffline == 0) : (nOffline == 1);
         }
 
         /// <summary>
@@ -247,9 +249,8 @@ namespace Zalleren.Net2.TriggersActions
             // checks the lockdown-seal type and inactive checks the customer-used-0 type.
             strLockdownSQL = checkactive ? string.Format(strLockdownSQL, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_LOCKDOWNSEAL, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_CUSTOMERUSED0, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_CUSTOMERUSED3) :
                  string.Format(strLockdownSQL, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_CUSTOMERUSED0, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_LOCKDOWNSEAL, (int)Net2ScheduleTypeEnum.SCHEDULETYPE_LOCKDOWN);
-            // count(*) is never negative, so this holds whenever the query returns a value,
-            // whether or not schedules of that type exist.
-            return Convert.ToInt32(DataProvider.ExecuteScalar(strLockdownSQL, -1)) > -1;
+            // This holds only when at least one schedule of that type exists.
+            return Convert.ToInt32(DataProvider.ExecuteScalar(strLockdownSQL, -1)) > 0;
         }
 
         #endregion
