@@ -140,7 +140,7 @@ namespace Zalleren.Net2.Activation
             {
                 arg = (bool)e.Result;
             }
-            HasInternetAsyncReturnEvent(arg);
+            HasInternetAsyncReturnEvent?.Invoke(arg);
         }
 
         public virtual ActivationInfoVo ActivationInfoDetail => ActivationInfo.GetInstance.Details;
@@ -228,15 +228,14 @@ namespace Zalleren.Net2.Activation
 
         public void UpdateInstallerDisclosureInfoDetails(ActivationInfoVo activationInfo)
         {
-            ActivationInfo.GetInstance.Details = new ActivationInfoVo
-            {
-                InstallerTelephone = activationInfo.InstallerTelephone,
-                InstallerEmail = activationInfo.InstallerEmail,
-                InstallerWebSiteUrl = activationInfo.InstallerWebSiteUrl,
-                InstallerBuyTokenUrl = activationInfo.InstallerBuyTokenUrl,
-                InstallerLogo = activationInfo.InstallerLogo,
-                InstallerDetail = activationInfo.InstallerDetail
-            };
+            var details = ActivationInfo.GetInstance.Details ?? new ActivationInfoVo();
+            details.InstallerTelephone = activationInfo.InstallerTelephone;
+            details.InstallerEmail = activationInfo.InstallerEmail;
+            details.InstallerWebSiteUrl = activationInfo.InstallerWebSiteUrl;
+            details.InstallerBuyTokenUrl = activationInfo.InstallerBuyTokenUrl;
+            details.InstallerLogo = activationInfo.InstallerLogo;
+            details.InstallerDetail = activationInfo.InstallerDetail;
+            ActivationInfo.GetInstance.Details = details;
         }
 
         /// <summary>
