@@ -371,7 +371,7 @@ namespace Zalleren.Net2.AirCommsServer
                     }
 
                     // sleep for the Observation Cycle
-                    Thread.Sleep(_parallelActionsSleepSecs);
+                    Thread.Sleep(TimeSpan.FromSeconds(_parallelActionsSleepSecs));
                 }
             }
             finally
