@@ -253,11 +253,12 @@ namespace Zalleren.Net2.AirCommsServer
                         if (Nanos.Instance[eui.Value].EraseInactiveBank())
                         {
                             _logger.InfoFormat("rewrote bank/device [{0}]", sno);
+
+                            success = true;
                         }
 
-                        // Success is set whatever EraseInactiveBank returns. A false result from
-                        // the unit only skips the log line and is not reported to the caller.
-                        success = true;
+                        // Success is set only when EraseInactiveBank returns true. A false result
+                        // from the unit skips the log line and is reported to the caller.
                     }
                     finally
                     {
@@ -315,10 +316,10 @@ namespace Zalleren.Net2.AirCommsServer
                         {
                             try
                             {
-                                // Each unit overwrites success, so only the last unit's result
-                                // decides the return value. An earlier failure, including a busy
-                                // lock, is lost if a later unit succeeds.
-                                success = Nanos.Instance[eui64.Value].DoGetEasyproxDiagnosticValues();
+                                // Each unit's result is combined into success, so an earlier
+                                // failure, including a busy lock, is kept even if a later unit
+                                // succeeds.
+                                success &= Nanos.Instance[eui64.Value].DoGetEasyproxDiagnosticValues();
                             }
                             finally
                             {
