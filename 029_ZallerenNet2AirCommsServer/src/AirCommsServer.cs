@@ -318,7 +318,7 @@ SELECT  ACTION_ID
 	    OR  (RUN_AT <= GETUTCDATE() AND PROCESSING is null and ACTION_COMMAND NOT LIKE 'DELETE_%' and ACTION_COMMAND NOT LIKE 'RESTART_CONTROLLER%');
 
 	-- also find a representative action (if the action is a delete_% command) action pending for each controller
-    select    MIN(case when TYPE = '7' then SERIAL_NO else 0 end ) SERIAL_NO
+    select    MIN(case when TYPE = '7' then SERIAL_NO else null end ) SERIAL_NO
     from    devices
     where	device_id in (select SERIAL_NO from ENGINE_MANAGER_ACTIONS WHERE RUN_AT is null and PROCESSING is null and (ACTION_COMMAND like 'DELETE_%' or ACTION_COMMAND like 'RESTART_CONTROLLER%'))
 	    or PARENT_DEVICE_ID IN (select SERIAL_NO from ENGINE_MANAGER_ACTIONS WHERE RUN_AT is null and PROCESSING is null and (ACTION_COMMAND like 'DELETE_%' or ACTION_COMMAND like 'RESTART_CONTROLLER%'))
