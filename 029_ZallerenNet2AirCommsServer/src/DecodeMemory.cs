@@ -446,9 +446,11 @@ namespace Zalleren.Net2.AirCommsServer
                 return false;
             }
 
-            // Convert.ToUInt32 with base 16 throws OverflowException when the decimal text has
-            // more than eight digits, for example 4294967295.
-            uint hexCard = System.Convert.ToUInt32(decValue, 16);
+            // Decimal text with more than eight digits, for example 4294967295, does not fit in
+            // 32 bits when read as hexadecimal, so no card can match it.
+            uint hexCard;
+            if (!uint.TryParse(decValue, System.Globalization.NumberStyles.AllowHexSpecifier, System.Globalization.CultureInfo.InvariantCulture, out hexCard))
+                return false;
             return UserData.Values.Any(ud => ud.Cards.Any(uc => uc.CardAsHex == hexCard));
         }
 
