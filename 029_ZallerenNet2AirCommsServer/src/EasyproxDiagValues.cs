@@ -124,9 +124,9 @@ namespace Zalleren.Net2.AirCommsServer {
             public double Percentage { get; private set; }
 
             double ConvertRawAdcToVoltage(UInt32 AdcValue) {
-                // The result is the raw count divided by 0.01461, minus 88.27. For example, a
-                // count of 1400 gives about 95823 - 88.27, which is about 95734.6.
-                return ((double)AdcValue) * (1.0 / 0.01461) - 88.27;
+                // The result is the raw count plus 88.27, multiplied by 0.01461. For example, a
+                // count of 254 gives about 342.27 * 0.01461, which is about 5.0.
+                return (((double)AdcValue) + 88.27) * 0.01461;
             }
 
             double ConvertVoltageToPercentage(double Voltage) {
