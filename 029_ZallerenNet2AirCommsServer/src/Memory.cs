@@ -722,11 +722,6 @@ namespace Zalleren.Net2.AirCommsServer
                 address = address | READ;
             }
 
-            if (SessionActive)
-            {
-                _commandQueue.Enqueue(new CommandQueueData(address, data));
-            }
-
             for (int count = 0; count < data.Length; count++)
             {
                 if ((originalAddress + data.Length) > MemImage.Length)
@@ -745,6 +740,11 @@ namespace Zalleren.Net2.AirCommsServer
                 }
 
                 MemImage[(address & 0x00ffffff) + count] = data[count];
+            }
+
+            if (SessionActive)
+            {
+                _commandQueue.Enqueue(new CommandQueueData(address, data));
             }
             return true;
         }
@@ -986,8 +986,6 @@ namespace Zalleren.Net2.AirCommsServer
                 _logger.DebugFormat("SaveSession - final edit in bank command with data location {0}", heapPointer);
                 if (_airChannel.SendMessageCrc32(_macAddress, BOARD_CMD.CMD_ADDR, data))
                 {
-                    SessionHeapPointer = SessionHeapPointer + (uint)sessionData.Length;
-
                     //wait for nano to write changes to flash
                     System.Threading.Thread.Sleep(700);
                 }
@@ -1429,14 +1427,14 @@ namespace Zalleren.Net2.AirCommsServer
 
         public void DeleteFirmwareProgressHistory()
         {
-            if (File.Exists(_fileNameImage + ".firmwareProgressHistory"))
+            if (File.Exists(_fileNameImage + FirmwareMainProgressFileSuffix))
             {
-                File.Delete(_fileNameImage + ".firmwareProgressHistory");
+                File.Delete(_fileNameImage + FirmwareMainProgressFileSuffix);
             }
 
-            if (File.Exists(_fileNameImage + ".firmwareFirstBlockProgressHistory"))
+            if (File.Exists(_fileNameImage + FirmwareFirstBlockProgressFileSuffix))
             {
-                File.Delete(_fileNameImage + ".firmwareFirstBlockProgressHistory");
+                File.Delete(_fileNameImage + FirmwareFirstBlockProgressFileSuffix);
             }
         }
 
