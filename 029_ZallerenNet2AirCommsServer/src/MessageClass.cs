@@ -501,7 +501,7 @@ namespace Zalleren.Net2.AirCommsServer
 
             if (macAddress != null)
             {
-                byte[] Data1 = new byte[(encryptData1.Length + 16) & ~0x0F];
+                byte[] Data1 = new byte[_encryptionKeys[EncryptionKey]._key[0] != 0 ? (encryptData1.Length + 16) & ~0x0F : encryptData1.Length + 1];
 
                 Data1[0] = (byte)encryptData1.Length;
 
@@ -511,7 +511,7 @@ namespace Zalleren.Net2.AirCommsServer
 
                 Array.Resize<byte>(ref encryptData1, Data1.Length);
 
-                Array.Copy(aesUsb.Encrypt(Data1), encryptData1, encryptData1.Length);
+                Array.Copy(_encryptionKeys[EncryptionKey]._key[0] != 0 ? aesUsb.Encrypt(Data1) : Data1, encryptData1, encryptData1.Length);
             }
 
             aesUsb.Key = usbKey._key;
