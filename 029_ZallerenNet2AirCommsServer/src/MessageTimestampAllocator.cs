@@ -142,9 +142,8 @@ namespace Zalleren.Net2.AirCommsServer
                 lock (_instanceLock)
                 {
                     bool tick = true;
-                    // Each pass resamples the clock and only exits once the value passes the last
-                    // one handed out, so callers faster than one microsecond busy-wait here while
-                    // holding the lock, which also blocks Instance and CurrentMessageTimestamp.
+                    // The clock is sampled once; a sample not past the last value handed out is
+                    // replaced by the next value after it, so the loop exits on its first pass.
                     while (tick == true)
                     {
                         // Difference in 100 ns ticks from the session origin. For example, 25
@@ -165,9 +164,11 @@ namespace Zalleren.Net2.AirCommsServer
                         }
                         else
                         {
-                            // This is logged on every retry, so one busy call can write many
-                            // lines.
+                            // This is logged each time the clock has not passed the last value.
                             _logger.InfoFormat("Messages are being generated faster than timestamp rollover ({0})", this._currentMessageTimestamp);
+                            this._currentMessageTimestamp = this._previousMessageTimestamp + 1uL;
+                            this._previousMessageTimestamp = this._currentMessageTimestamp;
+                            tick = false;
                         }
                         _logger.DebugFormat("Timestamp calculated: prev ({0}), curr ({1})", this._currentMessageTimestamp, this._previousMessageTimestamp);
                     }
