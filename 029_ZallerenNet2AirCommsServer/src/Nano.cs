@@ -348,9 +348,9 @@ END
 				_logger.InfoFormat("Deleting {0} events in nano", size);
 
 				string sql = string.Format(CultureInfo.InvariantCulture, @"SELECT CONVERT(BIT,1) FROM dbo.BoardComsFifo WITH (NoLock) WHERE NanoSN = {0} AND CommandId = 39", _eui64Mac.SerialNumber);
-				// The flag is 1 only when the scalar returns 0. The -1 passed in is the value used
+				// The flag is set only when a row is found. The -1 passed in is the value used
 				// when no row is found.
-				AreUpdatesPending = DataProvider.ExecuteScalar(sql, -1) == 0;
+				AreUpdatesPending = DataProvider.ExecuteScalar(sql, -1) != -1;
 
 				// Convert to byte array
 				Array.Copy(ConvertUtil.ToByteArray((UInt32)0x32636638), deleteData, 4);
@@ -443,7 +443,7 @@ END
 				}
 
 				// The second zone's chain starts where the first one ended.
-				Array.Copy(ConvertUtil.ToByteArray(pos), 0, _flash.MemImage, 0x1c2, 4);
+				Array.Copy(ConvertUtil.ToByteArray(pos), 0, _flash.MemImage, 0x1c5, 4);
 
 				timeSlot.START = (UInt16)480;
 				timeSlot.End = (UInt16)1080;
@@ -467,13 +467,13 @@ END
 				accessLevel.TimeZoneOut = 1;
 
 				// The access level at 0xC5 uses time zone 1 for both in and out, and the one at
-				// 0xC6 uses zone 2.
+				// 0xC9 uses zone 2.
 				Array.Copy(accessLevel.ToByteArray(), 0, _eeprom.MemImage, 0xc5, 4);
 
 				accessLevel.TimeZoneIn = 2;
 				accessLevel.TimeZoneOut = 2;
 
-				Array.Copy(accessLevel.ToByteArray(), 0, _eeprom.MemImage, 0xc6, 4);
+				Array.Copy(accessLevel.ToByteArray(), 0, _eeprom.MemImage, 0xc9, 4);
 
 				Array.Copy(_systemId, 0, _eeprom.MemImage, 0x5f, 13);
 
