@@ -334,9 +334,9 @@ namespace Zalleren.Net2.AirCommsServer
                 if (!success)
                 {
                     _logger.ErrorFormat("ApplyUserSetToNano {0} failed to set user {1}", user.Value, this[nanoAddress].Eui64Mac.FormattedValue);
-                    // This stops the remaining individual-permission users for this device, but
-                    // the method still returns true.
-                    break;
+                    // This stops the remaining individual-permission users for this device, and
+                    // the method returns false.
+                    return false;
                 }
             }
 
