@@ -293,7 +293,7 @@ namespace Zalleren.Net2.AirCommsServer
                         // The unit is rebound to the receiving channel only when its current
                         // binding is missing or differs. The new binding is made only if that
                         // channel is registered in AirChannels.
-                        if (usingCorrectMAC)
+                        if (!usingCorrectMAC)
                         {
                             // if the frist part of this check is true - the Nano is somewhere on the ALV
                             // and not currently covered by our channel - lets believe it and hope the first part
