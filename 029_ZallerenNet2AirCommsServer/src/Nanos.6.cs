@@ -75,8 +75,8 @@ namespace Zalleren.Net2.AirCommsServer
                         int query = NanoDAO.CurrentReaderOperatingMode((int)net2Event.Addrs, net2Event.SubAddrs, net2Event.EventDateTime);
 
                         // PIN sequence counts are updated only when the PIN retry check setting is
-                        // off and the reader's operating mode at the event time is 2.
-                        if (!Settings.IsPINRetryCheckEnabled && query == 2)
+                        // on and the reader's operating mode at the event time is 2.
+                        if (Settings.IsPINRetryCheckEnabled && query == 2)
                         {
                             SqlParameter[] parameters =
                                 {
