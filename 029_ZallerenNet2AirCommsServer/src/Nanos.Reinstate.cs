@@ -68,7 +68,7 @@ namespace Zalleren.Net2.AirCommsServer
                         // This is submitted once per pass, after all nanos have been decremented.
                         SignalStrengthStats.SubmitNanoCountdown(0, 0, true);
                         //WARNING- Do not change how this loop decrements. This MUST decrement in 1 second intervals to operate properly
-                        for (int seconds = 0; seconds < 500; seconds = seconds + 1)
+                        for (int seconds = 0; seconds < 1000; seconds = seconds + 1)
                         {
                             // Shutdown is checked between the 1 ms sleeps, so the thread exits
                             // within about a millisecond instead of waiting out the whole delay.
@@ -378,8 +378,8 @@ namespace Zalleren.Net2.AirCommsServer
                 if (!this[nanoAddress].Reinstating)
                 {
                     NanoDbInfo nanoDbInfo = new NanoDbInfo();
-                    result = this[nanoAddress].ReadNanoUsersFromDatabase(nanoDbInfo, userIdList);
                     userIdList = new List<uint>();
+                    result = this[nanoAddress].ReadNanoUsersFromDatabase(nanoDbInfo, userIdList);
                     if (!result)
                     {
                         _logger.ErrorFormat(ARStrings.NanoUserListReadFail, serialNumber);
