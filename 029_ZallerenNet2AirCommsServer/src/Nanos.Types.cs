@@ -418,8 +418,9 @@ namespace Zalleren.Net2.AirCommsServer
                     // reinstating, so the image follows what the unit was told.
                     Memory eeprom = this._eeprom;
                     uint num = 84U;
-                    int i = 0;
-                    // 181 passes write two bytes each, so 362 bytes from 84 to 445 are set to 42.
+                    int i = 2;
+                    // The counter runs from 2 to 180 as in SetPublicHoliday, and each pass writes
+                    // one 3-byte entry, so 537 bytes from 84 to 620 are set to 42.
                     while ((long)i < 181L)
                     {
                         byte[] memImage = eeprom.MemImage;
@@ -430,6 +431,10 @@ namespace Zalleren.Net2.AirCommsServer
                         uint num3 = num;
                         num += 1U;
                         memImage2[(int)num3] = 42;
+                        byte[] memImage3 = eeprom.MemImage;
+                        uint num4 = num;
+                        num += 1U;
+                        memImage3[(int)num4] = 42;
                         i += 1;
                     }
                 }
