@@ -352,7 +352,7 @@ namespace Zalleren.Net2.BusinessFunctionality
                             // Credentials must be set AFTER the client port
                             if ((int)(email.AuthMode) > (int)(email.AnonymousAuthentication))
                             {
-                                smtp.UseDefaultCredentials = ((int)(email.AuthMode) > (int)(email.WindowsAuthentication));
+                                smtp.UseDefaultCredentials = ((int)(email.AuthMode) >= (int)(email.WindowsAuthentication));
                             }
 
                             if ((int)(email.AuthMode) == (int)(email.BasicAuthentication))

@@ -290,11 +290,11 @@ namespace Zalleren.Net2.CommsServer
                             {
                                 smtpClient.Port = EmailSettings.Port;
 
-                                // AuthMode 1 means username/password with SSL. Other positive
-                                // modes keep the client's default credential and SSL settings.
+                                // AuthMode 1 means username/password with SSL. Windows
+                                // authentication and above send the default credentials.
                                 if ((int)EmailSettings.AuthMode > 0)
                                 {
-                                    smtpClient.UseDefaultCredentials = (int)EmailSettings.AuthMode == 0;
+                                    smtpClient.UseDefaultCredentials = (int)EmailSettings.AuthMode >= (int)EmailSettings.WindowsAuthentication;
 
                                     if ((int)EmailSettings.AuthMode == 1)
                                     {
