@@ -381,7 +381,7 @@ namespace Zalleren.Net2.BusinessFunctionality
         {
             
             // The returned count is this starting value plus one for each break found below.
-            int totalpagescount = 2;
+            int totalpagescount = 1;
             float remainingBodysize;
             float pageHeight;
 
@@ -394,9 +394,9 @@ namespace Zalleren.Net2.BusinessFunctionality
 
                 for (int row = 0; row < dt.Rows.Count; row++)
                 {
-                    // With page breaks on, the first row starts a page unless its department is
-                    // empty, because PreviousDepartment starts empty.
-                    if (NewPageTrigger(dt.Rows[row].ItemArray) ||
+                    // As in printing, the first row is not checked for a page break, since it
+                    // already opens the first page.
+                    if ((row > 0 && NewPageTrigger(dt.Rows[row].ItemArray)) ||
                         remainingBodysize > pageHeight ||
                         (int)remainingBodysize == 0)
                     {
