@@ -79,8 +79,8 @@ namespace Zalleren.Net2.Comms
             try
             {
                 SocketError errorCode;
-                // Zero bytes means the peer closed the connection; no event is raised, but
-                // receiving restarts unless Close was called.
+                // Zero bytes means the peer closed the connection; no event is raised and
+                // receiving stops.
                 int num = _socket.EndReceive(ar, out errorCode);
                 if ((num > 0) && (errorCode == SocketError.Success))
                 {
@@ -93,7 +93,7 @@ namespace Zalleren.Net2.Comms
                 }
                 // The next receive is queued only after the handler returns, so Receive handlers
                 // run one at a time and a slow handler delays reading.
-                if (_closing == false)
+                if ((_closing == false) && (num > 0) && (errorCode == SocketError.Success))
                 {
                     _socket.BeginReceive(_buffer, 0, READBUFFERSIZE, RECEIVESOCKETFLAGS, new AsyncCallback(ReceiveCallback), null);
                 }
@@ -162,14 +162,20 @@ namespace Zalleren.Net2.Comms
             _closing = true;
             try
             {
-                // Shutdown is called before Disconnect and Close so pending data is flushed; an
-                // exception still leaves _socket null through the finally.
+                // Shutdown is called before Disconnect and Close so pending data is flushed; a
+                // failure there is ignored and the socket is still closed and cleared.
                 _socket?.Shutdown(SocketShutdown.Both);
                 _socket?.Disconnect(false);
-                _socket?.Close();
+            }
+            catch (SocketException)
+            {
+            }
+            catch (ObjectDisposedException)
+            {
             }
             finally
             {
+                _socket?.Close();
                 _socket = null;
             }
         }
