@@ -236,13 +236,13 @@ namespace Zalleren.Net2.Comms.N2CE
                     // method returns false.
                     UInt32 srcLen = Convert.ToUInt32(packet.Length);
 
+                    // Array.Resize copies into a new array. Any bytes beyond the original length
+                    // are zero.
+                    Array.Resize(ref packet, Math.Max(packet.Length, 1500)); // Increase the size of the array to be encrypted
+
                     // On return, encLen holds the encrypted length that the array is trimmed or
                     // extended to below.
                     retVal = msgEncrypt_encryptPacket(ref m_enc, packet, srcLen, ref encLen);
-
-                    // Array.Resize copies into a new array. Any bytes beyond the original length
-                    // are zero.
-                    Array.Resize(ref packet, 1500); // Increase the size of the array to be encrypted
 
                     // The packet now has exactly encLen bytes. The checksum and end marker are
                     // added after this.
@@ -305,11 +305,11 @@ namespace Zalleren.Net2.Comms.N2CE
                 {
                     UInt32 srcLen = Convert.ToUInt32(packet.Length);
 
-                    retVal = msgEncrypt_encrypt(ref m_enc, packet, srcLen, ref encLen);
-
                     // The array grows to MAX_PACKET_SIZE here, and unlike EncryptPacket, no
                     // checksum or end marker is added.
-                    Array.Resize(ref packet, Zalleren.Net2.Comms.N2CE.INC.MAX_PACKET_SIZE); // Increase the size of the array to be encrypted
+                    Array.Resize(ref packet, Math.Max(packet.Length, Zalleren.Net2.Comms.N2CE.INC.MAX_PACKET_SIZE)); // Increase the size of the array to be encrypted
+
+                    retVal = msgEncrypt_encrypt(ref m_enc, packet, srcLen, ref encLen);
 
                     Array.Resize(ref packet, Convert.ToInt32(encLen)); // Make output array size and reset encLen
 
