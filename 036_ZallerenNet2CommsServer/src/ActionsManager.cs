@@ -27,7 +27,7 @@ namespace Zalleren.Net2.CommsServer
             string xwhere;
             if (action.ID != 0)
             {
-                whereClause.AppendFormat("AcuAddr={0}", action.ID);
+                whereClause.AppendFormat("id={0}", action.ID);
             }
 
             // Each filter that is set is joined with AND, so only rows matching every field are
