@@ -30,6 +30,11 @@ namespace Zalleren.Net2.CommsServer
 				if (_siteId == Guid.Empty)
 				{
 					GetSiteIdFromDatabase();
+
+					if (_siteId == Guid.Empty)
+					{
+						return;
+					}
 				}
 
 				var udpClient = new UdpClient();
