@@ -280,7 +280,7 @@ VALUES ({0},{3},{2},{4},GETDATE())",
 
                                         OccupancyManagementSingleton.Instance.AddEventToQueue(Event);
 
-                                        shouldSaveEvent = GenerateMessages(EventType, Data, Address, SubAddr, apbDataSet);
+                                        shouldSaveEvent = GenerateMessages(Event.EventType, Data, Address, SubAddr, apbDataSet);
                                     }
                                     else
                                     {
