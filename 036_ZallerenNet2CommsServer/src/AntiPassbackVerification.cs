@@ -67,10 +67,8 @@ namespace Zalleren.Net2.CommsServer
             lock (_userLocationTrackerLock) {
                 if (!_userLocationTracker.IsEmpty) {
                     // Copies a snapshot of the values so entries can be removed while iterating.
-                    // Count and CopyTo are separate calls, so an Add in between can make CopyTo
-                    // throw.
-                    UserLocation[] tokensForClear = new UserLocation[_userLocationTracker.Count];
-                    _userLocationTracker.Values.CopyTo(tokensForClear, 0);
+                    // Values returns a point-in-time copy, so a concurrent Add cannot break it.
+                    UserLocation[] tokensForClear = _userLocationTracker.Values.ToArray();
                     var removeWhere = from tmp in tokensForClear
                                       where tmp.AcuTableIndex == acuTableIndex
                                       select tmp;
@@ -105,8 +103,7 @@ namespace Zalleren.Net2.CommsServer
         {
             lock (_userLocationTrackerLock) {
                 if (!_userLocationTracker.IsEmpty) {
-                    UserLocation[] eventsForClear = new UserLocation[_userLocationTracker.Count];
-                    _userLocationTracker.Values.CopyTo(eventsForClear, 0);
+                    UserLocation[] eventsForClear = _userLocationTracker.Values.ToArray();
                     var userLocations = from tmp in eventsForClear
                                         where tmp.AreaId == areaId
                                         select tmp;
@@ -161,9 +158,12 @@ namespace Zalleren.Net2.CommsServer
                 return false;
             }
 
-            // Between the ContainsKey check and this indexer, a concurrent clear can remove the
-            // key and make the indexer throw.
-            UserLocation mostRecentEntry = _userLocationTracker[entryKey];
+            // A concurrent clear can remove the key after the ContainsKey check, so the value is
+            // read with TryGetValue.
+            UserLocation mostRecentEntry;
+            if (!_userLocationTracker.TryGetValue(entryKey, out mostRecentEntry)) {
+                return false;
+            }
             string exitKey = GetUserLocationKey(acuTableIndex, areaId, false);
             //if there is no latest exit data available, the result of the prediction would be true
             if (NoTokenDataAvailable(exitKey)) {
@@ -172,7 +172,11 @@ namespace Zalleren.Net2.CommsServer
 
             // Equal timestamps count as outside, because only an exit strictly older than the
             // entry means inside.
-            return _userLocationTracker[exitKey].EventTime < mostRecentEntry.EventTime;
+            UserLocation mostRecentExit;
+            if (!_userLocationTracker.TryGetValue(exitKey, out mostRecentExit)) {
+                return true;
+            }
+            return mostRecentExit.EventTime < mostRecentEntry.EventTime;
         }
 
         public static bool TokenHasEnteredOrExitedAreaWithinLockoutPeriod(int acuTableIndex, int areaId, bool isEntryEvent, int lockoutSeconds, DateTime eventTime)
@@ -188,7 +192,10 @@ namespace Zalleren.Net2.CommsServer
             }
 
             // Event time is beyond the UserLocation event time plus the lockout period & the lockout period is not 0.
-            UserLocation fetchedUserLocation = _userLocationTracker[userLocationKey];
+            UserLocation fetchedUserLocation;
+            if (!_userLocationTracker.TryGetValue(userLocationKey, out fetchedUserLocation)) {
+                return false;
+            }
             // Lockout 0 disables the expiry check, so any stored event of the same direction
             // counts as within lockout. Example: stored 10:00:00, event 10:00:31, lockout 30 gives
             // a 31 s gap over 30 s, so the result is false.
