@@ -92,6 +92,11 @@ namespace Zalleren.Net2.CommsServer
                 }
             }
 
+            if (newStatus == CommsChannelStatus.OpenPort)
+            {
+                return newStatus;
+            }
+
             // With no updated ACU, the channel goes straight back to Idle and is marked ready.
             // Otherwise the updated ACU must be reinstated first.
             if (lastUpdatedACUAddress == 0)
@@ -120,7 +125,7 @@ namespace Zalleren.Net2.CommsServer
                           BEGIN CATCH
                           END CATCH",
                         lastUpdatedACUAddress, Settings.IsAlarmIntegrated,
-                        Settings.LEDStyle.ToString("X2", CultureInfo.InvariantCulture) + Settings.LEDStyle.ToString("X2", CultureInfo.InvariantCulture) + (Settings.HideLED ? "0x100" : "0"),
+                        Settings.LEDStyle.ToString("X2", CultureInfo.InvariantCulture) + Settings.LEDStyle.ToString("X2", CultureInfo.InvariantCulture) + (Settings.HideLED ? "1" : "0"),
                         Settings.IsMultizoneAlarmsEnabled
                         ));
                 newStatus = CommsChannelStatus.RequestReinstate;
