@@ -78,9 +78,8 @@ namespace Zalleren.Net2.CommsServer
                     _receivedETX = false;
                     sendMessage = false;
                     timeout = 0;
-                    messageSendAttempts = 0;
-                    // Up to 13 sends per pass; the post-increment means the counter reads 13 after
-                    // the last allowed send, and it is reset to zero whenever the outer loop
+                    // Up to 13 sends in all; the post-increment means the counter reads 13 after
+                    // the last allowed send, and it carries over whenever the outer loop
                     // starts another pass.
                     while (!_receivedETX && messageSendAttempts++ < 13)
                     {
@@ -152,8 +151,8 @@ namespace Zalleren.Net2.CommsServer
                             inboundMsg = null;
                             sendMessage = true;
                             HandleAuthenication(outboundMsg.Address);
-                            // The key has just been reset for this address, so another whole pass
-                            // of up to 13 sends is made with the new key.
+                            // The key has just been reset for this address, so another pass
+                            // with the remaining sends is made with the new key.
                             continue;
                         }
                         
@@ -192,7 +191,10 @@ namespace Zalleren.Net2.CommsServer
                                 if (inboundMsg.FunctionCode == FunctionCodes.HostReportAcuDisconnected)
                                 {
                                     sendMessage = true;
-                                    HandleAuthenication(inboundMsg.Address);
+                                    if (AssociatedACUs[inboundMsg.Address].EncryptionLibrary != null)
+                                    {
+                                        HandleAuthenication(inboundMsg.Address);
+                                    }
                                 }
 
                                 // This check runs after the ack flags are set, so the exception
@@ -298,7 +300,7 @@ namespace Zalleren.Net2.CommsServer
         public Net2FirmwareMessage SendFirmwareMessage(Net2FirmwareMessage net2FWMsg, uint sendAttempts)
         {
             Net2FirmwareMessage responseMessage = null;
-            // Every try sends the message, even after a reply is kept; only the first reply with
+            // Tries stop once a reply is kept; only the first reply with
             // data is returned.
             for (int loopcount = 0; loopcount < sendAttempts; loopcount++)
             {
@@ -306,6 +308,7 @@ namespace Zalleren.Net2.CommsServer
                 if (responseMessage == null && msg != null && msg.Data != null)
                 {
                     responseMessage = msg;
+                    break;
                 }
                 if (sendAttempts > 1)
                 {
