@@ -179,7 +179,12 @@ namespace Zalleren.Net2.CommsServer {
                                     // revision 1 and bank 0.
                                     for (int retry = 0; retry < 5; retry++) {
                                         Zalleren.Net2.CommsServerUtils.INet2Message confReply;
-                                        confReply = SendMessage(msg);
+                                        try {
+                                            confReply = SendMessage(msg);
+                                        } catch (Zalleren.Net2.CommsServer.Exceptions.AcuUnavailableException ex) {
+                                            _logger.Warn("AcuUnavailableException for address " + msg.Address + ".", ex);
+                                            continue;
+                                        }
                                         if (confReply.ChecksumOK == false) {
                                             _logger.InfoFormat("ACU not available at {0}.", msg.Address);
                                             continue;
@@ -208,9 +213,9 @@ namespace Zalleren.Net2.CommsServer {
                                                     // Enumerable.Range takes a start and a count, so
                                                     // this covers hardware major versions 0x3e through
                                                     // 0xeb (174 values). That range also includes 0xaf,
-                                                    // so the Wiegand test below can never match any
-                                                    // value in 0x3e to 0xeb.
-                                                    if (System.Linq.Enumerable.Contains(System.Linq.Enumerable.Range(0x3e, 0xae), (int)deviceDetail.DeviceInfo.HardwareVersion.Major) == true) {
+                                                    // which is excluded here so that the Wiegand test
+                                                    // below can match it.
+                                                    if (System.Linq.Enumerable.Contains(System.Linq.Enumerable.Range(0x3e, 0xae), (int)deviceDetail.DeviceInfo.HardwareVersion.Major) == true && deviceDetail.DeviceInfo.HardwareVersion.Major != 0xaf) {
                                                         _logger.InfoFormat("Device at {0} is map type Tree and doesn't support sub module config.", defaultMessage.Address);
                                                         activeBank = deviceDetail.GetRevision(deviceDetail.DeviceInfo.BootloaderVersion);
                                                         revision = 2;
