@@ -53,10 +53,9 @@ namespace Zalleren.Net2.CommsServer
 
                 long timestampDiff;
 
-                // EventTime is held in units one tenth of a tick (ticks times 10), so the elapsed
-                // ticks since the origin are scaled by 10; e.g. 2 seconds since origin is
-                // 20,000,000 ticks, stored as 200,000,000.
-                timestampDiff = (long)((timeNow.Ticks - net2Event.EventTimeOrigin.Ticks) * 10);
+                // EventTime is held in seconds since the origin, so the elapsed time since the
+                // origin is stored in whole seconds; e.g. 2 seconds since origin is stored as 2.
+                timestampDiff = (long)(timeNow - net2Event.EventTimeOrigin).TotalSeconds;
 
                 net2Event.EventTime = timestampDiff;
 
