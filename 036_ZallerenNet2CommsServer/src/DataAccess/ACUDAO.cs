@@ -433,7 +433,7 @@ namespace Zalleren.Net2.CommsServer.DataAccess
                     pollingSlotObj = cmd.ExecuteScalar();
 
                 //If it was, then we make sure it's pre-0.1.2.9 polling address is zeroed.
-                if (((int)pollingSlotObj) > 1)
+                if (pollingSlotObj is Int32 && ((int)pollingSlotObj) > 1)
                 {
                     using (SqlCommand cmd = new SqlCommand(String.Format(CultureInfo.InvariantCulture, @"UPDATE [ACU] SET [PollingSlot]=0 WHERE Address={0}", acu.Address), conn))
                         cmd.ExecuteScalar();
@@ -443,9 +443,8 @@ namespace Zalleren.Net2.CommsServer.DataAccess
                 using (SqlCommand cmd = new SqlCommand(String.Format(CultureInfo.InvariantCulture, @"SELECT [PollingSlot] FROM [ACU] WHERE Address={0}", acu.Address), conn))
                     pollingSlotObj = cmd.ExecuteScalar();
 
-                // The first read casts without a type check, so a missing row throws here; this
-                // second check treats a missing row (null) or a non-Int32 value the same as zero
-                // and falls through to slot assignment.
+                // Like the first read, this second check treats a missing row (null) or a
+                // non-Int32 value the same as zero and falls through to slot assignment.
                 if (pollingSlotObj is Int32 && ((int)pollingSlotObj) != 0)
                 {
                     //The polling slot was already assigned last startup.
