@@ -53,9 +53,9 @@ namespace Zalleren.Net2.CommsServer
 					_dbBackroundTasksThread.Start();
 					_logger.Info("Started DbBackgroundTasks Thread");
 				}
-				else if (!_isThreadRunning && Interlocked.Read(ref _requestCounter) <= 0)
+				else if (!_isThreadRunning)
 				{
-					// The worker has finished and nothing is pending. This call just clears the
+					// The worker has finished or failed. This call just clears the
 					// old thread, and the next Start call launches a fresh one.
 					Stop();
 
@@ -178,8 +178,8 @@ namespace Zalleren.Net2.CommsServer
             }
             catch (Exception ex)
             {
-                // Any failure, including an interrupt from Stop, ends the worker. Later requests
-                // only increment the counter until Start calls Stop and then starts a new thread.
+                // Any failure, including an interrupt from Stop, ends the worker. The next Start
+                // call runs Stop, and the one after it starts a new thread.
                 _isThreadRunning = false;
                 _logger.Error("Background task failure", ex);
             }
