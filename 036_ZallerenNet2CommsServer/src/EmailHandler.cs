@@ -60,6 +60,7 @@ namespace Zalleren.Net2.CommsServer
             { "lv", "lv" },
             { "lt", "lt" },
             { "no", "nb" },
+            { "nb", "nb" },
             { "pt", "pt" },
             { "sv", "sv" },
             { "es", "es" }
