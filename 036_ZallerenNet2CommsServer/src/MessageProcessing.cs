@@ -385,7 +385,8 @@ namespace Zalleren.Net2.CommsServer
                     // week.
                     DateTime TempDate2b = TempDate2.AddDays(-7);
                     rc.FromDate = new DateTime(TempDate2b.Year, TempDate2b.Month, TempDate2b.Day, 0, 0, 0);
-                    rc.ToDate = new DateTime(TempDate2.Year, TempDate2.Month, TempDate2.Day, 23, 59, 59, 999);
+                    DateTime TempDate2c = TempDate2.AddDays(-1);
+                    rc.ToDate = new DateTime(TempDate2c.Year, TempDate2c.Month, TempDate2c.Day, 23, 59, 59, 999);
                     break;
 
                 case DATE_RANGE.DR_THIS_MONTH:
@@ -518,6 +519,7 @@ namespace Zalleren.Net2.CommsServer
                                     // per record, then footer.
                                     sw.WriteLine(BuildReportHeader(rc));
 
+                                    data.AppendLine("<table>");
                                     data.AppendLine(@"<tr style=""background-color: #DEE2E8"">");
                                     data.Append("    <td width='10'>&nbsp;</td>");
                                     int iMsgNo;
