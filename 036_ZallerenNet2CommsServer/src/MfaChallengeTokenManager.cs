@@ -52,8 +52,12 @@ namespace Zalleren.Net2.CommsServer
                 return false;
             }
 
-            // Expiry is not checked, so a token older than five minutes still validates if no
-            // purge has run since.
+            // A token older than five minutes is rejected even if no purge has run since.
+            if ((DateTime.UtcNow - tokenInfo.SessionCreated) > SessionTimeout)
+            {
+                return false;
+            }
+
             return tokenInfo.OperatorId == operatorId;
         }
 
