@@ -255,7 +255,7 @@ namespace Zalleren.Net2.CommsServer
 
         private string Create_MFA_URI(int userId, OtpNet.OtpType otpType = OtpNet.OtpType.Totp)
         {
-            DataSet ds = DataProvider.GetDataSet($"SELECT a.appMFACodeSecretEncrypted, b.emailAddress, b.userName FROM dbo.tblSite a, dbo.tblOperator b WHERE b.operatorID = {userId}");
+            DataSet ds = DataProvider.GetDataSet($"SELECT b.appMFACodeSecretEncrypted, b.emailAddress, b.userName FROM dbo.tblSite a, dbo.tblOperator b WHERE b.operatorID = {userId}");
 
             string appMFACodeSecretEncrypted = ds.Tables[0].Rows[0]["appMFACodeSecretEncrypted"].ToString();
             string name = ds.Tables[0].Rows[0]["userName"].ToString();
@@ -455,7 +455,7 @@ namespace Zalleren.Net2.CommsServer
                 long siteMfaTimePeriod = row["MFA_Lifetime"] == DBNull.Value ? 0 : ConvertBytes(row["MFA_Lifetime"]);
                 // A null last-pass time counts as 3600. With a lifetime of 1800, 3600 < 1800 is
                 // false, so MFA is required.
-                int lastPassedMFAauthTime = row["dateLastPassedMFAauth"] == DBNull.Value ? 3600 : Convert.ToInt32(row["dateLastPassedMFAauth"]);
+                int lastPassedMFAauthTime = row["dateLastPassedMFAauth"] == DBNull.Value ? 3600 : (int)(DateTime.UtcNow - Convert.ToDateTime(row["dateLastPassedMFAauth"])).TotalSeconds;
                 if (siteEmailMfaOn || siteAppMfaOn)
                 {
                     // MFA is required when the last-pass value is at or above the lifetime. For
@@ -505,7 +505,7 @@ namespace Zalleren.Net2.CommsServer
         public bool IsOperatorLockedOut(int operatorId)
         {
             // Any count above zero means locked out.
-            var lockedOutObj = DataProvider.GetDataSet($"SELECT count(*) as lockout from tblOperator where (operatorId = {operatorId}  and [AccountLockedOut] = 1) or (DATEDIFF(hour, tblOperator.dateLastPassedMFAauth, GETUTCDATE()) > 2)").Tables[0].Rows[0]["lockout"];
+            var lockedOutObj = DataProvider.GetDataSet($"SELECT count(*) as lockout from tblOperator where (operatorId = {operatorId}) and (([AccountLockedOut] = 1) or (DATEDIFF(hour, tblOperator.dateLastPassedMFAauth, GETUTCDATE()) > 2))").Tables[0].Rows[0]["lockout"];
             if (lockedOutObj != DBNull.Value && Convert.ToInt32(lockedOutObj) > 0)
             {
                 return true;
