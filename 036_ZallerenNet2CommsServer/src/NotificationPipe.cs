@@ -443,9 +443,9 @@ namespace Zalleren.Net2.CommsServer
             {
                 Net2Notification net2Notification = CreateNotification(net2Event);
 
-                // Unlike the overload above, a TA notification is not flagged here; it goes into
-                // the queue and is raised through the poll/door handler, not the TA event.
-                if (net2Notification.NotificationType != NOTIFICATION_TYPE.NOTIFICATION_TYPE_FIRE_POLL)
+                // As in the overload above, a TA notification is flagged for the TA throttle
+                // rather than queued, so it is raised through the TA event.
+                if (net2Notification.NotificationType != NOTIFICATION_TYPE.NOTIFICATION_TYPE_FIRE_POLL && net2Notification.NotificationType != NOTIFICATION_TYPE.NOTIFICATION_TYPE_TA)
                 {
                     net2Notification.CommsChannelID = channelID;
                     _logger.Debug("Notification is being added and will be processed by the pipe");
@@ -456,6 +456,10 @@ namespace Zalleren.Net2.CommsServer
                         this._notificationQueue.Enqueue(net2Notification);
                         this._triggerConsumption.Set();
                     }
+                }
+                else if (net2Notification.NotificationType == NOTIFICATION_TYPE.NOTIFICATION_TYPE_TA)
+                {
+                    this._newTAEvent = true;
                 }
                 else
                 {
