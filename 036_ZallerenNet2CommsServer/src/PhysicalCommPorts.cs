@@ -28,16 +28,20 @@ namespace Zalleren.Net2.CommsServer
         {
             get
             {
-                // The named mutex is checked before the instance lock, so the
-                // InvalidOperationException below is thrown without the lock ever being taken.
-                using (Mutex mutexApp = new Mutex(false, _mutexName))
+                // The named mutex is checked under the instance lock, so threads of this
+                // process do not contend with each other for it.
+                lock (_instanceCreationLock)
                 {
-                    // A zero timeout means this never blocks: if the mutex is held elsewhere, the
-                    // getter fails at once instead of waiting.
-                    if (!mutexApp.WaitOne(0, false))
+                    using (Mutex mutexApp = new Mutex(false, _mutexName))
                     {
-                        _logger.Error(TooManyInstances);
-                        throw new InvalidOperationException(TooManyInstances);
+                        // A zero timeout means this never blocks: if the mutex is held elsewhere, the
+                        // getter fails at once instead of waiting.
+                        if (!mutexApp.WaitOne(0, false))
+                        {
+                            _logger.Error(TooManyInstances);
+                            throw new InvalidOperationException(TooManyInstances);
+                        }
+                        mutexApp.ReleaseMutex();
                     }
                 }
 
