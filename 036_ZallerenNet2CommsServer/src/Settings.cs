@@ -378,7 +378,7 @@ namespace Zalleren.Net2.CommsServer
 
                 foreach (string comPort in GetCOMPortList())
                 {
-                    if (comPort.Substring(0, 6) != "COM PDA")
+                    if (!comPort.StartsWith("COM", StringComparison.Ordinal))
                         continue;
 
                     int portNum;
@@ -386,7 +386,7 @@ namespace Zalleren.Net2.CommsServer
                     {
                         // Text that does not parse gives -1, which is then skipped, so bad names
                         // never throw here.
-                        portNum = int.Parse(comPort.Substring(6), CultureInfo.InvariantCulture);
+                        portNum = int.Parse(comPort.Substring(3), CultureInfo.InvariantCulture);
                     }
                     catch
                     {
