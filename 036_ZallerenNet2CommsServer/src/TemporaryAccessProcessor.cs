@@ -172,13 +172,13 @@ namespace Zalleren.Net2.CommsServer
         }
 
         /// <summary>
-        /// Builds the clause by plain concatenation with no separator between users. For users 5
-        /// and 7 it yields "and AccessGroups.CardHolderID like 5and AccessGroups.CardHolderID like
-        /// 7". An empty user list gives an empty clause. Status is 185 on grant and 99 on revoke.
+        /// Builds the clause as one bracketed group with the users joined by or. For users 5 and 7
+        /// it yields "and (AccessGroups.CardHolderID like 5 or AccessGroups.CardHolderID like
+        /// 7)". An empty user list gives an empty clause. Status is 185 on grant and 99 on revoke.
         /// </summary>
         private void WriteEventsToDb()
         {
-            string accessGroups = users.Aggregate("", (current, usr) => current + string.Format("{0}{1}", "and AccessGroups.CardHolderID like ", usr));
+            string accessGroups = users.Any() ? "and (" + string.Join(" or ", users.Select(usr => "AccessGroups.CardHolderID like " + usr)) + ")" : "";
 
             var sqlParameters = new[]
             {
@@ -195,7 +195,7 @@ namespace Zalleren.Net2.CommsServer
 
         private void WriteEventsToDb(IEnumerable<uint> amendedusers)
         {
-            string usersAffected = amendedusers.Aggregate("", (current, usr) => current + string.Format("{0}{1}", "and AccessGroups.CardHolderID like ", usr));
+            string usersAffected = amendedusers.Any() ? "and (" + string.Join(" or ", amendedusers.Select(usr => "AccessGroups.CardHolderID like " + usr)) + ")" : "";
 
             var sqlParameters = new[]
             {
@@ -456,7 +456,8 @@ namespace Zalleren.Net2.CommsServer
         }
 
         /// <summary>
-        /// Expects a NetIIUserRights root with userid and accesslevelid; a missing node throws. A
+        /// Expects a NetIIUserRights root with userid and accesslevelid, or an entries root with
+        /// entryid, where the user's current level is kept; a missing node throws. A
         /// level that no longer exists falls back to 0. The level is always written, and entries
         /// are restored only with advanced permissions and only when the saved level still exists.
         /// </summary>
@@ -465,8 +466,11 @@ namespace Zalleren.Net2.CommsServer
             XmlDocument dom = new XmlDocument();
             dom.LoadXml(xml); //for now validation isn't required
 
-            int userid = Convert.ToInt32(dom.SelectSingleNode(@"NetIIUserRights/userid").InnerText);
-            int levelid = Convert.ToInt32(dom.SelectSingleNode(@"NetIIUserRights/accesslevelid").InnerText);
+            bool entriesRoot = dom.DocumentElement != null && dom.DocumentElement.Name == "entries";
+            int userid = Convert.ToInt32(dom.SelectSingleNode(entriesRoot ? @"entries/entryid" : @"NetIIUserRights/userid").InnerText);
+            int levelid = entriesRoot
+                ? DataProvider.ExecuteScalar("SELECT ACCESSLEVELID FROM users where USERID = @userid", new SqlParameter("@userid", SqlDbType.Int) { Value = userid })
+                : Convert.ToInt32(dom.SelectSingleNode(@"NetIIUserRights/accesslevelid").InnerText);
 
             bool accessLevelExitsts = AccessLevelExists(levelid);
             if (!accessLevelExitsts)
@@ -481,7 +485,7 @@ namespace Zalleren.Net2.CommsServer
                 return;
             }
 
-            XmlNodeList nodes = dom.SelectNodes(@"NetIIUserRights/entries");
+            XmlNodeList nodes = dom.SelectNodes(entriesRoot ? @"entries" : @"NetIIUserRights/entries");
 
             if (nodes != null && accessLevelExitsts)
             {
