@@ -172,7 +172,7 @@ namespace Zalleren.Net2.CommsServer
             {
                 // The reports are written only into an existing folder. The folder is never
                 // created here, and nothing happens if it is missing.
-                if (!new DirectoryInfo(reportpath).Exists) return;
+                if (string.IsNullOrEmpty(reportpath) || !new DirectoryInfo(reportpath).Exists) return;
                 // The templates and stylesheet are rebuilt once after the settings are loaded, or
                 // after RecreateTemplates is called. The flag is cleared only after all three
                 // files are written, so a failure means they are rebuilt on the next run.
