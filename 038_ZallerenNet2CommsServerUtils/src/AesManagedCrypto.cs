@@ -26,8 +26,8 @@ namespace Zalleren.Net2.CommsServerUtils
 		/// <returns></returns>
 		public override ICryptoTransform CreateEncryptor(byte[] key, byte[] iv)
 		{
-			key.CopyTo(this.Key, 0);
-			iv.CopyTo(this.IV, 0);
+			this.Key = key;
+			this.IV = iv;
 			return this;
 		}
 
@@ -39,8 +39,8 @@ namespace Zalleren.Net2.CommsServerUtils
 		/// <returns></returns>
 		public override ICryptoTransform CreateDecryptor(byte[] key, byte[] iv)
 		{
-			key.CopyTo(this.Key, 0);
-			iv.CopyTo(this.IV, 0);
+			this.Key = key;
+			this.IV = iv;
 			return this;
 		}
 
