@@ -44,7 +44,6 @@ namespace Zalleren.Net2.CommsServerUtils
 				byte key = binaryReader.ReadByte();
 				int keyLen = binaryReader.ReadByte();
 				byte[] array3 = new byte[keyLen];
-				binaryReader.Read(array3, 0, keyLen);
 				if (key < 64)
 				{
 					binaryReader.Read(array3, 0, keyLen);
