@@ -264,11 +264,11 @@ namespace Zalleren.Net2.CommsServerUtils
 		{
 			if (!string.IsNullOrEmpty(folder))
 			{
-				// A folder without a trailing backslash gets one only before "UserImages", so
-				// "C:\Data" becomes "C:\DataUserImages\".
+				// A folder without a trailing backslash gets one before "UserImages", so
+				// "C:\Data" becomes "C:\Data\UserImages\".
 				if (!folder.EndsWith(@"UserImages\"))
 				{
-					return folder + @"UserImages\";
+					return Path.Combine(folder, @"UserImages\");
 				}
 
 				return folder;
