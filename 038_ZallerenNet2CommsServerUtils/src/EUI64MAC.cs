@@ -70,7 +70,7 @@ namespace Zalleren.Net2.CommsServerUtils
 		{
 			// This hides object.ToString rather than overriding it, so a call made through an
 			// object reference gives the type name.
-			return String.Format(CultureInfo.InvariantCulture, "{0:X}", _macAddress);
+			return String.Format(CultureInfo.InvariantCulture, "{0:X16}", _macAddress);
 		}
 
 		public string FormattedValue
@@ -115,21 +115,19 @@ namespace Zalleren.Net2.CommsServerUtils
 
 		public static UInt64 SerialNumberToMacAddress(uint serialNumber)
 		{
-			// The serial number is not padded, so a serial below 0x10000000 gives fewer than 16
-			// digits and ends up in the wrong position; 0x12345678 gives 0x22D6000012345678.
-			return UInt64.Parse(String.Format("22D600000000{0:X}", serialNumber), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
+			// The serial number fills the low 8 digits, padded, so 0x12345678 gives 0x22D6000012345678
+			// and 0x123 gives 0x22D6000000000123.
+			return UInt64.Parse(String.Format("22D60000{0:X8}", serialNumber), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
 		}
 		public static uint MacAddressToSerialNumber(UInt64 macAddress)
 		{
-			// This skips the first 8 digits of the unpadded hex text, so it works only when the
-			// top byte is not zero.
-			return uint.Parse(String.Format(CultureInfo.InvariantCulture, "{0:X}", macAddress).Substring(8), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
+			// This skips the first 8 digits of the hex text, padded to 16 digits.
+			return uint.Parse(String.Format(CultureInfo.InvariantCulture, "{0:X16}", macAddress).Substring(8), NumberStyles.AllowHexSpecifier, CultureInfo.InvariantCulture);
 		}
 		public static string AddressToFormattedValue(UInt64 macAddress)
 		{
-			// The hex text is not padded, so a value below 2^56 gives fewer than 16 characters and
-			// the Substring calls throw.
-			string strMac = String.Format(CultureInfo.InvariantCulture, "{0:X}", macAddress);
+			// The hex text is padded to 16 characters, so a value below 2^56 keeps its leading zeros.
+			string strMac = String.Format(CultureInfo.InvariantCulture, "{0:X16}", macAddress);
 			return String.Format(CultureInfo.InvariantCulture, "{0}:{1}:{2}:{3}:{4}:{5}:{6}:{7}", strMac.Substring(0, 2), strMac.Substring(2, 2), strMac.Substring(4, 2), strMac.Substring(6, 2), strMac.Substring(8, 2), strMac.Substring(10, 2), strMac.Substring(12, 2), strMac.Substring(14, 2));
 		}
 

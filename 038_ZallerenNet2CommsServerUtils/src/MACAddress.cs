@@ -25,19 +25,18 @@ namespace Zalleren.Net2.CommsServerUtils
 		}
 
 		/// <summary>
-		/// The hex text is not padded, so a value below 0x100000000000 gives fewer than 12 digits,
-		/// and FormattedValue then fails.
+		/// The hex text is padded to 12 digits, so a value below 0x100000000000 keeps its leading zeros.
 		/// </summary>
 		public MACAddress(ulong address)
 		{
-			this._macAddress = string.Format("{0:X}", address);
+			this._macAddress = string.Format("{0:X12}", address);
 		}
 
 		public static bool IsZallerenAddress(MACAddress macAddress)
 		{
-			// The match is case-sensitive and reads Value, so an address stored in lowercase, or a
-			// null address from the empty constructor, fails here.
-			return (macAddress.Value.Substring(0, ZallerenMacHeader.Length).Equals(ZallerenMacHeader));
+			// The match ignores case and reads Value, so a null address from the empty constructor
+			// fails here.
+			return (macAddress.Value.Substring(0, ZallerenMacHeader.Length).Equals(ZallerenMacHeader, StringComparison.OrdinalIgnoreCase));
 		}
 
 		public static uint GetSerialNumber(MACAddress macAddress)
