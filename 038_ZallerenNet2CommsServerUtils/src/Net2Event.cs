@@ -261,9 +261,8 @@ namespace Zalleren.Net2.CommsServerUtils
                 throw new FormatException("Event received was not Event.");
             }
 
-            // Only the first byte of the UTF-8 encoding of eventDetail is kept; a character that
-            // encodes to several bytes keeps just its lead byte.
-            _eventDetail = Encoding.UTF8.GetBytes(eventMatch.Groups["eventDetail"].Value)[0];
+            // Only the first character of eventDetail is kept, taken as one byte-sized value.
+            _eventDetail = (byte)eventMatch.Groups["eventDetail"].Value[0];
 
             // The card number is four digits, most significant first: the low two in base
             // ZALLEREN_RADIX and the high two weighted by 65536 and 16777216. Unlike the CardNumber
