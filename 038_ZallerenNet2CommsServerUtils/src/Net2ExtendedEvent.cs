@@ -71,8 +71,8 @@ namespace Zalleren.Net2.CommsServerUtils
             }
 
             // Create the 4 bit number (base 8)
-            ulong low = dataBytes[18];
-            for (i = 11; i < 18; i++)
+            ulong low = dataBytes[11];
+            for (i = 12; i < 19; i++)
             {
                 low = (low * 10) + dataBytes[i];
             }
