@@ -169,9 +169,9 @@ namespace Zalleren.Net2.CommsServerUtils
 				
 					if(matchCollection.Count == 0)
 					{
-						// A reply for this service whose text fails the pattern ends the whole
-						// collection early, and later replies are not read.
-						break;
+						// A reply for this service whose text fails the pattern is skipped, and
+						// later replies are still read.
+						continue;
 					}
 
 					foreach(Match m in matchCollection)
