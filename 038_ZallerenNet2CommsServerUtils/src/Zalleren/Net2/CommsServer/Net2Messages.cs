@@ -100,7 +100,7 @@ namespace Zalleren.Net2.CommsServer
 
             // When at least one encrypted packet decrypts, only the decrypted messages are queued
             // and the pattern parsing below never runs on this buffer.
-            if (ProcessEncryptedMessages(inBuffer, channelAcus))
+            if (ProcessEncryptedMessages(inBuffer.Take(bufferLen).ToArray(), channelAcus))
                 return;
 
             string msgStr = Net2Message.ConvertBufferToString(inBuffer, bufferLen);
