@@ -807,7 +807,7 @@ namespace Zalleren.Net2.Core
                 WHERE [Date] >= '{now.BeginningOfDay():yyyy-MM-dd}' 
                     and DayType = {customDayTypeID}").Tables[0];
 
-            return dt.Rows.Count == 0 ? DateTime.MinValue : dt.Rows[0].Field<DateTime>("Holiday");
+            return dt.Rows.Count == 0 || dt.Rows[0].IsNull("Holiday") ? DateTime.MinValue : dt.Rows[0].Field<DateTime>("Holiday");
         }
 
         /// <summary>
@@ -887,7 +887,7 @@ namespace Zalleren.Net2.Core
                     // SchedTime; the date part of SchedTime is ignored.
                     runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second));
                     if (runOnce < DateTime.Now)
-                        runOnce = runOnce.AddDays(1);
+                        runOnce = runOnce.AddDays(7);
 
                     // Steps forward one day at a time past any run of consecutive holiday dates,
                     // so a weekday rule never lands on a date with a DayType above 0.
