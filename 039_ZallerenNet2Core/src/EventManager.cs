@@ -475,10 +475,10 @@ namespace Zalleren.Net2.Core
 
             var alarmEvents = new List<KeyValuePair<int, int>>();
 
-            // Only alarms for this controller are returned, whether or not they have been
-            // acknowledged; the parameterless overload instead filters on LinkedID = 0. EventType
+            // Only alarms for this controller that have not been acknowledged are returned;
+            // like the parameterless overload, this filters on LinkedID = 0. EventType
             // 3 and a null SubdeviceID keep controller-level alarm rows only.
-            using (DataSet alarms = DataProvider.GetDataSet($"select EventID, ControllerID from Event_NA where EventType = 3 and SubdeviceID IS NULL and ControllerID = {Address}"))
+            using (DataSet alarms = DataProvider.GetDataSet($"select EventID, ControllerID from Event_NA where EventType = 3 and SubdeviceID IS NULL and LinkedID = 0 and ControllerID = {Address}"))
                 alarmEvents.AddRange(alarms.Tables[0].Rows.Cast<DataRow>().Select(dr => new KeyValuePair<int, int>((int)dr["EventID"], Convert.ToInt32(dr["ControllerID"]))));
 
             return alarmEvents;
