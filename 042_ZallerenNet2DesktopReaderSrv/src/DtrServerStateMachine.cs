@@ -83,6 +83,10 @@ namespace Zalleren.Net2.DesktopReaderSrv
             // clears the flag, so the previous worker may still finish its current pass.
             if (_dtrStateMachineWorkerThread == null || !_runStateMachineWorker)
             {
+                if (_dtrStateMachineWorkerThread != null)
+                {
+                    _dtrStateMachineWorkerThread.Join();
+                }
                 _dtrStateMachineWorkerThread = new Thread(DtrStatemachineRunner)
                 {
                     Name = "DtrStateMachineWorker",
@@ -234,10 +238,12 @@ namespace Zalleren.Net2.DesktopReaderSrv
 
         private void HandleAutoTuneAntenna()
         {
+            var autoTuneRan = false;
             try
             {
                 if (_usbReader != null && DateTime.Now >= _autoTuneDue)
                 {
+                    autoTuneRan = true;
                     if(!AutoTuneUSBReader(_usbReader))
                         _logger.Warn("DTR Antenna AutoTune Failed");
                 }
@@ -248,7 +254,10 @@ namespace Zalleren.Net2.DesktopReaderSrv
             }
             finally
             {
-                _autoTuneDue = DateTime.Now.Add(_autoTuneEvery);
+                if (autoTuneRan)
+                {
+                    _autoTuneDue = DateTime.Now.Add(_autoTuneEvery);
+                }
             }
         }
 
@@ -435,7 +444,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
 
         private static int DeriveEM4100WiegandNo(UsbReader rdr)
         {
-            string result = Convert.ToInt32(GetUsbReaderDataOffset(rdr._reply._data, 2, 16).Substring(0, 20), 16).ToString();
+            string result = Convert.ToInt32(GetUsbReaderDataOffset(rdr._reply._data, 2, 16), 16).ToString();
             int numericresult;
             int.TryParse(result.TrimStart(new[] { '0' }), out numericresult);
             return numericresult;
