@@ -64,9 +64,9 @@ namespace Zalleren.Net2.DisclosureService
 				return false;
 			}
 
-			// While _force is set, the installer-details consent is enough and the
-			// installation-disclosure consent is not checked.
-			if (_force && activator.HasConsentToDisplayInstallerDetails())
+			// While _force is set, the installer-details consent is checked together with the
+			// installation-disclosure consent.
+			if (_force && activator.HasConsentToDisplayInstallerDetails() && activator.HasConsentToDiscloseInstallationDetails())
 			{
 				return true;
 			}
@@ -237,13 +237,15 @@ namespace Zalleren.Net2.DisclosureService
 			string result = string.Empty;
 			try
 			{
-				ManagementObjectSearcher win32Rom = new ManagementObjectSearcher(new WqlObjectQuery("Select * from "
-																						+
-																						key));
+				ManagementObjectSearcher win32Rom = new ManagementObjectSearcher(new WqlObjectQuery(key));
 				foreach (ManagementObject objrom in win32Rom.Get())
 				{
 					// Only the first word of the property is kept.
-					result = objrom[((int)RomManagement.Caption).ToString()].ToString().Split(' ')[0];
+					foreach (PropertyData property in objrom.Properties)
+					{
+						result = property.Value.ToString().Split(' ')[0];
+						break;
+					}
 
 					break;
 				}
@@ -290,7 +292,7 @@ namespace Zalleren.Net2.DisclosureService
 				// Only a thread blocked in Sleep or Join is interrupted; a thread doing work is
 				// given up to five seconds to see _running go false before the reference is
 				// dropped.
-				if (_disclosureServiceThread.ThreadState == ThreadState.WaitSleepJoin)
+				if ((_disclosureServiceThread.ThreadState & ThreadState.WaitSleepJoin) != 0)
 				{
 					_disclosureServiceThread.Interrupt();
 				}
@@ -311,11 +313,11 @@ namespace Zalleren.Net2.DisclosureService
 			{
 				_logger.Info("PeriodicUpdates() - Start");
 
-				// _force is true only for the first pass of the loop, so the first pass uses the
-				// relaxed consent check and sends regardless of the instance check below.
+				// _force is true only for the first pass of the loop, so the first pass also
+				// checks installer-details consent and sends regardless of the instance check below.
 				_force = true;
 
-				while (_running)
+				while (_running && _disclosureServiceThread == Thread.CurrentThread)
 				{
 					var activator = new Net2Activator();
 
