@@ -67,6 +67,7 @@ namespace Zalleren.Net2.FingerprintRegistration
                 if (!StartServiceSession())
                 {
                     Close();
+                    return;
                 }
 
                 picTELBENORLogo.Image = Resources.telbenor_logo;
@@ -223,7 +224,10 @@ namespace Zalleren.Net2.FingerprintRegistration
             if (_telbenor_detail.EnrollmentSucessful)
             {
                 CommitUser();
-                Close();
+                if (_telbenor_detail.EnrollmentSucessful)
+                {
+                    Close();
+                }
             }
             else
             {
@@ -279,7 +283,7 @@ namespace Zalleren.Net2.FingerprintRegistration
                 picImages.Image = Resources.EnrollFailed;
                 picImages.Visible = true;
                 picImages.SizeMode = PictureBoxSizeMode.CenterImage;
-                cmdNext.Enabled = false;
+                cmdNext.Enabled = true;
                 cmdCancel.Text = Language.Language.GetText((int) WorkflowMessagesEnum.Cancel);
                 cmdNext.Text = Language.Language.GetText((int) WorkflowMessagesEnum.Add);
                 lblSubMessage.Text = GetTELBENOROutcomeMessage(outcome);
@@ -352,6 +356,7 @@ namespace Zalleren.Net2.FingerprintRegistration
             catch (Exception e)
             {
                 logger.ErrorFormat("CommitUser - an error occured : {0}", e.Message);
+                _telbenor_detail.EnrollmentSucessful = false;
                 lblMessage.Text = Language.Language.GetText((int)WorkflowMessagesEnum.EnrollFailed);
                 lblSubMessage.Text = string.Empty;
             }
