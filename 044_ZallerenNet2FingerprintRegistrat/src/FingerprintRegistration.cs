@@ -145,7 +145,7 @@ namespace Zalleren.Net2.FingerprintRegistration
             // The flag makes repeated Dispose calls leave the form alone.
             if (!_disposed)
             {
-                if (ef != null)
+                if (disposing && ef != null)
                     ef.Dispose();
             }
             _disposed = true;
