@@ -818,8 +818,8 @@ namespace Zalleren.Net2.TelbenorReaderComms
                             // which later commands may overwrite.
                             workItem.RawTemplateData = Helpers<byte[]>.DeepCopy(telbeNorCmd.gFpTemplate);
 
-                            // WriteTemplateToNet2Server logs and swallows database errors, so this
-                            // method still returns true when the database write fails.
+                            // WriteTemplateToNet2Server logs database errors and passes them on, so
+                            // this method returns false when the database write fails.
                             WriteTemplateToNet2Server(workItem);
                         }
                     }
@@ -873,6 +873,7 @@ namespace Zalleren.Net2.TelbenorReaderComms
             catch (Exception exp)
             {
                 _logger.Error("Exception in WriteTemplateToNet2Server DB", exp);
+                throw;
             }
         }
 

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using SqlServerStandIn;
 using Telbenor.Base;
 using Telbenor.Base.Tests;
 using Xunit;
@@ -39,13 +40,15 @@ namespace Zalleren.Net2.TelbenorReaderSrv.Tests
             File.Delete(_configPath);
         }
 
-        private TelbenorActionCompleteStatusEventArgs Enrol(uint userId)
+        private const string NoDatabase = "Data Source=127.0.0.1,1;Connect Timeout=1";
+
+        private TelbenorActionCompleteStatusEventArgs Enrol(uint userId, string dbCnn = NoDatabase)
         {
             TelbenorActionCompleteStatusEventArgs outcome = null;
             var done = new ManualResetEventSlim();
             _machine.EnrollmentCompleteEvent += (s, e) => { outcome = e; done.Set(); };
             var clientId = Guid.NewGuid();
-            Assert.True(_machine.EnrollUser(userId, new ClientContext { ClientId = clientId, EthernetReaderTimeout = 1000, DatabaseConnection = "Data Source=127.0.0.1,1;Connect Timeout=1" }));
+            Assert.True(_machine.EnrollUser(userId, new ClientContext { ClientId = clientId, EthernetReaderTimeout = 1000, DatabaseConnection = dbCnn }));
             Assert.True(done.Wait(30000), "no enrolment outcome");
             Assert.Equal(clientId, outcome.ClientId);
             Assert.Equal(userId, outcome.UserId);
@@ -58,13 +61,24 @@ namespace Zalleren.Net2.TelbenorReaderSrv.Tests
             _terminal.Slots[0] = new Protocol.FP_ENUMERATE { ID = 42, FingerNum = 1, Valid = 1 };
             _terminal.Slots[1] = new Protocol.FP_ENUMERATE { ID = 7, FingerNum = 1, Valid = 1 };
 
-            var outcome = Enrol(42);
+            TelbenorActionCompleteStatusEventArgs outcome;
+            using (var sql = new TdsServer(0))
+            {
+                sql.Start();
+                outcome = Enrol(42, "Data Source=127.0.0.1," + sql.Port + ";User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=5");
+            }
 
             Assert.Equal(TelbenorReaderStatus.Ok, outcome.Outcome);
             Assert.Equal(7, _terminal.Slots[1].ID);
             Assert.Equal(42, _terminal.Slots[2].ID);
             Assert.Equal(2, _terminal.Slots[2].FingerNum);
             Assert.Equal(1, _terminal.Slots[2].Valid);
+        }
+
+        [Fact]
+        public void Enrolment_whose_template_cannot_be_saved_reports_an_error()
+        {
+            Assert.Equal(TelbenorReaderStatus.Error, Enrol(42).Outcome);
         }
 
         [Fact]
