@@ -89,9 +89,9 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                     _readerStateMachine.StopMachine();
                     _readerStateMachine.FingerprintImageAvailableEvent -= TelbenorReaderSubscriberManager.NotifyFingerprintImageAvailableHandler;
 
-                    // The field keeps pointing at the disposed machine; a new client would reuse
-                    // it rather than build a new one.
+                    // The field is cleared after disposal so a new client builds a new machine.
                     _readerStateMachine.Dispose();
+                    _readerStateMachine = null;
                 }
             }
             catch (Exception e)
