@@ -279,14 +279,13 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                     {
                         if (synchronizer != null && synchronizer.InvokeRequired)
                         {
-                            // The whole multicast handler is invoked, not delegates[i], so every
-                            // subscriber runs once for each entry in the invocation list. With
-                            // three subscribers, each receives the event three times.
-                            synchronizer.Invoke(handler, new object[] { this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId) });
+                            // Only delegates[i] is invoked, so each subscriber receives the event
+                            // once.
+                            synchronizer.Invoke(delegates[i], new object[] { this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId) });
                         }
                         else
                         {
-                            handler(this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId));
+                            ((EventHandler<TelbenorActionCompleteStatusEventArgs>)delegates[i])(this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId));
                         }
                     }
                     catch (Exception)
@@ -315,13 +314,13 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                     {
                         if (synchronizer != null && synchronizer.InvokeRequired)
                         {
-                            synchronizer.Invoke(handler, new object[] { this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId) });
+                            synchronizer.Invoke(delegates[i], new object[] { this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId) });
                         }
                         else
                         {
-                            // As with enrolment, the full handler is invoked for each delegate, so
-                            // subscribers are called once per entry in the list.
-                            handler(this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId));
+                            // As with enrolment, only the current delegate is invoked, so each
+                            // subscriber is called once.
+                            ((EventHandler<TelbenorActionCompleteStatusEventArgs>)delegates[i])(this, new TelbenorActionCompleteStatusEventArgs(userId, outcome, clientId));
                         }
                     }
                     catch (Exception)
@@ -712,7 +711,7 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                         UserId = enrolmentReaderWorkItem.UserId,
                         FingerIdx = 0,
                         TelbenorId = telbenorId,
-                        TargetReader = _readerList[0], // We always delete from the enrollment reader
+                        TargetReader = enrolmentReaderWorkItem.TargetReader, // We always delete from the enrollment reader
                         WorkType = TelbenorWorkType.DeleteUser,
                         ClientContext = enrolmentReaderWorkItem.ClientContext
                     };
@@ -839,8 +838,7 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                 return;
             }
 
-            // The finger index comes from the slots already on reader 0, which can differ from the
-            // reader actually used for enrolment.
+            // The finger index comes from the slots already on the enrolment reader.
             enrollmentItem.FingerIdx = GetNextFingerIndex(enrollmentItem.UserId);
             enrollmentItem.TelbenorId = 0;
             enrollmentItem.CreationDate = DateTime.Now;
@@ -885,7 +883,7 @@ namespace Zalleren.Net2.TelbenorReaderSrv
         {
             var workItem = new TelbenorReaderWorkItem
             {
-                TargetReader = _readerList[0],
+                TargetReader = DefaultEthernetReader(),
                 UserId = userId
             };
             var slots = ReaderComms.GetSlotIdsByUserId(workItem);
