@@ -538,13 +538,12 @@ namespace Zalleren.Net2.IOBoardInterface
 									+((int)dr["InputNumber"]).ToString()+") doesn't match that of this iteration (" //$NON-NLS
 									+counter.ToString()); //$NON-NLS
 
-							// Any non-null value counts as enabled, because DBNull.ToString() is
-							// empty. A bit column holding 0 reads as "False", which is not empty,
-							// so it still sets the flag to true. Only NULL disables the event.
+							// A NULL column disables the event; otherwise the stored bit decides,
+							// so 0 disables and 1 enables.
 							this.inputAttributes[counter].pressedEventEnabled = 
-								      dr["EventOnActive"]    .ToString()!="" ? true : false; //$NON-NLS
+								      !Convert.IsDBNull(dr["EventOnActive"]) && Convert.ToBoolean(dr["EventOnActive"]); //$NON-NLS
 							this.inputAttributes[counter].releasedEventEnabled= 
-								      dr["EventOnInactive"]  .ToString()!="" ? true : false; //$NON-NLS
+								      !Convert.IsDBNull(dr["EventOnInactive"]) && Convert.ToBoolean(dr["EventOnInactive"]); //$NON-NLS
 							counter++;
 						}
 						dr.Close ();
