@@ -103,7 +103,7 @@ namespace Zalleren.Net2.IOBoardInterface
             _xmlDoc.LoadXml(xml);
                         
             String unencryptedMsg;
-            if (_xmlDoc.DocumentElement.Attributes.GetNamedItem("format").InnerText.Substring(2, 2).Equals("2."))
+            if (_xmlDoc.DocumentElement.Attributes.GetNamedItem("format").InnerText.Substring(0, 2).Equals("2."))
             {
                 unencryptedMsg = System.Text.Encoding.ASCII.GetString(_cipherAES.InvCipher(System.Convert.FromBase64String(GetStringValue(@"/message/body/encryption/data")))); ;
             }
