@@ -84,30 +84,29 @@ namespace Zalleren.Net2.IOBoardInterface
 		{
 			logger.Info("Database update - IOB, DevID: " + IPDeviceID);
 
-			// Outputs are saved before ParentIOBoardID is reassigned and before the base record is
-			// saved. Inputs are saved after both, so each list writes using whatever parent ID it
-			// holds at that moment.
-			_outputs.saveSettingsToDb();
-
+			// Both lists are saved after ParentIOBoardID is assigned and after the base record is
+			// saved, so each list writes using the board's current ID.
 			_inputs.ParentIOBoardID = IPDeviceID;
 			_outputs.ParentIOBoardID = IPDeviceID;  //junction box ID key
 			base.SaveAllSettingsToDb();
 			_inputs.saveSettingsToDb();
+			_outputs.saveSettingsToDb();
 		}
 
 		public void StartConfigure(bool updateFirmware, bool markAsConfiguring)
 		{
-			// A thread that is no longer Running is treated as finished. Its configurator gets an
+			// A thread that is no longer alive is treated as finished. Its configurator gets an
 			// abort request and the thread is dropped so that a fresh one can start.
-			if (_configThread != null && _configThread.ThreadState != ThreadState.Running)
+			if (_configThread != null && !_configThread.IsAlive)
 			{
-				_iobConfig.AbortRequest();
+				if (_iobConfig != null)
+					_iobConfig.AbortRequest();
 				_configThread = null;
 			}
 			// The configurator is created inside the new thread, so _iobConfig stays null or stale
 			// until that thread has run. Close may therefore see the previous configurator or none
 			// at all.
-			if (_configThread == null || _configThread.ThreadState != ThreadState.Running)
+			if (_configThread == null || !_configThread.IsAlive)
 			{
 				_configThread = new Thread(() =>
 				{
