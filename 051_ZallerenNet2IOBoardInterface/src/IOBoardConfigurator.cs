@@ -14,7 +14,7 @@ namespace Zalleren.Net2.IOBoardInterface
     {
         private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
         private readonly IOBoard _iob;
-        static string UseThisAddressForHeartbeat;
+        private string UseThisAddressForHeartbeat;
         private int _deviceSetIpConfigCounter;
         private int _deviceInaccessibleCounter;
         private bool _updateFirmware;
@@ -280,8 +280,8 @@ namespace Zalleren.Net2.IOBoardInterface
                     if (success)
                     {
                         // The address that answered is kept for the heartbeat step, which parses
-                        // it as the address the board should notify. The field is static, so every
-                        // configurator instance shares the last value written.
+                        // it as the address the board should notify. The field belongs to this
+                        // configurator instance only.
                         UseThisAddressForHeartbeat = liveIpAddressUsed;
                         _iob.IPAddress = _iob.StaticIPAddress;
 
@@ -817,10 +817,10 @@ namespace Zalleren.Net2.IOBoardInterface
         {
             // The dots are removed and the rest is read as one number, so "1.2.3" compares as 123.
             // A version that is not numeric throws, and the caller turns that into Error. A Rev1
-            // board that passes its own threshold is still checked against the Rev2 threshold.
-            if (_iob.PCBRevision == IPDevice.PCB_REV1 && int.Parse(_iob.FirmwareVersion.Replace(".", "")) < IPDevice.REQUIRED_FIRMWARE_VERSION_REV1)
+            // board is checked only against the Rev1 threshold.
+            if (_iob.PCBRevision == IPDevice.PCB_REV1)
             {
-                return true;
+                return int.Parse(_iob.FirmwareVersion.Replace(".", "")) < IPDevice.REQUIRED_FIRMWARE_VERSION_REV1;
             }
 
             return int.Parse(_iob.FirmwareVersion.Replace(".", "")) < IPDevice.REQUIRED_FIRMWARE_VERSION_REV2;
