@@ -213,9 +213,9 @@ namespace Zalleren.Net2.IOBoardInterface
             finally
             {
                 //Get Set to Receive the next message
-                if (ListenerActive)
+                if (ListenerActive && !_rxSocket.ReceiveAsync(e))
                 {
-                    _rxSocket.ReceiveAsync(e);
+                    IOBoardDetectorReceiveComplete(sender, e);
                 }
             }
         }
@@ -241,6 +241,7 @@ namespace Zalleren.Net2.IOBoardInterface
                     WakeUpDevices = false;
                 }
 
+                lock (RequestDetectLock)
                 foreach (KeyValuePair<MACAddress, DeviceV4IPInfo> kvp in recentDetectResponses)
                 {
                     if (!DetectResponses.ContainsKey(kvp.Key)) // new response
@@ -345,6 +346,7 @@ namespace Zalleren.Net2.IOBoardInterface
         {
             bool result = false;
             detectedResponseRecord = null;
+            lock (RequestDetectLock)
             if (DetectResponses.ContainsKey(macAddress))
             {
                 result = DetectResponses[macAddress].Responded;
