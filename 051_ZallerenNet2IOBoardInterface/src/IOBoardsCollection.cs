@@ -78,6 +78,8 @@ namespace Zalleren.Net2.IOBoardInterface
 		/// <param name="iob">Net 2.0 Advanced Reader GPIO. </param>
 		public void Add(IOBoard iob)
 		{
+			if(oValues.ContainsKey(iob.MacAddress.Value))
+				throw new ArgumentException("An IOBoard with this MAC address is already in the collection.");
 			iob.Heartbeat					+= new EventHandler(Net10_Heartbeat);
 			// The board is handed to the controller's device monitor, and its forwarding handlers
 			// are attached around that call.
