@@ -35,7 +35,10 @@ namespace Zalleren.Net2.IOBoardInterface
         public int _sharedKeyID;
         // status and settings
         private uint _msgID;
-        private XmlDocument _xmlDoc;
+        // Each thread keeps its own XML document and reply, so a send on another thread never
+        // replaces the one being read.
+        private XmlDocument _xmlDoc { get => _xmlDocs.Value; set => _xmlDocs.Value = value; }
+        private readonly ThreadLocal<XmlDocument> _xmlDocs = new ThreadLocal<XmlDocument>();
 
         // network
         private readonly MACAddress _macAddress;
@@ -88,7 +91,8 @@ namespace Zalleren.Net2.IOBoardInterface
 
         // messages
         private readonly HwiTcpMessage _outboundMessage;
-        public HwiTcpMessage _responseMessage;
+        public HwiTcpMessage _responseMessage { get => _responseMessages.Value; set => _responseMessages.Value = value; }
+        private readonly ThreadLocal<HwiTcpMessage> _responseMessages = new ThreadLocal<HwiTcpMessage>();
 
         // boot sequence
         private readonly string _bootsectorFile;
@@ -778,7 +782,17 @@ namespace Zalleren.Net2.IOBoardInterface
             if (_threadCreateAESKey == null)
                 _threadCreateAESKey = new Thread(
 #pragma warning disable CA1416
-CreateAESKey)
+() =>
+{
+    try
+    {
+        CreateAESKey();
+    }
+    catch (Exception ex)
+    {
+        _logger.Error("CommsPass_AES_create_failed_" + MacAddress.FormattedValue, ex);
+    }
+})
 #pragma warning restore CA1416
                 {
                     Name = "CommsPass_creating_AES",
@@ -834,12 +848,16 @@ CreateAESKey)
 
             // Send the public RSA key to the IOB
             var str_to_send = Encoding.ASCII.GetBytes("<RSA_PUBLIC_MODULUS>" + Convert.ToBase64String(RSAkeyInfo.Modulus) + "</RSA_PUBLIC_MODULUS><RSA_PUBLIC_EXPONENT>" + Convert.ToBase64String(RSAkeyInfo.Exponent) + "</RSA_PUBLIC_EXPONENT>");
-            SendMessage(fnCode.UPDATE_USER_SECTOR_KERNAL_EKPORT_PUB_RSA_REQUEST, str_to_send);
+            string rsaResponseData;
+            lock (SendMessageLock)
+            {
+                SendMessage(fnCode.UPDATE_USER_SECTOR_KERNAL_EKPORT_PUB_RSA_REQUEST, str_to_send);
+                rsaResponseData = _responseMessage.Data;
+            }
 
-            _xmlDoc = new XmlDocument();
-            _xmlDoc.LoadXml("<doc>" + _responseMessage.Data + "</doc>");
-            var ciphertext = HwiTcpMessage.GetStringValue("RAND", _xmlDoc);
-            _xmlDoc = null;
+            var rsaXmlDoc = new XmlDocument();
+            rsaXmlDoc.LoadXml("<doc>" + rsaResponseData + "</doc>");
+            var ciphertext = HwiTcpMessage.GetStringValue("RAND", rsaXmlDoc);
             var AESKeyMaterial = RSAkey.Decrypt(Convert.FromBase64String(ciphertext), false);
             _logger.Debug("CommsPass_AES_key_material_decrypted");
 
@@ -945,7 +963,7 @@ CreateAESKey)
             _xmlDoc.LoadXml("<doc>" + _responseMessage.Data + "</doc>");
             currentKeyHash = Convert.FromBase64String(HwiTcpMessage.GetStringValue("AESHASH", _xmlDoc));
             _xmlDoc = null;
-            strSQL = "SELECT key_data,sha1 FROM dbo.tblCrypto_AES WHERE keyblock=0x42 AND keyid=(SELECT active_key_id from dbo.tblIPDevices WHERE serial_no=@key_hash) AND enabled=1"; //0x42 = 66dec = standard security x64 app. see firmware hashes const. 
+            strSQL = "SELECT key_data,sha1 FROM dbo.tblCrypto_AES WHERE keyblock=0x42 AND keyid=(SELECT active_key_id from dbo.tblIPDevices WHERE serial_no=@serial_no) AND enabled=1"; //0x42 = 66dec = standard security x64 app. see firmware hashes const. 
 
 
             // Executes a query in the database to see if the AES key sha1 exists, if so it will grab the key data and use it
@@ -954,9 +972,10 @@ CreateAESKey)
                 conn.Open();
                 using (var cmd = new SqlCommand(strSQL, conn))
                 {
-                    // The parameter is named key_hash, but it is compared against serial_no in the
-                    // query.
+                    // The device row is matched by serial_no; the key_hash parameter is not used
+                    // by the query.
                     cmd.Parameters.Add(new SqlParameter("@key_hash", SqlDbType.NVarChar) { Value = HexFunctions.ByteArrayToHexEncStr(currentKeyHash) });
+                    cmd.Parameters.Add(new SqlParameter("@serial_no", SqlDbType.NVarChar, 17) { Value = _macAddress.FormattedValue });
                     using (var rdr = cmd.ExecuteReader())
                     {
                         rdr.Read();
