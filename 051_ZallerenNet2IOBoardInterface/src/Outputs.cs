@@ -123,10 +123,9 @@ namespace Zalleren.Net2.IOBoardInterface
 	                                                    ((int)myReader["OutputNumber"]).ToString() +
 														" does not match the current ouput being worked on so far (" + count.ToString() + ")" );
 
-						// The flag is true whenever the column text is non-empty, so a stored bit
-						// of 0 (text "False") also reads as true; only NULL gives false.
-						outputAttributes[count].energisedEventEnabled = string.IsNullOrEmpty(myReader["RaiseOnEnergising"].ToString()) ? false : true;
-						outputAttributes[count].deenergisedEventEnabled = string.IsNullOrEmpty(myReader["RaiseOnDeenergising"].ToString()) ? false : true;
+						// The flag takes the stored bit value; NULL gives false.
+						outputAttributes[count].energisedEventEnabled = Convert.IsDBNull(myReader["RaiseOnEnergising"]) ? false : Convert.ToBoolean(myReader["RaiseOnEnergising"]);
+						outputAttributes[count].deenergisedEventEnabled = Convert.IsDBNull(myReader["RaiseOnDeenergising"]) ? false : Convert.ToBoolean(myReader["RaiseOnDeenergising"]);
 						count++;
 					}
 					myReader.Close();
