@@ -34,10 +34,10 @@ namespace Zalleren.Net2.IOBoardInterface
 					return;
 				}
 
-				// Only the first resolved address is pinged. Because the socket is IPv4, an IPv6
-				// first entry would make SendTo fail.
-				EndPoint remoteEndPoint = new IPEndPoint(hostEntry.AddressList[0], 0);
-				EndPoint localEndPoint = new IPEndPoint(Dns.GetHostEntry(Dns.GetHostName()).AddressList[0], 0);
+				// Only the first resolved IPv4 address is pinged, since the socket is IPv4; a host
+				// with no IPv4 address makes the constructor throw.
+				EndPoint remoteEndPoint = new IPEndPoint(Array.Find(hostEntry.AddressList, a => a.AddressFamily == AddressFamily.InterNetwork), 0);
+				EndPoint localEndPoint = new IPEndPoint(IPAddress.Any, 0);
 
 				int packetSize = 0;
 				IcmpPacket packet = new IcmpPacket();
