@@ -40,9 +40,9 @@ namespace Zalleren.Net2.IOBoardInterface
 
         public void start()
         {
-            // A new worker is created only if none exists or the previous one was aborted; calling
-            // start on a live or finished-but-not-aborted worker does nothing.
-            if (_processQueuedEventsThread == null || (_processQueuedEventsThread.ThreadState & ThreadState.Aborted) != 0)
+            // A new worker is created only if none exists or the previous one has stopped or was
+            // aborted; calling start on a live worker does nothing.
+            if (_processQueuedEventsThread == null || (_processQueuedEventsThread.ThreadState & (ThreadState.Aborted | ThreadState.Stopped)) != 0)
             {
                 init();
             }
