@@ -50,9 +50,12 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
 
         public bool CustomCertificateInUse()
         {
-            // This read uses the default view for the process, unlike the writes, which force the
-            // 64-bit view.
-            var value = Registry.GetValue("HKEY_LOCAL_MACHINE\\" + certificateKeyPath, certificateKeyValue, null);
+            // This read uses the 64-bit view, like the writes.
+            object value;
+            using (RegistryKey key = RegistryKey.OpenBaseKey(RegistryHive.LocalMachine, RegistryView.Registry64).OpenSubKey(certificateKeyPath))
+            {
+                value = key?.GetValue(certificateKeyValue);
+            }
             // A missing value counts as false; any stored value other than "0" counts as true.
             return (value != null && value.ToString() != "0") ? true : false;
         }
