@@ -358,6 +358,7 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, Lang.LoadString("LBL_Error"));
+                return;
             }
             finally
             {
@@ -396,9 +397,10 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
                     registryManager.CreateCustomCertificateName(certFileName + ", " + keyFileName);
                     await serviceController.StartServiceAsync();
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    MessageBox.Show(ex.Message, Lang.LoadString("LBL_Error"));
+                    // The caller shows the error on the UI thread.
+                    throw;
                 }
             });
         }
@@ -546,9 +548,10 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
                     // Regenerate stays disabled.
                     registryManager.UpdateCustomCertificateRegKey(false);
                 }
-                catch (Exception ex)
+                catch (Exception)
                 {
-                    MessageBox.Show(ex.Message, Lang.LoadString("LBL_Error"));
+                    // The caller shows the error on the UI thread.
+                    throw;
                 }
             });
         }
@@ -587,6 +590,7 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
             catch (Exception ex)
             {
                 MessageBox.Show(ex.Message, Lang.LoadString("LBL_Error"));
+                return;
             }
             finally
             {
@@ -606,7 +610,10 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
                 await serviceController.StopServiceAsync();
                 string computerName = Environment.MachineName;
                 // The machine name is passed as the single command-line argument.
-                Process.Start(installLocation + @"\apiMgr\CusCertActivator.exe", computerName);
+                using (Process regenerator = Process.Start(installLocation + @"\apiMgr\CusCertActivator.exe", computerName))
+                {
+                    await Task.Run(() => regenerator.WaitForExit());
+                }
                 await serviceController.StartServiceAsync();
                 await EventsManager.PublishEvent(dbPassword, operatorID,
                     Lang.LoadString("LBL_RegeneratedCert"));
