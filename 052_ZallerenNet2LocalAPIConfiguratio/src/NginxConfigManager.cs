@@ -24,12 +24,14 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
             {
                 // Get certificate info
                 string[] allines = File.ReadAllLines(certificateConfigLocation + @"\ssl-cert.conf");
-                // Takes the text after the last '/' on the first line, so the result is a file
-                // name only, not a path.
-                string[] row = { allines[0].Split('/').Last() };
-                // Drops the last character, the trailing ';' of the directive, e.g. "a.crt;" gives
-                // "a.crt". An empty first line throws.
-                CertificateName = row[0].Substring(0, row[0].Length - 1);
+                // UpdateConfigFile writes "ssl on;" first, so the certificate is then on the next line.
+                string certLine = allines[0].StartsWith("ssl on") ? allines[1] : allines[0];
+                // Takes the directive's value and the text after its last '/', so the result is a
+                // file name only, not a path.
+                string[] row = { certLine.Substring(certLine.IndexOf(' ') + 1).Split('/').Last() };
+                // Drops the last character, the trailing ';' of the directive, and the quotes that
+                // UpdateConfigFile writes, e.g. "a.crt;" gives "a.crt". An empty line throws.
+                CertificateName = row[0].Substring(0, row[0].Length - 1).Trim('"');
                 return CertificateName;
             }
             catch (Exception)
@@ -42,10 +44,10 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
         {
             string[] lines = File.ReadAllLines(certificateConfigLocation + @"\ssl-key.conf");
             // The key is read from the second line of ssl-key.conf, unlike the certificate.
-            string[] row = { lines[1].Split('/').Last() };
+            string[] row = { lines[1].Substring(lines[1].IndexOf(' ') + 1).Split('/').Last() };
 
             string keyfilename = row[0];
-            return keyfilename.Substring(0, keyfilename.Length - 1);
+            return keyfilename.Substring(0, keyfilename.Length - 1).Trim('"');
         }
 
         public void UpdateConfigFile(string newCertFile, string NewKeyFile)
@@ -53,11 +55,15 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
             string path = certificateConfigLocation + @"\ssl-cert.conf";
             // Change file content
             File.WriteAllText(path, CertificateConfigFileBuilder(newCertFile, NewKeyFile));
+            string keyPath = certificateConfigLocation + @"\ssl-key.conf";
+            string[] keyLines = File.ReadAllLines(keyPath);
+            keyLines[1] = string.Format(@"ssl_certificate_key ""{0}"";", NewKeyFile);
+            File.WriteAllLines(keyPath, keyLines);
         }
 
         static string CertificateConfigFileBuilder(string certFilename, string keyFilename)
         {
-            // Writes both directives into ssl-cert.conf only; ssl-key.conf is not touched.
+            // Builds the content of ssl-cert.conf, which carries both directives.
             return string.Format(@"ssl on;
 ssl_certificate ""{0}"";
 ssl_certificate_key ""{1}"";", certFilename, keyFilename);
