@@ -17,7 +17,8 @@ namespace Zalleren.Net2.LocalWebApi.Auth
         }
         public int? GetUserId()
         {
-            return Convert.ToInt32((Thread.CurrentPrincipal.Identity as ClaimsIdentity).Claims.FirstOrDefault(c => c.Type == "user").Value);
+            var userClaim = (Thread.CurrentPrincipal.Identity as ClaimsIdentity).Claims.FirstOrDefault(c => c.Type == "user");
+            return userClaim == null ? (int?)null : Convert.ToInt32(userClaim.Value);
         }
     }
 }
