@@ -104,7 +104,12 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         public async Task<IHttpActionResult> IsUserPermittedThroughDoor([FromBody] IsUserPermittedThroughDoorDetail data)
         {
             // This GET takes its search data from the request body, so a client must send a body
-            // with a GET; without one, data is null and reading its fields throws.
+            // with a GET; without one, data is null and the request is answered with 400.
+            if (data == null)
+            {
+                return BadRequest("Request body with search data is required.");
+            }
+
             var result = await ApiHostDataProvider.Instance().IsUserPermittedThroughDoor(data.TypeOfFinder, data.KeyDataToSearchFor, data.DoorIsEntry);
             return Ok(result);
         }
