@@ -33,7 +33,7 @@ namespace Zalleren.Net2.LocalWebApi.Events
 					new KeyValuePair<string, object>(
 						MessagePropertyNames.NotificationTypes,
 						NotificationTypes.SystemStatusEventsRaw), _keyValueComparer))
-				.GroupBy(e => e[MessagePropertyNames.Tenant]))
+				.GroupBy(e => e.ContainsKey(MessagePropertyNames.Tenant) ? e[MessagePropertyNames.Tenant] : null))
 			{
 				Clients.Group("systemstatus_events_raw").PublishNewEvents(group.ToArray());
 			}
@@ -43,7 +43,7 @@ namespace Zalleren.Net2.LocalWebApi.Events
 					new KeyValuePair<string, object>(
 						MessagePropertyNames.NotificationTypes,
 						NotificationTypes.SystemStatusPreProcessed), _keyValueComparer))
-				.GroupBy(e => e[MessagePropertyNames.Tenant]))
+				.GroupBy(e => e.ContainsKey(MessagePropertyNames.Tenant) ? e[MessagePropertyNames.Tenant] : null))
 			{
 				Clients.Group("systemstatus_events_preprocessed").PublishNewEvents(group.ToArray());
 			}
