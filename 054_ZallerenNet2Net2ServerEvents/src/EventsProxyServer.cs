@@ -34,7 +34,7 @@ namespace Zalleren.Net2.Net2Server.Events
                     UnRegisterFilters();
                 });
 
-            }, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default)
+            }, cancellationToken, TaskCreationOptions.LongRunning, TaskScheduler.Default).Unwrap()
                 .ConfigureAwait(false);
         }
 
