@@ -71,9 +71,16 @@ namespace Zalleren.Net2.Net2Server.Events
             // already sees this subscriber.
             _clientRollCallSubscribers.AddOrUpdate(rollCallReportId, 1, (key, count) => count+1);
 
-            var musterPointList = (await _rollCallReportsService.GetRollCallReportMusterPoints(rollCallReportId)).ToList();
-            // Each fetch replaces the cached list wholesale; the latest fetch for a report wins.
-            _reportsMusterPoints.AddOrUpdate(rollCallReportId, musterPointList.ToList(), (key, oldValue) => musterPointList.ToList());
+            try
+            {
+                var musterPointList = (await _rollCallReportsService.GetRollCallReportMusterPoints(rollCallReportId)).ToList();
+                // Each fetch replaces the cached list wholesale; the latest fetch for a report wins.
+                _reportsMusterPoints.AddOrUpdate(rollCallReportId, musterPointList.ToList(), (key, oldValue) => musterPointList.ToList());
+            }
+            catch (Exception ex)
+            {
+                _logger.Error("Unhandled exception in IncreaseClientRollCallRegistrations", ex);
+            }
         }
 
         private void DecreaseClientRollCallRegistrations(int rollCallReportId)
@@ -158,8 +165,8 @@ namespace Zalleren.Net2.Net2Server.Events
 
         public void UnRegister()
         {
-            // Only the control-event handler is detached; the comms server notification handler
-            // stays attached.
+            // Both the comms server notification handler and the control-event handler are detached.
+            _commsServer.Net2NotificationEvent -= OnNet2NotificationEvent;
             _notifyService.OnControlEventReceived -= OnControlEventRecieved;
         }
     }
