@@ -24,8 +24,7 @@ namespace Zalleren.Net2.Net2Server.Events
 		#region Private Data
 		private static readonly ILog _logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 		/// <summary>
-		/// Shared by every instance and disposed in Stop, so no access token can be fetched through
-		/// any instance afterwards.
+		/// Shared by every instance and kept for the lifetime of the process.
 		/// </summary>
 		private static readonly HttpClient WebRequest = new HttpClient
 		{
@@ -88,7 +87,11 @@ namespace Zalleren.Net2.Net2Server.Events
 				var authKey = await GetAccessToken();
 				if (authKey != null) _hubConnection.HeaderDictionary["JWTAuthenticationForSignalR_APIKey"] = authKey;
 
-				_hubProxy.On<ControlMessage>("NotifyControlEvent", this.ControlNotificationReceived);
+				if (_notificationEventSubscription != null)
+				{
+					_notificationEventSubscription.Dispose();
+				}
+				_notificationEventSubscription = _hubProxy.On<ControlMessage>("NotifyControlEvent", this.ControlNotificationReceived);
 
 				// Start the connection
 				_hubConnection.Start().Wait(_abortToken);
@@ -206,8 +209,6 @@ namespace Zalleren.Net2.Net2Server.Events
 				_notificationEventSubscription.Dispose();
 				_notificationEventSubscription = null;
 			}
-
-			WebRequest.Dispose();
 		}
 		#endregion Stop
 		#region SetLastErrorTime
