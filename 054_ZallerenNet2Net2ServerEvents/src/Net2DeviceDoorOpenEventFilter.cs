@@ -40,15 +40,17 @@ namespace Zalleren.Net2.Net2Server.Events
 
         public void Register()
         {
-            // The handler is an anonymous lambda, so UnRegister cannot detach it.
-            _commsServer.Net2NotificationEvent += async (s, e) => await OnNextEvent(s, e).ConfigureAwait(false);
+            _commsServer.Net2NotificationEvent += OnNet2NotificationEvent;
             _notifyService.OnControlEventReceived += OnControlEventRecieved;
         }
 
         public void UnRegister()
         {
+            _commsServer.Net2NotificationEvent -= OnNet2NotificationEvent;
             _notifyService.OnControlEventReceived -= OnControlEventRecieved;
         }
+
+        private async void OnNet2NotificationEvent(object s, Net2NotificationEventArgs e) => await OnNextEvent(s, e).ConfigureAwait(false);
 
         private void OnControlEventRecieved(object sender, ControlMessageEventArgs args)
         {

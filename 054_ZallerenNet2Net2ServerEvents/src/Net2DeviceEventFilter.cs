@@ -132,11 +132,11 @@ namespace Zalleren.Net2.Net2Server.Events
 
 
         /// <summary>
-        /// Only the control event handler is removed here; the notification handler added in
-        /// Register stays attached.
+        /// Detaches both handlers added in Register.
         /// </summary>
         public void UnRegister()
         {
+            _commsServer.Net2NotificationEvent -= OnNet2NotificationEvent;
             _notifyService.OnControlEventReceived -= OnControlEventRecieved;
         }
     }

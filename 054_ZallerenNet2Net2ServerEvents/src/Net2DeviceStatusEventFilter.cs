@@ -134,6 +134,7 @@ namespace Zalleren.Net2.Net2Server.Events
 
         public void UnRegister()
         {
+            _commsServer.Net2NotificationEvent -= this.OnNetNotificationEvent;
             _notifyService.OnControlEventReceived -= OnControlEventRecieved;
         }
     }

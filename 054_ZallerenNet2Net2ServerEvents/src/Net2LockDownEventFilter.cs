@@ -150,11 +150,12 @@ namespace Zalleren.Net2.Net2Server.Events
         }
 
         /// <summary>
-        /// Only the control handler is detached; the comms server event subscription made in
-        /// Register stays attached.
+        /// Detaches the control handler and the comms server event subscription made in
+        /// Register.
         /// </summary>
         public void UnRegister()
         {
+            _commsServer.Net2NotificationEvent -= OnCommsServerNotificationEvent;
             _notifyService.OnControlEventReceived -= OnControlEventRecieved;
         }
         #endregion Methods, IEventsFilter

@@ -23,10 +23,10 @@ namespace Zalleren.Net2.Net2Server.Events.Tests
 
             cts.Cancel();
             Assert.Equal(1, notify.Stops);
-            // Unregistered: a lockdown control message no longer reaches the filter.
+            // Unregistered: neither a control message nor a comms server event reaches the filter.
             notify.Control(EventTopics.LockdownEvents, ControlMessageTypes.Stop, "lockdownActivated", true);
             comms.Raise(new Zalleren.Net2.CommsServerUtils.Net2Notification(Zalleren.Net2.CommsServer.Net2NotificationTypes.EventData) { Addrs = 1 });
-            Assert.Single(notify.Sent);
+            Assert.Empty(notify.Sent);
         }
     }
 }
