@@ -77,6 +77,26 @@ public class CollectorTests : IDisposable
         Assert.DoesNotContain(d.Files, f => f.EndsWith("unrelated.txt") || f.EndsWith("other.log"));
     }
 
+    [Fact]
+    public void FindLogFiles_ListsCommDebugLogsOfTheProcessUserProfile()
+    {
+        var d = NewDiagnostics();
+        var profile = Directory.CreateDirectory(Path.Combine(root, "profile")).FullName;
+        var commDebug = Touch(profile, "PxCommDebug1.txt");
+        var saved = Environment.GetEnvironmentVariable("USERPROFILE");
+        Environment.SetEnvironmentVariable("USERPROFILE", profile);
+        try
+        {
+            d.FindLogFiles();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("USERPROFILE", saved);
+        }
+
+        Assert.Contains(commDebug, d.Files);
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]

@@ -129,6 +129,17 @@ namespace Net2OnlineLibrary.Tests
         }
 
         [Fact]
+        public void SiteNameTaken_RedirectRepliesError()
+        {
+            RestStandIn.Reset(r => (302, ""));
+
+            var (reply, _) = Run(Command(Net2OnlineMessageType.IS_SITE_NAME_AVAILABLE));
+
+            Assert.Equal(Status("ERROR"), reply);
+            Assert.Single(RestStandIn.Requests);
+        }
+
+        [Fact]
         public void UnknownMessageType_RepliesEmptyWithoutRequest()
         {
             RestStandIn.Reset(r => (200, "{}"));

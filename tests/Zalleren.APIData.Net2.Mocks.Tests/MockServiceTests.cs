@@ -44,6 +44,17 @@ public class MockServiceTests
     }
 
     [Fact]
+    public async Task FullInformationOfAUserInNoDepartmentHasNoDepartment()
+    {
+        IUsersService users = new MockUsersService(_store);
+
+        var full = await users.GetFullUserInformation(6);
+
+        Assert.Equal(6, full.Id);
+        Assert.Null(full.Department);
+    }
+
+    [Fact]
     public async Task UserUpdateRejectsPinOfWrongLengthOrInUse()
     {
         IUsersService users = new MockUsersService(_store);

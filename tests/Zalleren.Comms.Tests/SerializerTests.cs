@@ -34,6 +34,19 @@ namespace Zalleren.Comms.Tests
         }
 
         [Fact]
+        public void MalformedJsonIsASerializationException()
+        {
+            Assert.Throws<SerializationException>(() => _json.DeserializeObject<Reading>("{\"Id\":1,"));
+            Assert.Throws<SerializationException>(() => _json.DeserializeObject("{\"Id\" 1}", typeof(Reading)));
+        }
+
+        [Fact]
+        public void JsonTextStartsWithTheJson()
+        {
+            Assert.Equal("{\"Id\":7,\"Name\":\"door\"}", _json.SerializeObject(new Reading { Id = 7, Name = "door" }));
+        }
+
+        [Fact]
         public void ProtoBufRoundTripsThroughAStream()
         {
             var serializer = new ProtoBufSerializer();

@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using AutoMapper;
 using Xunit;
+using Zalleren.Data.SqlClient.Adapters;
 
 namespace Zalleren.Data.SqlClient.Tests
 {
@@ -53,6 +54,27 @@ namespace Zalleren.Data.SqlClient.Tests
 
             _sql.Rows.Columns.Add("DoorName", typeof(string));
             await Assert.ThrowsAsync<ArgumentException>(() => Client().GetSingleAsync<int>("select", CancellationToken.None));
+        }
+
+        [Fact]
+        public async Task SingleReadOfANullValueIsNull()
+        {
+            _sql.Rows.Columns.Add("DoorName", typeof(string));
+            _sql.Rows.Rows.Add(DBNull.Value);
+
+            Assert.Null(await Client().GetSingleAsync<string>("select", CancellationToken.None));
+        }
+
+        [Fact]
+        public void ArrayParameterFillsItsInListAndANullValueIsSentAsNull()
+        {
+            using (var command = new SqlCommand("SELECT * FROM Doors WHERE DoorID IN (@ids) AND Name = @name"))
+            {
+                command.AsAdapter().Parameters = new Dictionary<string, object> { { "ids", new[] { 4, 5 } }, { "@name", null } };
+
+                Assert.Equal("SELECT * FROM Doors WHERE DoorID IN (@ids1,@ids2) AND Name = @name", command.CommandText);
+                Assert.Equal(DBNull.Value, command.Parameters["@name"].Value);
+            }
         }
 
         [Fact]

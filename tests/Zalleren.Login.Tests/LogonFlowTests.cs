@@ -71,5 +71,20 @@ namespace Zalleren.Login.Tests
             Assert.DoesNotContain("AttemptLogin returned", output);
             Assert.True(3 == _server.LoginRequests, output);
         }
+
+        [Fact]
+        public void TheServersLocalDataSourceNamesTheChosenHost()
+        {
+            var connection = new ServerConnection();
+            connection.Connect("127.0.0.1", "PAID");
+            try
+            {
+                Assert.Equal("Data Source=127.0.0.1;Initial Catalog=Net2", connection.SQLConnectionString);
+            }
+            finally
+            {
+                connection.Disconnect();
+            }
+        }
     }
 }

@@ -82,5 +82,17 @@ namespace Zalleren.Login.Tests
             Assert.Equal("0,0,0", message.GetValue("doorcommand.user"));
             Assert.Null(message.XmlDocument().SelectSingleNode("//doorcommand"));
         }
+
+        [Fact]
+        public void AFollowUpReplyWithoutTheMfaFieldsKeepsTheEarlierOnes()
+        {
+            var state = Models.LoginServerMessage.Processor(new Models.LoginServerMessage(),
+                new Message("<Net2><MFA_APP_ENABLED>Y</MFA_APP_ENABLED><MFA_EMAIL_ENABLED>N</MFA_EMAIL_ENABLED><EMAIL_SET_UP>Y</EMAIL_SET_UP></Net2>"));
+
+            state = Models.LoginServerMessage.Processor(state, new Message("<Net2><Result>3</Result></Net2>"));
+
+            Assert.Equal(MFAType.App, state.MfaType);
+            Assert.True(state.EmailSetUp);
+        }
     }
 }

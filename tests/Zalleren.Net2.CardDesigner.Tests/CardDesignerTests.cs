@@ -84,6 +84,24 @@ namespace Zalleren.Net2.CardDesigner.Tests
         }
 
         [Fact]
+        public void ADeletedItemLeavesTheSelectionSoASecondDeleteRecordsNothing()
+        {
+            var handler = NewHandler();
+            var text = NewText(false);
+            handler.AddItemToDocument(text);
+            handler.HandleItemSelection(text, CardEventType.SelectionMouse);
+
+            handler.PanelEventHandler(PanelItemType.Delete, null);
+            handler.PanelEventHandler(PanelItemType.Delete, null);
+            handler.PanelEventHandler(PanelItemType.Undo, null);
+            Assert.Single(handler.GetDocument().GetDisplayItems(), text);
+
+            // The second undo takes back the add, not a second copy of the deletion.
+            handler.PanelEventHandler(PanelItemType.Undo, null);
+            Assert.DoesNotContain(text, handler.GetDocument().GetDisplayItems());
+        }
+
+        [Fact]
         public void ALockedItemKeepsItsValueAndRecordsNoUndoStep()
         {
             var handler = NewHandler();

@@ -71,6 +71,18 @@ namespace Zalleren.Net2.DesktopReaderSrv.Tests
         }
 
         [Fact]
+        public void Em4100_card_gives_its_token_and_wiegand_numbers()
+        {
+            byte[] data = new byte[34];
+            data[1] = 0x00; data[2] = 0x00; data[3] = 0x01; data[4] = 0x0A; data[5] = 0x0B;
+
+            var read = Read(BOARD_CMD.CMD_EM4100_READ, Report(data));
+
+            Assert.Equal(0x10A, read.TokenId);
+            Assert.Equal(0x10A0B, read.WiegandId);
+        }
+
+        [Fact]
         public void Polling_list_takes_only_subscribed_clients_once()
         {
             Guid client = DRClientManager.AddClient(null);

@@ -44,5 +44,29 @@ namespace Zalleren.Net2.IOBoardInterface.Tests
                 log4net.LogManager.GetRepository().ResetConfiguration();
             }
         }
+
+        [Fact]
+        public void A_board_event_is_written_after_the_engine_is_stopped_and_started_again()
+        {
+            var log = new MemoryAppender();
+            BasicConfigurator.Configure(log);
+            var engine = new TAEngine(Net10Ctrl.Instance);
+            Net10Ctrl.Instance.Source = Utils.DataProvider.ConnectionString;
+            engine.start();
+            engine.stop();
+            engine.start();
+            try
+            {
+                Net10Ctrl.Instance.Net10DeviceInputPressed(null, new HardwareEventArgs(0, 13) { Type = EventType.InputPressed, IOBoardID = 3 });
+
+                for (int i = 0; i < 100 && !log.GetEvents().Any(l => l.RenderedMessage == "De-Queued new ID 13"); i++) Thread.Sleep(50);
+                Assert.Contains(log.GetEvents(), l => l.RenderedMessage == "De-Queued new ID 13");
+            }
+            finally
+            {
+                engine.stop();
+                log4net.LogManager.GetRepository().ResetConfiguration();
+            }
+        }
     }
 }

@@ -107,6 +107,19 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility.Tests
             }
         }
 
+        // After a change (or a restore) the screen reads back the names just written.
+        [Fact]
+        public void AfterUpdateConfigFile_TheReadsGiveTheNewCertificateAndKey()
+        {
+            File.WriteAllLines(InstallPath("nginx", "conf", "ssl-key.conf"), new[] { "# key", "ssl_certificate_key ../certificate/default_key.pem;" });
+            var configManager = new NginxConfigManager(registry.GetInstallLocation() + MainUIDir("certificateConfigDir"));
+
+            configManager.UpdateConfigFile("site.crt", "site.pem");
+
+            Assert.Equal("site.crt", configManager.ReadCurrentCertificate());
+            Assert.Equal("site.pem", configManager.ReadCurrentKey());
+        }
+
         // MainUI shows the read's exception as an error (and, with a custom certificate, stops loading) when
         // the include files hold no certificate or key line in the form the reads expect; no name is given then.
         [Fact]

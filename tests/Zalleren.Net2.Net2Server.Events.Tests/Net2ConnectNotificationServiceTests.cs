@@ -53,5 +53,29 @@ namespace Zalleren.Net2.Net2Server.Events.Tests
             Assert.Equal("JWT abc", hub.HeaderDictionary["JWTAuthenticationForSignalR_APIKey"]);
             Assert.Equal(1, hub.Starts);
         }
+
+        [Fact]
+        public async Task A_service_started_after_another_was_stopped_still_gets_its_access_token()
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0); probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port; probe.Stop();
+            var url = $"http://127.0.0.1:{port}/token/";
+            var listener = new HttpListener(); listener.Prefixes.Add(url); listener.Start();
+            _ = Task.Run(() =>
+            {
+                var ctx = listener.GetContext();
+                var reply = Encoding.UTF8.GetBytes("{\"access_token\":\"abc\"}");
+                ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                ctx.Response.Close();
+            });
+            var proxy = new HubConnection($"http://127.0.0.1:{port}/").CreateHubProxy("eventHub");
+            await new Net2ConnectNotificationService(new FakeHubConnection(), proxy, CancellationToken.None, url, "r1", "site").Stop();
+
+            var hub = new FakeHubConnection();
+            await new Net2ConnectNotificationService(hub, proxy, CancellationToken.None, url, "r1", "site").Start();
+            listener.Close();
+
+            Assert.Equal("JWT abc", hub.HeaderDictionary["JWTAuthenticationForSignalR_APIKey"]);
+        }
     }
 }

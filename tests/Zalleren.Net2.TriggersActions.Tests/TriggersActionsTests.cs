@@ -188,5 +188,38 @@ namespace Zalleren.Net2.TriggersActions.Tests
 
             Assert.Equal(expected, new TriggerValidation().TriggerStillValid(trigger));
         }
+
+        [Theory]
+        [InlineData(Net2RuleTypes.TRUE_IOBOARD_ONLINE, "BoardOffline", 0, true)]        // an online board
+        [InlineData(Net2RuleTypes.TRUE_EXIT_CLEARED, "doorExitButtonState", 0, true)]   // the button is released
+        [InlineData(Net2RuleTypes.TRUE_LOCKDOWN_ACTIVE, "tblSchedule", 0, false)]       // no lockdown schedule
+        public void TriggerStillValidReadsTheDeviceRow(Net2RuleTypes type, string column, int value, bool expected)
+        {
+            var connectionString = DataProvider.ConnectionString;
+            using (var sql = new Zalleren.Tests.Shared.SqlRelay())
+            {
+                sql.Answer(column, OneIntRow(column, value));
+                DataProvider.ConnectionString = sql.ConnectionString;
+                try
+                {
+                    Assert.Equal(expected, new TriggerValidation().TriggerStillValid(new TriggerDetail(1, type, 12, 3, new DateTime(1), true)));
+                }
+                finally
+                {
+                    DataProvider.ConnectionString = connectionString;
+                }
+            }
+        }
+
+        /// <summary>TDS tokens of one row with one int column: COLMETADATA, ROW, DONE.</summary>
+        private static byte[] OneIntRow(string column, int value)
+        {
+            var w = new System.IO.BinaryWriter(new System.IO.MemoryStream());
+            w.Write((byte)0x81); w.Write((ushort)1); w.Write(0); w.Write((ushort)1); w.Write((byte)0x26); w.Write((byte)4);
+            w.Write((byte)column.Length); w.Write(System.Text.Encoding.Unicode.GetBytes(column));
+            w.Write((byte)0xD1); w.Write((byte)4); w.Write(value);
+            w.Write((byte)0xFD); w.Write((ushort)0x10); w.Write((ushort)0xC1); w.Write(1L);
+            return ((System.IO.MemoryStream)w.BaseStream).ToArray();
+        }
     }
 }
