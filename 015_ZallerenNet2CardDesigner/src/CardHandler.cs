@@ -459,15 +459,7 @@ namespace Zalleren.Net2.CardDesigner
 				}//end foreach
 
 				//drop the cut items from the selection
-				foreach (BaseItem item in clipList)
-				{
-					item.SetGrabType(BaseItem.GrabType.None);
-					_selectList.Remove(item);
-					if (item == _primaryItem)
-					{
-						_primaryItem = null;
-					}
-				}
+				DropFromSelection(clipList);
 
 				//commit the undo transaction
 				CommitUndoTransaction();
@@ -639,15 +631,7 @@ namespace Zalleren.Net2.CardDesigner
 			}//end foreach
 
 			//drop the removed items from the selection
-			foreach (BaseItem item in deletedItems)
-			{
-				item.SetGrabType(BaseItem.GrabType.None);
-				_selectList.Remove(item);
-				if (item == _primaryItem)
-				{
-					_primaryItem = null;
-				}
-			}
+			DropFromSelection(deletedItems);
 
 			//end undo transaction
 			CommitUndoTransaction();
@@ -769,6 +753,19 @@ namespace Zalleren.Net2.CardDesigner
 
 				//call the control panel to refresh the menus
 				_mainEvent(this, new MainEventArgs(MainEventType.ReEvaluatePanel, GetPanelStatus()));
+			}
+		}
+
+		private void DropFromSelection(IEnumerable items)
+		{
+			foreach (BaseItem item in items)
+			{
+				item.SetGrabType(BaseItem.GrabType.None);
+				_selectList.Remove(item);
+				if (item == _primaryItem)
+				{
+					_primaryItem = null;
+				}
 			}
 		}
 
