@@ -11,11 +11,6 @@ namespace Zalleren.Net2.Net2SvrComms
     public static class ClientLogin
     {
         private static INet2MFAProvider _mfaProvider = new Net2MFA();
-        /// <summary>
-        /// This is a shared static field. The password lookup writes it, and the failed-login
-        /// branch in AttemptOperatorLogin reads it.
-        /// </summary>
-        private static int validOpertorFoundUserID = -1;
         private static LoginUserDetails LookupUserFromDatabase(string challengeToken)
         {
             MfaChallengeInfo mfaChallengeInfo;
@@ -280,7 +275,7 @@ namespace Zalleren.Net2.Net2SvrComms
 
         private static void SetOperatorEmailAddress(string emailAddress)
         {
-            string sql = "UPDATE NET2_Operator SET EmailAddress = @EmailAddress WHERE OperatorID = 1";
+            string sql = "UPDATE NET2_Operator SET EmailAddress = @EmailAddress WHERE OperatorID = 0";
             SqlParameter[] param = new SqlParameter[1];
             param[0] = new SqlParameter("@EmailAddress", System.Data.SqlDbType.NVarChar)
             {
@@ -337,6 +332,7 @@ namespace Zalleren.Net2.Net2SvrComms
             XmlMessage clientInfo = new XmlMessage();
             LoginUserDetails loginUserDetails = null;
             string modifiedAppID;
+            int validOperatorFoundUserID = -1;
 
             // With a challenge token the identity comes from the token and no password is checked
             // here.
@@ -354,12 +350,12 @@ namespace Zalleren.Net2.Net2SvrComms
                     SetupNewDatabase(password, modifiedAppID, emailAddress);
                 }
                 
-                loginUserDetails = LookupUserFromDatabase(username, password, out validOpertorFoundUserID);
+                loginUserDetails = LookupUserFromDatabase(username, password, out validOperatorFoundUserID);
             }
 
             // Lockout is checked before the credentials, so a locked operator gets USER_DISABLED
             // whether or not the password matched.
-            int lockoutUserId = loginUserDetails != null ? loginUserDetails.userId : validOpertorFoundUserID;
+            int lockoutUserId = loginUserDetails != null ? loginUserDetails.userId : validOperatorFoundUserID;
             if (lockoutUserId >= 0 && _mfaProvider.IsOperatorLockedOut(lockoutUserId))
             {
                 clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_USER_DISABLED).ToString());
@@ -378,9 +374,9 @@ namespace Zalleren.Net2.Net2SvrComms
             {
                 clientInfo.SetValue("LoginResult", ((int)LoginResult.LOGIN_RESULT_INVALID_USERNAME_PASSWORD_DETAILS).ToString());
                 // A failed attempt is recorded only when a matching operator's rights parsed.
-                if (validOpertorFoundUserID >= 0)
+                if (validOperatorFoundUserID >= 0)
                 {
-                    _mfaProvider.RecordFailedLoginAttemptAsync(validOpertorFoundUserID).GetAwaiter().GetResult();
+                    _mfaProvider.RecordFailedLoginAttemptAsync(validOperatorFoundUserID).GetAwaiter().GetResult();
                 }
                 
                 var clientLoginResultA = new ClientLoginResult
