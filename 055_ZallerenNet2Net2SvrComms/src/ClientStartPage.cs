@@ -105,13 +105,13 @@ namespace Zalleren.Net2.Net2SvrComms
 					string strInstallerUrl = string.Format("{0}", drActivationData[ACTIVATION_INSTALLER_URL]);
 
 					// Any one non-empty contact value, or the display flag, selects the patched
-					// page. The flag text must parse as "True" or "False" in any case, or
+					// page. A non-empty flag text must parse as "True" or "False" in any case, or
 					// Convert.ToBoolean throws, and the finally block then sets checksum to 0.
 					if ((strInstallerDetail.Length > 0)
 						|| (strInstallerTel.Length > 0)
 						|| (strInstallerMail.Length > 0)
 						|| (strInstallerUrl.Length > 0)
-						|| Convert.ToBoolean(strDisplayInstallerDetails)) {
+						|| (strDisplayInstallerDetails.Length > 0 && Convert.ToBoolean(strDisplayInstallerDetails))) {
 						// Only the stored page checksum is compared, so the installer values
 						// patched in below do not affect whether the page is resent.
 						currentBytes = GetBytesChecksum(StartPageDisplayTypes.ActivationWebPart);
@@ -137,7 +137,7 @@ namespace Zalleren.Net2.Net2SvrComms
 						// exactly this cell markup. Otherwise the placeholder text stays.
 						if (GetBytesChecksum(StartPageDisplayTypes.InstallerLogo) > 0) {
 							// Patch in the installer logo (if exists).
-							strHtml = strHtml.Replace("<td valign=\"middle\" class=\"CentreText\">installerimage.jpg</td>", "<td valign=\"middle\" class=\"CentreText\"><img src=\"data:image/" + GetBinaryImageFileExtension(StartPageDisplayTypes.InstallerLogo) + ";base64," + WebUtility.HtmlEncode(strInstallerDetail) + "\" style=\"max-height:48px\">");
+							strHtml = strHtml.Replace("<td valign=\"middle\" class=\"CentreText\">installerimage.jpg</td>", "<td valign=\"middle\" class=\"CentreText\"><img src=\"data:image/" + GetBinaryImageFileExtension(StartPageDisplayTypes.InstallerLogo) + ";base64," + Convert.ToBase64String(GetStoredBytes(StartPageDisplayTypes.InstallerLogo)) + "\" style=\"max-height:48px\">");
 						}
 
 						return StringToBinary(strHtml);
