@@ -32,8 +32,8 @@ namespace Zalleren.Net2.Net2SvrComms
         /// <returns></returns>
         public string GetAddress()
         {
-            // Returns only the text before the first ':' of the base string form.
-            return base.ToString().Split(new[]{':'}).FirstOrDefault();
+            // Returns only the text before the '%' scope id suffix of the base string form.
+            return base.ToString().Split(new[]{'%'}).FirstOrDefault();
         }
 
         /// <summary>
