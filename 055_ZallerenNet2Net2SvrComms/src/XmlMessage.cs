@@ -81,8 +81,8 @@ namespace Zalleren.Net2.Net2SvrComms
         /// <remarks>Messages formed this way cannot be encrypted</remarks>
         public XmlNode SetValue(string path, byte[] bytes)
         {
-            // Unlike the string overload, this does not call LoadDocument. It needs a document
-            // that is already loaded.
+            // Like the string overload, this parses any pending bytes first.
+            LoadDocument();
             XmlNode node = XmlFunctions.SetValue(ref _xmlDoc, path, bytes);
             return node;
         }
@@ -206,8 +206,9 @@ namespace Zalleren.Net2.Net2SvrComms
             string newMessage, encrypted;
             // Marks the message as encrypted as a side effect of framing it this way.
             _isEncrypted = true;
-            // Reads _xmlDoc directly without LoadDocument, so the document must be loaded. A
-            // message already framed by GetMessage() no longer holds one.
+            // Loads the document first, since a message built from bytes or already framed by
+            // GetMessage() no longer holds one.
+            LoadDocument();
             encrypted = aes.Encrypt(_xmlDoc.OuterXml);
             // Same "<length + 19>,2," header as the plain form, but the length counted is that of
             // the encrypted string.
