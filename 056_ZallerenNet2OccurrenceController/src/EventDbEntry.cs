@@ -24,8 +24,7 @@ namespace Zalleren.Net2.OccurrenceController
             if (EventResultSet.Tables[0].Columns.Count == 0) 
                 return 0;
             System.Data.DataTableReader tblRdr = new System.Data.DataTableReader(EventResultSet.Tables[0]);
-            tblRdr.Read();
-            if (tblRdr.IsDBNull(0))
+            if (!tblRdr.Read() || tblRdr.IsDBNull(0))
             {
                 tblRdr.Dispose();
                 return 0;
