@@ -61,17 +61,23 @@ namespace Zalleren.Net2.OccurrenceController
                 // Adds the interest object to the throttle list on every call, including when the
                 // id was already registered.
                 OccurrenceThrottle.Instance.AddInterest(interest);
-                if (!notifs.ContainsKey(request.UserTicket))
+                try
                 {
-                    // The 20 ms timeouts make the lock calls throw if the lock is busy; the catch
-                    // below then logs and returns false after the interest has already been
-                    // registered.
-                    rLock.AcquireReaderLock(20);
-                    rLock.UpgradeToWriterLock(20);
-                    notifs.Add(request.UserTicket, new List<INet2Notify>());
+                    if (!notifs.ContainsKey(request.UserTicket))
+                    {
+                        // The 20 ms timeouts make the lock calls throw if the lock is busy; the catch
+                        // below then logs and returns false after the interest has already been
+                        // registered.
+                        rLock.AcquireReaderLock(20);
+                        rLock.UpgradeToWriterLock(20);
+                        notifs.Add(request.UserTicket, new List<INet2Notify>());
+                    }
                 }
-                // Released on both paths, including when no lock was taken above.
-                rLock.ReleaseLock();
+                finally
+                {
+                    // Released on both paths, including when no lock was taken above.
+                    rLock.ReleaseLock();
+                }
 
                 result = true;
             }
