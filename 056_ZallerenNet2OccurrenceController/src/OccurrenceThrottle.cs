@@ -16,6 +16,7 @@ namespace Zalleren.Net2.OccurrenceController
         public EventHandler<Net2NotifyInterestEventArgs> EventOfInterestHandler;
 
         private readonly List<Net2NotifyInterest> _iNet2EventInterest = new List<Net2NotifyInterest>();
+        private readonly object _interestLock = new object();
 
         private static readonly ILog _logger = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
@@ -47,7 +48,10 @@ namespace Zalleren.Net2.OccurrenceController
         {
             try
             {
-                _iNet2EventInterest.Add(newInterest);
+                lock (_interestLock)
+                {
+                    _iNet2EventInterest.Add(newInterest);
+                }
             }
             catch (Exception ex)
             {
@@ -59,7 +63,10 @@ namespace Zalleren.Net2.OccurrenceController
         {
             try
             {
-                _iNet2EventInterest.Remove(oldInterest);
+                lock (_interestLock)
+                {
+                    _iNet2EventInterest.Remove(oldInterest);
+                }
             }
             catch (Exception ex)
             {
@@ -78,7 +85,12 @@ namespace Zalleren.Net2.OccurrenceController
                 // Each consumed notification is offered to the interests in list order.
                 foreach (var n in OccurrenceControllerSingleton.ConsumeINotify())
                 {
-                    foreach (var znt in _iNet2EventInterest)
+                    List<Net2NotifyInterest> interests;
+                    lock (_interestLock)
+                    {
+                        interests = new List<Net2NotifyInterest>(_iNet2EventInterest);
+                    }
+                    foreach (var znt in interests)
                     {
                         if (!znt.OccurrenceExists(n))
                         {
