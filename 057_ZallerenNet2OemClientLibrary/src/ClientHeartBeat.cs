@@ -329,6 +329,8 @@ namespace Zalleren.Net2.OemClientLibrary
                             // with ContainsKey below.
                             continue;
                         }
+
+                        clientsToChange[index].Value.IsConnected = true;
                     }
                     else
                     {
