@@ -859,9 +859,8 @@ namespace Zalleren.Net2.OemClientLibrary
                 }
 
                 // With only one TIME_ZONES table and tblIndex already at 1, Tables[1] does not
-                // exist and the indexer throws; the catch turns that into a null result with
-                // LastErrorMessage set.
-                if (memTestDataset.Tables[tblIndex].TableName.Equals("TIME_ZONES"))
+                // exist, so the Timezones load is skipped and the areas already loaded are kept.
+                if (tblIndex < memTestDataset.Tables.Count && memTestDataset.Tables[tblIndex].TableName.Equals("TIME_ZONES"))
                 {
                     var tableReader = new DataTableReader(memTestDataset.Tables[tblIndex]);
                     individualReaderAreasSet.Load(tableReader, LoadOption.Upsert, individualReaderAreasSet.Timezones);
