@@ -404,12 +404,12 @@ namespace Zalleren.Net2.OemClientLibrary
 			{
 				foreach (TimesheetDetailsSet.TimesheetDetailRow tdr in newEntries)
 				{
-					string inTime = tdr.IsInTimeNull() ? string.Empty : string.Format(CultureInfo.InvariantCulture, "{0}", tdr.InTime);
-					string outTime = tdr.IsOutTimeNull() ? string.Empty : string.Format(CultureInfo.InvariantCulture, "{0}", tdr.OutTime);
+					string inTime = tdr.IsInTimeNull() ? string.Empty : string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-ddTHH:mm:ss}", tdr.InTime);
+					string outTime = tdr.IsOutTimeNull() ? string.Empty : string.Format(CultureInfo.InvariantCulture, "{0:yyyy-MM-ddTHH:mm:ss}", tdr.OutTime);
 
 					// InTime and OutTime are already strings here, so the date-time format
-					// specifiers have no effect; the text is whatever the invariant culture gives
-					// for each DateTime. A null time is sent as an empty field, so each record
+					// specifiers below have no effect on them; they were formatted above in the
+					// invariant culture. A null time is sent as an empty field, so each record
 					// still has six fields ending in '#'.
 					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|{1:yyyy-MM-dd}|{2:yyyy-MM-ddTHH:mm:ss}|{3:yyyy-MM-ddTHH:mm:ss}|{4}|{5}#",
 						tdr.UserID,
