@@ -433,6 +433,7 @@ namespace Zalleren.Net2.OemClientLibrary
                 if (expiryDate < actual)
                 {
                     LastErrorMessage = "Warning: Expiry date must fall after the Activation date";
+                    return false;
                 }
             }
 
