@@ -130,8 +130,8 @@ namespace Zalleren.Net2.OemClientLibrary
         return;
       }
 
-      // Managed fields are only touched on an explicit Dispose; from a finalizer only the channel
-      // registration is released.
+      // Managed fields are only touched on an explicit Dispose; from a finalizer only this client's
+      // share of the channel is released, and the registration with it when no other client holds it.
       if (disposeWasCalled)
       {
         if (this._remotingChannel != null)
@@ -184,7 +184,7 @@ namespace Zalleren.Net2.OemClientLibrary
         // longer reach the server.
         this._remotingLayer = null;
       }
-      else
+      else if (this._remotingChannel != null && this.UpdateChannelRefCount(-1) <= 0)
       {
         this.UnregisterRemotingChannels();
       }
