@@ -372,7 +372,7 @@ namespace Zalleren.Net2.OemClientLibrary
                         return false;
                     }
                 }
-                else if (advancedPermissions && accessLevels == null != (readerAreas == null))
+                else if (advancedPermissions && accessLevels == null && readerAreas == null)
                 {
                     LastErrorMessage = $"If not using Reader Based Advanced Access Permissions than you must provide one of either {nameof(accessLevels)} or {nameof(readerAreas)} to use this method.";
                     return false;
