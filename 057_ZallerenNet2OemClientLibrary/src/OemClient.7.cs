@@ -64,13 +64,15 @@ public partial class OemClient : IDisposable
                 processStartInfo.UseShellExecute = false;
                 processStartInfo.RedirectStandardOutput = true;
                 process = Process.Start(processStartInfo);
+                streamReader = process.StandardOutput;
+                // Standard output is drained while waiting, so the tool cannot block on a full pipe.
+                var outputTask = streamReader.ReadToEndAsync();
                 // The return value is not used. HasExited is checked below to tell whether the
                 // tool finished within the timeout.
                 process.WaitForExit(num);
-                streamReader = process.StandardOutput;
 
                 // The tool is still running after the wait, so it is treated as a print failure.
-                // Its output is never read on this path.
+                // Its output is not used on this path.
                 if (!process.HasExited)
                 {
                     LastErrorMessage = ResourceString.GetCultureString("CardTemplatePrinterFailure");
@@ -79,7 +81,7 @@ public partial class OemClient : IDisposable
                 {
                     // The tool reports problems as text on standard output. Empty output after a
                     // normal exit is the only success signal, and the exit code is not consulted.
-                    var end = streamReader.ReadToEnd().Trim();
+                    var end = outputTask.Result.Trim();
                     if (!string.IsNullOrEmpty(end))
                         LastErrorMessage = end;
                     else
