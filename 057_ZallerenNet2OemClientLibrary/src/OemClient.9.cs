@@ -214,7 +214,7 @@ namespace Zalleren.Net2.OemClientLibrary
 							sb.AppendFormat(CultureInfo.InvariantCulture, "<Relay index=\"{0}\" action=\"{1}\" duration=\"{2}\"/>",
 								relaySetting.RelayIndex,
 								(Int16)relaySetting.RelaySetting,
-								relaySetting.RelayOpenDuration.ToString("0.0"));
+								relaySetting.RelayOpenDuration.ToString("0.0", CultureInfo.InvariantCulture));
 							break;
 					}
 				}
