@@ -116,8 +116,7 @@ namespace Zalleren.Net2.OemClientLibrary
             // The stored picture is base64 text. Text that is not valid base64 makes
             // Convert.FromBase64String throw, and the whole constructor fails.
             if (!thisRow.IsImageDataNull())
-                using (var imageStream = new MemoryStream(Convert.FromBase64String(thisRow.ImageData)))
-                    _image = Image.FromStream(imageStream);
+                _image = Image.FromStream(new MemoryStream(Convert.FromBase64String(thisRow.ImageData)));
             // A null LastAccessTime stays DateTime.MinValue, and a null UserGUID stays Guid.Empty.
             if (!thisRow.IsLastAccessTimeNull()) _lastAccessTime = thisRow.LastAccessTime;
             if (!thisRow.IsUserGUIDNull()) _userGuid = thisRow.UserGUID;
