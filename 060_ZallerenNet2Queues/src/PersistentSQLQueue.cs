@@ -273,7 +273,14 @@ namespace Zalleren.Net2.Queues
                 // Avoids opening a connection when nothing is queued.
                 if (persistSqlQueue._sqlQueue.Count > 0)
                 {
-                    ServiceSqlQueue(persistSqlQueue);
+                    try
+                    {
+                        ServiceSqlQueue(persistSqlQueue);
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.Error("Error servicing the SQL queue", e);
+                    }
                 }
             }
         }
