@@ -57,7 +57,9 @@ namespace Zalleren.Net2.Timeline
                 // token.
                 if (Net2Settings.Client && Program.ClientSessionToken == null)
                 {
-                    ChooseAndSetHost();
+                    string chosenHost = ChooseAndSetHost();
+                    if (chosenHost.Length > 0)
+                        host = chosenHost;
                 }
             }
             catch (Exception ex)
