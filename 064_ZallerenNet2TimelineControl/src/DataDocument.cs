@@ -23,7 +23,7 @@ namespace Zalleren.Net2.Timeline.Control
 		private Dictionary<int, StaffCategoryInfo> _staffCategories;
 		private decimal _bradfordAverage;
         private bool _dataQueryThreadEnable;
-        private static readonly AutoResetEvent _dataQuerySyncEvent = new AutoResetEvent(false);
+        private readonly AutoResetEvent _dataQuerySyncEvent = new AutoResetEvent(false);
 
 		public event EventHandler DataChangedEvent;
 		public event EventHandler DisplayMessageEvent;
