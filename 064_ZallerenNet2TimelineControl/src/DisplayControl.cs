@@ -199,11 +199,11 @@ namespace Zalleren.Net2.Timeline.Control
 			ValueEventArgs e1 = e as ValueEventArgs;
 
             // The view's slider range is 20 times the track bar scale and is clamped to the track
-            // bar's top step. For example, a view value of 410 gives 20, and 150 gives 7.
+            // bar's top step. For example, a view value of 410 gives 10, and 150 gives 7.
             int zoomTrackerValue = e1.Value / 20;
 
-            if (zoomTrackerValue > 20)
-                zoomTrackerValue = 20;
+            if (zoomTrackerValue > zoomTracker.Maximum)
+                zoomTrackerValue = zoomTracker.Maximum;
 
             zoomTracker.Value = zoomTrackerValue;
 
@@ -741,9 +741,9 @@ namespace Zalleren.Net2.Timeline.Control
 			// Parsing the short date string gives midnight today, so ts is the time elapsed today.
 			ts   = time.Subtract( System.DateTime.Parse( DateTime.Now.ToShortDateString()));
 
-			// Minutes are divided by 60, so a DayWidth is treated as one hour. For example, 13:30
-			// gives 810 / 60 = 13.5 day widths past the start of today.
-			width = (float)ts.TotalMinutes / 60 * _viewControl.DayWidth;
+			// Minutes are divided by 1440, so a DayWidth spans a whole day. For example, 13:30
+			// gives 810 / 1440 = 0.5625 day widths past the start of today.
+			width = (float)ts.TotalMinutes / 1440 * _viewControl.DayWidth;
 
 			top    = new PointF( x + width, 10);
 			bottom = new PointF( x + width, height);
