@@ -526,8 +526,7 @@ namespace Zalleren.Net2.Timeline.Control
           {
             zone.DataState = DataState.TimesheetAndAccess;
             // Outside the access columns, the zone is promoted without a query and dropped. The
-            // loop still breaks, so this call returns null, and GetNextQuery returns null for it
-            // too.
+            // scan then continues to the next zone.
             if (zone.Location.X >= _firstAccessZone && zone.Location.X <= _lastAccessZone)
             {
               query = CreateQuery(zone, QueryType.AccessData);
@@ -536,7 +535,7 @@ namespace Zalleren.Net2.Timeline.Control
 
             //  This zone is outside the range of access zones, so later queries wont refresh the data
             _backgroundZones.Remove(zone);
-            break;
+            continue;
           }
 
           if (zone.DataState == DataState.TimesheetAndAccess)
