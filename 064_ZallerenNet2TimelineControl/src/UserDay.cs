@@ -228,10 +228,7 @@ namespace Zalleren.Net2.Timeline.Control
             StringBuilder keys = new StringBuilder();
             bool retVal = false;
 
-            // The display type is reset to Access on every move, even when no event is hit and the
-            // keys stay as they were.
-            _selectData.DisplayDataType = DisplayDataType.Access;
-
+            // The display type is set to Access only when a new set of event keys is taken.
             if (drawMode == DrawMode.Detail || drawMode == DrawMode.Full)
             {
                 PointF point = hitPointWithinDay;
@@ -258,6 +255,7 @@ namespace Zalleren.Net2.Timeline.Control
                 {
                     retVal = true;
 
+                    _selectData.DisplayDataType = DisplayDataType.Access;
                     _selectData.SelectKeys = keys.ToString();
                 }
             }
@@ -708,8 +706,8 @@ namespace Zalleren.Net2.Timeline.Control
                     break;
             }
 
-            // The fill rectangle has zero height, so this fill covers no area.
-            RectangleF toFill = new RectangleF(origin.X, origin.Y + 8f + 8f, width, 0);
+            // The fill rectangle covers the 16 pixel band of the day.
+            RectangleF toFill = new RectangleF(origin.X, origin.Y, width, 8f + 8f);
             dc.FillRectangle(brush, toFill);
         }
 
