@@ -147,9 +147,8 @@ namespace Zalleren.Net2.Timeline.Control
                 // Allowance is checked first to avoid dividing by zero. The width is not capped,
                 // so taken above allowance draws past the meter.
                 barWidth = (int)(((_userRow.HolidayTaken) * meterRect.Width) / _userRow.HolidayAllowance);
-                // The bar is placed at origin plus meterRect's position, while the background and
-                // frame use meterRect unshifted; the two line up only when origin is at zero.
-                realBar = new Rectangle(origin.X + meterRect.X, origin.Y + 3, barWidth, meterRect.Height);
+                // The bar is placed at meterRect's position, matching the background and frame.
+                realBar = new Rectangle(meterRect.X, meterRect.Y, barWidth, meterRect.Height);
                 dc.FillRectangle(new System.Drawing.SolidBrush(barColour), realBar);
             }
 
@@ -172,9 +171,8 @@ namespace Zalleren.Net2.Timeline.Control
             }
             if (_bradfordThreshold > 0)
             {
-                // The y offset is a fixed 36 from origin rather than taken from meterRect's own
-                // top.
-                Rectangle realBar = new Rectangle(origin.X + meterRect.X, origin.Y + 36, barWidth, meterRect.Height);
+                // The bar is placed at meterRect's own position.
+                Rectangle realBar = new Rectangle(meterRect.X, meterRect.Y, barWidth, meterRect.Height);
                 dc.FillRectangle(new System.Drawing.SolidBrush(barColour), realBar);
             }
             //draw your meter
