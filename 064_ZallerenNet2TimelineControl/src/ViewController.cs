@@ -622,15 +622,15 @@ namespace Zalleren.Net2.Timeline.Control
 
                     //set the time scroller value - this is actually the position on the scroller not the position behind the scroller
                     Double zoomPosAfter = (_virtualDayExtentLeft + _virtualDayExtentRight) / 2;
-                    // Reverse of the scroller-to-day mapping. It uses the old large change because
-                    // the new one is set on the next line, and it is held at 1 or above so a view
-                    // centred before day 0 still maps to a valid scroller position.
-                    _timeScrollerValue = (Int32)Math.Max(zoomPosAfter * (TIME_SCROLL_MAX - _timeScrollerLargeChange) / (_dataDocument.DayCount - 1), TIME_SCROLL_MIN);
                     // Step sizes shrink with zoom using integer division. For example, zoom 3
                     // gives a small change of 66 and a large change of 1333, and zoom 100 gives 2
                     // and 40.
                     _timeScrollerSmallChange = TIME_SCROLL_SMALL_CHANGE / _zoomSliderValue;
                     _timeScrollerLargeChange = TIME_SCROLL_LARGE_CHANGE / _zoomSliderValue;
+                    // Reverse of the scroller-to-day mapping. It uses the new large change set
+                    // above, and it is held at 1 or above so a view
+                    // centred before day 0 still maps to a valid scroller position.
+                    _timeScrollerValue = (Int32)Math.Max(zoomPosAfter * (TIME_SCROLL_MAX - _timeScrollerLargeChange) / (_dataDocument.DayCount - 1), TIME_SCROLL_MIN);
 
                     if (TimeScrollerLargeChangeEvent != null)
                     {
@@ -681,8 +681,8 @@ namespace Zalleren.Net2.Timeline.Control
                 // A target outside 0 to DayCount is ignored and the view stays as it is.
                 if (targetVirtualCentre >= 0 && targetVirtualCentre < _dataDocument.DayCount)
                 {
-                    //total scrollrange / daycount * targetvirtualDay
-                    Int32 afterMoveTimeScrollerVal = (Int32)(targetVirtualCentre * (TIME_SCROLL_MAX - _timeScrollerLargeChange)) / _dataDocument.DayCount;
+                    //total scrollrange / (daycount - 1) * targetvirtualDay
+                    Int32 afterMoveTimeScrollerVal = (Int32)(targetVirtualCentre * (TIME_SCROLL_MAX - _timeScrollerLargeChange)) / Math.Max(_dataDocument.DayCount - 1, 1);
 
                     // Held between 1 and 100000, so the raised value is always inside the
                     // scrollbar's range.
@@ -779,9 +779,9 @@ namespace Zalleren.Net2.Timeline.Control
         public static int BoundsCheckUserScrollValue(int newScrollValue)
         {
             //limit max size
-            if (newScrollValue > USER_SCROLL_MAX)
+            if (newScrollValue > USER_SCROLL_RANGE)
             {
-                newScrollValue = USER_SCROLL_MAX;
+                newScrollValue = USER_SCROLL_RANGE;
             }
 
             //check if less than zero then show zero
