@@ -201,12 +201,10 @@ namespace Zalleren.Net2.UserImageVerification
         /// </returns>
         private static Image GetUserImage(byte[] imageData)
         {
-            // The stream wraps the stored bytes directly, and the decoded image is returned from
-            // inside the using block.
-            using (var imgStream = new MemoryStream(imageData))
-            {
-                return Image.FromStream(imgStream);
-            }
+            // The stream wraps the stored bytes directly and stays open for the life of the
+            // decoded image, which reads from it.
+            var imgStream = new MemoryStream(imageData);
+            return Image.FromStream(imgStream);
         }
     }
 
