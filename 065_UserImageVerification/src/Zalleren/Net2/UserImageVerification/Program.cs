@@ -26,7 +26,7 @@ namespace Zalleren.Net2.UserImageVerification
             {
                 // Only the first two characters decide the option, lower-cased so that "/N" and
                 // "-n" match.
-                switch (Arg.Substring(0, 2).ToLowerInvariant())
+                switch (Arg.Substring(0, Math.Min(2, Arg.Length)).ToLowerInvariant())
                 {
                     case "/n": //if server name is provided use it
                     case "-n":
