@@ -105,9 +105,9 @@ namespace Zalleren.Net2.Utils
 	            try
 	            {
 
-			    // If GetPrimaryLocalIPAddress returned null this throws inside the try, and the
-			    // catch then throws again when it logs primaryAddress.
-			    string ipFromReg = (string) regKey.GetValue(RegistryKeys.PRIMARY_ADAPTOR_IP_ADDRESS, primaryAddress.ToString());
+			    // If GetPrimaryLocalIPAddress returned null there is no default, and only a stored
+			    // value can supply an address.
+			    string ipFromReg = (string) regKey.GetValue(RegistryKeys.PRIMARY_ADAPTOR_IP_ADDRESS, primaryAddress == null ? null : primaryAddress.ToString());
 
 			    if(!string.IsNullOrEmpty(ipFromReg))
 			    {
@@ -125,7 +125,7 @@ namespace Zalleren.Net2.Utils
 	            }
 	            catch (Exception ex)
 	            {
-	                _logger.Warn("Failed to obtain registry entry from registry using the domain IP, instead default to server IP address" + primaryAddress.ToString(), ex);
+	                _logger.Warn("Failed to obtain registry entry from registry using the domain IP, instead default to server IP address" + primaryAddress, ex);
 	            }
 	     }
 	     
