@@ -248,6 +248,7 @@ namespace Zalleren.Net2.Utils
             catch (Exception ex)
             {
                 _logger.Error(ex);
+                throw;
             }
         }
 
