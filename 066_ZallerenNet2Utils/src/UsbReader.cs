@@ -111,6 +111,7 @@ namespace Zalleren.Net2.Utils
                 // Cleared before the write so a reply left from an earlier command cannot count
                 // for this one.
                 _replyReceived = false;
+                _readEvent.Reset();
                 oOutRep.sendReport(input);
 
                 try
