@@ -26,6 +26,7 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
             {
                 bool secure = false;
 
+                _error = false;
                 _data = new byte[0];
                 l_bLen = rxMsg[1];
                 l_pbyData = new byte[rxMsg[1] - 4];
