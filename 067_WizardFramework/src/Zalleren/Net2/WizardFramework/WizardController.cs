@@ -190,6 +190,7 @@ namespace Zalleren.Net2.WizardFramework
                 return;
 
             IWizardNavigation nav = wizardPanels[wizardIndex] as IWizardNavigation;
+            int previousIndex = wizardIndex;
 
             // With named navigation the list order is ignored. An unknown target name sets the
             // index to Count, which the check below treats as running past the last panel.
@@ -207,7 +208,10 @@ namespace Zalleren.Net2.WizardFramework
             // example, with three panels, Next on index 2 gives 3, which goes to the finish path
             // with its confirmation.
             if (wizardIndex == wizardPanels.Count)
+            {
+                wizardIndex = previousIndex;
                 this.Wizard_NavigateFinish(sender, e);
+            }
             else if (wizardPanels[wizardIndex] is Control control)
                 InitPanel(control);
         }
