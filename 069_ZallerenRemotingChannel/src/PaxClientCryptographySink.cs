@@ -139,6 +139,10 @@ namespace Zalleren.Remoting.Channel
 			{
 				PaxEncryptionHelper.m_ClientSessionsInfo.Add(guid, info);	
 			}
+			else
+			{
+				PaxEncryptionHelper.m_ClientSessionsInfo[guid] = info;
+			}
 
 			
 			_shouldRequestNewSession = false;
