@@ -95,7 +95,7 @@ namespace Zalleren.Remoting.Channel
             formatter.SurrogateSelector = null; //This must be used to circumvent the surrogate selector set in the Serialisatoin code. 
 
             PaxSerialisor returnMsgFwd = (PaxSerialisor)formatter.Deserialize(responseStream);
-            return msg.Properties.Contains(PaxConstants.Property_ExceptionData_Type) ? (IMessage)returnMsgFwd : returnMsgFwd.ConvertMessagePropertiesToMethodResponse(callMsg);
+            return ((IMessage)returnMsgFwd).Properties.Contains(PaxConstants.Property_ExceptionData_Type) ? (IMessage)returnMsgFwd : returnMsgFwd.ConvertMessagePropertiesToMethodResponse(callMsg);
         }
         #endregion
 
@@ -218,7 +218,7 @@ namespace Zalleren.Remoting.Channel
 
         ~PaxClientFormatterSink()
         {
-            Dispose(false);
+            Dispose(false, false);
         }
 
         public void Dispose()
