@@ -1,5 +1,7 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.IO;
 using System.Configuration;
 using System.Globalization;
@@ -7,6 +9,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -359,10 +362,43 @@ namespace Zalleren.Remoting.Channel
         private void RecvChannelInfo()
         {
             BinaryFormatter bf = new BinaryFormatter();
+            bf.Binder = new ChannelInfoBinder();
 
             _logger.Info("Receiving channel info.");
             remoteData = (PaxChannelData)bf.Deserialize(CommsStream);
             _logger.Info("Received channel information");
+        }
+
+        private sealed class ChannelInfoBinder : SerializationBinder
+        {
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = Type.GetType(typeName + ", " + assemblyName);
+                if (type == null || !IsAllowed(type))
+                {
+                    throw new SerializationException("Type not permitted in channel info: " + typeName);
+                }
+                return type;
+            }
+
+            private static bool IsAllowed(Type t)
+            {
+                if (t.IsArray)
+                {
+                    return IsAllowed(t.GetElementType());
+                }
+                // PaxChannelData's fields: addresses, properties (HybridDictionary) and the logged-in client's permissions.
+                if (t.IsGenericType)
+                {
+                    Type d = t.GetGenericTypeDefinition();
+                    return (d == typeof(List<>) || d == typeof(Dictionary<,>) || d == typeof(KeyValuePair<,>)
+                        || t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(EqualityComparer<>))
+                        && t.GetGenericArguments().All(IsAllowed);
+                }
+                return t.Assembly == typeof(PaxChannelData).Assembly || t.IsPrimitive || t == typeof(string)
+                    || t == typeof(Guid) || t == typeof(DateTime) || t == typeof(Hashtable)
+                    || t == typeof(HybridDictionary) || t == typeof(ListDictionary) || t.DeclaringType == typeof(ListDictionary);
+            }
         }
 
         private void AddToConnectionList() 
