@@ -45,6 +45,7 @@ namespace Zalleren.Remoting.Channel
             {
                 var info = m_ClientSessionsInfo[localId];
 
+                m_aes = new AES();
                 m_aes.Key = info.SessionAesKey;
                 m_aes.IV = info.SessionIv;
             }
