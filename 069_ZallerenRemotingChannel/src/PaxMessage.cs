@@ -104,7 +104,12 @@ namespace Zalleren.Remoting.Channel
 					if (size == 0)
 						throw new MessageException("Socket was closed by other party", null, connection);
 
-					throw new MessageException("Incorrect number of data header bytes received", null, connection);
+					byte[] remainingGuidBytes = connection.CommsReader.ReadBytes(16 - size);
+
+					if (remainingGuidBytes.Length != 16 - size)
+						throw new MessageException("Incorrect number of data header bytes received", null, connection);
+
+					Array.Copy(remainingGuidBytes, 0, result.Buffer, size, remainingGuidBytes.Length);
 				}
 
 				message = new PaxMessage { Guid = new Guid(result.Buffer) };
