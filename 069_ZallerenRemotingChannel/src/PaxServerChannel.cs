@@ -181,11 +181,11 @@ namespace Zalleren.Remoting.Channel
 
             m_Props = null;
 
-            if (_listeningSocket.Connected)
+            if (_listeningSocket != null && _listeningSocket.Connected)
             {
                 _listeningSocket.Shutdown(System.Net.Sockets.SocketShutdown.Both);
             }
-            _listeningSocket.Close();
+            if (_listeningSocket != null) _listeningSocket.Close();
             _listeningSocket = null;
             PaxUtilites.StopListening();
         }
