@@ -35,6 +35,7 @@ namespace Zalleren.Remoting.Channel
         /// </summary>
         /// <param name="keyPayload">The key payload.</param>
         /// <returns></returns>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         static string CreateSessionInfo(Stream keyPayload)
         {
             var message = new StringBuilder(148);
