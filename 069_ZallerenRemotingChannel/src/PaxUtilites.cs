@@ -235,9 +235,13 @@ namespace Zalleren.Remoting.Channel
             {
                 foreach (AsyncResult cr in listeners.Values)
                 {
+                    // A reader bound to a connection has a caller waiting for its reply; the receive-loop
+                    // readers (no connection) are dropped, since their callback would read on again.
                     if (cr.Connection != null)
                     {
                         cr.Connection.Close();
+
+                        cr.Complete(new MessageException("No longer listening to connection", null, cr.Connection));
                     }
                 }
 
@@ -431,7 +435,11 @@ namespace Zalleren.Remoting.Channel
 
             else
             {
-                TriggerException(new MessageException("Connection has been closed/recycled but we have a listener", null, connection));
+                MessageException closed = new MessageException("Connection has been closed/recycled but we have a listener", null, connection);
+
+                ar.Complete(closed);
+
+                TriggerException(closed);
             }
         }
 
@@ -533,7 +541,8 @@ namespace Zalleren.Remoting.Channel
         /// guidOrServer is matched by ToString() against the same keys ReceiveMessage uses. A
         /// queued message completes the result at once. Otherwise the reader is registered. A
         /// second reader on the same key makes Add throw; that is logged and the connection is
-        /// failed.
+        /// failed, and a reader bound to a connection fails too. A receive-loop reader (no
+        /// connection) is dropped: the reader already on the key reads on.
         /// </summary>
         public static IAsyncResult BeginReadMessage(Object guidOrServer, PaxConnection connection, AsyncCallback callback, Object asyncState)
         {
@@ -571,7 +580,14 @@ namespace Zalleren.Remoting.Channel
             {
                 _logger.Error("Unexpected exception in BeginReadMessage", ex);
 
-                TriggerException(new MessageException(ex.Message, null, connection));
+                MessageException failure = new MessageException(ex.Message, null, connection);
+
+                if (ar != null && !ar.IsCompleted && connection != null)
+                {
+                    ar.Complete(failure);
+                }
+
+                TriggerException(failure);
             }
 
             return ar;
