@@ -131,6 +131,8 @@ namespace Zalleren.RemotingLayer.Channel
         return;
 
       var workingPermissions = clientData.ClientPermissions;
+      if (workingPermissions == null)
+        return;
       workingPermissions.UserDisplayName = @"";
       workingPermissions.HasAuthenticatedOk = false;
       workingPermissions.UserTicket = Guid.Empty;
