@@ -40,6 +40,7 @@ namespace Zalleren.Remoting.Engine
         private static EngineSingleton instance;
         private static readonly object _instanceCreationLock = new object();
         private static string mutexName = "Net2RemotingEngineMutex";
+        private static Mutex _instanceMutex;
         private static RemotingLayer _remotingLayer;
         private ZallerenChannel _secureChannel;
         private PaPermissionLevel _eEnginePermissions;
@@ -56,15 +57,27 @@ namespace Zalleren.Remoting.Engine
         public static EngineSingleton Instance
         {
             get {
-                using (var createMutex = new Mutex(false, mutexName))
-                {
-                    if (!createMutex.WaitOne(1, true))
-                    {
-                        throw new InvalidOperationException(TooManyEngineInstances);
-                    }
-                }
                 lock (_instanceCreationLock)
                 {
+                    if (_instanceMutex == null)
+                    {
+                        var createMutex = new Mutex(false, mutexName);
+                        bool acquired;
+                        try
+                        {
+                            acquired = createMutex.WaitOne(1, true);
+                        }
+                        catch (AbandonedMutexException)
+                        {
+                            acquired = true;
+                        }
+                        if (!acquired)
+                        {
+                            createMutex.Dispose();
+                            throw new InvalidOperationException(TooManyEngineInstances);
+                        }
+                        _instanceMutex = createMutex;
+                    }
                     if (instance == null)
                     {
                         instance = new EngineSingleton();
@@ -261,11 +274,13 @@ namespace Zalleren.Remoting.Engine
             string mesg = "";
             try
             {
+                ((EngineStopDelegate)((AsyncResult)ar).AsyncDelegate).EndInvoke(ar);
                 mesg = EngineStoppedMesg;
             }
             catch (Exception ex)
             {
                 mesg = ex.Message;
+                _logger.Error("EngineSingleton.OnEngineStopped", ex);
             }
             finally
             {
@@ -279,6 +294,7 @@ namespace Zalleren.Remoting.Engine
             try
             {
                 _logger.Info("Waiting for Engine to stop.");
+                ConnectToIpcChannel();
                 EngineStopDelegate engineStopper = new EngineStopDelegate(_remotingLayer.Dispose);
                 engineStopper.BeginInvoke(this._eEnginePermissions, OnEngineStopped, null);
 
