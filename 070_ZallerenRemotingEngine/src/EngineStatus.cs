@@ -173,8 +173,8 @@ namespace Zalleren.Remoting.Engine
                               nextEvent.SubAddrs,                // 3
                               nextEvent.EventDateTime,           // 4
                               nextEvent.CardNumber,              // 5
-                              name,                              // 6
-                              forename);                         // 7
+                              System.Security.SecurityElement.Escape(name),     // 6
+                              System.Security.SecurityElement.Escape(forename)); // 7
     }
 
     private static void BuildNet2EventDoc(System.Text.StringBuilder docString, Net2DbEvent nextEvent)
@@ -217,13 +217,13 @@ namespace Zalleren.Remoting.Engine
                               nextEvent.SubAddrs,                       // 3
                               nextEvent.EventDateTime,                  // 4
                               nextEvent.CardNumber,                     // 5
-                              name,                                     // 6
+                              System.Security.SecurityElement.Escape(name), // 6
                               nextEvent.EventId,                        // 7
                               System.Security.SecurityElement.Escape(nextEvent.EventDetail), // 8
                               nextEvent.IoBoardId,                      // 9
                               nextEvent.InputId,                        // 10
                               nextEvent.OutputId,                       // 11
-                              forename);                                // 12
+                              System.Security.SecurityElement.Escape(forename)); // 12
     }
   }
 }
