@@ -97,11 +97,11 @@ namespace Zalleren.Remoting.Engine
             //handle incoming object[] params
             Array objArr = (Array)messageProps.Value;
             // Array elements are converted in place, so the original array in this wrapper's
-            // properties is changed too. A null element would throw when GetType is called on it.
+            // properties is changed too. A null element is left as it is.
             for (int obj = 0; obj < objArr.Length; obj++)
             {
               object objVal = objArr.GetValue(obj);
-              if (objVal.GetType() == typeof(MessageWrapper))
+              if (objVal != null && objVal.GetType() == typeof(MessageWrapper))
               {
                 objArr.SetValue(((MessageWrapper)objVal).ConvertMessagePropertiesToMethodCall(), obj);
               }
@@ -153,7 +153,7 @@ namespace Zalleren.Remoting.Engine
             for (int obj = 0; obj < objArr.Length; obj++)
             {
               object objVal = objArr.GetValue(obj);
-              if (objVal.GetType() == typeof(MessageWrapper))
+              if (objVal != null && objVal.GetType() == typeof(MessageWrapper))
               {
                 objArr.SetValue(((MessageWrapper)objVal).ConvertMessagePropertiesToMethodResponse(mc), obj);
               }
