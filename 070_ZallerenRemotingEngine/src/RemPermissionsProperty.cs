@@ -47,7 +47,8 @@ namespace Zalleren.Remoting.Engine
         private static log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
 
         private IMessageSink _nextSink;
-        private IPermissionLevel _currentUserPerms = null;
+        [ThreadStatic]
+        private static IPermissionLevel _currentUserPerms;
 
         public IPermissionLevel CurrentUserPerms
         {
@@ -78,10 +79,14 @@ namespace Zalleren.Remoting.Engine
                 // This property key-value pair will be sent back to the client so as to inform
                 // them of the insufficient permissions to call the method.
                 message.Properties.Add(Constants.Message.InsufficientPermMsgKey, ObjectCtxAsyncInsufficientPerms);
-                // Assign replySink = null as we don't need to call back to the VerifyPermsServerContextSink
+                // Pass the flagged message to replySink so the client receives the reply
+                if (replySink != null)
+                {
+                    replySink.SyncProcessMessage(message);
+                }
                 return null;
             }
-            return _nextSink.AsyncProcessMessage(msg, null);
+            return _nextSink.AsyncProcessMessage(msg, replySink);
         }
 
         public IMessageSink NextSink
@@ -308,12 +313,13 @@ namespace Zalleren.Remoting.Engine
         #region IContributeObjectSink Members
         public IMessageSink GetObjectSink(MarshalByRefObject obj, IMessageSink nextSink)
         {
+            IMessageSink sink = new VerifyPermsObjectContextSink(nextSink);
             if (_objectSink == null)
             {
-                _objectSink = new VerifyPermsObjectContextSink(nextSink);
+                _objectSink = sink;
             }
 
-            return _objectSink;
+            return sink;
         }
         #endregion
     }
