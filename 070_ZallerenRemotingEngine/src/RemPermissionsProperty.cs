@@ -179,7 +179,7 @@ namespace Zalleren.Remoting.Engine
     {
         private string m_Name;
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-        private static readonly object _validListLock = new Object();
+        internal static readonly object _validListLock = new Object();
 
         private IMessageSink _serverSink;
         private IMessageSink _objectSink;
@@ -210,11 +210,7 @@ namespace Zalleren.Remoting.Engine
         /// <returns></returns>
         public IPermissionLevel GetPermLevelForGuid(Guid userTicket)
         {
-            if (m_ValidList.ContainsKey(userTicket) == false)
-            {
-                return null;
-            }
-            return m_ValidList[userTicket];
+            return GetIssuedLevel(userTicket);
         }
 
         /// <summary>
@@ -265,9 +261,9 @@ namespace Zalleren.Remoting.Engine
         /// <param name="userTicket"></param>
         public void RemoveUserWithTicket(Guid userTicket)
         {
-            if (m_ValidList.ContainsKey(userTicket))
+            lock (_validListLock)
             {
-                lock (_validListLock)
+                if (m_ValidList.ContainsKey(userTicket))
                 {
                     _logger.InfoFormat("Removing the user of ticket {0} from the permitted users list.", userTicket);
                     m_ValidList.Remove(userTicket);

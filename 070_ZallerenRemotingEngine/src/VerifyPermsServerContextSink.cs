@@ -15,7 +15,8 @@ namespace Zalleren.Remoting.Engine
     public class VerifyPermsServerContextSink : IMessageSink
     {
         private static readonly log4net.ILog _logger = log4net.LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-        private static readonly object _verifiedUsersLock = new Object();
+        // The dictionary is VerifyPermsProperty's m_ValidList, so it is guarded by the same lock.
+        private static readonly object _verifiedUsersLock = VerifyPermsProperty._validListLock;
 
         private IMessageSink m_NextSink;
         private static Dictionary<Guid, IPermissionLevel> m_VerifiedUsers;
@@ -42,6 +43,10 @@ namespace Zalleren.Remoting.Engine
             {
                 // Flag that the request wasn't made by an authenticated user so cannot take a call
                 msg.Properties.Add(Constants.Message.NotLoggedInMsgKey, Constants.Message.NotLoggedInMsgValue);
+                if (replySink != null)
+                {
+                    replySink.SyncProcessMessage(msg);
+                }
                 return null;
             }
 
@@ -127,7 +132,11 @@ namespace Zalleren.Remoting.Engine
             }
 
             // Track the client guid
-            isOk = m_VerifiedUsers.ContainsKey(clientTicket);
+            IPermissionLevel storedPerms;
+            lock (_verifiedUsersLock)
+            {
+                isOk = m_VerifiedUsers.TryGetValue(clientTicket, out storedPerms);
+            }
 
             if (isOk)
             {
@@ -139,7 +148,7 @@ namespace Zalleren.Remoting.Engine
                 MessageWrapper mymsg = new MessageWrapper(msg)
                 {
                     Properties = {
-                    { Constants.Message.ClientUserKey, m_VerifiedUsers[clientTicket]}
+                    { Constants.Message.ClientUserKey, storedPerms}
                     }
                 };
 
@@ -202,13 +211,13 @@ namespace Zalleren.Remoting.Engine
                         _logger.DebugFormat("A logout occurred for user ticket {0}.", logoutTicket.ToString());
 
                         // Validate the user is on the list of known allowed users
-                        if (m_VerifiedUsers.ContainsKey(logoutTicket))
+                        bool removed;
+                        lock (_verifiedUsersLock)
                         {
-                            lock (_verifiedUsersLock)
-                            {
-                                m_VerifiedUsers.Remove(logoutTicket);
-                            }
-
+                            removed = m_VerifiedUsers.Remove(logoutTicket);
+                        }
+                        if (removed)
+                        {
                             _logger.InfoFormat("User with public ticket {0} log-out was super successful.", logoutTicket);
                         }
                         else
