@@ -18,8 +18,17 @@ public class NotificationDataDictionary : Dictionary<string, object>
     /// <param name="value">The value.</param>
     public new void Add(string key, string value)
     {
-        // Only string values go through this lowercasing Add; the inherited object overload stores
-        // keys unchanged.
+        // String values go through this lowercasing Add; other values use the object overload below.
+        base.Add(key.ToLower(), value);
+    }
+
+    /// <summary>
+    /// Adds the specified key with a value of any type.
+    /// </summary>
+    /// <param name="key">The key.</param>
+    /// <param name="value">The value.</param>
+    public new void Add(string key, object value)
+    {
         base.Add(key.ToLower(), value);
     }
 
@@ -68,10 +77,7 @@ public class NotificationDataDictionary : Dictionary<string, object>
     /// <param name="value">The value.</param>
     public new object TryGetValue(string key, out object value)
     {
-        // Uses the indexer, so a missing key throws KeyNotFoundException instead of returning
-        // false.
-        value = this[key.ToLower()];
-        // Returns the value itself, not a found flag.
-        return value;
+        // Lowercases the key; a missing key sets value to null and returns false.
+        return base.TryGetValue(key.ToLower(), out value);
     }
 }
