@@ -114,8 +114,18 @@ public class BaseNotificationDto : INotification
     /// </returns>
     public override int GetHashCode()
     {
-        // This uses the reference hash, so two Equals-equal notifications can still get different
-        // hash codes.
-        return base.GetHashCode();
+        // Built from the sorted recipients and the template, so Equals-equal notifications share a
+        // hash code.
+        unchecked
+        {
+            var hash = 17;
+            foreach (var recipient in To?.OrderBy(a => a) ?? Enumerable.Empty<string>())
+            {
+                hash = (hash * 31) + (recipient?.GetHashCode() ?? 0);
+            }
+
+            hash = (hash * 31) + (Body?.Template?.GetHashCode() ?? 0);
+            return hash;
+        }
     }
 }
