@@ -51,9 +51,8 @@ namespace SQLMaintenance
 
         public string CreateLogFile(string reportName)
         {
-            // Combines onto the log file path, so it yields a path beneath a file name, not a
-            // folder.
-            string logFile = Path.Combine(Net2MaintenanceLogPath, reportName);
+            // Combines onto the folder that holds the log file.
+            string logFile = Path.Combine(Path.GetDirectoryName(Net2MaintenanceLogPath), reportName);
             if (!File.Exists(logFile))
             {
                 File.Create(logFile).Dispose();
