@@ -2010,7 +2010,7 @@ namespace Zalleren.Remoting.Engine
 
             try
             {
-                success = TimesheetManager.UpdateTimesheetCategories(categoryDescription);
+                success = TimesheetManager.UpdateStaffCategories(categoryDescription);
             }
             catch (Exception ex)
             {
@@ -2432,26 +2432,35 @@ namespace Zalleren.Remoting.Engine
                     _validAccessEvents[userTicket].Add(notification);
                 }
 
+                List<INet2Notify> reported = new List<INet2Notify>(_validAccessEvents[userTicket]);
+
                 _rwLock.ReleaseLock();
 
                 // sleep for 1/10th of a second
                 System.Threading.Thread.Sleep(100);
 
-                statusXml = EngineStatus.GetStatus(_serverLastStarted, _hostName, _validAccessEvents[userTicket]);
+                statusXml = EngineStatus.GetStatus(_serverLastStarted, _hostName, reported);
                 _logger.DebugFormat("Server Status Sent to DB for ticket: {0}", statusXml);
 
                 _rwLock.AcquireReaderLock(10);
 
-                if (_validAccessEvents[userTicket].Count > 0)
+                if (reported.Count > 0)
                 {
                     _rwLock.UpgradeToWriterLock(10);
-                    _validAccessEvents[userTicket].Clear();
+                    foreach (INet2Notify reportedNotification in reported)
+                    {
+                        _validAccessEvents[userTicket].Remove(reportedNotification);
+                    }
                 }
 
                 _rwLock.ReleaseLock();
             }
             catch (Exception)
             {
+                if (_rwLock.IsReaderLockHeld || _rwLock.IsWriterLockHeld)
+                {
+                    _rwLock.ReleaseLock();
+                }
                 _logger.DebugFormat("Exception encountered whilst obtaining server status for ticket: {0}", userTicket);
             }
 
