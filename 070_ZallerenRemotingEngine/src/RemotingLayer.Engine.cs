@@ -93,8 +93,14 @@ namespace Zalleren.Remoting.Engine
                 if (!_validAccessEvents.ContainsKey(userTicket))
                 {
                     _rwLock.AcquireWriterLock(10000);
-                    _validAccessEvents.Add(userTicket, new List<INet2Notify>());
-                    _rwLock.ReleaseLock();
+                    try
+                    {
+                        _validAccessEvents.Add(userTicket, new List<INet2Notify>());
+                    }
+                    finally
+                    {
+                        _rwLock.ReleaseLock();
+                    }
                 }
 
                 success = true;
