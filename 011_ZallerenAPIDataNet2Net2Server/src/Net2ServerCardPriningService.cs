@@ -88,6 +88,8 @@ namespace Zalleren.APIData.Net2.Net2Server
                 Task.Run(() =>
                 {
                     spooler = Process.Start(psi);
+                    // Standard output is drained while waiting, so the spooler cannot block on a full pipe.
+                    var outputTask = spooler.StandardOutput.ReadToEndAsync();
 
                     // Any non-empty text on the spooler's standard output is treated as an error
                     // message.
@@ -98,7 +100,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                         var output = spooler.StandardOutput;
                         if (output != null)
                         {
-                            var err = output.ReadToEnd().Trim();
+                            var err = outputTask.Result.Trim();
                             if (!string.IsNullOrEmpty(err))
                             {
                                 throw new Exception(err);
