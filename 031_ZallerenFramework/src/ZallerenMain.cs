@@ -64,10 +64,12 @@ namespace Zalleren.Framework
     private void ZallerenMain_Load(object sender, EventArgs e)
     {
       string hostName = Net2Settings.HostName;
-      // The host is read before the chooser runs, so a server picked here is stored in
-      // Net2Settings.HostName but this session still connects to the earlier value.
       if (Net2Settings.Client && Program.ClientSessionToken == null)
-        ZallerenMain.ChooseAndSetHost();
+      {
+        string chosenHost = ZallerenMain.ChooseAndSetHost();
+        if (chosenHost.Length > 0)
+          hostName = chosenHost;
+      }
       ZallerenMain._logger.Info((object) "****************************************");
       ZallerenMain._logger.Info((object) "Card Designer starting");
       ZallerenMain._logger.Info((object) "****************************************");
