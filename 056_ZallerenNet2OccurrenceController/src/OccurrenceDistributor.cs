@@ -17,6 +17,7 @@ namespace Zalleren.Net2.OccurrenceController
         private readonly Dictionary<Guid, Net2NotifyInterest> _currentInterest;
         private readonly Dictionary<Guid, Guid> _clientInterest;
         private readonly OccurrencePostBox _clientPostBox;
+        private readonly object _interestLock = new object();
         private static readonly ILog _logger = LogManager.GetLogger(MethodInfo.GetCurrentMethod().DeclaringType);
 
         public OccurrenceDistributor(OccurrencePostBox pBox)
@@ -34,13 +35,16 @@ namespace Zalleren.Net2.OccurrenceController
         {
             // A repeated interest id is ignored, so the first owning session keeps it and a later
             // ticket is never recorded.
-            if (_clientInterest.ContainsKey(n2Interest.InterestId))
+            lock (_interestLock)
             {
-                return;
-            }
+                if (_clientInterest.ContainsKey(n2Interest.InterestId))
+                {
+                    return;
+                }
 
-            _currentInterest.Add(n2Interest.InterestId, n2Interest);
-            _clientInterest.Add(n2Interest.InterestId, userTicket);
+                _currentInterest.Add(n2Interest.InterestId, n2Interest);
+                _clientInterest.Add(n2Interest.InterestId, userTicket);
+            }
         }
 
         public bool InterestWasRegistered(Guid interstId)
@@ -57,10 +61,15 @@ namespace Zalleren.Net2.OccurrenceController
         {
             // Distinct means a session with several matching interests gets one copy of the event,
             // e.g. two interests owned by one ticket produce one queued item.
-            var recipients = _currentInterest.Values
+            List<Guid> recipients;
+            lock (_interestLock)
+            {
+                recipients = _currentInterest.Values
                                              .Where(i => i.OccurrenceExists(incomingEvt))
                                              .Select(u => _clientInterest[u.InterestId])
-                                             .Distinct();
+                                             .Distinct()
+                                             .ToList();
+            }
 
             _clientPostBox.StoreIncomingEvent(recipients, incomingEvt);
         }
@@ -72,8 +81,11 @@ namespace Zalleren.Net2.OccurrenceController
                 return false;
             }
 
-            _currentInterest.Remove(interestId);
-            _clientInterest.Remove(interestId);
+            lock (_interestLock)
+            {
+                _currentInterest.Remove(interestId);
+                _clientInterest.Remove(interestId);
+            }
 
             return true;
         }
