@@ -197,7 +197,7 @@ namespace Zalleren.Remoting.Channel
 
         ~PaxClientChannel()
         {
-            Dispose(false);
+            Dispose(false, false);
         }
 
         public void Dispose()

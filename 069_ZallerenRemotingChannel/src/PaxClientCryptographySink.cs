@@ -240,7 +240,7 @@ namespace Zalleren.Remoting.Channel
 		#region IDisposable Implementation
         ~PaxClientEncryptionSink()
 		{
-			this.Dispose(false);
+			this.Dispose(false, false);
 		}
 
 		public void Dispose()

@@ -398,7 +398,7 @@ namespace Zalleren.Remoting.Channel
       ~ZallerenChannel()
       {
          // call the dispose method that usual dispose is not called
-         Dispose(false);
+         Dispose(false, false);
       }
 
       // Dispose() calls Dispose(true)
