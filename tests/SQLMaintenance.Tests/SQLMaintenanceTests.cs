@@ -92,6 +92,19 @@ namespace SQLMaintenance.Tests
         }
 
         [Fact]
+        public void CreateLogFile_MakesTheFileBesideTheLog()
+        {
+            var logger = new Net2SQLMaintenanceLogger();
+            logger.Log("started");
+
+            string logFile = logger.CreateLogFile("Shrink.log");
+            logger.AppendToLogFile(logFile, "done");
+
+            Assert.Equal(Path.Combine(Backup(""), "Shrink.log"), logFile);
+            Assert.Equal(new[] { "done" }, File.ReadAllLines(logFile));
+        }
+
+        [Fact]
         public void CleanUp_KeepsTheFiveNewestBackupsOfEachDatabase()
         {
             var logger = new Net2SQLMaintenanceLogger();

@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Windows.Forms;
 using Xunit;
 using Zalleren.Net2.WizardFramework;
@@ -110,6 +111,30 @@ namespace WizardFramework.Tests
             Assert.False(_dialog.Display);
             Assert.Null(Shown);
             Assert.Throws<Exception>(() => _controller.StartWizard());
+        }
+
+        [Fact]
+        public void Next_OnTheLastPanel_AnsweredNo_StaysThereAndNavigationGoesOn()
+        {
+            _controller.WizardClosingMessage = "Leave the wizard?";
+            var pages = Start(new Page { PanelName = "a", NextTargetName = "b" }, new Page { PanelName = "b", PreviousTargetName = "a", NextTargetName = "end" });
+            Next();
+            // The closing question is a modal message box: the timer answers it No.
+            var timer = new Timer { Interval = 50 };
+            timer.Tick += (s, e) =>
+            {
+                foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                    if (form != _dialog)
+                        form.DialogResult = DialogResult.No;
+            };
+            timer.Start();
+            Next();
+            timer.Dispose();
+
+            Assert.False(_controller.Complete);
+            Assert.Same(pages[1], Shown);
+            Previous();
+            Assert.Same(pages[0], Shown);
         }
 
         [Fact]

@@ -130,6 +130,59 @@ namespace Zalleren.Net2.OccurrenceController.Tests
         }
 
         [Fact]
+        public void Interests_changing_on_another_thread_lose_no_event_of_a_pass()
+        {
+            for (uint i = 0; i < 50; i++)
+            {
+                Register(Guid.NewGuid(), 6100 + i);
+            }
+
+            var ticket = Guid.NewGuid();
+            Register(ticket, 6001);
+            var other = new DeviceInterest(Guid.NewGuid());
+            other.AddSearchCriterion(DeviceInterestCriteria.ByDeviceAddress, 6002u);
+            other.AddSearchCriterion(DeviceInterestCriteria.InterestInDeleted, false);
+            var stop = false;
+            var churn = new Thread(() =>
+            {
+                while (!Volatile.Read(ref stop))
+                {
+                    _registrar.AddDeviceInterest(other.InterestRequestXml, _notifs, _rwLock, 1);
+                    _registrar.RemoveDeviceInterest(other.InterestId);
+                }
+            });
+            churn.Start();
+
+            var got = 0;
+            for (var pass = 0; pass < 200; pass++)
+            {
+                for (var n = 0; n < 5; n++)
+                {
+                    OccurrenceControllerSingleton.Instance.AddNotification(new Net2DbEvent { Addrs = 6001, SubAddrs = 1 });
+                }
+
+                OccurrenceThrottle.Instance.ThrottleNotifyQueue();
+                got += _postBox.CollectPostBoxContent(ticket).Count();
+            }
+
+            Volatile.Write(ref stop, true);
+            churn.Join();
+            Assert.Equal(1000, got);
+        }
+
+        [Fact]
+        public void An_event_insert_that_returns_no_row_gives_no_event_id()
+        {
+            var result = new DataSet();
+            result.Tables.Add().Columns.Add("EventID", typeof(int));
+
+            using (var entry = new EventDbEntry("EXEC p_AddEvent @Address = 1", result))
+            {
+                Assert.Equal(0, entry.ExtractEventID());
+            }
+        }
+
+        [Fact]
         public void A_logged_event_insert_becomes_a_notification()
         {
             var result = new DataSet();

@@ -115,5 +115,18 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             Assert.NotNull(operators);
             Assert.Empty(operators.UsersDictionary());
         }
+
+        [Fact]
+        public void FinalisingOneClientLeavesTheSharedChannelToAnotherLiveClient()
+        {
+            var finalised = new OemClient("127.0.0.1", _server.Port);
+            using var live = new OemClient("127.0.0.1", _server.Port);
+
+            // What the finaliser of a client never disposed runs.
+            typeof(OemClient).GetMethod("Dispose", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(bool) }, null)
+                .Invoke(finalised, new object[] { false });
+
+            Assert.NotNull(live.GetListOfOperators());
+        }
     }
 }

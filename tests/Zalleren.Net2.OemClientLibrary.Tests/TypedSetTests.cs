@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 using System.Runtime.Serialization;
+using System.Threading;
 using Xunit;
 using Zalleren.Remoting.RemotingLayerInterfaces;
 
@@ -26,6 +28,11 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
         {
             var call = (IMethodCallMessage)msg;
             _replies.TryGetValue(call.MethodName, out var reply);
+            // A reply given as a function is computed from the call's arguments.
+            if (reply is Func<object[], object> answer)
+            {
+                reply = answer(call.Args);
+            }
             return new ReturnMessage(reply, null, 0, call.LogicalCallContext, call);
         }
 
@@ -167,6 +174,60 @@ namespace Zalleren.Net2.OemClientLibrary.Tests
             });
 
             Assert.Equal(42, client.AddNewUser(6, 1, false, false, "Ann", "", "Lee", "", "", "", null, DateTime.Today, 0, 0, true, "", DateTime.Today.AddYears(1), new[] { "", "", "", "" }));
+        }
+
+        [Fact]
+        public void ViewUserIndividualAccessAdvancedPermissions_WithOnlyTheAreasTable_GivesTheAreas()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ViewUserIndividualAccessAdvancedPermissions"] = "<NewDataSet><TIME_ZONES><AreaID>3</AreaID><AreaName>Lobby</AreaName><SelectedTimezoneID>1</SelectedTimezoneID></TIME_ZONES></NewDataSet>"
+            });
+
+            var area = client.ViewUserIndividualAccessAdvancedPermissions(42).IndividualReaderAreasDictionary()[3];
+
+            Assert.Equal("Lobby", area.ReaderAreaName);
+            Assert.Equal(1, area.TimezoneId);
+        }
+
+        [Fact]
+        public void UpdateUserRecord_WithAdvancedPermissions_SendsReaderAreasAloneButRefusesExpiryBeforeActivation()
+        {
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["AdvancedPermissionsEnabled"] = true,
+                ["UpdateUserRecord"] = true
+            });
+            var areas = new IndividualReaderAreasSet().IndividualReaderAreas;
+            areas.Rows.Add(3, "Lobby", 1);
+            var fields = new[] { "", "", "", "" };
+
+            Assert.True(client.UpdateUserRecord(42, null, areas, 1, false, false, "Ann", "", "Lee", "", "", null, "", DateTime.Today, true, "", DateTime.Today.AddYears(1), fields, false));
+            Assert.False(client.UpdateUserRecord(42, null, areas, 1, false, false, "Ann", "", "Lee", "", "", null, "", DateTime.Today, true, "", DateTime.Today.AddDays(-1), fields, false));
+            Assert.Equal("Warning: Expiry date must fall after the Activation date", client.LastErrorMessage);
+        }
+
+        [Fact]
+        public void ActivateIoBoardRelays_SendsTheDurationWithAPointUnderACommaDecimalCulture()
+        {
+            string sent = null;
+            var client = ServerReplies.Client(new Dictionary<string, object>
+            {
+                ["ActivateIoBoardRelays"] = (Func<object[], object>)(args => { sent = (string)args[1]; return true; })
+            });
+            var relay = new IoBoardRelaySetting { RelayIndex = 1, RelaySetting = IoBoardRelaySettingOptions.TimeBased, RelayOpenDuration = 5 };
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            try
+            {
+                Assert.True(client.ActivateIoBoardRelays(3, new[] { relay }));
+            }
+            finally
+            {
+                Thread.CurrentThread.CurrentCulture = culture;
+            }
+
+            Assert.Equal("<Relay index=\"1\" action=\"2\" duration=\"5.0\"/>", sent);
         }
     }
 }

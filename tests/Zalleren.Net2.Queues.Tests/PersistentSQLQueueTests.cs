@@ -106,6 +106,22 @@ namespace Zalleren.Net2.Queues.Tests
         }
 
         [Fact]
+        public void An_unreachable_database_keeps_the_statement_and_the_queue_running()
+        {
+            _fixture.WaitUntilEmpty();
+            var connection = PersistentSQLQueue.DbConnectionString;
+            PersistentSQLQueue.DbConnectionString = "Data Source=127.0.0.1,1;User ID=x;Password=y;Initial Catalog=Net2;Connect Timeout=1";
+            _fixture.Queue.EnqueueExecuteNonQuery("UPDATE t SET a = 5");
+            Thread.Sleep(3000);
+            Assert.Single(Directory.GetFiles(_fixture.Folder));
+
+            PersistentSQLQueue.DbConnectionString = connection;
+            _fixture.Queue.EnqueueExecuteNonQuery("UPDATE t SET a = 6");
+
+            Assert.True(_fixture.WaitUntilEmpty());
+        }
+
+        [Fact]
         public void An_empty_statement_is_refused()
         {
             Assert.Throws<ArgumentException>(() => _fixture.Queue.EnqueueExecuteNonQuery(""));

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Drawing;
 using System.Linq;
 using Xunit;
 using Zalleren.Net2.Timeline.Control;
@@ -128,6 +129,19 @@ namespace Zalleren.Net2.Timeline.Control.Tests
             day.UpdateDayTimesheetData(Entries(("09:00", null, 1, false, false)));
             Assert.True(day.SearchForType(SearchType.IncompleteEntry));
         }
+
+        [Fact]
+        public void AClickedSessionStaysSelectedWhenThePointerMovesOffIt()
+        {
+            var day = NewDay();
+            day.UpdateDayTimesheetData(Entries(("09:00", "12:00", 1, false, false)));
+
+            // At 240 pixels a day, 10:00 is at x 100 and nothing lies at x 200.
+            day.ProcessMouseClick(new PointF(100, 8), 240, DrawMode.Detail);
+            Assert.False(day.ProcessMouseMove(new PointF(200, 8), 240, DrawMode.Detail));
+
+            Assert.Equal(DisplayDataType.Timesheet, day.SelectData.DisplayDataType);
+        }
     }
 
     public class QuerySchedulerTests
@@ -185,6 +199,25 @@ namespace Zalleren.Net2.Timeline.Control.Tests
             Assert.Equal(QueryType.TimesheetData, scheduler.GetNextQuery().QueryType);
             Assert.False(scheduler.HasMissingHighPriorityData(true));
             Assert.Null(scheduler.GetNextQuery());
+        }
+
+        [Fact]
+        public void BackgroundLoadingGoesOnPastABlockTooOldForAccess()
+        {
+            var start = DateTime.Today.AddYears(-2);
+            var end = start.AddDays(20);
+            var scheduler = new QueryScheduler();
+            scheduler.Initialise(Users(20, start, end), start, end);
+            // In view: the first 10 users only; users 11 to 20 are background work.
+            scheduler.UpdateCurrentLocation(0, 0, 30, 3);
+
+            Assert.Equal(QueryType.SummaryData, scheduler.GetNextQuery().QueryType);
+            Assert.Equal(QueryType.TimesheetData, scheduler.GetNextQuery().QueryType);
+
+            var background = scheduler.GetNextQuery();
+            Assert.NotNull(background);
+            Assert.Equal(QueryType.TimesheetData, background.QueryType);
+            Assert.Equal("11,12,13,14,15,16,17,18,19,20", background.UserIdList);
         }
     }
 }

@@ -72,6 +72,8 @@ namespace Zalleren.Net2.Timeline.Control.Tests
             }
             catch (SocketException) { }
             catch (ObjectDisposedException) { }
+            // Mono's listener, once stopped, refuses the next accept this way.
+            catch (InvalidOperationException) { }
         }
 
         /// <summary>COLMETADATA, the ROWs, DONEINPROC, RETURNSTATUS 0, DONEPROC (MS-TDS 2.2.7).</summary>

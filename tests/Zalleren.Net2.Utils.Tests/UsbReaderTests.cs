@@ -93,6 +93,51 @@ namespace Zalleren.Net2.Utils.Tests
             }
         }
 
+        /// <summary>A reader whose reports the test hands in, as the read thread would.</summary>
+        private sealed class Reader : UsbReader
+        {
+            public void Receive(byte[] frame)
+            {
+                byte[] buffer = new byte[65];
+                frame.CopyTo(buffer, 1);
+                var report = new UsbReaderInputReport();
+                report.SetData(buffer);
+                HandleDataReceived(report);
+            }
+        }
+
+        [Fact]
+        public void Reply_after_an_unsolicited_report_answers_the_command()
+        {
+            using (var reader = (Reader)HIDDevice.CreateDevice(typeof(Reader), _node))
+            {
+                // A card read while no command waits.
+                reader.Receive(Reply(0x22, 0, 0x55));
+                // The reader answers 50 ms after the command reaches it.
+                var answer = new Thread(() =>
+                {
+                    while (new FileInfo(_node).Length == 0) Thread.Sleep(5);
+                    Thread.Sleep(50);
+                    reader.Receive(Reply(0x23, 0, 0x66));
+                });
+                answer.Start();
+
+                bool answered = reader.SendMessage(BOARD_CMD.CMD_SET_PWM, new byte[] { 20, 7 }, false);
+                answer.Join();
+                Assert.True(answered);
+                Assert.Equal(new byte[] { 0x66 }, reader._reply._data);
+            }
+        }
+
+        [Fact]
+        public void Reply_decodes_on_an_instance_whose_last_decode_failed()
+        {
+            var reply = new usbReaderData();
+            Assert.False(reply.DecodeMessage(new byte[] { 0x02, 3, 0 }));
+            Assert.True(reply.DecodeMessage(Reply(0x11, 9, 0xAA)));
+            Assert.Equal(new byte[] { 0xAA }, reply._data);
+        }
+
         [Fact]
         public void Device_that_cannot_be_opened_gives_null()
         {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting;
@@ -7,6 +8,7 @@ using System.Runtime.Remoting.Channels;
 using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
+using Zalleren.Cryptography;
 using Zalleren.Remoting.Channel;
 
 namespace Zalleren.Remoting.Channel.Tests
@@ -129,6 +131,24 @@ namespace Zalleren.Remoting.Channel.Tests
 
             Assert.Same(first, second);
             Assert.Contains($"localhost:{_server.Port}", PaxConnection.GetAddresses(first));
+        }
+
+        [Fact]
+        public void ClientEncryptionLeavesTheServerSessionKeysAlone()
+        {
+            // One process serves a session and is the client of another: the client's key must not land in the session.
+            var session = new AES();
+            byte[] sessionKey = session.Key;
+            Guid sessionId = Guid.NewGuid();
+            PaxEncryptionHelper.m_SessionList[sessionId] = session;
+            var clientKeys = new AES();
+            Guid channelGuid = Guid.NewGuid();
+            PaxEncryptionHelper.m_ClientSessionsInfo[channelGuid] = new PaxClientEncryptionInfo(Guid.NewGuid(), clientKeys.IV, clientKeys.Key);
+
+            PaxEncryptionHelper.EncryptStream(new MemoryStream(new byte[] { 1, 2, 3 }), false, sessionId);
+            PaxEncryptionHelper.EncryptStream(new MemoryStream(new byte[] { 1, 2, 3 }), true, channelGuid);
+
+            Assert.Equal(sessionKey, PaxEncryptionHelper.m_SessionList[sessionId].Key);
         }
     }
 }

@@ -17,7 +17,8 @@ namespace Zalleren.Remoting.Channel.Tests
         /// An echo peer on 127.0.0.1: the connection's channel info and frames come back as sent, so
         /// what PaxMessage.Send writes is what the connection's receive path reads.
         /// </summary>
-        private static int StartEchoPeer()
+        /// <param name="piece">When not 0, echoes in pieces of this many bytes with a pause between, as TCP may deliver them.</param>
+        private static int StartEchoPeer(int piece = 0)
         {
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
@@ -28,7 +29,19 @@ namespace Zalleren.Remoting.Channel.Tests
                     listener.Stop();
                     var buffer = new byte[8192];
                     int n;
-                    try { while ((n = s.Receive(buffer)) > 0) s.Send(buffer, n, SocketFlags.None); }
+                    s.NoDelay = true;
+                    try
+                    {
+                        while ((n = s.Receive(buffer)) > 0)
+                        {
+                            int step = piece == 0 ? n : piece;
+                            for (int sent = 0; sent < n; sent += step)
+                            {
+                                s.Send(buffer, sent, Math.Min(step, n - sent), SocketFlags.None);
+                                if (piece != 0) Thread.Sleep(20);
+                            }
+                        }
+                    }
                     catch (SocketException) { }
                 }
             }) { IsBackground = true }.Start();
@@ -64,6 +77,30 @@ namespace Zalleren.Remoting.Channel.Tests
                 received.MessageBody.CopyTo(got);
                 Assert.Equal(data, got.ToArray());
                 PaxMessage.DisposeSinkStream(received.MessageBody);
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
+
+        [Fact]
+        public void FrameWhoseGuidArrivesInPiecesIsRead()
+        {
+            PaxMessage.IsOnClient = true;
+            var channel = new PaxClientChannel(new Dictionary<string, object> { ["ChannelGuid"] = Guid.NewGuid() }, null);
+            PaxConnection connection = PaxConnection.GetConnection($"127.0.0.1:{StartEchoPeer(6)}", channel);
+            try
+            {
+                Stream body = PaxMessage.CreateNewStream(3);
+                body.Write(new byte[] { 1, 2, 3 }, 0, 3);
+                Guid guid = Guid.NewGuid();
+
+                IAsyncResult ar = PaxUtilites.BeginReadMessage(guid, connection, null, null);
+                PaxMessage.Send(connection, guid, new TransportHeaders(), body);
+                Assert.True(ar.AsyncWaitHandle.WaitOne(20000));
+
+                Assert.Equal(guid, PaxUtilites.EndReadMessage(out _, ar).Guid);
             }
             finally
             {

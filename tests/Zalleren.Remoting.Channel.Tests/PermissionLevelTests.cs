@@ -1,5 +1,7 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using Xunit;
 using Zalleren.RemotingLayer.Channel;
@@ -40,6 +42,21 @@ namespace Zalleren.Remoting.Channel.Tests
         public void TicketRefusesOtherMethodsFromAnUnlistedProgram()
         {
             Assert.Null(PaPermissionLevel.VerifyRequestMessage(Call("OpenDoor"), Guid.NewGuid(), true));
+        }
+
+        [Fact]
+        public void FinalizingAnAbandonedFormatterSinkKeepsTheChannelLoggedIn()
+        {
+            var channel = new PaxClientChannel(new Dictionary<string, object> { ["ChannelGuid"] = Guid.NewGuid() }, null);
+            var login = new PaPermissionLevel { UserTicket = Guid.NewGuid(), HasAuthenticatedOk = true };
+            ((PaxChannelData)channel.ChannelData).ClientPermissions = login;
+
+            // What the garbage collector runs for a sink whose proxy was dropped, while other sinks share the login.
+            var abandoned = new PaxClientFormatterSink(null, channel);
+            typeof(PaxClientFormatterSink).GetMethod("Finalize", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(abandoned, null);
+
+            Assert.True(login.HasAuthenticatedOk);
+            Assert.NotEqual(Guid.Empty, login.UserTicket);
         }
     }
 }

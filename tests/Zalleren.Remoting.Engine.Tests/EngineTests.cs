@@ -144,6 +144,73 @@ namespace Zalleren.Remoting.Engine.Tests
             Assert.NotNull(next.Received);
         }
 
+        [Fact]
+        public void ACallWithANullArgumentConvertsToAMethodCall()
+        {
+            var call = new MethodCall(new[]
+            {
+                new Header("__Uri", "/NCPabRemotingLayer"),
+                new Header("__MethodName", "UpdateStaffCategories"),
+                new Header("__TypeName", typeof(RemotingLayer).AssemblyQualifiedName),
+                new Header("__MethodSignature", new[] { typeof(string) }),
+                new Header("__Args", new object[] { null }),
+            });
+
+            MethodCall converted = new MessageWrapper(call).ConvertMessagePropertiesToMethodCall();
+
+            Assert.Equal("UpdateStaffCategories", converted.MethodName);
+            Assert.Null(converted.Args[0]);
+        }
+
+        [Fact]
+        public void EachObjectAndEachCallerKeepTheirOwnObjectSink()
+        {
+            var property = new VerifyPermsProperty("VerifyPermissions");
+            var op1 = new PaPermissionLevel { UserDisplayName = "op1", AllowableMethods = new Dictionary<string, int> { ["OpenDoor"] = 1 } };
+            var op2 = new PaPermissionLevel { UserDisplayName = "op2", AllowableMethods = new Dictionary<string, int> { ["OpenDoor"] = 1 } };
+            IPermissionLevel seenByOp1 = null;
+            IMessageSink firstSink = null;
+            firstSink = property.GetObjectSink(null, new Inside(msg =>
+            {
+                if (msg.Properties[Constants.Message.ClientUserKey] != op1) return;
+                // op2's call is checked on another thread while op1's call runs.
+                var other = new System.Threading.Thread(() => firstSink.SyncProcessMessage(Call("OpenDoor", op2)));
+                other.Start();
+                other.Join();
+                seenByOp1 = property.GetPermLevelForCurrentUser();
+            }));
+            var second = new Next();
+
+            property.GetObjectSink(null, second).SyncProcessMessage(Call("OpenDoor", op1));
+            firstSink.SyncProcessMessage(Call("OpenDoor", op1));
+
+            Assert.NotNull(second.Received);
+            Assert.Same(op1, seenByOp1);
+        }
+
+        private class Inside : IMessageSink
+        {
+            private readonly Action<IMessage> _run;
+            public Inside(Action<IMessage> run) { _run = run; }
+            public IMessage SyncProcessMessage(IMessage msg) { _run(msg); return msg; }
+            public IMessageCtrl AsyncProcessMessage(IMessage msg, IMessageSink replySink) => null;
+            public IMessageSink NextSink => null;
+        }
+
+        [Fact]
+        public void AStatusPollForAnUnknownTicketReleasesTheLock()
+        {
+            // The object itself, not a proxy: ViewServerStatus is not open to a call without a user.
+            var layer = (RemotingLayer)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(RemotingLayer));
+            typeof(RemotingLayer).GetConstructor(Type.EmptyTypes).Invoke(layer, null);
+            var rwLock = (System.Threading.ReaderWriterLock)typeof(RemotingLayer).GetField("_rwLock", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
+
+            Assert.Equal(string.Empty, layer.ViewServerStatus(Guid.NewGuid()));
+
+            // Another caller (a registration or an event) can still take the lock.
+            System.Threading.Tasks.Task.Run(() => { rwLock.AcquireWriterLock(100); rwLock.ReleaseLock(); }).Wait();
+        }
+
         private static readonly Type Manager = typeof(EngineManager);
         private static object Field(string name) => Manager.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
 

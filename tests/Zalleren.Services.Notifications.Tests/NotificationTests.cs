@@ -213,6 +213,27 @@ namespace Zalleren.Services.Notifications.Tests
             Assert.Empty(gateway.Received);
         }
 
+        [Fact]
+        public void Data_KeysOfAnyValueAreLowercased_AndAMissingKeyIsNotFound()
+        {
+            var data = Data();
+            data.Add("DoorId", 7);
+
+            Assert.True(data.ContainsKey("doorid"));
+            Assert.Equal(7, data["DOORID"]);
+            Assert.Equal(false, data.TryGetValue("Missing", out var value));
+            Assert.Null(value);
+        }
+
+        [Fact]
+        public void EqualNotifications_CountOnceInAHashSet()
+        {
+            Dtos.EmailNotificationDto Dto(params string[] to) =>
+                new Dtos.EmailNotificationDto { To = to, Body = new Dtos.BaseNotificationBodyDto { Template = "door-forced", Data = Data() } };
+
+            Assert.Single(new HashSet<INotification> { Dto("a@example.com", "b@example.com"), Dto("b@example.com", "a@example.com") });
+        }
+
         [Theory]
         [InlineData("447700900123", typeof(MissingCountryCodeException))]
         [InlineData("+44+7700900123", typeof(MissingCountryCodeException))]
