@@ -628,8 +628,8 @@ namespace Zalleren.Net2.Timeline.Control
                     _timeScrollerSmallChange = TIME_SCROLL_SMALL_CHANGE / _zoomSliderValue;
                     _timeScrollerLargeChange = TIME_SCROLL_LARGE_CHANGE / _zoomSliderValue;
                     // Reverse of the scroller-to-day mapping. It uses the new large change set
-                    // above, and it is held at 1 or above so a view
-                    // centred before day 0 still maps to a valid scroller position.
+                    // above, and it is held at 1 or above so a view centred before day 0 still maps
+                    // to a valid scroller position.
                     _timeScrollerValue = (Int32)Math.Max(zoomPosAfter * (TIME_SCROLL_MAX - _timeScrollerLargeChange) / (_dataDocument.DayCount - 1), TIME_SCROLL_MIN);
 
                     if (TimeScrollerLargeChangeEvent != null)
