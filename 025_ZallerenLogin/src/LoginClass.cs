@@ -119,18 +119,17 @@ namespace Zalleren.Login
 				// Example: from "Server=a;Database=b;User Id=c;" only "Database=b" is kept. An
 				// empty connection string yields "".
 				char[] separator = new char[1] { ';' };
-				string[] array = _connectionString.Split(separator);
+				string[] segments = _connectionString.Split(separator);
 				string result = "";
-				string[] array2 = array;
-				int num = 0;
+				int index = 0;
 				{
-					for (; num < array2.Length; num++)
+					for (; index < segments.Length; index++)
 					{
-						if (!array2[num].StartsWith("server", StringComparison.CurrentCultureIgnoreCase))
+						if (!segments[index].StartsWith("server", StringComparison.CurrentCultureIgnoreCase))
                         {
-							if (!array2[num].StartsWith("user", StringComparison.CurrentCultureIgnoreCase) && array2[num].Length > 0)
+							if (!segments[index].StartsWith("user", StringComparison.CurrentCultureIgnoreCase) && segments[index].Length > 0)
 							{
-								result = result + ((result.Length == 0) ? "" : ";") + array2[num];
+								result = result + ((result.Length == 0) ? "" : ";") + segments[index];
 							}
                         }
 					}
