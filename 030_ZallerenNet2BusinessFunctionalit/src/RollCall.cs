@@ -211,21 +211,20 @@ namespace Zalleren.Net2.BusinessFunctionality
                 PageBreakRollCall = RegistryFunctions.ReadBooleanFromRegistry((RegistryFunctions.GetRegistryKey("NetServiceSender")), "PageRollCall");
 
                 // get the list of html printers from the registry
-                string[] htmlPrinters = (string[])RegistryFunctions.ReadStringArrayFromRegistry(RegistryFunctions.GetRegistryKey("HtmlPrinting"));
+                string[] htmlPrinters = RegistryFunctions.ReadStringArrayFromRegistry(RegistryFunctions.GetRegistryKey("HtmlPrinting"));
                 // Printers are taken only from the "HtmlPrinting" key; one thread is started per
                 // entry below.
                 _logger.InfoFormat("Lookup Html printers (count {0})", htmlPrinters.Length);
-                string[] printers = htmlPrinters;
 
                 _logger.InfoFormat("Page Break Rollcall is {0}", PageBreakRollCall);
 
                 _logger.Info("Run roll call worker thread");
 
-                for (int i = 0; i < printers.Length; ++i)
+                for (int i = 0; i < htmlPrinters.Length; ++i)
                 {
                     // The printer is copied into a local inside the loop so each delegate captures
                     // its own value rather than a shared one.
-                    string printer = printers[i];
+                    string printer = htmlPrinters[i];
                     _logger.Info("Send to printer");
 
                     // Each printer gets its own foreground thread, so a slow or unavailable
@@ -311,7 +310,7 @@ namespace Zalleren.Net2.BusinessFunctionality
         {
             Email email = new Email();
             System.Net.Mail.MailMessage mailMessage = new System.Net.Mail.MailMessage();
-            string tempFile1 = string.Empty;
+            string attachmentFile = string.Empty;
             string[] recipients;
 
             try
@@ -325,10 +324,10 @@ namespace Zalleren.Net2.BusinessFunctionality
                     // The attachment file is built before the recipient list is checked, so it is
                     // created even when no recipients are configured. The finally block still
                     // deletes it in that case.
-                    tempFile1 = CreateRollcallAttachment(pParams);
+                    attachmentFile = CreateRollcallAttachment(pParams);
                     recipients = GetRecipients();
 
-                    if (recipients != null && recipients.Length != 0 && !string.IsNullOrEmpty(tempFile1))
+                    if (recipients != null && recipients.Length != 0 && !string.IsNullOrEmpty(attachmentFile))
                     {
                         mailMessage.From = new System.Net.Mail.MailAddress(email.FromAddr);
                         mailMessage.Subject = Lang.LoadString(378);
@@ -343,7 +342,7 @@ namespace Zalleren.Net2.BusinessFunctionality
                             mailMessage.To.Add(targetAddress);
                         }
 
-                        mailMessage.Attachments.Add(new System.Net.Mail.Attachment(tempFile1));
+                        mailMessage.Attachments.Add(new System.Net.Mail.Attachment(attachmentFile));
 
                         using (var smtp = new System.Net.Mail.SmtpClient(email.Server))
                         {
@@ -381,7 +380,7 @@ namespace Zalleren.Net2.BusinessFunctionality
                 // The message is disposed before the attachment is deleted, so the attachment's
                 // handle on the file is released first.
                 mailMessage.Dispose();
-                DeleteRollcallAttachment(tempFile1);
+                DeleteRollcallAttachment(attachmentFile);
             }
         }
 
@@ -420,7 +419,7 @@ namespace Zalleren.Net2.BusinessFunctionality
         /// <returns>True if the file could not be opened</returns>
         private static bool FileInUse(string path)
         {
-            bool r = false;
+            bool inUse = false;
             try
             {
                 //Just opening the file as open/create
@@ -428,16 +427,16 @@ namespace Zalleren.Net2.BusinessFunctionality
                 {
                     if (fs.CanWrite)
                     {
-                        r = false;
+                        inUse = false;
                         fs.Close();
                     }
                 }
             }
             catch (Exception)
             {
-                r = true;
+                inUse = true;
             }
-            return r;
+            return inUse;
         }
 
         /// <summary>
@@ -554,24 +553,24 @@ namespace Zalleren.Net2.BusinessFunctionality
         /// </summary>
         private static string GetAreaName(long ACUAddress)
         {
-            Object o;
+            Object equipmentData;
 
             // The address is a long formatted into the SQL text, so only digits reach the query.
             var cmdText = string.Format("select EquipmentData from CTSchedule where Address = {0}", ACUAddress);
 
             try
             {
-                o = DataProvider.ExecuteScalar(cmdText, typeof(System.String));
+                equipmentData = DataProvider.ExecuteScalar(cmdText, typeof(System.String));
                 // If no row matches, the scalar is null and ToString throws. The catch below then
                 // logs it and returns an empty area name.
-                return o.ToString();
+                return equipmentData.ToString();
             }
 
-            catch (Exception x)
+            catch (Exception ex)
             {
                 // The doubled braces leave a literal "{0}" after the first format, for the
                 // logger's own formatting pass.
-                _logger.WarnFormat(string.Format("Unable to find area name for {0}: {{0}}", ACUAddress), x);
+                _logger.WarnFormat(string.Format("Unable to find area name for {0}: {{0}}", ACUAddress), ex);
                 return string.Empty;
             }
         }
