@@ -58,7 +58,7 @@ namespace Zalleren.Framework
       this._hasOpenedOfficeButton = false;
       this.Text = Language.GetText(1);
       this.Icon = Icon.ExtractAssociatedIcon(Assembly.GetEntryAssembly().Location);
-      Application.AddMessageFilter((IMessageFilter) new GlobalMouseHandler());
+      Application.AddMessageFilter(new GlobalMouseHandler());
     }
 
     private void ZallerenMain_Load(object sender, EventArgs e)
@@ -70,15 +70,15 @@ namespace Zalleren.Framework
         if (chosenHost.Length > 0)
           hostName = chosenHost;
       }
-      ZallerenMain._logger.Info((object) "****************************************");
-      ZallerenMain._logger.Info((object) "Card Designer starting");
-      ZallerenMain._logger.Info((object) "****************************************");
+      ZallerenMain._logger.Info("****************************************");
+      ZallerenMain._logger.Info("Card Designer starting");
+      ZallerenMain._logger.Info("****************************************");
       SplashScreen splashScreen = new SplashScreen()
       {
         TopMost = false
       };
       splashScreen.Show();
-      ZallerenMain._logger.Info((object) string.Format("Connecting to server {0}", (object) hostName));
+      ZallerenMain._logger.Info(string.Format("Connecting to server {0}", hostName));
       try
       {
         this._serverConfig = this.serverConnection.Connect(hostName, applicationName);
@@ -90,7 +90,7 @@ namespace Zalleren.Framework
       }
       catch (Exception)
       {
-        int num = (int) MessageBox.Show("Unable to connect to the server.");
+        MessageBox.Show("Unable to connect to the server.");
         Environment.Exit(0);
       }
       if (!this.serverConnection.IsConnected)
@@ -100,7 +100,7 @@ namespace Zalleren.Framework
       Application.DoEvents();
       try
       {
-        ZallerenMain._logger.Info((object) "Logging in");
+        ZallerenMain._logger.Info("Logging in");
         splashScreen.TopMost = false;
         // Login shows its own UI, so the splash is kept behind it and raised again only after
         // login succeeds.
@@ -109,7 +109,7 @@ namespace Zalleren.Framework
         string connectionString = this.serverConnection.SQLConnectionString;
         splashScreen.TopMost = true;
         Application.DoEvents();
-        ZallerenMain._logger.Info((object) "Initialising data access");
+        ZallerenMain._logger.Info("Initialising data access");
         if (!DataAccess.Initialise(connectionString))
         {
           splashScreen.Hide();
@@ -117,10 +117,10 @@ namespace Zalleren.Framework
           throw new Exception(Language.GetText(33));
         }
         DataAccess.CheckConnectionString(ref connectionString);
-        ZallerenMain._logger.Info((object) "Data access initialised");
-        ZallerenMain._logger.Info((object) string.Format("User level: {0}", (object) this.level));
-        ZallerenMain._logger.Info((object) string.Format("User ID: {0}", (object) this.userID));
-        ZallerenMain._logger.Info((object) string.Format("User name: {0}", (object) this.username));
+        ZallerenMain._logger.Info("Data access initialised");
+        ZallerenMain._logger.Info(string.Format("User level: {0}", this.level));
+        ZallerenMain._logger.Info(string.Format("User ID: {0}", this.userID));
+        ZallerenMain._logger.Info(string.Format("User name: {0}", this.username));
         // Creating the ribbon tab may select it and raise the tab-changed handler, which builds
         // the main component before data access code later relies on it.
         this.LoadSectionTab(28);
@@ -141,27 +141,27 @@ namespace Zalleren.Framework
           this.tmrUserLastActive.Enabled = true;
         }
         SuperTooltipInfo tooltipInfo = new SuperTooltipInfo(Language.GetText(35), (string) null, Language.GetText(36), (Image) null, (Image) null, eTooltipColor.Lemon);
-        this.officeStartButton.Image = (Image) Resources.CardDesigner;
+        this.officeStartButton.Image = Resources.CardDesigner;
         this.superTooltip.SetSuperTooltip((IComponent) this.officeStartButton, tooltipInfo);
         this.timer.Interval = 2000;
         this.timer.Start();
       }
       catch (UnauthorizedAccessException)
       {
-        int num = (int) MessageBox.Show(Language.GetText(47));
+        MessageBox.Show(Language.GetText(47));
         Environment.Exit(0);
       }
       catch (Exception ex)
       {
         splashScreen.Dispose();
-        ZallerenMain._logger.Fatal((object) "Unable to start the application", ex);
+        ZallerenMain._logger.Fatal("Unable to start the application", ex);
         Environment.Exit(0);
       }
     }
 
     private static string ChooseAndSetHost()
     {
-      string str;
+      string serverName;
       ServerChooser serverChooser = new ServerChooser()
       {
         StartPosition = FormStartPosition.CenterScreen
@@ -170,29 +170,29 @@ namespace Zalleren.Framework
       // empty string.
       if (serverChooser.ShowDialog() == DialogResult.OK && serverChooser.ServerName.Length > 0)
       {
-        str = serverChooser.ServerName;
-        Net2Settings.HostName = str;
+        serverName = serverChooser.ServerName;
+        Net2Settings.HostName = serverName;
       }
       else
-        str = "";
+        serverName = "";
       // The chooser's connections are closed on every path before the dialog is disposed.
       serverChooser.CloseConnections();
       serverChooser.Dispose();
-      return str;
+      return serverName;
     }
 
     private void LoadSectionTab(int ID)
     {
-      string text = Language.GetText(ID);
+      string tabName = Language.GetText(ID);
       // The ribbon tab and the hidden content tab share the localized text as their name, which is
       // how the selection handler pairs them.
-      this.ribbonFramework.CreateRibbonTab(Language.GetText(ID), text).Tag = (object) ID;
+      this.ribbonFramework.CreateRibbonTab(Language.GetText(ID), tabName).Tag = ID;
       TabItem tabItem = new TabItem();
-      tabItem.Name = text;
+      tabItem.Name = tabName;
       TabControlPanel tabControlPanel = new TabControlPanel();
       tabControlPanel.Dock = DockStyle.Fill;
-      this.tabComponents.Controls.Add((Control) tabControlPanel);
-      tabItem.AttachedControl = (Control) tabControlPanel;
+      this.tabComponents.Controls.Add(tabControlPanel);
+      tabItem.AttachedControl = tabControlPanel;
       this.tabComponents.Tabs.Add(tabItem);
     }
 
@@ -219,7 +219,7 @@ namespace Zalleren.Framework
         {
           RibbonPanel ribbonPanel = mainComponent.GetRibbonPanel() as RibbonPanel;
           ribbonPanel.Name = RIBBON_PANEL_NAME + selectedRibbonTabItem.Name;
-          this.ribbonFramework.Controls.Add((Control) ribbonPanel);
+          this.ribbonFramework.Controls.Add(ribbonPanel);
           selectedRibbonTabItem.Panel = ribbonPanel;
         }
         // Only one status bar is docked at a time; the previous tab's bar is removed before the
@@ -228,7 +228,7 @@ namespace Zalleren.Framework
           this.Controls.Remove(this.Controls[STATUS_BAR_NAME]);
         Bar statusBar = mainComponent.GetStatusBar() as Bar;
         statusBar.Name = STATUS_BAR_NAME;
-        this.Controls.Add((Control) statusBar);
+        this.Controls.Add(statusBar);
         ItemContainer officeControl = mainComponent.GetOfficeControl() as ItemContainer;
         this.officeStartButton.SubItems.Clear();
         this.officeStartButton.SubItems.Add((BaseItem) officeControl);
@@ -236,7 +236,7 @@ namespace Zalleren.Framework
       }
       catch (Exception ex)
       {
-        ZallerenMain._logger.Fatal((object) ex);
+        ZallerenMain._logger.Fatal(ex);
       }
     }
 
@@ -254,28 +254,28 @@ namespace Zalleren.Framework
         (tabComponent.AttachedControl as Panel).Controls.Add(control);
         IMainComponent mainComponent = control as IMainComponent;
         mainComponent.SubscribeToCloseEvent(new EventHandler(this.CloseApplication_Handler));
-        this.mAppComponents.Add((object) mainComponent);
+        this.mAppComponents.Add(mainComponent);
       }
       return control;
     }
 
     private Control CreateComponent(int componentId)
     {
-      Control control = (Control) null;
+      Control control = null;
       try
       {
         // Only section 28 maps to a component; any other ID yields null.
         switch (componentId)
         {
           case 28:
-            control = (Control) new MainComponentObject(this.serverConnection.SQLConnectionString, this._args);
+            control = new MainComponentObject(this.serverConnection.SQLConnectionString, this._args);
             break;
         }
       }
       catch (Exception ex)
       {
-        string message = string.Format((IFormatProvider) CultureInfo.InvariantCulture, "Unable to create component {0}", (object) Language.GetText(componentId));
-        ZallerenMain._logger.Error((object) message, ex);
+        string message = string.Format(CultureInfo.InvariantCulture, "Unable to create component {0}", Language.GetText(componentId));
+        ZallerenMain._logger.Error(message, ex);
       }
       return control;
     }
@@ -284,22 +284,22 @@ namespace Zalleren.Framework
 
     private void ZallerenMain_FormClosing(object sender, FormClosingEventArgs e)
     {
-      bool flag = false;
+      bool keepOpen = false;
       try
       {
         // The first component that asks to keep the application open cancels the close; later
         // components are not asked.
         for (int index = 0; index < this.mAppComponents.Count; ++index)
         {
-          flag = (this.mAppComponents[index] as IMainComponent).ClosingApplication();
-          if (flag)
+          keepOpen = (this.mAppComponents[index] as IMainComponent).ClosingApplication();
+          if (keepOpen)
             break;
         }
-        e.Cancel = flag;
+        e.Cancel = keepOpen;
       }
       catch (Exception ex)
       {
-        ZallerenMain._logger.Error((object) ex);
+        ZallerenMain._logger.Error(ex);
       }
     }
 
@@ -324,9 +324,9 @@ namespace Zalleren.Framework
       // AutoLogOutInterval is in minutes, so with 15 the app exits on the first five-second tick
       // after 15 idle minutes.
       TimeSpan timeSpan = DateTime.Now - GlobalKeyboardHandler.UserLastActive;
-      if (timeSpan.TotalMinutes < (double) this.AutoLogOutInterval)
+      if (timeSpan.TotalMinutes < this.AutoLogOutInterval)
         return;
-      ZallerenMain._logger.InfoFormat("User inactive for {0} minutes, closing the application", (object) this.AutoLogOutInterval);
+      ZallerenMain._logger.InfoFormat("User inactive for {0} minutes, closing the application", this.AutoLogOutInterval);
       Environment.Exit(0);
     }
 
