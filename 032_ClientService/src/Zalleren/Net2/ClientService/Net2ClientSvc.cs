@@ -465,8 +465,8 @@ namespace Zalleren.Net2.ClientService
                 {
                     // The interface is matched by its simple name only, so a type implementing
                     // another interface that has the same name would also pass.
-                    string iintName = typeof(ILoadableServer).Name;
-                    if (server.GetInterface(iintName) == null)
+                    string interfaceName = typeof(ILoadableServer).Name;
+                    if (server.GetInterface(interfaceName) == null)
                     {
                         _logger.ErrorFormat("Type '{0}' does not implement interface ILoadableServer",
                             typeName);
