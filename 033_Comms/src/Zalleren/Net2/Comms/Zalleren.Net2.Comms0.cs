@@ -65,9 +65,8 @@ namespace Zalleren.Net2.Comms
                 _socket.LingerState.Enabled = true;
                 _socket.LingerState.LingerTime = LINGER;
             }
-            catch (SocketException e)
+            catch (SocketException)
             {
-                SocketError errorCode = e.SocketErrorCode;
             }
             // If the Socket constructor threw, _socket is null here; on a failed connect it is the
             // unconnected socket, which yields false.
@@ -81,19 +80,18 @@ namespace Zalleren.Net2.Comms
                 SocketError errorCode;
                 // Zero bytes means the peer closed the connection; no event is raised and
                 // receiving stops.
-                int num = _socket.EndReceive(ar, out errorCode);
-                if ((num > 0) && (errorCode == SocketError.Success))
+                int bytesRead = _socket.EndReceive(ar, out errorCode);
+                if ((bytesRead > 0) && (errorCode == SocketError.Success))
                 {
                     // Only the bytes actually received are decoded; a multibyte character split
                     // across two reads decodes as replacement characters.
-                    byte[] bytes = _buffer.Take(num).ToArray();
+                    byte[] bytes = _buffer.Take(bytesRead).ToArray();
                     string data = _encoding.GetString(bytes);
-                    string str2 = _host;
-                    Receive?.Invoke(data, str2);
+                    Receive?.Invoke(data, _host);
                 }
                 // The next receive is queued only after the handler returns, so Receive handlers
                 // run one at a time and a slow handler delays reading.
-                if ((_closing == false) && (num > 0) && (errorCode == SocketError.Success))
+                if ((_closing == false) && (bytesRead > 0) && (errorCode == SocketError.Success))
                 {
                     _socket.BeginReceive(_buffer, 0, READBUFFERSIZE, RECEIVESOCKETFLAGS, new AsyncCallback(ReceiveCallback), null);
                 }

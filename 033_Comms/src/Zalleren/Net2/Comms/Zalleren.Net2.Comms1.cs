@@ -23,7 +23,6 @@ namespace Zalleren.Net2.Comms
 
         public bool Open(string address, int port)
         {
-            bool flag;
             try
             {
                 Close();
@@ -53,15 +52,14 @@ namespace Zalleren.Net2.Comms
             }
             catch (Exception)
             {
-                flag = false;
+                return false;
             }
-            return flag;
         }
 
         private void ReceiveCallback(IAsyncResult ar)
         {
             IPEndPoint endPoint = null;
-            string str = null;
+            string message = null;
             try
             {
                 // After Close, the pending receive completes with _udpClient null and the callback
@@ -78,13 +76,13 @@ namespace Zalleren.Net2.Comms
                 // survive the COM string boundary.
                 if (_useBase64Encoding == true)
                 {
-                    str = Convert.ToBase64String(inbuf);
+                    message = Convert.ToBase64String(inbuf);
                 }
                 else
                 {
-                    str = _encoding.GetString(inbuf);
+                    message = _encoding.GetString(inbuf);
                 }
-                Receive?.Invoke(str, endPoint.Address.ToString());
+                Receive?.Invoke(message, endPoint.Address.ToString());
             }
             catch (Exception)
             {
@@ -110,8 +108,8 @@ namespace Zalleren.Net2.Comms
 
         public int Send(string data, string destination, int port)
         {
-            UdpClient free = null;
-            int num;
+            UdpClient client = null;
+            int bytesSent;
             try
             {
                 byte[] bytes = _encoding.GetBytes(data);
@@ -119,18 +117,18 @@ namespace Zalleren.Net2.Comms
                 // otherwise a temporary client is connected and disposed for each message.
                 if (_udpClient != null)
                 {
-                    num = _udpClient.Send(bytes, bytes.Length, destination, port);
+                    bytesSent = _udpClient.Send(bytes, bytes.Length, destination, port);
                 }
                 else
                 {
-                    free = new UdpClient(destination, port);
+                    client = new UdpClient(destination, port);
                     try
                     {
-                        num = free.Send(bytes, bytes.Length);
+                        bytesSent = client.Send(bytes, bytes.Length);
                     }
                     finally
                     {
-                        free?.Dispose();
+                        client?.Dispose();
                     }
                 }
             }
@@ -138,9 +136,9 @@ namespace Zalleren.Net2.Comms
             {
                 // Any failure, including an unresolvable destination, returns -1 rather than
                 // throwing to the COM caller.
-                num = -1;
+                bytesSent = -1;
             }
-            return num;
+            return bytesSent;
         }
 
         /// <summary>
@@ -151,7 +149,7 @@ namespace Zalleren.Net2.Comms
         {
             byte[] buffer = null;
             UdpClient client = null;
-            int num3;
+            int bytesSent;
 
             try
             {
@@ -177,14 +175,14 @@ namespace Zalleren.Net2.Comms
                 }
                 if (_udpClient != null)
                 {
-                    num3 = _udpClient.Send(buffer, buffer.Length, destination, port);
+                    bytesSent = _udpClient.Send(buffer, buffer.Length, destination, port);
                 }
                 else
                 {
                     client = new UdpClient(destination, port);
                     try
                     {
-                        num3 = client.Send(buffer, buffer.Length);
+                        bytesSent = client.Send(buffer, buffer.Length);
                     }
                     finally
                     {
@@ -194,9 +192,9 @@ namespace Zalleren.Net2.Comms
             }
             catch (Exception)
             {
-                num3 = -1;
+                bytesSent = -1;
             }
-            return num3;
+            return bytesSent;
         }
         public int Timeout
         {
