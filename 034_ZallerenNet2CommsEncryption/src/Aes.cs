@@ -39,7 +39,7 @@ namespace Zalleren.Net2.Comms.Encryption
             // time.
             _aes.GenerateIV();
 
-            var txt = Encoding.UTF8.GetBytes(data);
+            var plainBytes = Encoding.UTF8.GetBytes(data);
 
             using (var cryptoTransform = _aes.CreateEncryptor(_aes.Key, _aes.IV))
             {
@@ -47,7 +47,7 @@ namespace Zalleren.Net2.Comms.Encryption
                 {
                     using (var cryptoStream = new CryptoStream(memoryStream, cryptoTransform, CryptoStreamMode.Write))
                     {
-                        cryptoStream.Write(txt, 0, txt.Length);
+                        cryptoStream.Write(plainBytes, 0, plainBytes.Length);
                         // Closing flushes the final PKCS7 padded block. ToArray still works on a
                         // closed MemoryStream, so it is read afterwards.
                         cryptoStream.Close();

@@ -25,10 +25,10 @@ namespace Zalleren.Net2.Comms.Encryption
         {
             using (var hash = SHA256.Create())
             {
-                var bytes = salt + enc_str;
+                var saltedText = salt + enc_str;
                 // 16 bytes always encode to 24 Base64 characters.
                 return Convert.ToBase64String(
-                hash.ComputeHash(Encoding.UTF8.GetBytes(bytes)).Take(16).ToArray());
+                hash.ComputeHash(Encoding.UTF8.GetBytes(saltedText)).Take(16).ToArray());
             }
         }
 
