@@ -238,7 +238,7 @@ namespace Zalleren.Net2.Comms.N2CE
 
                     // Array.Resize copies into a new array. Any bytes beyond the original length
                     // are zero.
-                    Array.Resize(ref packet, Math.Max(packet.Length, 1500)); // Increase the size of the array to be encrypted
+                    Array.Resize(ref packet, Math.Max(packet.Length, INC.MAX_PACKET_SIZE)); // Increase the size of the array to be encrypted
 
                     // On return, encLen holds the encrypted length that the array is trimmed or
                     // extended to below.
@@ -362,7 +362,7 @@ namespace Zalleren.Net2.Comms.N2CE
             byte[] outArray;
             int inLen = inMsg.Length;
 
-            short sum = (short)0;
+            short sum = 0;
 
 
             // The sum starts at index 1, so byte 0 is not counted. For example, bytes 02 10 20
@@ -378,7 +378,7 @@ namespace Zalleren.Net2.Comms.N2CE
 
             // Only the low byte of the sum is stored. For example, a sum of 0x1234 gives 0x34.
             outArray[inMsg.Length] = (byte)(sum % 256);
-            outArray[inMsg.Length + 1] = (byte)(0xFF);
+            outArray[inMsg.Length + 1] = 0xFF;
 
             // Because inMsg is passed by ref, the caller's array reference now points to the
             // longer array.
