@@ -687,7 +687,7 @@ namespace Zalleren.Net2.AirCommsServer
                 // bytes, 56 bytes in total.
                 byte[] isp_SetPageMessage = new byte[56];
 
-                uint n = 0;
+                uint chunkOffset = 0;
 
                 while (firmwareImageSize > 0)
                 {
@@ -698,7 +698,7 @@ namespace Zalleren.Net2.AirCommsServer
                         Array.Resize<byte>(ref isp_SetPageMessage, (firmwareImageSize + 5));
                     }
 
-                    Array.Copy(ConvertUtil.ToByteArray(n), 0, isp_SetPageMessage, 0, 4);
+                    Array.Copy(ConvertUtil.ToByteArray(chunkOffset), 0, isp_SetPageMessage, 0, 4);
 
                     Array.Copy(firmwareImageBytes, imageOffset, isp_SetPageMessage, 5, isp_SetPageMessage.Length - 5);
 
@@ -720,7 +720,7 @@ namespace Zalleren.Net2.AirCommsServer
 
                     firmwareImageSize = firmwareImageSize - 51;
                     imageOffset = imageOffset + 51;
-                    n = n + 51;
+                    chunkOffset = chunkOffset + 51;
                 }
 
                 var success = SendMessageCrc32(null, BOARD_CMD.LiteMsgApply, new byte[0]);

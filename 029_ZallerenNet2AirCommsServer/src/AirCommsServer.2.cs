@@ -387,8 +387,8 @@ namespace Zalleren.Net2.AirCommsServer
                 _logger.Info("START_MESSAGE_PUMP");
 
                 // The registry flag BridgeMode picks which worker loop the thread runs.
-                var value = RegistryFunctions.ReadBooleanFromRegistry(RegistryFunctions.GetRegistryKey("Software\\Zalleren-Access\\Net2\\AirCommsServer\\"), "BridgeMode");
-                _workerThread = value ? new Thread(EngineManagerActionsWorker) : new Thread(EngineManagerActionsWorkerParallel);
+                var bridgeMode = RegistryFunctions.ReadBooleanFromRegistry(RegistryFunctions.GetRegistryKey("Software\\Zalleren-Access\\Net2\\AirCommsServer\\"), "BridgeMode");
+                _workerThread = bridgeMode ? new Thread(EngineManagerActionsWorker) : new Thread(EngineManagerActionsWorkerParallel);
                 // As a background thread it does not keep the process alive at exit.
                 _workerThread.IsBackground = true;
                 _runWorker = true;

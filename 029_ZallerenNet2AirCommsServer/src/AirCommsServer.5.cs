@@ -35,17 +35,17 @@ namespace Zalleren.Net2.AirCommsServer
                 // nothing and returns false.
                 if (xmlNodeList.Count > 1)
                 {
-                    foreach (XmlNode xmlNode3 in xmlNodeList)
+                    foreach (XmlNode serialNode in xmlNodeList)
                     {
-                        var eM64MAC = new EUI64MAC
+                        var nanoMac = new EUI64MAC
                         {
-                            SerialNumber = uint.Parse(xmlNode3.InnerText)
+                            SerialNumber = uint.Parse(serialNode.InnerText)
                         };
 
                         // The serial is placed into the SQL text as a decimal number already
                         // checked by uint.Parse, so a value that is not numeric throws before any
                         // query runs.
-                        DataProvider.ExecuteNonQuery(string.Format("delete from [Item] where SerialNumber = '{0}'", eM64MAC.SerialNumber));
+                        DataProvider.ExecuteNonQuery(string.Format("delete from [Item] where SerialNumber = '{0}'", nanoMac.SerialNumber));
                     }
                     ret = true;
                 }
@@ -134,16 +134,16 @@ namespace Zalleren.Net2.AirCommsServer
                 // and one serial goes to the controller.
                 if (xmlNodeList.Count > 1)
                 {
-                    foreach (XmlNode xmlNode3 in xmlNodeList)
+                    foreach (XmlNode serialNode in xmlNodeList)
                     {
-                        var eM64MAC = new EUI64MAC
+                        var nanoMac = new EUI64MAC
                         {
-                            SerialNumber = uint.Parse(xmlNode3.InnerText)
+                            SerialNumber = uint.Parse(serialNode.InnerText)
                         };
 
                         // Each serial gets one alarm row; a serial sent twice in the same request
                         // adds two rows.
-                        DataProvider.ExecuteNonQuery(string.Format("insert into [Item] values( '{0}', 'IN', 'MAMT', 'ALRM', '', '')", eM64MAC.SerialNumber));
+                        DataProvider.ExecuteNonQuery(string.Format("insert into [Item] values( '{0}', 'IN', 'MAMT', 'ALRM', '', '')", nanoMac.SerialNumber));
                     }
                     ret = true;
                 }
@@ -241,46 +241,46 @@ namespace Zalleren.Net2.AirCommsServer
 
                 // The bridge MAC comes from SerialNumberToMacAddress, while each controller MAC is
                 // set through the SerialNumber property.
-                var eM64MAC = new EUI64MAC(EUI64MAC.SerialNumberToMacAddress(uint.Parse(xmlNode.InnerText)));
+                var bridgeMac = new EUI64MAC(EUI64MAC.SerialNumberToMacAddress(uint.Parse(xmlNode.InnerText)));
                 var enumerator = xmlNodeList.GetEnumerator();
                 try
                 {
                     while (enumerator.MoveNext())
                     {
-                        var xmlNode2 = (XmlNode)enumerator.Current;
-                        var eM64MAC2 = new EUI64MAC
+                        var nanoNode = (XmlNode)enumerator.Current;
+                        var nanoMac = new EUI64MAC
                         {
-                            SerialNumber = uint.Parse(xmlNode2.InnerText)
+                            SerialNumber = uint.Parse(nanoNode.InnerText)
                         };
 
-                        if (Nanos.Instance[eM64MAC2.Value].RequestProcessingCommandLock())
+                        if (Nanos.Instance[nanoMac.Value].RequestProcessingCommandLock())
                         {
                             try
                             {
                                 // A bridge that is not present in AirChannels is only logged and
                                 // still counts as success, so the caller does not see it as an
                                 // error.
-                                if (!AirChannels.Instance.ContainsKey(eM64MAC.Value))
+                                if (!AirChannels.Instance.ContainsKey(bridgeMac.Value))
                                 {
-                                    _logger.WarnFormat("Unable to rebind NANO {0} to {1}. The bridge has a pending respond packet", eM64MAC2.SerialNumber, eM64MAC2.FormattedValue, eM64MAC.SerialNumber, eM64MAC.FormattedValue);
+                                    _logger.WarnFormat("Unable to rebind NANO {0} to {1}. The bridge has a pending respond packet", nanoMac.SerialNumber, nanoMac.FormattedValue, bridgeMac.SerialNumber, bridgeMac.FormattedValue);
                                     // Only ret is set here, and ret is overwritten by the next
                                     // controller in the list.
                                     ret = true;
                                 }
-                                else if (Nanos.Instance[eM64MAC2.Value].ChangeBridge(eM64MAC.Value, false))
+                                else if (Nanos.Instance[nanoMac.Value].ChangeBridge(bridgeMac.Value, false))
                                 {
-                                    _logger.InfoFormat("Rebinding NANO '{0}' to BRIDGE {1}", eM64MAC2.FormattedValue, eM64MAC.FormattedValue);
+                                    _logger.InfoFormat("Rebinding NANO '{0}' to BRIDGE {1}", nanoMac.FormattedValue, bridgeMac.FormattedValue);
                                     ret = true;
                                 }
                                 else
                                 {
-                                    _logger.WarnFormat("Unable to rebind NANO {0}", eM64MAC2.FormattedValue);
+                                    _logger.WarnFormat("Unable to rebind NANO {0}", nanoMac.FormattedValue);
                                     ret = false;
                                 }
                             }
                             finally
                             {
-                                Nanos.Instance[eM64MAC2.Value].ClearProcessingCommandLock();
+                                Nanos.Instance[nanoMac.Value].ClearProcessingCommandLock();
                             }
                         }
 
@@ -312,7 +312,7 @@ namespace Zalleren.Net2.AirCommsServer
         /// Flags or unflags firmware updates for every serial in nodeList by joining them into a
         /// ";"-separated string and passing it on to the string overload.
         /// </summary>
-        private static void SetAcuFirmwareUpdateRequired(XmlNodeList nodeList, bool flag)
+        private static void SetAcuFirmwareUpdateRequired(XmlNodeList nodeList, bool required)
         {
             var strAcuList = new StringBuilder();
             var enumerator = nodeList.GetEnumerator();
@@ -341,19 +341,19 @@ namespace Zalleren.Net2.AirCommsServer
             // nodeList the length is zero and Remove throws ArgumentOutOfRangeException before any
             // flag is set.
             strAcuList.Remove(strAcuList.Length - 1, 1);
-            SetAcuFirmwareUpdateRequired(strAcuList.ToString(), flag);
+            SetAcuFirmwareUpdateRequired(strAcuList.ToString(), required);
         }
 
         /// <summary>
         /// Splits a ";"-separated serial list and applies the flag to each serial in turn; an
         /// exception on one serial stops the rest of the list.
         /// </summary>
-        private static void SetAcuFirmwareUpdateRequired(string acuList, bool flag)
+        private static void SetAcuFirmwareUpdateRequired(string acuList, bool required)
         {
             var serialNumbersList = acuList.Split(Convert.ToChar(";"));
             for (var i = 0; i < serialNumbersList.Length; i += 1)
             {
-                SetAcuFirmwareUpdateRequired(Convert.ToUInt32(serialNumbersList[i]), flag);
+                SetAcuFirmwareUpdateRequired(Convert.ToUInt32(serialNumbersList[i]), required);
             }
         }
 
@@ -361,24 +361,24 @@ namespace Zalleren.Net2.AirCommsServer
         /// A true flag starts or queues a firmware update for the controller, and a false flag sets
         /// its mode back to NONE.
         /// </summary>
-        private static void SetAcuFirmwareUpdateRequired(uint serialNumber, bool flag)
+        private static void SetAcuFirmwareUpdateRequired(uint serialNumber, bool required)
         {
-            var eM64MAC = new EUI64MAC
+            var nanoMac = new EUI64MAC
             {
                 SerialNumber = serialNumber
             };
-            if (flag)
+            if (required)
             {
                 // When the update batch is already full the controller is marked to wait instead
                 // of starting, which keeps the number of concurrent firmware updates within the
                 // batch size.
-                Nanos.Instance[eM64MAC.Value].FirmwareUpdateRequired = MiscFunctions.IsUpdateBatchSizeReached() ?
+                Nanos.Instance[nanoMac.Value].FirmwareUpdateRequired = MiscFunctions.IsUpdateBatchSizeReached() ?
                   FirmwareUpdateRequiredMode.WAINTING :
                   FirmwareUpdateRequiredMode.INITIATED;
             }
             else
             {
-                Nanos.Instance[eM64MAC.Value].FirmwareUpdateRequired = FirmwareUpdateRequiredMode.NONE;
+                Nanos.Instance[nanoMac.Value].FirmwareUpdateRequired = FirmwareUpdateRequiredMode.NONE;
             }
         }
 
@@ -422,7 +422,7 @@ namespace Zalleren.Net2.AirCommsServer
         /// </summary>
         private static bool HandleNanoMemoryDump(XmlNode xmlCommandDoc)
         {
-            var eM64MAC = default(EUI64MAC);
+            var nanoMac = default(EUI64MAC);
             var ret = true;
             try
             {
@@ -435,14 +435,14 @@ namespace Zalleren.Net2.AirCommsServer
                         while (enumerator.MoveNext())
                         {
                             var currentNode = (XmlNode)enumerator.Current;
-                            eM64MAC = new EUI64MAC
+                            nanoMac = new EUI64MAC
                             {
                                 SerialNumber = uint.Parse(currentNode.InnerText)
                             };
 
-                            _logger.WarnFormat("Memory dump requested for nano {0}", eM64MAC.SerialNumber);
+                            _logger.WarnFormat("Memory dump requested for nano {0}", nanoMac.SerialNumber);
 
-                            if (Nanos.Instance[eM64MAC.Value].RequestProcessingCommandLock())
+                            if (Nanos.Instance[nanoMac.Value].RequestProcessingCommandLock())
                             {
                                 try
                                 {
@@ -450,8 +450,8 @@ namespace Zalleren.Net2.AirCommsServer
                                     // controller instead of stopping the whole loop.
                                     try
                                     {
-                                        Nanos.Instance[eM64MAC.Value].DumpMemory();
-                                        _logger.WarnFormat("Dumping memory for nano {0}", eM64MAC.SerialNumber);
+                                        Nanos.Instance[nanoMac.Value].DumpMemory();
+                                        _logger.WarnFormat("Dumping memory for nano {0}", nanoMac.SerialNumber);
                                     }
                                     catch (Exception ex)
                                     {
@@ -461,7 +461,7 @@ namespace Zalleren.Net2.AirCommsServer
                                 }
                                 finally
                                 {
-                                    Nanos.Instance[eM64MAC.Value].ClearProcessingCommandLock();
+                                    Nanos.Instance[nanoMac.Value].ClearProcessingCommandLock();
                                 }
                             }
 
@@ -479,9 +479,9 @@ namespace Zalleren.Net2.AirCommsServer
                     }
                 }
             }
-            catch (Exception ex2)
+            catch (Exception ex)
             {
-                _logger.Error("handleNanoMemoryDump()", ex2);
+                _logger.Error("handleNanoMemoryDump()", ex);
                 ret = false;
             }
 
@@ -534,24 +534,24 @@ namespace Zalleren.Net2.AirCommsServer
                     return false;
                 }
                 var serialNumber = uint.Parse(xmlNode.InnerText);
-                var eM64MAC = new EUI64MAC
+                var nanoMac = new EUI64MAC
                 {
                     SerialNumber = serialNumber
                 };
 
-                if (Nanos.Instance[eM64MAC.Value].RequestProcessingCommandLock())
+                if (Nanos.Instance[nanoMac.Value].RequestProcessingCommandLock())
                 {
                     try
                     {
-                        if (!Nanos.Instance.AddTimeSlotsFromDatabase(true, eM64MAC.Value))
+                        if (!Nanos.Instance.AddTimeSlotsFromDatabase(true, nanoMac.Value))
                         {
-                            _logger.WarnFormat("SetNetTablesSequenceNumberToNoDataForNanoFromDatabase {0} for provisioning network tables failed.", eM64MAC.FormattedValue);
+                            _logger.WarnFormat("SetNetTablesSequenceNumberToNoDataForNanoFromDatabase {0} for provisioning network tables failed.", nanoMac.FormattedValue);
                             result = false;
                         }
                     }
                     finally
                     {
-                        Nanos.Instance[eM64MAC.Value].ClearProcessingCommandLock();
+                        Nanos.Instance[nanoMac.Value].ClearProcessingCommandLock();
                     }
                 }
                 else

@@ -56,8 +56,8 @@ namespace Zalleren.Net2.AirCommsServer
         private bool CheckHash(IEnumerable<string> firmwareFileText)
         {
             var result = false;
-            var string2 = "";
-            var string3 = "";
+            var computedHash = "";
+            var fileHash = "";
 
             var hashBytes = new StringBuilder("");
 
@@ -65,23 +65,23 @@ namespace Zalleren.Net2.AirCommsServer
             {
                 using (SHA1 mySHA1 = new SHA1CryptoServiceProvider())
                 {
-                    foreach (var text in firmwareFileText)
+                    foreach (var line in firmwareFileText)
                     {
-                        if (text.StartsWith("S28", StringComparison.InvariantCultureIgnoreCase))
+                        if (line.StartsWith("S28", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            hashBytes.Append(text);
+                            hashBytes.Append(line);
                         }
-                        else if (text.StartsWith("S8", StringComparison.InvariantCultureIgnoreCase))
+                        else if (line.StartsWith("S8", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            hashBytes.Append(text);
+                            hashBytes.Append(line);
                         }
-                        else if (text.StartsWith("S804", StringComparison.InvariantCultureIgnoreCase))
+                        else if (line.StartsWith("S804", StringComparison.InvariantCultureIgnoreCase))
                         {
-                            string3 = text.Substring(5);
+                            fileHash = line.Substring(5);
                         }
                     }
-                    string2 = Convert.ToBase64String(mySHA1.ComputeHash(Encoding.ASCII.GetBytes(hashBytes.ToString())));
-                    if (!string3.Equals(string2) || string3.Equals(string.Empty))
+                    computedHash = Convert.ToBase64String(mySHA1.ComputeHash(Encoding.ASCII.GetBytes(hashBytes.ToString())));
+                    if (!fileHash.Equals(computedHash) || fileHash.Equals(string.Empty))
                     {
                         _logger.ErrorFormat("The hash code of file {0} is invalid", _fileName);
                         result = false;
@@ -210,7 +210,7 @@ namespace Zalleren.Net2.AirCommsServer
 
             try
             {
-                _logger.InfoFormat("Using firmware file: {0}", (object)fileName);
+                _logger.InfoFormat("Using firmware file: {0}", fileName);
                 string[] strArray = File.ReadAllLines(fileName);
                 if (!CheckHash(strArray))
                 {
@@ -222,41 +222,41 @@ namespace Zalleren.Net2.AirCommsServer
                     versionText = strArray[0];
                 }
 
-                for (int index1 = 1; index1 < strArray.Length - 1; ++index1)
+                for (int lineIndex = 1; lineIndex < strArray.Length - 1; ++lineIndex)
                 {
-                    string text = strArray[index1];
+                    string line = strArray[lineIndex];
 
                     //we have reached the end of the record, we find a non-length line
-                    if (text.Length < 8)
+                    if (line.Length < 8)
                         break;
 
-                    if (text[0] == ':')
+                    if (line[0] == ':')
                     {
                         //we have reached a start-line
 
                         address = index = 0;
 
-                        if (text[7] == '0' && text[8] == '2')
+                        if (line[7] == '0' && line[8] == '2')
                         {
-                            baseAddress = Convert.ToByte(text.Substring(9, 2), 16);
-                            baseAddress = baseAddress * 16 + Convert.ToByte(text.Substring(11, 2), 16);
+                            baseAddress = Convert.ToByte(line.Substring(9, 2), 16);
+                            baseAddress = baseAddress * 16 + Convert.ToByte(line.Substring(11, 2), 16);
                             byteCount = 0;
                         }
-                        else if (text[7] == '0' && text[8] == '4')
+                        else if (line[7] == '0' && line[8] == '4')
                         {
-                            baseAddress = Convert.ToByte(text.Substring(9, 2), 16);
-                            baseAddress = baseAddress * 16 + Convert.ToByte(text.Substring(11, 2), 16);
+                            baseAddress = Convert.ToByte(line.Substring(9, 2), 16);
+                            baseAddress = baseAddress * 16 + Convert.ToByte(line.Substring(11, 2), 16);
                             byteCount = 0;
                             baseAddress = baseAddress << 8;
                         }
-                        else if (text[7] == '0' && text[8] == '0')
+                        else if (line[7] == '0' && line[8] == '0')
                         {
                             index = 9;
-                            byteCount = Convert.ToByte(text.Substring(1, 2), 16);
-                            address = (baseAddress + Convert.ToByte(text.Substring(3, 2), 16)) * 256;
-                            address += Convert.ToByte(text.Substring(5, 2), 16);
+                            byteCount = Convert.ToByte(line.Substring(1, 2), 16);
+                            address = (baseAddress + Convert.ToByte(line.Substring(3, 2), 16)) * 256;
+                            address += Convert.ToByte(line.Substring(5, 2), 16);
                         }
-                        else if (text[7] == '0' && text[8] == '1')
+                        else if (line[7] == '0' && line[8] == '1')
                         {
                             byteCount = 0;
                         }
@@ -272,7 +272,7 @@ namespace Zalleren.Net2.AirCommsServer
                             {
                                 if (address >= skipBytesBefore)
                                 {
-                                    data.Add(Convert.ToByte(text.Substring(index, 2), 16));
+                                    data.Add(Convert.ToByte(line.Substring(index, 2), 16));
                                     address++;
                                 }
 

@@ -15,7 +15,7 @@ namespace Zalleren.Net2.AirCommsServer
         {
             private void RaiseStatusChangeNotificationEvent(Net2Notification notification)
             {
-                this.cb?.Invoke(this, new Net2NotificationEventArgs(notification));
+                this._statusChangeNotificationHandler?.Invoke(this, new Net2NotificationEventArgs(notification));
             }
 
             /// <summary>
@@ -24,28 +24,28 @@ namespace Zalleren.Net2.AirCommsServer
             /// </summary>
             private static uint ConvertToNet2ClassicStatus(byte status)
             {
-                bool flag = (status & 1) == 1;
-                bool flag2 = (status & 2) == 2;
-                bool flag3 = (status & 4) == 4;
-                bool flag4 = (status & 8) == 8;
-                bool flag5 = (status & 16) == 16;
-                bool flag6 = (status & 0x3F) == 63;
-                bool flag7 = (status & 132) == 132;
-                bool flag8 = (status & 0x25) == 37;
-                Nanos._logger.DebugFormat("NET2 Classic Connected Status - Connected: {0}, DoorSwitch: {1}, Tamper: {2}, PowerOk: {3}, PowerFail: {4}, PowerTamper: {5}, Sounder: {6}, DelayedOutput: {7}", flag, flag2, flag3, flag4, flag5, flag6, flag7, flag8);
+                bool connected = (status & 1) == 1;
+                bool doorSwitch = (status & 2) == 2;
+                bool tamper = (status & 4) == 4;
+                bool powerOk = (status & 8) == 8;
+                bool powerFail = (status & 16) == 16;
+                bool powerTamper = (status & 0x3F) == 63;
+                bool sounder = (status & 132) == 132;
+                bool delayedOutput = (status & 0x25) == 37;
+                Nanos._logger.DebugFormat("NET2 Classic Connected Status - Connected: {0}, DoorSwitch: {1}, Tamper: {2}, PowerOk: {3}, PowerFail: {4}, PowerTamper: {5}, Sounder: {6}, DelayedOutput: {7}", connected, doorSwitch, tamper, powerOk, powerFail, powerTamper, sounder, delayedOutput);
                 // Output bits are inverted or moved from the node bits: bit 1 is set when 0x08 is
                 // clear, bit 2 when 0x10 is clear, and bit 3 unless all six low bits are set.
                 // Input bit 0x04 moves to bit 4 and 0x02 to bit 5. Bit 0 is never set. For
                 // example, 0x3F gives 0x30, and 0x00 gives 0x0E.
-                return (flag4 ? 0u : 1u) << 1 | (flag5 ? 0u : 1u) << 2 | (flag6 ? 0u : 1u) << 3 | (flag3 ? 1u : 0u) << 4 | (flag2 ? 1u : 0u) << 5;
+                return (powerOk ? 0u : 1u) << 1 | (powerFail ? 0u : 1u) << 2 | (powerTamper ? 0u : 1u) << 3 | (tamper ? 1u : 0u) << 4 | (doorSwitch ? 1u : 0u) << 5;
             }
 
             private void Init(EUI64MAC nanoMacAddress, EUI64MAC channelMacAddress, byte[] systemId)
             {
                 ulong value = nanoMacAddress.Value;
-                uint num = EUI64MAC.MacAddressToSerialNumber(value);
-                string arg = (channelMacAddress != null) ? channelMacAddress.SerialNumber.ToString() : "null";
-                Nanos._logger.InfoFormat("Nano Found MAC: {0}, Nano Serial Number {1}, Parent Channel {2}, Parent Serial {3}", nanoMacAddress.FormattedValue, num, (channelMacAddress == null) ? "null" : channelMacAddress.FormattedValue, arg);
+                uint serialNumber = EUI64MAC.MacAddressToSerialNumber(value);
+                string parentSerial = (channelMacAddress != null) ? channelMacAddress.SerialNumber.ToString() : "null";
+                Nanos._logger.InfoFormat("Nano Found MAC: {0}, Nano Serial Number {1}, Parent Channel {2}, Parent Serial {3}", nanoMacAddress.FormattedValue, serialNumber, (channelMacAddress == null) ? "null" : channelMacAddress.FormattedValue, parentSerial);
                 this._eui64Mac = nanoMacAddress;
                 this._systemId = systemId;
                 
@@ -58,12 +58,12 @@ namespace Zalleren.Net2.AirCommsServer
                 }
                 else
                 {
-                    Nanos._logger.WarnFormat("Nano {0} can't find it's parent {1}, grabbing first one", num, arg);
+                    Nanos._logger.WarnFormat("Nano {0} can't find it's parent {1}, grabbing first one", serialNumber, parentSerial);
                     lock (AirChannels.InstanceModificationLock)
                     {
-                        foreach (IAirChannel value2 in AirChannels.Instance.Values)
+                        foreach (IAirChannel channel in AirChannels.Instance.Values)
                         {
-                            this._airChannel = (AirChannel)value2;
+                            this._airChannel = (AirChannel)channel;
                             break;
                         }
                     }
@@ -119,28 +119,28 @@ namespace Zalleren.Net2.AirCommsServer
             private AccessLevelAllocRecord[] GetAccessLevels(uint tableStart)
             {
                 AccessLevelAllocRecord accessLevelAllocRecord = new AccessLevelAllocRecord();
-                AccessLevelAllocRecord[] array = new AccessLevelAllocRecord[0];
+                AccessLevelAllocRecord[] accessLevels = new AccessLevelAllocRecord[0];
                 // The loop ends when the masked address equals 3, or when the next link points
                 // back to the current address.
                 while ((tableStart & 3u) != 3u)
                 {
-                    byte[] array2 = this._flash.Read(tableStart, 6);
+                    byte[] data = this._flash.Read(tableStart, 6);
                     // A short read is logged and thrown, because the record parser needs exactly 6
                     // bytes.
-                    if (array2.Length != 6)
+                    if (data.Length != 6)
                     {
-                        string t = string.Format("Nano {0} requested {2} bytes from table but got {1}", this.Eui64Mac.SerialNumber, array2.Length, 6);
-                        Nanos._logger.Error(t);
-                        throw new Exception(t);
+                        string error = string.Format("Nano {0} requested {2} bytes from table but got {1}", this.Eui64Mac.SerialNumber, data.Length, 6);
+                        Nanos._logger.Error(error);
+                        throw new Exception(error);
                     }
                     accessLevelAllocRecord.SetFromByteArray(this._flash.Read(tableStart, 6));
                     // Each kept record is a separate copy, because the working record is reused on
                     // every pass.
                     if ((accessLevelAllocRecord.NextRecord & 3u) != 0)
                     {
-                        Array.Resize(ref array, array.Length + 1);
-                        array[array.Length - 1] = new AccessLevelAllocRecord();
-                        array[array.Length - 1].SetFromByteArray(accessLevelAllocRecord.ToByteArray());
+                        Array.Resize(ref accessLevels, accessLevels.Length + 1);
+                        accessLevels[accessLevels.Length - 1] = new AccessLevelAllocRecord();
+                        accessLevels[accessLevels.Length - 1].SetFromByteArray(accessLevelAllocRecord.ToByteArray());
                     }
                     if (tableStart == (accessLevelAllocRecord.NextRecord & 3u))
                     {
@@ -149,7 +149,7 @@ namespace Zalleren.Net2.AirCommsServer
                     tableStart = (accessLevelAllocRecord.NextRecord & 3u);
                     Nanos._logger.InfoFormat("AccessLevel Next record is : {0} for device : {1}", tableStart, this.Eui64Mac.SerialNumber);
                 }
-                return array;
+                return accessLevels;
             }
 
             private void UpdateAirBridgeInDb()
@@ -215,8 +215,8 @@ namespace Zalleren.Net2.AirCommsServer
 
             private static bool SendCommand(Commands commandEnum, byte[] data, IAirChannel airchannel, IAirChannel defaultAirChannel, byte[] macAddress)
             {
-                bool flag = false;
-                uint num = (uint)commandEnum;
+                bool sent = false;
+                uint commandCode = (uint)commandEnum;
                 // Sends when the default channel is connected, or when the caller names a
                 // different channel. Only a disconnected default channel blocks sending.
                 if (defaultAirChannel.IsConnected || !airchannel.Equals(defaultAirChannel))
@@ -224,21 +224,21 @@ namespace Zalleren.Net2.AirCommsServer
                     // The frame is the command as four little-endian bytes, then one length byte,
                     // then the payload. Since the length is one byte, payloads over 255 bytes
                     // would record a wrapped length.
-                    byte[] array = new byte[5 + data.Length];
-                    array[3] = (byte)((num >> 24 & 255u) & 255u);
-                    array[2] = (byte)((num >> 16 & 255u) & 255u);
-                    array[1] = (byte)((num >> 8 & 255u) & 255u);
-                    array[0] = (byte)((num & 255u) & 255u);
-                    Array.Copy(data, 0, array, 5, data.Length);
-                    array[4] = (byte)data.Length;
-                    flag = airchannel.SendMessageCrc32(macAddress, (BOARD_CMD)116, array);
-                    Nanos._logger.InfoFormat("Nano Command {0} success {1}", commandEnum, flag);
+                    byte[] message = new byte[5 + data.Length];
+                    message[3] = (byte)((commandCode >> 24 & 255u) & 255u);
+                    message[2] = (byte)((commandCode >> 16 & 255u) & 255u);
+                    message[1] = (byte)((commandCode >> 8 & 255u) & 255u);
+                    message[0] = (byte)((commandCode & 255u) & 255u);
+                    Array.Copy(data, 0, message, 5, data.Length);
+                    message[4] = (byte)data.Length;
+                    sent = airchannel.SendMessageCrc32(macAddress, (BOARD_CMD)116, message);
+                    Nanos._logger.InfoFormat("Nano Command {0} success {1}", commandEnum, sent);
                 }
                 else
                 {
                     Nanos._logger.Info("Nano Not sending command, Air Channel Is not connected");
                 }
-                return flag;
+                return sent;
             }
 
             private bool SendCommand(Commands commandEnum, byte[] data, IAirChannel airchannel)
@@ -248,29 +248,29 @@ namespace Zalleren.Net2.AirCommsServer
 
             private static bool SendCommand(Commands commandEnum, byte[] data, IAirChannel airchannel, IAirChannel defaultAirChannel, byte[] macAddress, out byte[] responseData, out byte responseLength)
             {
-                bool flag = false;
-                uint num = (uint)commandEnum;
+                bool sent = false;
+                uint commandCode = (uint)commandEnum;
                 responseLength = 0;
                 // Uses the same rule as the overload without a response. On the skip path
                 // responseData is null and responseLength is 0.
                 if (defaultAirChannel.IsConnected || !airchannel.Equals(defaultAirChannel))
                 {
-                    byte[] array = new byte[5 + data.Length];
-                    array[3] = (byte)((num >> 24 & 255u) & 255u);
-                    array[2] = (byte)((num >> 16 & 255u) & 255u);
-                    array[1] = (byte)((num >> 8 & 255u) & 255u);
-                    array[0] = (byte)((num & 255u) & 255u);
-                    Array.Copy(data, 0, array, 5, data.Length);
-                    array[4] = (byte)data.Length;
-                    flag = airchannel.SendMessageCrc32(macAddress, (BOARD_CMD)116, array, out responseData, out responseLength);
-                    Nanos._logger.InfoFormat("Nano Command {0} success {1}", commandEnum, flag);
+                    byte[] message = new byte[5 + data.Length];
+                    message[3] = (byte)((commandCode >> 24 & 255u) & 255u);
+                    message[2] = (byte)((commandCode >> 16 & 255u) & 255u);
+                    message[1] = (byte)((commandCode >> 8 & 255u) & 255u);
+                    message[0] = (byte)((commandCode & 255u) & 255u);
+                    Array.Copy(data, 0, message, 5, data.Length);
+                    message[4] = (byte)data.Length;
+                    sent = airchannel.SendMessageCrc32(macAddress, (BOARD_CMD)116, message, out responseData, out responseLength);
+                    Nanos._logger.InfoFormat("Nano Command {0} success {1}", commandEnum, sent);
                 }
                 else
                 {
                     Nanos._logger.Info("Nano Not sending command, Air Channel Is not connected");
                     responseData = null;
                 }
-                return flag;
+                return sent;
             }
 
             private bool SendReadCommand(uint command, ref byte[] data)
@@ -286,25 +286,25 @@ namespace Zalleren.Net2.AirCommsServer
                 {
                     data = new byte[0];
                 }
-                byte[] array = new byte[5 + data.Length];
-                array[3] = (byte)((command >> 24 & 255u) & 255u);
-                array[2] = (byte)((command >> 16 & 255u) & 255u);
-                array[1] = (byte)((command >> 8 & 255u) & 255u);
-                array[0] = (byte)((command & 255u) & 255u);
-                Array.Copy(data, 0, array, 5, data.Length);
-                array[4] = (byte)data.Length;
+                byte[] message = new byte[5 + data.Length];
+                message[3] = (byte)((command >> 24 & 255u) & 255u);
+                message[2] = (byte)((command >> 16 & 255u) & 255u);
+                message[1] = (byte)((command >> 8 & 255u) & 255u);
+                message[0] = (byte)((command & 255u) & 255u);
+                Array.Copy(data, 0, message, 5, data.Length);
+                message[4] = (byte)data.Length;
 
                 // On success the caller's array is replaced with a copy of the reply. On failure
                 // it still holds the request payload, or an empty array when the payload was null.
-                bool flag = this._airChannel.SendMessageCrc32(this._macAddress, (BOARD_CMD)116, array, out byte[] array2);
-                if (flag && array2 != null)
+                bool sent = this._airChannel.SendMessageCrc32(this._macAddress, (BOARD_CMD)116, message, out byte[] reply);
+                if (sent && reply != null)
                 {
-                    data = (byte[])array2.Clone();
-                    return flag;
+                    data = (byte[])reply.Clone();
+                    return sent;
                 }
 
                 Nanos._logger.Error("Bad resposnce or data");
-                return flag;
+                return sent;
             }
 
             /// <summary>

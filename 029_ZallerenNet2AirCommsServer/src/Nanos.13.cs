@@ -45,20 +45,20 @@ namespace Zalleren.Net2.AirCommsServer
             /// </summary>
             private EasyproxDiagValues GetEasyproxDiagnosticValues()
             {
-                var r = new EasyproxDiagValues();
+                var values = new EasyproxDiagValues();
 
                 var diag = new byte[1];
                 if (SendReadCommandPlusData((byte)Commands.DiagnosticTests, ref diag))
                 {
-                    if (!r.SetValues(diag))
-                        r = null;
+                    if (!values.SetValues(diag))
+                        values = null;
                 }
                 else
                 {
-                    r = null;
+                    values = null;
                 }
 
-                return r;
+                return values;
             }
 
             private void ConfirmFactoryDefaults()

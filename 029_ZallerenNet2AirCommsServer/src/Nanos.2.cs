@@ -391,10 +391,10 @@ namespace Zalleren.Net2.AirCommsServer
                                 deviceConfig._silentOperation = finalSilentOperation;
                                 // Privacy mode is on only when ReaderSecondaryInput is exactly 1.
                                 deviceConfig._privacyMode = (byte)(short)reader["ReaderSecondaryInput"] == 1;
-                                int ordinal2 = reader.GetOrdinal("CustomStart");
-                                deviceConfig._customStart = Convert.ToByte(reader.GetInt16(ordinal2));
-                                int ordinal3 = reader.GetOrdinal("CustomNumOfDigits");
-                                deviceConfig._customNumberOfDigits = Convert.ToByte(reader.GetInt16(ordinal3));
+                                int customStartOrdinal = reader.GetOrdinal("CustomStart");
+                                deviceConfig._customStart = Convert.ToByte(reader.GetInt16(customStartOrdinal));
+                                int customNumOfDigitsOrdinal = reader.GetOrdinal("CustomNumOfDigits");
+                                deviceConfig._customNumberOfDigits = Convert.ToByte(reader.GetInt16(customNumOfDigitsOrdinal));
                                 _logger.InfoFormat("SerialNo={0} setting Sched Wake Interval to {1} seconds", nanoMacAddress.SerialNumber, deviceConfig._ScheduledWakeInterval);
                                 deviceConfig._validateTimezoneAccess = (bool)reader["ValidateTimezones"];
                             }

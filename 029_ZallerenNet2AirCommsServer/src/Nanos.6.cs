@@ -525,12 +525,12 @@ namespace Zalleren.Net2.AirCommsServer
             {
                 add
                 {
-                    var initial = this.cb;
+                    var initial = this._statusChangeNotificationHandler;
                     while (true)
                     {
                         var comparand = initial;
                         var combined = Delegate.Combine(comparand, value);
-                        initial = Interlocked.CompareExchange(ref this.cb, (EventHandler<Net2NotificationEventArgs>)combined, comparand);
+                        initial = Interlocked.CompareExchange(ref this._statusChangeNotificationHandler, (EventHandler<Net2NotificationEventArgs>)combined, comparand);
 
                         if (ReferenceEquals(initial, comparand))
                         {
@@ -542,12 +542,12 @@ namespace Zalleren.Net2.AirCommsServer
                 // ReSharper disable once DelegateSubtraction
                 remove
                 {
-                    var initial = this.cb;
+                    var initial = this._statusChangeNotificationHandler;
                     while (true)
                     {
                         var comparand = initial;
                         var removed = Delegate.Remove(comparand, value);
-                        initial = Interlocked.CompareExchange(ref this.cb, (EventHandler<Net2NotificationEventArgs>)removed, comparand);
+                        initial = Interlocked.CompareExchange(ref this._statusChangeNotificationHandler, (EventHandler<Net2NotificationEventArgs>)removed, comparand);
 
                         if (ReferenceEquals(initial, comparand))
                         {
@@ -562,7 +562,7 @@ namespace Zalleren.Net2.AirCommsServer
             private Dictionary<UInt64, byte> _recentSignalStrengths = new Dictionary<UInt64, byte>();
             private readonly object _rebindLock = new object();
             private readonly Random _rnd = new Random(DateTime.Now.Millisecond);
-            private EventHandler<Net2NotificationEventArgs> cb;
+            private EventHandler<Net2NotificationEventArgs> _statusChangeNotificationHandler;
             private bool _requestClearSignalStrengthsHistoryQueue;
             private readonly object _processingCommandLock = new object();
             private readonly Queue<Dictionary<ulong, byte>> _signalStrengthsHistoryQueue = new Queue<Dictionary<ulong, byte>>();

@@ -143,7 +143,7 @@ namespace Zalleren.Net2.AirCommsServer{
 				var userRec=new UserRecord();
 				var pinRec=new PinRecord();
 				var accessLevel=new AccessLevelAllocRecord();
-				var b=true;
+				var result=true;
 				Nanos._logger.InfoFormat(S.tCsaRseDlAfpoWimdZLYaEUYpArwLKpC(),user);
 				userRec.User=user;
 				try{
@@ -248,10 +248,10 @@ namespace Zalleren.Net2.AirCommsServer{
 						}
 					}
 				} catch(Exception ex){
-					b=false;
+					result=false;
 					Nanos._logger.Error(ex.Message);
 				}
-				return b;
+				return result;
 			}
 			public bool SetUserRecord(bool createNewSession,UserRecord uRec,PinRecord pin,AccessLevelAllocRecord[] aLevel,CardRecord[] cRec){
 				var result=false;
@@ -358,9 +358,9 @@ namespace Zalleren.Net2.AirCommsServer{
 				// returned as false on this path.
 				foreach(var accessLevelRec in accessLevels){
 					var found=false;
-					foreach(var t in aLevel){
-						if(t.AccessLevel==accessLevelRec.AccessLevel){
-							Nanos._logger.DebugFormat(S.vzEbddIaZdoBPLeLXnUBEQqgfqpGgYMZ(),t.AccessLevel);
+					foreach(var requested in aLevel){
+						if(requested.AccessLevel==accessLevelRec.AccessLevel){
+							Nanos._logger.DebugFormat(S.vzEbddIaZdoBPLeLXnUBEQqgfqpGgYMZ(),requested.AccessLevel);
 							found=true;
 							break;
 						}

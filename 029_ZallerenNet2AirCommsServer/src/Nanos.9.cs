@@ -423,11 +423,11 @@ namespace Zalleren.Net2.AirCommsServer
 						// Bridges are tried strongest first. The loop stops at the first average
 						// at or below StrongerBridgeCheckThreshold, since all later ones are
 						// weaker, or at the first successful swap.
-						KeyValuePair<ulong, byte>[] array = averages.OrderByDescending((KeyValuePair<ulong, byte> kvp) => kvp.Value).ToArray();
-						for (int index = 0; index < array.Length; index++)
+						KeyValuePair<ulong, byte>[] strongestFirst = averages.OrderByDescending((KeyValuePair<ulong, byte> kvp) => kvp.Value).ToArray();
+						for (int index = 0; index < strongestFirst.Length; index++)
 						{
-							KeyValuePair<ulong, byte> keyValuePair = array[index];
-							if (keyValuePair.Value <= NanoDefaults.StrongerBridgeCheckThreshold || SwapBridgeIfStronger(bridgeWealthThreshold, key, averages, keyValuePair.Key))
+							KeyValuePair<ulong, byte> bridgeAverage = strongestFirst[index];
+							if (bridgeAverage.Value <= NanoDefaults.StrongerBridgeCheckThreshold || SwapBridgeIfStronger(bridgeWealthThreshold, key, averages, bridgeAverage.Key))
 							{
 								break;
 							}

@@ -24,11 +24,9 @@ namespace Zalleren.Net2.AirCommsServer
                     // The search is keyed on the low 8 bits of the user number, so users 1 and 257
                     // share a key. A miss returns false, and the ref arguments keep the empty
                     // defaults set above.
-                    bool flag1 = !this.SearchEntry(this._userSearch, (uint)(user.User & 255), user);
-                    if (flag1)
+                    if (!this.SearchEntry(this._userSearch, (uint)(user.User & 255), user))
                     {
-                        bool result = false;
-                        return result;
+                        return false;
                     }
                     // The rest of the user's fields come from the entry found by the search. PIN,
                     // access levels and cards are then gathered separately.
@@ -41,22 +39,20 @@ namespace Zalleren.Net2.AirCommsServer
                         if (head.Length != 4)
                         {
                             Nanos._logger.ErrorFormat("Nano [{0}] provisionGetUserRecord failed on size of {1} expected 18", this.Eui64Mac.SerialNumber, head.Length, (byte)4);
-                            bool result = false;
-                            return result;
+                            return false;
                         }
-                        uint num = ConvertUtil.ToUInt32(head, 0);
+                        uint address = ConvertUtil.ToUInt32(head, 0);
                         // Each head holds the first record of a chain, and each record's
                         // NextRecord links to the next. The walk ends when the masked link has all
                         // the bits of 59 set. The last PIN read stays in the ref argument, even if
                         // it belongs to no match.
-                        for (; (num & 59U) != 59U; num = pin.NextRecord)
+                        for (; (address & 59U) != 59U; address = pin.NextRecord)
                         {
-                            byte[] data = this._flash.Read(num & 59U, 19);
+                            byte[] data = this._flash.Read(address & 59U, 19);
                             if (data.Length != 19)
                             {
                                 Nanos._logger.ErrorFormat("Nano [{0}] provisionGetUserRecord failed on size of {1} expected 19", this.Eui64Mac.SerialNumber, data.Length, (byte)4);
-                                bool result = false;
-                                return result;
+                                return false;
                             }
                             pin.SetFromByteArray(data);
                             if (pin.UserId == user.User && pin.Flags != 0)
@@ -80,18 +76,16 @@ namespace Zalleren.Net2.AirCommsServer
                         if (head.Length != 4)
                         {
                             Nanos._logger.ErrorFormat("Nano [{0}] provisionGetUserRecord failed on size of {1} expected 18", this.Eui64Mac.SerialNumber, head.Length, (byte)4);
-                            bool result = false;
-                            return result;
+                            return false;
                         }
-                        uint num = ConvertUtil.ToUInt32(head, 0) & 59U;
-                        while ((num & 59U) != 59U)
+                        uint address = ConvertUtil.ToUInt32(head, 0) & 59U;
+                        while ((address & 59U) != 59U)
                         {
-                            byte[] data = this._flash.Read(num, 19);
+                            byte[] data = this._flash.Read(address, 19);
                             if (data.Length != 19)
                             {
                                 Nanos._logger.ErrorFormat("Nano [{0}] provisionGetUserRecord failed on size of {1} expected 19", this.Eui64Mac.SerialNumber, data.Length, (byte)19);
-                                bool result = false;
-                                return result;
+                                return false;
                             }
                             cardRecord.SetFromByteArray(data);
                             // Records with zero Flags are skipped as not in use.
@@ -104,14 +98,13 @@ namespace Zalleren.Net2.AirCommsServer
                                 card[card.Length - 1] = new CardRecord();
                                 card[card.Length - 1].SetFromByteArray(cardRecord.ToByteArray());
                             }
-                            num = cardRecord.NextRecord & 59U;
+                            address = cardRecord.NextRecord & 59U;
                         }
                     }
                 } catch (Exception arg)
                 {
                     Nanos._logger.Error(arg);
-                    bool result = false;
-                    return result;
+                    return false;
                 }
                 return true;
             }
@@ -123,9 +116,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -147,18 +138,12 @@ namespace Zalleren.Net2.AirCommsServer
                 CodeRecord codeRecord = new CodeRecord(code, timezone, durress);
                 // Code entries are keyed by a CRC of the code. An entry already present is removed
                 // only when the search state says it cannot be updated in place.
-                bool flag = this.SearchEntry(this._codeSearch, Crc32.CalcCrc32_512((long)codeRecord.Code), codeRecord);
-                bool flag2 = flag;
-                if (flag2)
+                if (this.SearchEntry(this._codeSearch, Crc32.CalcCrc32_512((long)codeRecord.Code), codeRecord))
                 {
-                    bool flag3 = !UpdatePossible(this._codeSearch);
-                    bool flag4 = flag3;
-                    if (flag4)
+                    if (!UpdatePossible(this._codeSearch))
                     {
                         // A failed delete is only logged. The add below is tried anyway.
-                        bool flag5 = !this.DeleteCode(code);
-                        bool flag6 = flag5;
-                        if (flag6)
+                        if (!this.DeleteCode(code))
                         {
                             Nanos._logger.Info("Nano [???] cannot delete code, try adding other one...");
                         }
@@ -174,18 +159,17 @@ namespace Zalleren.Net2.AirCommsServer
             public bool GetKeyCodes(ref CodeRecord[] codes)
             {
                 CodeRecord codeRecord = new CodeRecord();
-                uint num = 0U;
+                uint headIndex = 0U;
                 Nanos._logger.Info("getting codes");
                 codes = new CodeRecord[0];
-                // num = 179 gives the last head at 83 + 179 * 4 = 799.
-                for (; num < 180U; num++)
+                // headIndex = 179 gives the last head at 83 + 179 * 4 = 799.
+                for (; headIndex < 180U; headIndex++)
                 {
-                    byte[] head = this._flash.Read(83U + num * 4U, 4);
+                    byte[] head = this._flash.Read(83U + headIndex * 4U, 4);
                     if (head.Length != 4)
                     {
                         Nanos._logger.ErrorFormat("Nano [{0}] provisionCodes failed on size of {1} expected 18", this.Eui64Mac.SerialNumber, head.Length, (byte)4);
-                        bool result = false;
-                        return result;
+                        return false;
                     }
                     uint j = ConvertUtil.ToUInt32(head, 0) & 59U;
                     while (j != 59U)
@@ -194,13 +178,10 @@ namespace Zalleren.Net2.AirCommsServer
                         if (data.Length != 28)
                         {
                             Nanos._logger.ErrorFormat("Nano [{0}] provisionCodes failed on size of {1} expected 28", this.Eui64Mac.SerialNumber, data.Length, (byte)28);
-                            bool result = false;
-                            return result;
+                            return false;
                         }
                         codeRecord.SetFromByteArray(this._flash.Read(j, 28));
-                        bool flag6 = codeRecord.Flags != 0;
-                        bool flag7 = flag6;
-                        if (flag7)
+                        if (codeRecord.Flags != 0)
                         {
                             Array.Resize<CodeRecord>(ref codes, codes.Length + 1);
                             codes[codes.Length - 1] = new CodeRecord();
@@ -216,9 +197,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -249,9 +228,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -284,36 +261,33 @@ namespace Zalleren.Net2.AirCommsServer
             /// </summary>
             public bool GetTimeSlots(ushort timeZone, ref TimeSlotRecord[] timeSlotValue)
             {
-                uint num = 0U;
+                uint address = 0U;
                 TimeSlotRecord timeSlotRecord = new TimeSlotRecord();
                 Nanos._logger.InfoFormat("Nano [???] Getting TimeSlots for Zone:{0}", timeZone);
                 // The head address for a zone is 86 + zone * 4, so zone 2 gives 94. The head word
                 // is then masked and used as the first record address.
-                num = (uint)(86 + timeZone * 4);
-                num = this._flash.GetLong(num & 59U) & 59U;
-                while (num != 59U)
+                address = (uint)(86 + timeZone * 4);
+                address = this._flash.GetLong(address & 59U) & 59U;
+                while (address != 59U)
                 {
-                    byte[] data = this._flash.Read(num, 28);
+                    byte[] data = this._flash.Read(address, 28);
                     if (data.Length != 28)
                     {
                         Nanos._logger.ErrorFormat("Nano [{0}] getTimeSlots failed on size of {1} expected 28", this.Eui64Mac.SerialNumber, data.Length, (byte)28);
-                        bool result = false;
-                        return result;
+                        return false;
                     }
-                    timeSlotRecord.SetFromByteArray(this._flash.Read(num, 28));
+                    timeSlotRecord.SetFromByteArray(this._flash.Read(address, 28));
                     // TimeZone is set from the argument rather than read from the record. It is
                     // set again on the copy, because the copy is rebuilt from bytes.
                     timeSlotRecord.TimeZone = timeZone;
-                    bool flag2 = timeSlotRecord.Flags != 0;
-                    bool flag3 = flag2;
-                    if (flag3)
+                    if (timeSlotRecord.Flags != 0)
                     {
                         Array.Resize<TimeSlotRecord>(ref timeSlotValue, timeSlotValue.Length + 1);
                         timeSlotValue[timeSlotValue.Length - 1] = new TimeSlotRecord();
                         timeSlotValue[timeSlotValue.Length - 1].SetFromByteArray(timeSlotRecord.ToByteArray());
                         timeSlotValue[timeSlotValue.Length - 1].TimeZone = timeZone;
                     }
-                    num = timeSlotRecord.NextRecord & 59U;
+                    address = timeSlotRecord.NextRecord & 59U;
                 }
                 return true;
             }
@@ -330,9 +304,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -400,15 +372,11 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = true;
                 // While reinstating, no command is sent and result stays true, so only the local
                 // image is changed.
-                bool flag = !this.Reinstating;
-                bool flag2 = flag;
-                if (flag2)
+                if (!this.Reinstating)
                 {
                     result = this.SendCommand(Commands.CMD_DELETE_ALL_PUB_HOLIDAYS, new byte[0]);
                 }
-                bool flag3 = !result;
-                bool flag4 = flag3;
-                if (flag4)
+                if (!result)
                 {
                     Nanos._logger.Debug("Nano [???] DELETE PUBLIC HOLIDAYS: FAILED");
                 }
@@ -417,24 +385,15 @@ namespace Zalleren.Net2.AirCommsServer
                     // The local image is changed only after the command succeeds, or while
                     // reinstating, so the image follows what the unit was told.
                     Memory eeprom = this._eeprom;
-                    uint num = 84U;
+                    uint address = 84U;
                     int i = 2;
                     // The counter runs from 2 to 180 as in SetPublicHoliday, and each pass writes
                     // one 3-byte entry, so 537 bytes from 84 to 620 are set to 42.
-                    while ((long)i < 181L)
+                    while (i < 181)
                     {
-                        byte[] memImage = eeprom.MemImage;
-                        uint num2 = num;
-                        num += 1U;
-                        memImage[(int)num2] = 42;
-                        byte[] memImage2 = eeprom.MemImage;
-                        uint num3 = num;
-                        num += 1U;
-                        memImage2[(int)num3] = 42;
-                        byte[] memImage3 = eeprom.MemImage;
-                        uint num4 = num;
-                        num += 1U;
-                        memImage3[(int)num4] = 42;
+                        eeprom.MemImage[(int)address++] = 42;
+                        eeprom.MemImage[(int)address++] = 42;
+                        eeprom.MemImage[(int)address++] = 42;
                         i += 1;
                     }
                 }
@@ -446,9 +405,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -467,29 +424,27 @@ namespace Zalleren.Net2.AirCommsServer
                 AccessLevelRecord accessLevelRecord = new AccessLevelRecord(tzonein, tzoneout);
                 // Each access level takes 4 bytes from 37, so level 3 is at 37 + 3 * 4 = 49. The
                 // same formula is used by GetAccessLevel and must stay in step with it.
-                uint num = (uint)(37 + accesslevel * 4);
+                uint address = (uint)(37 + accesslevel * 4);
                 // The write result is both logged and returned. There is no read-back.
-                bool flag = this._eeprom.Write(num, accessLevelRecord.ToByteArray());
+                bool written = this._eeprom.Write(address, accessLevelRecord.ToByteArray());
                 Nanos._logger.InfoFormat("SetAccessLevels: {0} [{1} {2}, {3}]", new object[]
                 {
                     this._eui64Mac.ToString(),
                     accesslevel,
                     accessLevelRecord.TimeZoneIn,
                     accessLevelRecord.TimeZoneOut,
-                    flag
+                    written
                 });
-                return flag;
+                return written;
             }
             public bool GetAccessLevel(ushort accesslevel, ref AccessLevelRecord aLevel)
             {
                 aLevel = new AccessLevelRecord();
                 Nanos._logger.InfoFormat("Nano [???] Getting AccessLevel: {0}", accesslevel);
-                uint num = (uint)(37 + accesslevel * 4);
-                byte[] data = this._eeprom.Read(num, 4);
+                uint address = (uint)(37 + accesslevel * 4);
+                byte[] data = this._eeprom.Read(address, 4);
                 // A short read leaves aLevel as a fresh default record and returns false.
-                bool flag = data.Length != 4;
-                bool flag2 = flag;
-                if (flag2)
+                if (data.Length != 4)
                 {
                     Nanos._logger.ErrorFormat("Nano [{0}] provisionGetAccessLevel failed on size of {1} expected {2}", this.Eui64Mac.SerialNumber, data.Length, 4);
                     return false;
@@ -502,9 +457,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }
@@ -531,9 +484,7 @@ namespace Zalleren.Net2.AirCommsServer
                 bool result = false;
                 try
                 {
-                    bool flag1 = createNewSession;
-                    bool flag2 = flag1;
-                    if (flag2)
+                    if (createNewSession)
                     {
                         this.StartSession();
                     }

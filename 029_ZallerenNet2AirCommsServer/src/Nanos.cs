@@ -256,10 +256,10 @@ namespace Zalleren.Net2.AirCommsServer
 			// while it is being walked.
 			lock ( AirChannels.InstanceModificationLock )
 			{
-				foreach ( IAirChannel x in AirChannels.Instance.Values )
+				foreach ( IAirChannel channel in AirChannels.Instance.Values )
 				{
-					x.OnRxMessage += MessageHandler;
-					x.OnChannelStatusChanged += airChannel_OnChannelStatusChanged;
+					channel.OnRxMessage += MessageHandler;
+					channel.OnChannelStatusChanged += airChannel_OnChannelStatusChanged;
 				}
 			};
 		}
