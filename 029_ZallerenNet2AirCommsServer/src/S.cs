@@ -1,4 +1,4 @@
-// Hidden-string helper of Nanos.8.cs. The real table (an obfuscator's encoded strings) is not in the
+// Hidden-string helper of Nanos.NanoUsers.cs. The real table (an obfuscator's encoded strings) is not in the
 // source: each member returns its own name as the key, and nothing is decoded.
 internal static class S
 {
