@@ -181,10 +181,10 @@ namespace Zalleren.Net2.CommsServer
         #region private methods
         private static void DeleteActions(string whereClause)
         {
-            int num = DataProvider.ExecuteNonQuery($"DELETE FROM CommsServerActions WHERE {whereClause}");
+            int deletedCount = DataProvider.ExecuteNonQuery($"DELETE FROM CommsServerActions WHERE {whereClause}");
 
-            if (num > 0)
-                _logger.DebugFormat("Deleting actions matching whereclause [{0}], {1} action(s) deleted", whereClause, num);
+            if (deletedCount > 0)
+                _logger.DebugFormat("Deleting actions matching whereclause [{0}], {1} action(s) deleted", whereClause, deletedCount);
         }
         #endregion
         //-----------------------------------------------------------------------------

@@ -434,18 +434,18 @@ VALUES ({0},{3},{2},{4},GETDATE())",
                         // Entry grant only sends the status message. Unlike the other modes, it
                         // queues no timed write and leaves shouldSaveEvent unchanged.
                         case (int)AntiPassback.apEntryGrant:
-                            string array;
+                            string statusData;
                             if (override_lockout)
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.EntryGrationSetStatus);
-                                _logger.InfoFormat(Net2ServerConstants.GeneratingOpenListMessages, array, drv["CtrlerAddr"]);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.EntryGrationSetStatus);
+                                _logger.InfoFormat(Net2ServerConstants.GeneratingOpenListMessages, statusData, drv["CtrlerAddr"]);
                             }
                             else
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.EntryGrationNonVolatileSetStatus);
-                                _logger.InfoFormat(Net2ServerConstants.GeneratingMessageStatusLock, array, drv["CtrlerAddr"]);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.EntryGrationNonVolatileSetStatus);
+                                _logger.InfoFormat(Net2ServerConstants.GeneratingMessageStatusLock, statusData, drv["CtrlerAddr"]);
                             }
-                            Net2Message Msg = new Net2Message((uint)((int)drv["CtrlerAddr"]), (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(array));
+                            Net2Message Msg = new Net2Message((uint)((int)drv["CtrlerAddr"]), (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(statusData));
 
                             ICommsChannel pChannel = _commsChannels.GetChannelByAddress(Msg.Address);
                             if (pChannel != null)
@@ -462,7 +462,7 @@ VALUES ({0},{3},{2},{4},GETDATE())",
                             long lData;
                             if (override_lockout)
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.ExitGrantClearStatus);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.ExitGrantClearStatus);
                                 // lData is the card index in the table-index format used for the
                                 // queued write. The worker sends that write later, after the
                                 // output's timeout.
@@ -471,12 +471,12 @@ VALUES ({0},{3},{2},{4},GETDATE())",
                             }
                             else
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.ExitGrantNonVolatileClearStatus);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.ExitGrantNonVolatileClearStatus);
                                 lData = long.Parse(string.Format(CultureInfo.InvariantCulture,
                                     Net2ServerConstants.ReverseConvertCardToACUTableIndexesNonVolatile, (iLen).ToString(sCompare, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture);
                             }
 
-                            Msg = new Net2Message((uint)((int)drv["CtrlerAddr"]), (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(array));
+                            Msg = new Net2Message((uint)((int)drv["CtrlerAddr"]), (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(statusData));
 
                             pChannel = _commsChannels.GetChannelByAddress(Msg.Address);
                             if (pChannel != null)
@@ -499,7 +499,7 @@ VALUES ({0},{3},{2},{4},GETDATE())",
 
                             if (override_lockout)
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.NoDirectionStatus);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.NoDirectionStatus);
 
                                 AddAPBActionToTable(
                                     long.Parse(string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.ReverseConvertCardToACUTableIndexes, (iLen).ToString(sCompare, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture),
@@ -507,13 +507,13 @@ VALUES ({0},{3},{2},{4},GETDATE())",
                             }
                             else
                             {
-                                array = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.NoDirectionStatusNonVolatileFixed);
+                                statusData = string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.OCA_01_FORMATTING, (iLen).ToString(sCompare, CultureInfo.InvariantCulture), Net2ServerConstants.NoDirectionStatusNonVolatileFixed);
 
                                 AddAPBActionToTable(
                                     long.Parse(string.Format(CultureInfo.InvariantCulture, Net2ServerConstants.ReverseConvertCardToACUTableIndexesNonVolatile, (iLen).ToString(sCompare, CultureInfo.InvariantCulture)), CultureInfo.InvariantCulture),
                                     LockTimeout, LockAddress);
                             }
-                            Msg = new Net2Message((uint)LockAddress, (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(array));
+                            Msg = new Net2Message((uint)LockAddress, (byte)Net2Message.MessageDirections.mtSend, eAction, HexFunctions.DecEncStrToByteArray(statusData));
 
                             pChannel = _commsChannels.GetChannelByAddress(Msg.Address);
                             if (pChannel != null)

@@ -214,7 +214,7 @@ namespace Zalleren.Net2.CommsServer
             UserLocation result = new UserLocation();
 
             foreach (KeyValuePair<string, UserLocation> entry in _userLocationTracker) {
-                UserLocation currentUserLocation = (UserLocation)entry.Value;
+                UserLocation currentUserLocation = entry.Value;
                 if (currentUserLocation.AreaId == areaId && currentUserLocation.EventTime > result.EventTime) {
                     result = currentUserLocation;
                 }

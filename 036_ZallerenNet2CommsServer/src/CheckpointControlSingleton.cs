@@ -407,7 +407,7 @@ WHERE [UserID] = {0}
                         new SqlParameter("@userID", (int)user.UserID),
                         new SqlParameter("@AccessIP", (int)evt.Addrs),
                         new SqlParameter("@SubAccessIP", (int)evt.SubAddrs),
-                        new SqlParameter("@currentDateTime", (DateTime)evt.EventDateTime)
+                        new SqlParameter("@currentDateTime", evt.EventDateTime)
                     };
 
                         using (var dataTable = DataProvider.GetDataSet("getValidityExpiryAction", dbParam).Tables[0])
@@ -895,8 +895,8 @@ WHERE [UserID] = {0}
                 // Each named parameter here receives the other setting's value, @EnableMultiZone
                 // from _alarmIntegrated and @AlarmIntegration from _multizoneEnabled.
                 var aParams = new SqlParameter[] {
-                    new SqlParameter("@EnableMultiZone", (bool)_alarmIntegrated),
-                    new SqlParameter("@AlarmIntegration", (bool)_multizoneEnabled),
+                    new SqlParameter("@EnableMultiZone", _alarmIntegrated),
+                    new SqlParameter("@AlarmIntegration", _multizoneEnabled),
                     new SqlParameter("@ACUAddress", SqlDbType.Int),
                     new SqlParameter("@CardNoOrUserID", SqlDbType.Int)
                 };

@@ -21,12 +21,12 @@ namespace Zalleren.Net2.CommsServer
                 acu = sender as ACU;
 
             Net2Notification
-                m = new Net2Notification ( NOTIFICATION_TYPE.FIRE_ALARM );
-            m.EventDateTime = DateTime.Now;
-            m.CommsChannelID = this._channelId;
-            m.Addrs = acu.Address;
+                fireAlarmNotification = new Net2Notification ( NOTIFICATION_TYPE.FIRE_ALARM );
+            fireAlarmNotification.EventDateTime = DateTime.Now;
+            fireAlarmNotification.CommsChannelID = this._channelId;
+            fireAlarmNotification.Addrs = acu.Address;
 
-            this._eventNotificationPipe.AddNotification ( m );
+            this._eventNotificationPipe.AddNotification ( fireAlarmNotification );
         }
 
         private CommsChannelStatus HandlePauseUpdateACUBatch ()
@@ -62,10 +62,10 @@ namespace Zalleren.Net2.CommsServer
                 this.SetAcuTime ( new DateTime ( nowInTicks ) , 0 );
 
                 DateTime
-                    tomorrow = DateTime.Now.AddMinutes ( 5 );
+                    fiveMinutesAhead = DateTime.Now.AddMinutes ( 5 );
 
                 DateTime
-                    syncTime = new DateTime ( tomorrow.Year , tomorrow.Month ,tomorrow.Day , tomorrow.Hour , tomorrow.Minute , 0 );
+                    syncTime = new DateTime ( fiveMinutesAhead.Year , fiveMinutesAhead.Month ,fiveMinutesAhead.Day , fiveMinutesAhead.Hour , fiveMinutesAhead.Minute , 0 );
                 this._broadcastTimeUpdateAt = syncTime.Ticks;
             }
         }
@@ -191,9 +191,9 @@ namespace Zalleren.Net2.CommsServer
                 }
 
                 Net2Notification
-                    comms = new Net2Notification ( NOTIFICATION_TYPE.ALERT_COMMS_ALREADY_IN_USE );
+                    alreadyInUseNotification = new Net2Notification ( NOTIFICATION_TYPE.ALERT_COMMS_ALREADY_IN_USE );
 
-                this._eventNotificationPipe.AddNotification ( comms );
+                this._eventNotificationPipe.AddNotification ( alreadyInUseNotification );
             }
 
             _logger.InfoFormat ( "Channel #{0} <<< HandleOpenPortState" , this.ID );
@@ -289,7 +289,7 @@ namespace Zalleren.Net2.CommsServer
             // The delay is slept in four quarters so a shutdown or exit request is noticed within
             // a quarter of the delay rather than after all of it; e.g. a 2000 ms delay is checked
             // every 500 ms. Integer division drops any remainder.
-            for ( uint i = 0 ; i < 4 ; (i)++ )
+            for ( uint i = 0 ; i < 4 ; i++ )
             {
                 if ( this._exitThread || App.ShuttingDown )
                 {

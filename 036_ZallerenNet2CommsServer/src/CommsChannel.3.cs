@@ -168,18 +168,18 @@ namespace Zalleren.Net2.CommsServer
                 // answer before the read.
                 App.SafeSleep(200 + _networkDelayCoefficientMs);
 
-                LinkedList<Net2Message> message = (LinkedList<Net2Message>)Read(FunctionCodes.OLREG_PORT_INFO_0);
+                Net2Messages replies = Read(FunctionCodes.OLREG_PORT_INFO_0);
 
                 // A NAK means the ACU does not support encryption. Throwing sends this case
                 // through the same catch as any other failure, so the caller sees an empty key.
-                if (message.First.Value.FunctionCode.Equals(FunctionCodes.B_NAK))
+                if (replies.First.Value.FunctionCode.Equals(FunctionCodes.B_NAK))
                 {
                     throw new MessageEncryptionNotSupportedException();
                 }
                 else
                 {
-                    _logger.Info($"Key received");
-                    key = message.First.Value.Data;
+                    _logger.Info("Key received");
+                    key = replies.First.Value.Data;
                 }
             }
             catch (Exception ex)

@@ -24,8 +24,8 @@ namespace Zalleren.Net2.CommsServer
 
             // The clone keeps the caller's message unchanged while the last two bytes are dropped,
             // so only the first Length - 2 bytes are encrypted.
-            var encryptedMessage = (byte[])outboundMsg.Message.Clone();
-            var tempMessageHolder = new byte[encryptedMessage.Length - 2];
+            var messageCopy = (byte[])outboundMsg.Message.Clone();
+            var tempMessageHolder = new byte[messageCopy.Length - 2];
             // A key is fetched and set only when none is set yet; if setting it fails, null is
             // returned for Write.
             if (!AssociatedACUs[outboundMsg.Address].EncryptionLibrary.IsKeySet)
@@ -39,7 +39,7 @@ namespace Zalleren.Net2.CommsServer
                 }
             }
             // Copy message to temp holder code.
-            Array.Copy(encryptedMessage, 0, tempMessageHolder, 0, tempMessageHolder.Length);
+            Array.Copy(messageCopy, 0, tempMessageHolder, 0, tempMessageHolder.Length);
             // Encrypt the message
             AssociatedACUs[outboundMsg.Address].EncryptionLibrary.EncryptPacket(ref tempMessageHolder, ref counterValue);
 
@@ -63,7 +63,7 @@ namespace Zalleren.Net2.CommsServer
         /// <returns>Net2Message The message received back from Net2. Null if message not sent successfully</returns>
         public INet2Message SendMessage(INet2Message outboundMsg, out uint messageSendAttempts)
         {
-            int timeout = 0;
+            int timeoutCount = 0;
             messageSendAttempts = 0;
             _logger.Debug("(SendMessage)");
 
@@ -74,10 +74,10 @@ namespace Zalleren.Net2.CommsServer
                 bool sendMessage;
                 do
                 {
-                    DateTime MessageSendTimeOut;
+                    DateTime messageSendTimeout;
                     _receivedETX = false;
                     sendMessage = false;
-                    timeout = 0;
+                    timeoutCount = 0;
                     // Up to 13 sends in all; the post-increment means the counter reads 13 after
                     // the last allowed send, and it carries over whenever the outer loop
                     // starts another pass.
@@ -115,19 +115,19 @@ namespace Zalleren.Net2.CommsServer
                                 // SetSerialAddress waits 500 ms plus the network delay, every
                                 // other code waits 1000 ms plus the delay; the ETX flag is checked
                                 // every 50 ms.
-                                MessageSendTimeOut = DateTime.Now.AddMilliseconds(500 + _networkDelayCoefficientMs);
+                                messageSendTimeout = DateTime.Now.AddMilliseconds(500 + _networkDelayCoefficientMs);
                             }
                             else
                             {
-                                MessageSendTimeOut = DateTime.Now.AddMilliseconds(1000 + _networkDelayCoefficientMs);
+                                messageSendTimeout = DateTime.Now.AddMilliseconds(1000 + _networkDelayCoefficientMs);
                             }
                             _logger.Info("Sleeping.....");
                             while (!_receivedETX)
                             {
                                 Thread.Sleep(50);
-                                if (DateTime.Now.CompareTo(MessageSendTimeOut) > 0)//* timeout, no response from Acu
+                                if (DateTime.Now.CompareTo(messageSendTimeout) > 0)//* timeout, no response from Acu
                                 {
-                                    timeout++;
+                                    timeoutCount++;
                                     _logger.Info("timeout!");
                                     break;
                                 }
@@ -138,7 +138,7 @@ namespace Zalleren.Net2.CommsServer
                             return null;
                         }
                     }
-                    _logger.InfoFormat("Send timeout... {0}, attempts:{1} extratimeout:{2}", _receivedETX, messageSendAttempts, timeout);
+                    _logger.InfoFormat("Send timeout... {0}, attempts:{1} extratimeout:{2}", _receivedETX, messageSendAttempts, timeoutCount);
                     if (_receivedETX)
                     {
                         _logger.Info("About to call _net2ReceievedMessages.CreateList()");
@@ -304,10 +304,10 @@ namespace Zalleren.Net2.CommsServer
             // data is returned.
             for (int loopcount = 0; loopcount < sendAttempts; loopcount++)
             {
-                Net2FirmwareMessage msg = SendFirmwareMessage(net2FWMsg);
-                if (responseMessage == null && msg != null && msg.Data != null)
+                Net2FirmwareMessage reply = SendFirmwareMessage(net2FWMsg);
+                if (responseMessage == null && reply != null && reply.Data != null)
                 {
-                    responseMessage = msg;
+                    responseMessage = reply;
                     break;
                 }
                 if (sendAttempts > 1)

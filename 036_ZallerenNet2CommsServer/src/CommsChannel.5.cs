@@ -40,7 +40,7 @@ namespace Zalleren.Net2.CommsServer
             uint sRecordsSent = 0;
             foreach (string sRecord in sRecords)
             {
-                Net2FirmwareMessage srecord = new Net2FirmwareMessage(Net2FirmwareMessageType.SRecord, sRecord)
+                Net2FirmwareMessage sRecordMessage = new Net2FirmwareMessage(Net2FirmwareMessageType.SRecord, sRecord)
                 {
                     RequestedRetryCount = 0
                 };
@@ -56,7 +56,7 @@ namespace Zalleren.Net2.CommsServer
                 {
                     _logger.DebugFormat($"Sending S-Record to address {address}, line: {sRecord}");
 
-                    Net2FirmwareMessage response = SendFirmwareMessage(srecord, firmwareSendAttempts);
+                    Net2FirmwareMessage response = SendFirmwareMessage(sRecordMessage, firmwareSendAttempts);
                     retries += 1;
 
                     if (response != null && response.Data != null)
@@ -146,7 +146,7 @@ namespace Zalleren.Net2.CommsServer
                             acuInDownloadMode.serialNumber = serialNumber;
                             // Non-empty PlusData in the answer marks the unit as a reader,
                             // otherwise it is treated as an ACU.
-                            acuInDownloadMode.acuType = (DeviceType)(string.IsNullOrEmpty(response.PlusData) ? DeviceType.ACU : DeviceType.Reader);
+                            acuInDownloadMode.acuType = string.IsNullOrEmpty(response.PlusData) ? DeviceType.ACU : DeviceType.Reader;
                             result.Add(serialNumber, acuInDownloadMode);
                         }
                     }
@@ -157,7 +157,7 @@ namespace Zalleren.Net2.CommsServer
                     }
                 }
 
-                System.Threading.Thread.Sleep(PauseBetweenFirmwareModeCheck);
+                Thread.Sleep(PauseBetweenFirmwareModeCheck);
             }
 
             if (corruptedResponseCount > 0)
@@ -240,26 +240,25 @@ namespace Zalleren.Net2.CommsServer
         /// </summary>
         public virtual uint DoUpdateFirmware()
         {
-            var n = new Net2Notification(NOTIFICATION_TYPE.UploadAbort) { EventDateTime = DateTime.Now, Addrs = 0 };
+            var abortNotification = new Net2Notification(NOTIFICATION_TYPE.UploadAbort) { EventDateTime = DateTime.Now, Addrs = 0 };
 
             var updateInError = new ACUs();
 
             bool error = false;
 
-            StringBuilder sb;
+            StringBuilder abortMessage;
 
             uint acuToReset = 0;
 
             _logger.Info("Starting Firmware Update Process ...");
 
             // check if any ACUs already requested Firmware Update
-            var firmwareUpdateRequested = _associatedACUs.Values;
-            foreach (ACU acu in firmwareUpdateRequested)
+            foreach (ACU acu in _associatedACUs.Values)
             {
-                var fwUpdate = acu.FirmwareUpdateMode;
+                var firmwareUpdateMode = acu.FirmwareUpdateMode;
                 // Any other non-zero mode means an update already started or failed for this unit.
                 // These are gathered in updateInError, keyed by address.
-                if (fwUpdate == 0 || fwUpdate == FirmwareUpdateMode.IN_DOWNLOAD_MODE || fwUpdate == FirmwareUpdateMode.ERROR_MODE)
+                if (firmwareUpdateMode == 0 || firmwareUpdateMode == FirmwareUpdateMode.IN_DOWNLOAD_MODE || firmwareUpdateMode == FirmwareUpdateMode.ERROR_MODE)
                 {
                     continue;
                 }
@@ -273,19 +272,19 @@ namespace Zalleren.Net2.CommsServer
             {
                 CancelPendingUpdatesForChannel();
 
-                sb = new StringBuilder();
+                abortMessage = new StringBuilder();
 
-                sb.Append("One or several ACUs are in error.");
-                sb.Append("Firmware updates cannot continue while several ACUs are pending. ");
-                sb.Append("Aborted all pending firmware updates on these ACUs. ");
-                sb.Append("You can review & clear status of all updated ACUs using Net2 Update Status page. ");
-                sb.Append("Then, you can request firmware updates for ACUs in Net2 Firmware Updates page. ");
-                sb.Append("The ACUs concerned are listed below.");
+                abortMessage.Append("One or several ACUs are in error.");
+                abortMessage.Append("Firmware updates cannot continue while several ACUs are pending. ");
+                abortMessage.Append("Aborted all pending firmware updates on these ACUs. ");
+                abortMessage.Append("You can review & clear status of all updated ACUs using Net2 Update Status page. ");
+                abortMessage.Append("Then, you can request firmware updates for ACUs in Net2 Firmware Updates page. ");
+                abortMessage.Append("The ACUs concerned are listed below.");
 
-                _logger.Error(sb);
+                _logger.Error(abortMessage);
 
-                n.NotificationType = NOTIFICATION_TYPE.UploadAbort;
-                _eventNotificationPipe.AddNotification(n);
+                abortNotification.NotificationType = NOTIFICATION_TYPE.UploadAbort;
+                _eventNotificationPipe.AddNotification(abortNotification);
 
                 foreach (ACU acu in updateInError.Values)
                 {
@@ -303,13 +302,13 @@ namespace Zalleren.Net2.CommsServer
                     var inDownloadMode = AddressOfACUsInDownloadMode(out var corruptedResponseCount, AttemptsToConfirmInDownloadMode);
 
                     // getting none or just one file update request in Channel.
-                    AcuInDownloadMode inDldMode = new AcuInDownloadMode();
+                    AcuInDownloadMode acuInDownloadMode = new AcuInDownloadMode();
                     // Takes the first entry only. The branches below act on it only when exactly
                     // one unit was found.
                     foreach (var pair in inDownloadMode)
                     {
-                        inDldMode = pair.Value;
-                        _logger.InfoFormat($"Found one ACU in firmware mode. Serial number: {inDldMode.serialNumber}");
+                        acuInDownloadMode = pair.Value;
+                        _logger.InfoFormat($"Found one ACU in firmware mode. Serial number: {acuInDownloadMode.serialNumber}");
                         break;
                     }
 
@@ -317,18 +316,18 @@ namespace Zalleren.Net2.CommsServer
                     // number reported in download mode, so here address and serial number are the
                     // same value.
                     if (updateInError.Count == 0 && inDownloadMode.Count == 1 // there is only  one ACU in download mode and no update in pending state
-                        || updateInError.Count == 1 && inDownloadMode.Count == 1 && updateInError.ContainsKey(inDldMode.serialNumber)) // there is only one ACU in download mode and one ACU with pending update in error and the serial number is the same
+                        || updateInError.Count == 1 && inDownloadMode.Count == 1 && updateInError.ContainsKey(acuInDownloadMode.serialNumber)) // there is only one ACU in download mode and one ACU with pending update in error and the serial number is the same
                     {
                         // with updateInError.Count == 1 the same ACU can be in update pending or in download mode state
                         // in either case update procedure should take care of it accordingly.
                         if(corruptedResponseCount <= _acceptableNumberCorruptedMsgs)
                         {
-                            if (!_associatedACUs.ContainsKey(inDldMode.serialNumber))
+                            if (!_associatedACUs.ContainsKey(acuInDownloadMode.serialNumber))
                             {
-                                ACU acu = new ACU(inDldMode.serialNumber)
+                                ACU acu = new ACU(acuInDownloadMode.serialNumber)
                                 {
                                     CommsChannel = this,
-                                    Type = (int)inDldMode.acuType,
+                                    Type = (int)acuInDownloadMode.acuType,
                                     Online = true
                                 };
 
@@ -346,50 +345,50 @@ namespace Zalleren.Net2.CommsServer
                             }
                             else
                             {
-                                ACU acu = _associatedACUs[inDldMode.serialNumber];
+                                ACU acu = _associatedACUs[acuInDownloadMode.serialNumber];
                                 acu.CommsChannel = this;
-                                acu.Type = (int)inDldMode.acuType;
+                                acu.Type = (int)acuInDownloadMode.acuType;
                                 acu.Online = true;
                                 _logger.WarnFormat($"Found a pending firmware update for ACU with address: { acu.Address}");
                             }
 
                             // A reader without a known revision is classified by asking the link
                             // whether the waiting device is a Coldfire type.
-                            if (_associatedACUs[inDldMode.serialNumber].Revision == null)
+                            if (_associatedACUs[acuInDownloadMode.serialNumber].Revision == null)
                             {
-                                if (_associatedACUs[inDldMode.serialNumber].Type == 3) // reader
+                                if (_associatedACUs[acuInDownloadMode.serialNumber].Type == 3) // reader
                                 {
                                     // this is a older reader that reports some generic DES_VERSION CENELEC:1.03 which is not distinctive
-                                    _associatedACUs[inDldMode.serialNumber].Revision = IsDeviceInDownloadModeColdfire() ? 4 : 3;
+                                    _associatedACUs[acuInDownloadMode.serialNumber].Revision = IsDeviceInDownloadModeColdfire() ? 4 : 3;
                                 }
                             }
 
-                            _associatedACUs[inDldMode.serialNumber].RespondedToLastDetect = true;
+                            _associatedACUs[acuInDownloadMode.serialNumber].RespondedToLastDetect = true;
 
                             // if this ACU has been found in Download - that means it needs firmware update
-                            if (_associatedACUs[inDldMode.serialNumber].FirmwareUpdateMode == 0)
+                            if (_associatedACUs[acuInDownloadMode.serialNumber].FirmwareUpdateMode == 0)
                             {
-                                _associatedACUs[inDldMode.serialNumber].FirmwareUpdateMode = FirmwareUpdateMode.IN_DOWNLOAD_MODE;
+                                _associatedACUs[acuInDownloadMode.serialNumber].FirmwareUpdateMode = FirmwareUpdateMode.IN_DOWNLOAD_MODE;
                             }
 
                             // The unit is given a polling slot and written to the database before
                             // updating, so a unit not yet known to the channel is persisted.
-                            ACUDAO.AssignPollingSlot(_associatedACUs[inDldMode.serialNumber]);
-                            ACUDAO.AddACUToDatabase(_associatedACUs[inDldMode.serialNumber]);
+                            ACUDAO.AssignPollingSlot(_associatedACUs[acuInDownloadMode.serialNumber]);
+                            ACUDAO.AddACUToDatabase(_associatedACUs[acuInDownloadMode.serialNumber]);
 
-                            UpdateFirmware(_associatedACUs[inDldMode.serialNumber]);
-                            error = _associatedACUs[inDldMode.serialNumber].FirmwareUpdateMode == FirmwareUpdateMode.ERROR_MODE;
+                            UpdateFirmware(_associatedACUs[acuInDownloadMode.serialNumber]);
+                            error = _associatedACUs[acuInDownloadMode.serialNumber].FirmwareUpdateMode == FirmwareUpdateMode.ERROR_MODE;
 
                             if (error)
                             {
-                                _logger.ErrorFormat("Firmware Update failed for ACU {0}", _associatedACUs[inDldMode.serialNumber].Address);
+                                _logger.ErrorFormat("Firmware Update failed for ACU {0}", _associatedACUs[acuInDownloadMode.serialNumber].Address);
                             }
 
                             // Mode 0 after UpdateFirmware is taken as success, and only then is
                             // this unit chosen for reset.
-                            if (_associatedACUs[inDldMode.serialNumber].FirmwareUpdateMode == 0)
+                            if (_associatedACUs[acuInDownloadMode.serialNumber].FirmwareUpdateMode == 0)
                             {
-                                acuToReset = _associatedACUs[inDldMode.serialNumber].Address;
+                                acuToReset = _associatedACUs[acuInDownloadMode.serialNumber].Address;
                             }
                         }
                         else
@@ -465,8 +464,8 @@ namespace Zalleren.Net2.CommsServer
                                     _logger.WarnFormat("ACU {0} required firmware update, but not in correct firmware mode", acu.Address);
                                     acuToReset = 0;
                                     CancelPendingUpdatesForChannel();
-                                    n.NotificationType = NOTIFICATION_TYPE.UploadAbort;
-                                    _eventNotificationPipe.AddNotification(n);
+                                    abortNotification.NotificationType = NOTIFICATION_TYPE.UploadAbort;
+                                    _eventNotificationPipe.AddNotification(abortNotification);
                                     break;
                                 }
                             }
@@ -481,8 +480,8 @@ namespace Zalleren.Net2.CommsServer
                         _logger.Warn("Firmware update failed - aborting all pending firmware updates for this channel");
                         acuToReset = 0;
                         CancelPendingUpdatesForChannel();
-                        n.NotificationType = NOTIFICATION_TYPE.UploadAbort;
-                        _eventNotificationPipe.AddNotification(n);
+                        abortNotification.NotificationType = NOTIFICATION_TYPE.UploadAbort;
+                        _eventNotificationPipe.AddNotification(abortNotification);
                     }
                 }
                 catch (FirmwareUpdateException fwue)
@@ -490,8 +489,8 @@ namespace Zalleren.Net2.CommsServer
                     _logger.Error("FirmwareUpdateException caught while updating ACUs in download mode", fwue);
                     CancelPendingUpdatesForChannel();
                     acuToReset = 0;
-                    n.NotificationType = NOTIFICATION_TYPE.UploadAbort;
-                    _eventNotificationPipe.AddNotification(n);
+                    abortNotification.NotificationType = NOTIFICATION_TYPE.UploadAbort;
+                    _eventNotificationPipe.AddNotification(abortNotification);
                 }
             }
 

@@ -1,58 +1,69 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using System.Threading;
+using Zalleren.Net2.Comms.N2CE;
+using Zalleren.Net2.CommsServer.DataAccess;
+using Zalleren.Net2.CommsServer.Exceptions;
+using Zalleren.Net2.CommsServerUtils;
+using Zalleren.Net2.Utils;
+
 namespace Zalleren.Net2.CommsServer {
-    public abstract partial class CommsChannel : ICommsChannel, System.IDisposable {
+    public abstract partial class CommsChannel : ICommsChannel, IDisposable {
         public bool QosOpenChannel(bool detect) {
             _logger.Info("QosOpenChannel");
             CreateCommunicationChannel();
             if (PortOpen & detect) {
-                Net2Messages msgs;
+                Net2Messages replies;
                 // Each round that hears at least one valid default reply resets patience to 5, so
                 // the loop ends only after five rounds in a row that add nothing.
                 int patience = 5;
                 int updates;
                 int version;
                 int type;
-                Zalleren.Net2.CommsServerUtils.INet2Message msg = new Zalleren.Net2.CommsServerUtils.Net2Message();
+                INet2Message msg = new Net2Message();
                 _logger.Info("...then broadcast");
                 // The broadcast puts every unit on the line into default mode. The 4 second sleep
                 // gives them time to switch before they are polled.
-                msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)6;
+                msg.FunctionCode = FunctionCodes.WAKE_UP;
                 msg.Data = new byte[1] { 1 };
                 BroadCast(msg);
-                System.Threading.Thread.Sleep(4000);
+                Thread.Sleep(4000);
                 do {
                     _logger.Info("get default protocol");
                     msg.Address = 0;
-                    msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)4;
+                    msg.FunctionCode = FunctionCodes.WHOS_THERE;
                     msg.Data = new byte[1] { 8 };
                     Write(msg);
                     _logger.Info("waiting for default responses");
-                    Zalleren.Net2.Utils.App.SafeSleep(250);
-                    msgs = Read((Zalleren.Net2.CommsServerUtils.FunctionCodes)23);
-                    _logger.InfoFormat("got {0} default responses", msgs.Count);
+                    App.SafeSleep(250);
+                    replies = Read((FunctionCodes)23);
+                    _logger.InfoFormat("got {0} default responses", replies.Count);
                     patience -= 1;
                     updates = 0;
-                    foreach (Zalleren.Net2.CommsServerUtils.INet2Message x in msgs) {
+                    foreach (INet2Message reply in replies) {
                         // Only a well-formed default-protocol reply is used: correct checksum,
                         // function code 0x17 (the 23 requested in Read) and exactly five data
                         // bytes. Anything else is silently skipped.
-                        if (x.ChecksumOK && (int)x.FunctionCode == 0x17 && x.Data.Length == 5) {
+                        if (reply.ChecksumOK && (int)reply.FunctionCode == 0x17 && reply.Data.Length == 5) {
                             patience = 5;
                             // Version is built from four bytes: byte 0 in decimal, bytes 1 to 3 as
                             // two hex digits each, and the joined string is then parsed as
                             // decimal. For bytes 4,1,2,3 the string is "4010203", giving 4010203.
                             // A byte above 9 in positions 1 to 3 yields a letter, and int.Parse
                             // then throws.
-                            version = int.Parse(x.Data[0].ToString(System.Globalization.CultureInfo.InvariantCulture) + x.Data[1].ToString("x2", System.Globalization.CultureInfo.InvariantCulture) + x.Data[2].ToString("x2", System.Globalization.CultureInfo.InvariantCulture) + x.Data[3].ToString("x2", System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture);
-                            type = int.Parse(x.Data[4].ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture);
-                            _logger.InfoFormat("{0} responded with default protocol", x.Address);
-                            // Function code 5 moves the unit off the default address. A failure
+                            version = int.Parse(reply.Data[0].ToString(CultureInfo.InvariantCulture) + reply.Data[1].ToString("x2", CultureInfo.InvariantCulture) + reply.Data[2].ToString("x2", CultureInfo.InvariantCulture) + reply.Data[3].ToString("x2", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+                            type = int.Parse(reply.Data[4].ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+                            _logger.InfoFormat("{0} responded with default protocol", reply.Address);
+                            // SHUT_UP (function code 5) moves the unit off the default address. A failure
                             // here is logged and does not stop the unit being recorded.
-                            msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)5;
+                            msg.FunctionCode = FunctionCodes.SHUT_UP;
                             msg.Data = null;
-                            msg.Address = x.Address;
+                            msg.Address = reply.Address;
                             try {
                                 SendMessage(msg);
-                            } catch (Zalleren.Net2.CommsServer.Exceptions.AcuUnavailableException ex) {
+                            } catch (AcuUnavailableException ex) {
                                 _logger.Warn("AcuUnavailableException for address " + msg.Address + ".", ex);
                             }
 
@@ -60,8 +71,8 @@ namespace Zalleren.Net2.CommsServer {
                                 updates += 1;
                                 // A unit already on this channel is left untouched, so repeated
                                 // replies within the patience rounds never add duplicate keys.
-                                if (_associatedACUs.ContainsKey(x.Address) == false) {
-                                    ACU pipelineAndConfigAcuUnit = new ACU(x.Address, false) {
+                                if (_associatedACUs.ContainsKey(reply.Address) == false) {
+                                    ACU newAcu = new ACU(reply.Address, false) {
                                         CommsChannel = this,
                                         Type = type,
                                         Version = version
@@ -69,13 +80,13 @@ namespace Zalleren.Net2.CommsServer {
                                     // The encryption wrapper is attached before the unit goes into
                                     // the dictionary, so a unit that is found in the dictionary
                                     // already carries it.
-                                    if (IsEncryptionRequiredByDevice(pipelineAndConfigAcuUnit))
-                                        pipelineAndConfigAcuUnit.EncryptionLibrary = new Zalleren.Net2.Comms.N2CE.N2CEWrapper(pipelineAndConfigAcuUnit.Address);
+                                    if (IsEncryptionRequiredByDevice(newAcu))
+                                        newAcu.EncryptionLibrary = new N2CEWrapper(newAcu.Address);
 
-                                    _associatedACUs.Add(x.Address, pipelineAndConfigAcuUnit);
-                                    _logger.InfoFormat("{0} set as default protocol", x.Address);
+                                    _associatedACUs.Add(reply.Address, newAcu);
+                                    _logger.InfoFormat("{0} set as default protocol", reply.Address);
                                 } else {
-                                    _logger.InfoFormat("{0} already set as default protocol", x.Address);
+                                    _logger.InfoFormat("{0} already set as default protocol", reply.Address);
                                 }
                             }
                         }
@@ -87,46 +98,46 @@ namespace Zalleren.Net2.CommsServer {
             return PortOpen;
         }
         /// <summary>
-        /// The list is rebuilt on every call. Device type 1 is the only entry, so only that type
+        /// The list is rebuilt on every call. DeviceType.Classic (1) is the only entry, so only that type
         /// counts as unsupported.
         /// </summary>
-        private bool IsUnsupportedDevice(Zalleren.Net2.CommsServerUtils.DeviceType device) {
-            System.Collections.Generic.List<Zalleren.Net2.CommsServerUtils.DeviceType> unsupportedDevices = new System.Collections.Generic.List<Zalleren.Net2.CommsServerUtils.DeviceType>() {
-                (Zalleren.Net2.CommsServerUtils.DeviceType)1
+        private bool IsUnsupportedDevice(DeviceType device) {
+            List<DeviceType> unsupportedDevices = new List<DeviceType>() {
+                DeviceType.Classic
             };
 
             return unsupportedDevices.Contains(device);
         }
         private void DoDetect() {
-            Zalleren.Net2.CommsServerUtils.INet2Message msg;
+            INet2Message msg;
             int patience;
-            System.Collections.Generic.List<uint> newClassicACUs;
-            System.Collections.Generic.List<uint> unsupportedACUs;
+            List<uint> newClassicACUs;
+            List<uint> unsupportedACUs;
             int type;
             int revision;
             byte activeBank;
             int version;
             _logger.Info("Detect");
-            msg = new Zalleren.Net2.CommsServerUtils.Net2Message();
+            msg = new Net2Message();
             // Patience works as in QosOpenChannel: it is reset to 5 only when a unit is handled
-            // past the classic and unsupported checks (line 197). Replies from classic or
+            // past the classic and unsupported checks. Replies from classic or
             // unsupported units alone do not extend detection.
             patience = 5;
-            newClassicACUs = new System.Collections.Generic.List<uint>();
-            unsupportedACUs = new System.Collections.Generic.List<uint>();
+            newClassicACUs = new List<uint>();
+            unsupportedACUs = new List<uint>();
             CreateAssociatedACUs();
             _logger.Info("Detect: set default protocol");
-            msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)6;
+            msg.FunctionCode = FunctionCodes.WAKE_UP;
             msg.Data = new byte[1] { 1 };
             BroadCast(msg);
-            System.Threading.Thread.Sleep(4000);
+            Thread.Sleep(4000);
             // Computed once, before the loop, so units added during this detect do not change the
             // answer.
             bool classicACUsAllowed = CanAddClassicControlUnits();
             do {
                 _logger.Info("Detect called");
                 msg.Address = 0;
-                msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)4;
+                msg.FunctionCode = FunctionCodes.WHOS_THERE;
                 msg.Data = new byte[1] { 8 };
                 Write(msg);
                 _logger.Info("Detect: get default protocol");
@@ -134,23 +145,23 @@ namespace Zalleren.Net2.CommsServer {
                 // shutdown end detection promptly. Returning here skips the offline marking, event
                 // registration and the reset of _detectRequested.
                 for (int wait = 0; wait < 7; wait++) {
-                    if (Zalleren.Net2.Utils.App.ShuttingDown)
+                    if (App.ShuttingDown)
                         return;
 
-                    System.Threading.Thread.Sleep(100);
+                    Thread.Sleep(100);
                 }
-                Net2Messages msgs = Read((Zalleren.Net2.CommsServerUtils.FunctionCodes)23);
-                _logger.InfoFormat("Detect got {0} default responses", msgs.Count);
+                Net2Messages replies = Read((FunctionCodes)23);
+                _logger.InfoFormat("Detect got {0} default responses", replies.Count);
                 patience -= 1;
                 int updates = 0;
-                foreach (Zalleren.Net2.CommsServerUtils.INet2Message defaultMessage in msgs) {
+                foreach (INet2Message defaultMessage in replies) {
                     if (defaultMessage.ChecksumOK && (int)defaultMessage.FunctionCode == 0x17 && defaultMessage.Data.Length == 5) {
                         // Same version encoding as in QosOpenChannel: byte 0 in decimal followed
                         // by bytes 1 to 3 as two-digit hex, parsed as a decimal int. For example,
                         // bytes 1,0,0x10,2 become "1001002" and so 1001002. A hex letter in bytes
                         // 1 to 3 makes int.Parse throw, which escapes the detect loop.
-                        version = int.Parse(defaultMessage.Data[0].ToString(System.Globalization.CultureInfo.InvariantCulture) + defaultMessage.Data[1].ToString("x2", System.Globalization.CultureInfo.InvariantCulture) + defaultMessage.Data[2].ToString("x2", System.Globalization.CultureInfo.InvariantCulture) + defaultMessage.Data[3].ToString("x2", System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture);
-                        type = int.Parse(defaultMessage.Data[4].ToString(System.Globalization.CultureInfo.InvariantCulture), System.Globalization.CultureInfo.InvariantCulture);
+                        version = int.Parse(defaultMessage.Data[0].ToString(CultureInfo.InvariantCulture) + defaultMessage.Data[1].ToString("x2", CultureInfo.InvariantCulture) + defaultMessage.Data[2].ToString("x2", CultureInfo.InvariantCulture) + defaultMessage.Data[3].ToString("x2", CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
+                        type = int.Parse(defaultMessage.Data[4].ToString(CultureInfo.InvariantCulture), CultureInfo.InvariantCulture);
                         // Units that fail the dealer check are only gathered here. After the loop
                         // they are given polling config 10000, and they are never moved off the
                         // default address.
@@ -161,27 +172,27 @@ namespace Zalleren.Net2.CommsServer {
                         } else {
                             activeBank = 0;
                             revision = 1;
-                            if (IsUnsupportedDevice((Zalleren.Net2.CommsServerUtils.DeviceType)type)) {
+                            if (IsUnsupportedDevice((DeviceType)type)) {
                                 if (unsupportedACUs.Contains(defaultMessage.Address) == false) {
                                     unsupportedACUs.Add(defaultMessage.Address);
                                 }
-                            } else if ((Zalleren.Net2.Utils.App.ExtendedUserMode == false) || (type == 3)) {
+                            } else if ((App.ExtendedUserMode == false) || (type == 3)) {
                                 if (type == 1 && classicACUsAllowed == false)
                                     continue;
 
                                 if (type == 1 || type == 3) {
                                     _logger.Info("new ACU");
                                     msg.Address = defaultMessage.Address;
-                                    msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)140;
+                                    msg.FunctionCode = (FunctionCodes)140;
                                     msg.Data = null;
                                     // Up to five tries for the extended detail reply (function
                                     // code 0xad). If all five fail, detection still goes on with
                                     // revision 1 and bank 0.
                                     for (int retry = 0; retry < 5; retry++) {
-                                        Zalleren.Net2.CommsServerUtils.INet2Message confReply;
+                                        INet2Message confReply;
                                         try {
                                             confReply = SendMessage(msg);
-                                        } catch (Zalleren.Net2.CommsServer.Exceptions.AcuUnavailableException ex) {
+                                        } catch (AcuUnavailableException ex) {
                                             _logger.Warn("AcuUnavailableException for address " + msg.Address + ".", ex);
                                             continue;
                                         }
@@ -195,8 +206,7 @@ namespace Zalleren.Net2.CommsServer {
                                             continue;
                                         }
 
-                                        Zalleren.Net2.CommsServerUtils.DeviceDetail deviceDetail;
-                                        deviceDetail = new Zalleren.Net2.CommsServerUtils.DeviceDetail();
+                                        DeviceDetail deviceDetail = new DeviceDetail();
                                         if (deviceDetail.ExtractDetailFromMessage(confReply)) {
                                             if (type == 1) {
                                                 _logger.InfoFormat("Device is a legacy .CT. Revision: {0}", defaultMessage.Address);
@@ -215,7 +225,7 @@ namespace Zalleren.Net2.CommsServer {
                                                     // 0xeb (174 values). That range also includes 0xaf,
                                                     // which is excluded here so that the Wiegand test
                                                     // below can match it.
-                                                    if (System.Linq.Enumerable.Contains(System.Linq.Enumerable.Range(0x3e, 0xae), (int)deviceDetail.DeviceInfo.HardwareVersion.Major) == true && deviceDetail.DeviceInfo.HardwareVersion.Major != 0xaf) {
+                                                    if (Enumerable.Range(0x3e, 0xae).Contains(deviceDetail.DeviceInfo.HardwareVersion.Major) && deviceDetail.DeviceInfo.HardwareVersion.Major != 0xaf) {
                                                         _logger.InfoFormat("Device at {0} is map type Tree and doesn't support sub module config.", defaultMessage.Address);
                                                         activeBank = deviceDetail.GetRevision(deviceDetail.DeviceInfo.BootloaderVersion);
                                                         revision = 2;
@@ -249,12 +259,12 @@ namespace Zalleren.Net2.CommsServer {
                                 // answering.
                                 patience = 5;
                                 _logger.InfoFormat("Detect setting device at {0} to new address", defaultMessage.Address);
-                                msg.FunctionCode = (Zalleren.Net2.CommsServerUtils.FunctionCodes)5;
+                                msg.FunctionCode = FunctionCodes.SHUT_UP;
                                 msg.Data = null;
                                 msg.Address = defaultMessage.Address;
                                 try {
                                     SendMessage(msg);
-                                } catch (Zalleren.Net2.CommsServer.Exceptions.AcuUnavailableException ex) {
+                                } catch (AcuUnavailableException ex) {
                                     _logger.Warn("AcuUnavailableException for address " + msg.Address + ".", ex);
                                 }
 
@@ -270,11 +280,11 @@ namespace Zalleren.Net2.CommsServer {
                                             Type = type,
                                             Revision = revision,
                                             Version = version,
-                                            Online = (byte)3 > 0,
+                                            Online = true,
                                             ActiveBank = activeBank
                                         };
                                         if (IsEncryptionRequiredByDevice(activeControlUnit))
-                                            activeControlUnit.EncryptionLibrary = new Zalleren.Net2.Comms.N2CE.N2CEWrapper(activeControlUnit.Address);
+                                            activeControlUnit.EncryptionLibrary = new N2CEWrapper(activeControlUnit.Address);
 
                                         _associatedACUs.Add(defaultMessage.Address, activeControlUnit);
                                         _logger.InfoFormat("New ACU at {0} has a default address of {1} and is of type {2}, revision {3}", activeControlUnit.Address, defaultMessage.Address, activeControlUnit.Type, activeControlUnit.Revision);
@@ -290,20 +300,20 @@ namespace Zalleren.Net2.CommsServer {
                                         activeControlUnit.Revision = revision;
                                         activeControlUnit.ActiveBank = activeBank;
                                         activeControlUnit.Version = version;
-                                        activeControlUnit.Online = (byte)3 > 0;
+                                        activeControlUnit.Online = true;
                                         _logger.InfoFormat("Known device type {0}", activeControlUnit.Address);
                                         if (IsEncryptionRequiredByDevice(activeControlUnit)) {
                                             if (activeControlUnit.EncryptionLibrary == null)
-                                                activeControlUnit.EncryptionLibrary = new Zalleren.Net2.Comms.N2CE.N2CEWrapper(activeControlUnit.Address);
+                                                activeControlUnit.EncryptionLibrary = new N2CEWrapper(activeControlUnit.Address);
                                         }
 
-                                        Zalleren.Net2.CommsServer.DataAccess.ACUDAO.UpdateDatabaseRecord(activeControlUnit);
+                                        ACUDAO.UpdateDatabaseRecord(activeControlUnit);
                                     }
                                 } else {
                                     // Only used when new units are not allowed: a unit already
                                     // registered on another channel is moved to this one, and an
                                     // unknown unit is ignored.
-                                    ACUs acusFromOtherChannel = Zalleren.Net2.CommsServer.DataAccess.ACUDAO.GetACUsFromOtherChannels(ID);
+                                    ACUs acusFromOtherChannel = ACUDAO.GetACUsFromOtherChannels(ID);
                                     if (_associatedACUs.ContainsKey(defaultMessage.Address)) {
                                         activeControlUnit = _associatedACUs[defaultMessage.Address];
                                         activeControlUnit.CommsChannel = this;
@@ -311,9 +321,9 @@ namespace Zalleren.Net2.CommsServer {
                                         activeControlUnit.Version = version;
                                         activeControlUnit.Revision = revision;
                                         activeControlUnit.ActiveBank = activeBank;
-                                        activeControlUnit.Online = (byte)3 > 0;
+                                        activeControlUnit.Online = true;
                                         _logger.InfoFormat("ACU {0} responded on nominated channel", activeControlUnit.Address);
-                                        Zalleren.Net2.CommsServer.DataAccess.ACUDAO.UpdateDatabaseRecord(activeControlUnit);
+                                        ACUDAO.UpdateDatabaseRecord(activeControlUnit);
                                     } else if (acusFromOtherChannel.ContainsKey(defaultMessage.Address)) {
                                         updates += 1;
                                         activeControlUnit = acusFromOtherChannel[defaultMessage.Address];
@@ -327,13 +337,13 @@ namespace Zalleren.Net2.CommsServer {
                                         activeControlUnit.Revision = revision;
                                         activeControlUnit.ActiveBank = activeBank;
                                         activeControlUnit.GetFirmwareUpdateModeFromDB();
-                                        activeControlUnit.Online = (byte)3 > 0;
+                                        activeControlUnit.Online = true;
                                         if (IsEncryptionRequiredByDevice(activeControlUnit))
-                                            activeControlUnit.EncryptionLibrary = new Zalleren.Net2.Comms.N2CE.N2CEWrapper(activeControlUnit.Address);
+                                            activeControlUnit.EncryptionLibrary = new N2CEWrapper(activeControlUnit.Address);
 
                                         _associatedACUs.Add(defaultMessage.Address, activeControlUnit);
                                         _logger.InfoFormat("ACU at {0} responded on a different channel: {1} ", activeControlUnit.Address, activeControlUnit.CommsChannel.ID);
-                                        Zalleren.Net2.CommsServer.DataAccess.ACUDAO.UpdateDatabaseRecord(activeControlUnit);
+                                        ACUDAO.UpdateDatabaseRecord(activeControlUnit);
                                     } else {
                                         newAcuDiscovered = true;
                                         _logger.Info("New ACU on a new channel");
@@ -341,21 +351,21 @@ namespace Zalleren.Net2.CommsServer {
                                 }
 
                                 // Every unit recorded here gets a polling slot, a database row,
-                                // its polling config and a notification with type 1. The slot is
+                                // its polling config and an ACUStatus notification. The slot is
                                 // assigned before SetPollingConfig because that call reads
                                 // PollingSlot.
                                 if (newAcuDiscovered == false) {
-                                    activeControlUnit.RespondedToLastDetect = (byte)3 > 0;
-                                    Zalleren.Net2.CommsServer.DataAccess.ACUDAO.AssignPollingSlot(activeControlUnit);
-                                    Zalleren.Net2.CommsServer.DataAccess.ACUDAO.AddACUToDatabase(activeControlUnit);
+                                    activeControlUnit.RespondedToLastDetect = true;
+                                    ACUDAO.AssignPollingSlot(activeControlUnit);
+                                    ACUDAO.AddACUToDatabase(activeControlUnit);
                                     SetPollingConfig(activeControlUnit.Address, activeControlUnit.PollingSlot);
                                     _logger.InfoFormat("ACU {0} added to database", activeControlUnit.Address);
-                                    Zalleren.Net2.CommsServerUtils.Net2Notification evnt = new Zalleren.Net2.CommsServerUtils.Net2Notification((Zalleren.Net2.CommsServerUtils.NOTIFICATION_TYPE)1) {
-                                        EventDateTime = System.DateTime.Now,
+                                    Net2Notification detectedNotification = new Net2Notification(NOTIFICATION_TYPE.ACUStatus) {
+                                        EventDateTime = DateTime.Now,
                                         Addrs = defaultMessage.Address,
                                         CommsChannelID = _channelId
                                     };
-                                    _eventNotificationPipe.AddNotification(evnt);
+                                    _eventNotificationPipe.AddNotification(detectedNotification);
                                 } else {
                                     _logger.Info("non-QOS ACU existing or N3000 comms channel, not detected");
                                 }
@@ -386,7 +396,7 @@ namespace Zalleren.Net2.CommsServer {
             _logger.InfoFormat("_pollingWaitTime {0}", _pollingWaitTime);
             RegisterForACUEvents();
             // After detect, all units are sent the current local time, using address 0.
-            SetAcuTime(System.DateTime.Now, 0u);
+            SetAcuTime(DateTime.Now, 0u);
             _detectRequested = false;
         }
         /// <summary>

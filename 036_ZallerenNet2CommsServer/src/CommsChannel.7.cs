@@ -51,13 +51,9 @@ namespace Zalleren.Net2.CommsServer
             {
                 _logger.InfoFormat(global::bm.mp(235840), net2Event.Addrs, net2Event.EventType, net2Event.EventTime, timeNow.Ticks);
 
-                long timestampDiff;
-
                 // EventTime is held in seconds since the origin, so the elapsed time since the
                 // origin is stored in whole seconds; e.g. 2 seconds since origin is stored as 2.
-                timestampDiff = (long)(timeNow - net2Event.EventTimeOrigin).TotalSeconds;
-
-                net2Event.EventTime = timestampDiff;
+                net2Event.EventTime = (long)(timeNow - net2Event.EventTimeOrigin).TotalSeconds;
 
                 // Records when a correction happened, so controller clocks can be resent later.
                 this._broadcastTimeUpdateAt = timeNow.Ticks;
@@ -104,7 +100,7 @@ namespace Zalleren.Net2.CommsServer
                 Data = data
             };
 
-            var acu_acknowledged = new List<uint>();
+            var acknowledgedAddresses = new List<uint>();
 
             try
             {
@@ -122,20 +118,20 @@ namespace Zalleren.Net2.CommsServer
 
                         if (response.AckReceived)
                         {
-                            acu_acknowledged.Add(response.Address);
+                            acknowledgedAddresses.Add(response.Address);
                             break;
                         }
                     }
                 }
                 // acuCount was taken before sending, so the difference counts every associated
                 // controller that gave no acknowledgement, skipped ones included.
-                if (acuCount > acu_acknowledged.Count)
+                if (acuCount > acknowledgedAddresses.Count)
                 {
                     StringBuilder withNoAck = new StringBuilder();
 
-                    var unacknowlededAcus = _associatedACUs.Values.Where(acu => !acu_acknowledged.Contains(acu.Address));
+                    var unacknowledgedAcus = _associatedACUs.Values.Where(acu => !acknowledgedAddresses.Contains(acu.Address));
 
-                    foreach (var acu in unacknowlededAcus)
+                    foreach (var acu in unacknowledgedAcus)
                     {
                         withNoAck.Append(acu.Address);
                         withNoAck.Append(global::bm.mp(235726));
@@ -145,7 +141,7 @@ namespace Zalleren.Net2.CommsServer
                     // unacknowledged, so the builder is not empty here.
                     withNoAck.Remove(withNoAck.Length - 1, 1);
 
-                    _logger.Info(global::bm.mp(235724) + (acuCount - acu_acknowledged.Count) + global::bm.mp(235752) + withNoAck + global::bm.mp(235551));
+                    _logger.Info(global::bm.mp(235724) + (acuCount - acknowledgedAddresses.Count) + global::bm.mp(235752) + withNoAck + global::bm.mp(235551));
                 }
                 else
                 {

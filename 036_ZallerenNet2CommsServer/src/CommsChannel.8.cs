@@ -26,27 +26,27 @@ namespace Zalleren.Net2.CommsServer
         /// <param name="eventsMsg">ACU message holding the events.</param>
         private void ProcessControlUnitEvents(INet2Message eventsMsg)
         {
-            // acuets will be used to store the last new extended events ready for their sub events to be added
-            Net2ExtendedEventHeader acuets = null;
+            // extendedEventHeader holds the last new extended event, ready for its sub events to be added
+            Net2ExtendedEventHeader extendedEventHeader = null;
 
             string inString= Net2Message.ConvertBufferToString(eventsMsg.Data, eventsMsg.Data.Length);
             Match envelopeCheck = _eventEnvelopeRegex.Match(inString);
 
             if (envelopeCheck.Success)
             {
-                CaptureCollection capCollection = envelopeCheck.Groups[1].Captures;
+                CaptureCollection eventCaptures = envelopeCheck.Groups[1].Captures;
 
-                for (int i = 0; i < capCollection.Count; i++)
+                for (int i = 0; i < eventCaptures.Count; i++)
                 {
                     try
                     {
-                        Match sevents = _eventsRegex.Match(capCollection[i].Value);
+                        Match eventMatch = _eventsRegex.Match(eventCaptures[i].Value);
                         // The two characters of capture group 2 give the event type: the first,
                         // counted from '1', picks a block of 33 and the second character's code is
                         // added to it. For example "1A" gives 0*33 + 65 = 65. An empty group
                         // throws IndexOutOfRangeException, which the FormatException handler below
                         // does not catch.
-                        var net2EventType = (Net2EventTypes)((sevents.Groups[2].Value[0] - '1')*33 + (sevents.Groups[2].Value[1]));
+                        var net2EventType = (Net2EventTypes)((eventMatch.Groups[2].Value[0] - '1')*33 + (eventMatch.Groups[2].Value[1]));
 
                         // if the event type is an extended event type, put a header on it
                         // and stick it in the eventHeader
@@ -55,11 +55,11 @@ namespace Zalleren.Net2.CommsServer
                             // A new extended header replaces any earlier one that was still
                             // waiting for parts, so those collected parts are dropped without a
                             // warning.
-                            acuets = new Net2ExtendedEventHeader(eventsMsg.Address, sevents);
+                            extendedEventHeader = new Net2ExtendedEventHeader(eventsMsg.Address, eventMatch);
 
                             // if an expected size is available, move onto the next event and come back to complete the event. 
                             // if it returns with a size of zero it is an 'unknown' extended event to the system; process right away.
-                            if (acuets.ExtensionExpectedSize > 0)
+                            if (extendedEventHeader.ExtensionExpectedSize > 0)
                                 continue;
                         }
 
@@ -71,14 +71,14 @@ namespace Zalleren.Net2.CommsServer
                             // A part that arrives with no open header, for example as the first
                             // event of a batch, is logged and skipped; headers are never carried
                             // from one batch to the next.
-                            if (acuets != null)
+                            if (extendedEventHeader != null)
                             {
                                 // append this event to the header.
-                                acuets.AddExtendedEvent(new Net2ExtendedEvent(sevents));
+                                extendedEventHeader.AddExtendedEvent(new Net2ExtendedEvent(eventMatch));
 
                                 // if its the last part that we're looking for, process the event.
-                                if (acuets.ExtensionCurrentSize == acuets.ExtensionExpectedSize)
-                                    ProcessExtendedEvent(acuets);
+                                if (extendedEventHeader.ExtensionCurrentSize == extendedEventHeader.ExtensionExpectedSize)
+                                    ProcessExtendedEvent(extendedEventHeader);
                                 else
                                     continue; // onto the next one, we need to keep searching for the rest of our events
                             }
@@ -92,15 +92,15 @@ namespace Zalleren.Net2.CommsServer
 
                         // if we have a header, check that the number of extended events we currently
                         // have satisfy the number of events we expect.
-                        if (acuets != null)
+                        if (extendedEventHeader != null)
                         {
                             // Reached when a complete header is processed or a plain event comes
                             // after an unfinished header. The plain event is skipped as well as
                             // the header, because the loop moves on before it is built.
-                            if (acuets.ExtensionExpectedSize != acuets.ExtensionCurrentSize)
+                            if (extendedEventHeader.ExtensionExpectedSize != extendedEventHeader.ExtensionCurrentSize)
                             {
                                 _logger.Warn("Received an incomplete extended event for the address " + eventsMsg.Address + ". Discarding the event and moving onto the next one in the batch.");
-                                acuets = null;
+                                extendedEventHeader = null;
                                 continue;
                             }
                         }
@@ -108,18 +108,18 @@ namespace Zalleren.Net2.CommsServer
                         // When a header is present it is processed as the event itself, so the
                         // pipe, anti-passback and the rest below all see the extended header
                         // rather than its last part.
-                        Net2Event acu = acuets ?? new Net2Event(eventsMsg.Address, sevents);
+                        Net2Event net2Event = extendedEventHeader ?? new Net2Event(eventsMsg.Address, eventMatch);
 
-                        ValidateAndCorrectEventTime(acu);
+                        ValidateAndCorrectEventTime(net2Event);
 
                         // Filter events and do not process them if they match filtering criteria.
-                        if (FilterEvent(acu) == false)
+                        if (FilterEvent(net2Event) == false)
                         {
                             // This sub-type is rewritten to "after" before any other check, so the
                             // fire-alarm auto-reset test further down also fires for it.
-                            if (acu.EventType == Net2EventTypes.eventConfigurationChange &&
-                                acu.EventSubType == Net2EventSubTypes.menuContactSet)
-                                acu.EventSubType = Net2EventSubTypes.after;
+                            if (net2Event.EventType == Net2EventTypes.eventConfigurationChange &&
+                                net2Event.EventSubType == Net2EventSubTypes.menuContactSet)
+                                net2Event.EventSubType = Net2EventSubTypes.after;
 
                             // Validate user rights
                             if (CheckpointControlSingleton.Instance.FeatureEnabled)
@@ -128,11 +128,11 @@ namespace Zalleren.Net2.CommsServer
                                 // sub-type is not one of the excluded card-reject reasons. When
                                 // DeniedDueToValidation agrees, the sub-type becomes
                                 // InvalidRights, which changes what is queued below.
-                                if (CheckpointControlCheckValidRights(acu))
+                                if (CheckpointControlCheckValidRights(net2Event))
                                 {
-                                    if (CheckpointControlSingleton.Instance.DeniedDueToValidation(acu, null))
+                                    if (CheckpointControlSingleton.Instance.DeniedDueToValidation(net2Event, null))
                                     {
-                                        acu.EventSubType = Net2EventSubTypes.InvalidRights;
+                                        net2Event.EventSubType = Net2EventSubTypes.InvalidRights;
                                     }
                                 }
                             }
@@ -142,16 +142,16 @@ namespace Zalleren.Net2.CommsServer
                             // itself and the user is enabled but not validated.
                             if (CheckpointControlSingleton.Instance.FeatureEnabled)
                             {
-                                if (isValidAccessEvent(acu))
+                                if (isValidAccessEvent(net2Event))
                                 {
                                     CheckpointControlUserConfiguration userCPControl = CheckpointControlSingleton.Instance
-                                        .GetCheckpointControlUserConfigurationFromEvent(acu);
+                                        .GetCheckpointControlUserConfigurationFromEvent(net2Event);
 
-                                    if (!CheckpointControlSingleton.Instance.IsCheckpointAndCheckValidation(acu, userCPControl))
+                                    if (!CheckpointControlSingleton.Instance.IsCheckpointAndCheckValidation(net2Event, userCPControl))
                                     {
                                         if (!CheckpointControlUserValidated(userCPControl))
                                         {
-                                            acu.EventSubType = Net2EventSubTypes.InvalidRights;
+                                            net2Event.EventSubType = Net2EventSubTypes.InvalidRights;
                                         }
                                     }
                                 }
@@ -159,68 +159,68 @@ namespace Zalleren.Net2.CommsServer
 
                             // the raw net2 event is added to a pipe (a class that acts like a 
                             // synchronized queue) to be dealt with when the listen is ready.
-                            _eventNotificationPipe.AddNotification(acu, _channelId, out bool added);
+                            _eventNotificationPipe.AddNotification(net2Event, _channelId, out bool added);
 
                             // Anti-passback is raised only for events the pipe accepted, so an
                             // event the pipe refuses does not count twice.
                             if (added)
                             {
-                                if (IsAntiPassback(acu))
+                                if (IsAntiPassback(net2Event))
                                 {
-                                    RaiseAntiPassbackEvent(acu);
+                                    RaiseAntiPassbackEvent(net2Event);
                                 }
                             }
                             
                             //Fire Alarm Event
-                            if (acu.EventType == Net2EventTypes.eventIOAftereffect)
+                            if (net2Event.EventType == Net2EventTypes.eventIOAftereffect)
                             {
                                 // A fire event broadcasts a set-fire-state message with payload 1
                                 // to every controller, using the extended function code in
                                 // extended user mode, and then asks this controller for its events
                                 // again.
-                                var Net2completeresetMessage = new Net2Message(0, 0,
+                                var fireStateMessage = new Net2Message(0, 0,
                                     App.ExtendedUserMode ? FunctionCodes.fcSetFireStateExtended : FunctionCodes.fcSetFireState,
                                     new byte[1] { 1 });
 
-                                BroadCast(Net2completeresetMessage);
+                                BroadCast(fireStateMessage);
 
                                 SendMessage(new Net2Message(eventsMsg.Address, 0, FunctionCodes.fcGetEvents));
 
-                                RaiseFireAlarmEvent(acu);
+                                RaiseFireAlarmEvent(net2Event);
                             }
 
                             // Generate Occurrence Control Event
-                            if (isValidAccessEvent(acu) && added)
+                            if (isValidAccessEvent(net2Event) && added)
                             {
                                 // Occupancy is fed only from access events that were actually
                                 // queued, so a refused event is not counted.
-                                OccupancyManagementSingleton.Instance.AddEventToQueue(acu);
+                                OccupancyManagementSingleton.Instance.AddEventToQueue(net2Event);
                             }
 
-                            if (acu.EventType == Net2EventTypes.eventACUOnline)
+                            if (net2Event.EventType == Net2EventTypes.eventACUOnline)
                             {
-                                OccupancyManagementSingleton.Instance.RefreshACULockFromCache(acu);
+                                OccupancyManagementSingleton.Instance.RefreshACULockFromCache(net2Event);
                             }
 
-                            if (acu.EventType == Net2EventTypes.eventAntiPassBackNoTokenReturn)
+                            if (net2Event.EventType == Net2EventTypes.eventAntiPassBackNoTokenReturn)
                             {
                                 // 0xFFFFFFFF means no single card, so the whole area's
                                 // anti-passback state is cleared instead of one token.
-                                if (acu.CardNumber != 0xFFFFFFFF)
+                                if (net2Event.CardNumber != 0xFFFFFFFF)
                                 {
-                                    AntiPassbackVerification.ClearToken(acu.CardNumber);
+                                    AntiPassbackVerification.ClearToken(net2Event.CardNumber);
                                 }
                                 else
                                 {
-                                    AntiPassbackVerification.ClearArea(acu.Addrs);
+                                    AntiPassbackVerification.ClearArea(net2Event.Addrs);
                                 }
                             }
                             
                             // send secondary notifications
-                            if (((acu.EventType == Net2EventTypes.eventOpenTimedOut) ||
-                                 (acu.EventType == Net2EventTypes.eventRequestToExitTimedOut) ||
-                                 (acu.EventType == Net2EventTypes.eventLocalLockdownSet) ||
-                                 (acu.EventType == Net2EventTypes.eventLocalLockdownResetSet)))
+                            if (((net2Event.EventType == Net2EventTypes.eventOpenTimedOut) ||
+                                 (net2Event.EventType == Net2EventTypes.eventRequestToExitTimedOut) ||
+                                 (net2Event.EventType == Net2EventTypes.eventLocalLockdownSet) ||
+                                 (net2Event.EventType == Net2EventTypes.eventLocalLockdownResetSet)))
                             {
                                 // only when the event was not added to the pipe above.
                                 if (!added)
@@ -228,59 +228,59 @@ namespace Zalleren.Net2.CommsServer
                                     // These event types still need a notification when the first
                                     // add refused them, so they are sent again through the
                                     // overload without the "added" result.
-                                    _eventNotificationPipe.AddNotification(acu, _channelId);
+                                    _eventNotificationPipe.AddNotification(net2Event, _channelId);
                                 }
                             }
 
                             // If event set/unset local lockdown update the status
-                            if (acu.EventType == Net2EventTypes.eventLocalLockdownSet || acu.EventType == Net2EventTypes.eventLocalLockdownResetSet)
+                            if (net2Event.EventType == Net2EventTypes.eventLocalLockdownSet || net2Event.EventType == Net2EventTypes.eventLocalLockdownResetSet)
                             {
-                                LockdownProcessor.UpdateACULockdownStatus(acu);
+                                LockdownProcessor.UpdateACULockdownStatus(net2Event);
                             }
 
                             // Track an invalid PIN event if PIN retry checking is enabled.
-                            if (acu.EventType == Net2EventTypes.eventDeniedAccessIllegalPIN ||
-                                acu.EventType == Net2EventTypes.eventConfigurationNote)
+                            if (net2Event.EventType == Net2EventTypes.eventDeniedAccessIllegalPIN ||
+                                net2Event.EventType == Net2EventTypes.eventConfigurationNote)
                             {
                                 // The reader mode is looked up at the event's own time, not the
                                 // current time, so a retry is judged by the mode in force when the
                                 // PIN was entered.
-                                int readerMode = ACUDAO.CurrentReaderOperatingMode((int) acu.Addrs, acu.SubAddrs, acu.EventDateTime);
+                                int readerMode = ACUDAO.CurrentReaderOperatingMode((int) net2Event.Addrs, net2Event.SubAddrs, net2Event.EventDateTime);
 
                                 if (Settings.IsPINRetryCheckEnabled &&
                                     readerMode == (int) Net2ReaderMode.ReaderCitizenIdMode)
                                 {
-                                    CheckInvalidPINEntries(acu);
+                                    CheckInvalidPINEntries(net2Event);
                                 }
                             }
 
                             // Send a health message if required.
-                            if ((acu.EventType == Net2EventTypes.eventAccessDeniedUnknownCard ||
-                                 acu.EventType == Net2EventTypes.eventAccessDeniedExpiredCard ||
-                                 acu.EventType == Net2EventTypes.eventAccessDeniedDisabledCard ||
-                                 acu.EventType == Net2EventTypes.eventAccessDeniedNotYetValidCard ||
-                                 acu.EventType == Net2EventTypes.eventAccessDeniedGroup ||
-                                 acu.EventType == Net2EventTypes.eventDeniedAccessIllegalPIN ||
-                                 acu.EventType == Net2EventTypes.eventDeniedAccessDoorFault ||
-                                 acu.EventType == Net2EventTypes.eventDeniedAccessInvalidKeypad) &&
+                            if ((net2Event.EventType == Net2EventTypes.eventAccessDeniedUnknownCard ||
+                                 net2Event.EventType == Net2EventTypes.eventAccessDeniedExpiredCard ||
+                                 net2Event.EventType == Net2EventTypes.eventAccessDeniedDisabledCard ||
+                                 net2Event.EventType == Net2EventTypes.eventAccessDeniedNotYetValidCard ||
+                                 net2Event.EventType == Net2EventTypes.eventAccessDeniedGroup ||
+                                 net2Event.EventType == Net2EventTypes.eventDeniedAccessIllegalPIN ||
+                                 net2Event.EventType == Net2EventTypes.eventDeniedAccessDoorFault ||
+                                 net2Event.EventType == Net2EventTypes.eventDeniedAccessInvalidKeypad) &&
                                 (
-                                    acu.EventSubType != Net2EventSubTypes.sevtUnknownCard &&
-                                    acu.EventSubType != Net2EventSubTypes.cardrejectOutsideTimezone &&
-                                    acu.EventSubType != Net2EventSubTypes.cardrejectPINholiday &&
-                                    acu.EventSubType != Net2EventSubTypes.cardrejectTimezone) ||
-                                    acu.EventSubType == Net2EventSubTypes.controllerResetPIN
+                                    net2Event.EventSubType != Net2EventSubTypes.sevtUnknownCard &&
+                                    net2Event.EventSubType != Net2EventSubTypes.cardrejectOutsideTimezone &&
+                                    net2Event.EventSubType != Net2EventSubTypes.cardrejectPINholiday &&
+                                    net2Event.EventSubType != Net2EventSubTypes.cardrejectTimezone) ||
+                                    net2Event.EventSubType == Net2EventSubTypes.controllerResetPIN
                             )
                             {
                                 // The && group binds before ||, so controllerResetPIN triggers the
                                 // health check for any event type. Denied types only trigger it
                                 // when the sub-type is not one of the four card-reject reasons.
-                                CheckHealerMessagesRequired(acu);
+                                CheckHealerMessagesRequired(net2Event);
                             }
 
                             // Process DoorBypass events and send a notification
-                            if (acu.EventType == Net2EventTypes.eventDoorBypassSet)
+                            if (net2Event.EventType == Net2EventTypes.eventDoorBypassSet)
                             {
-                                ACUDAO.UpdateReaderConfig(acu.Addrs, acu.SubAddrs);
+                                ACUDAO.UpdateReaderConfig(net2Event.Addrs, net2Event.SubAddrs);
 
                                 var notification =
                                     new Net2Notification(NOTIFICATION_TYPE.NOTIFICATION_TYPE_ASSOC_CONFIG_CHANGED)
@@ -293,9 +293,9 @@ namespace Zalleren.Net2.CommsServer
                             }
 
                             // Process keypad configuration events and send a notification
-                            if (acu.EventType == Net2EventTypes.eventCardReaderKeypadConfiguration)
+                            if (net2Event.EventType == Net2EventTypes.eventCardReaderKeypadConfiguration)
                             {
-                                ACUDAO.UpdateKeypadConfig(acu.Addrs, acu.SubAddrs);
+                                ACUDAO.UpdateKeypadConfig(net2Event.Addrs, net2Event.SubAddrs);
 
                                 var notification = new Net2Notification(NOTIFICATION_TYPE.NOTIFICATION_TYPE_ASSOC_CONFIG_CHANGED)
                                 {
@@ -307,13 +307,13 @@ namespace Zalleren.Net2.CommsServer
                             }
 
                             // Process fire alarm auto reset
-                            if ((acu.EventType == Net2EventTypes.eventConfigurationChange) && (acu.EventSubType == Net2EventSubTypes.after))
+                            if ((net2Event.EventType == Net2EventTypes.eventConfigurationChange) && (net2Event.EventSubType == Net2EventSubTypes.after))
                             {
                                 // The reset event is raised only when the controller has
                                 // auto-reset and the update reports exactly one changed row.
-                                if (ACUDAO.HasFireAlarmAutoReset((int) acu.Addrs) && (ACUDAO.FireAlarmAutoReset((int) acu.Addrs, true) == 1))
+                                if (ACUDAO.HasFireAlarmAutoReset((int) net2Event.Addrs) && (ACUDAO.FireAlarmAutoReset((int) net2Event.Addrs, true) == 1))
                                 {
-                                    AssociatedACUs[acu.Addrs].RaiseACUFireAlarmResetEvent();
+                                    AssociatedACUs[net2Event.Addrs].RaiseACUFireAlarmResetEvent();
                                 }
                             }
                         }
@@ -328,7 +328,7 @@ namespace Zalleren.Net2.CommsServer
 
                     // The header is cleared after each event that is fully handled, so parts
                     // cannot join a header from an earlier event.
-                    acuets = null;
+                    extendedEventHeader = null;
                 }
 
                 // download complete, respond
@@ -497,7 +497,7 @@ namespace Zalleren.Net2.CommsServer
                 {
                     // The entry wrapper is built before the switch, so its fields are ready for
                     // the monitoring insert below.
-                    Net2EntryExtendedEvent earl = new Net2EntryExtendedEvent(exNet2Event);
+                    Net2EntryExtendedEvent entryEvent = new Net2EntryExtendedEvent(exNet2Event);
 
                     // A null or empty details value simply leaves off the bracketed suffix.
                     sDetails = exNet2Event.GetData(TlvType.Details);
@@ -524,24 +524,24 @@ namespace Zalleren.Net2.CommsServer
                                 exNet2Event.DetailsEx = exNet2Event.DetailsEx + " (" + sDetails + ")";
 
                             // Add the event...
-                            using (SqlConnection conn1 = new SqlConnection(DataProvider.ConnectionString))
+                            using (SqlConnection connection = new SqlConnection(DataProvider.ConnectionString))
                             {
                                 // A new connection is opened and closed for each event; the using
                                 // blocks release it even when the insert throws.
-                                conn1.Open();
+                                connection.Open();
                                 using (
                                     SqlCommand cmd = new SqlCommand(
-                                        "evt_Monitoring_Raw_Insert", conn1))
+                                        "evt_Monitoring_Raw_Insert", connection))
                                 {
                                     cmd.CommandType = CommandType.StoredProcedure;
                                     cmd.Parameters.Add(new SqlParameter("@sourceType", SqlDbType.Int));
-                                    cmd.Parameters["@sourceType"].Value = Convert.ToInt32(earl.MonitorId);
+                                    cmd.Parameters["@sourceType"].Value = Convert.ToInt32(entryEvent.MonitorId);
                                     cmd.Parameters.Add(new SqlParameter("@sourceId", SqlDbType.Int));
-                                    cmd.Parameters["@sourceId"].Value = Convert.ToInt32(earl.DeviceId);
+                                    cmd.Parameters["@sourceId"].Value = Convert.ToInt32(entryEvent.DeviceId);
                                     cmd.Parameters.Add(new SqlParameter("@mediaFilename", SqlDbType.VarChar, 255));
-                                    cmd.Parameters["@mediaFilename"].Value = earl.MediaFilename;
+                                    cmd.Parameters["@mediaFilename"].Value = entryEvent.MediaFilename;
                                     cmd.Parameters.Add(new SqlParameter("@timeStamp", SqlDbType.DateTime));
-                                    cmd.Parameters["@timeStamp"].Value = earl.EventDateTime;
+                                    cmd.Parameters["@timeStamp"].Value = entryEvent.EventDateTime;
                                     cmd.ExecuteNonQuery();
                                 }
                             }

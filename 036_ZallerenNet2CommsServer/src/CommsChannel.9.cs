@@ -85,7 +85,7 @@ namespace Zalleren.Net2.CommsServer
                 userData.Dispose();
 
                 // Group id 0 is used here to mean "no group found".
-                if (!(groupId == 0))
+                if (groupId != 0)
                 {
                     const string getAccessAllowed = "p_NET2_GetAccessAllowed";
                     var accessAllowedParams = new SqlParameter[]
@@ -139,7 +139,7 @@ namespace Zalleren.Net2.CommsServer
             // Every event passed in is sent to the procedure. @Entering is 1 only for
             // InvalidPinEntered and 0 for every other event type, so the procedure sees the whole
             // sequence for the card.
-            SqlParameter[] pramsEntering = new SqlParameter[]
+            SqlParameter[] parameters = new SqlParameter[]
                     {
                         new SqlParameter("@CardNumber", SqlDbType.Int)
                         {
@@ -151,7 +151,7 @@ namespace Zalleren.Net2.CommsServer
                         }
                     };
             
-            DataProvider.ExecuteNonQuery(sprocName, pramsEntering);
+            DataProvider.ExecuteNonQuery(sprocName, parameters);
         }
 
         /// <summary>
@@ -239,9 +239,9 @@ namespace Zalleren.Net2.CommsServer
 
         #region >>>>>>>>>>>>>>>>>>>>>>>>>> Events
 
-        // Backing fields of FireAlarmEvent (jh) and AntiPassbackEvent (ji).
-        private Net2EventHandler jh;
-        private Net2EventHandler ji;
+        // Backing fields of FireAlarmEvent and AntiPassbackEvent.
+        private Net2EventHandler _fireAlarmEvent;
+        private Net2EventHandler _antiPassbackEvent;
 
         /// <summary>
         /// Event fire when a fire alarm is detected
@@ -254,12 +254,12 @@ namespace Zalleren.Net2.CommsServer
             add
             {
                 Net2EventHandler oldHandler;
-                Net2EventHandler currentHandler = jh;
+                Net2EventHandler currentHandler = _fireAlarmEvent;
                 do
                 {
                     oldHandler = currentHandler;
                     Net2EventHandler newHandler = (Net2EventHandler)Delegate.Combine(oldHandler, value);
-                    currentHandler = System.Threading.Interlocked.CompareExchange(ref jh, newHandler, oldHandler);
+                    currentHandler = Interlocked.CompareExchange(ref _fireAlarmEvent, newHandler, oldHandler);
                 } while (currentHandler != oldHandler);
             }
             // Same compare-and-swap loop as add. Removing a handler that is not subscribed leaves
@@ -267,12 +267,12 @@ namespace Zalleren.Net2.CommsServer
             remove
             {
                 Net2EventHandler oldHandler;
-                Net2EventHandler currentHandler = jh;
+                Net2EventHandler currentHandler = _fireAlarmEvent;
                 do
                 {
                     oldHandler = currentHandler;
                     Net2EventHandler newHandler = (Net2EventHandler)Delegate.Remove(oldHandler, value);
-                    currentHandler = System.Threading.Interlocked.CompareExchange(ref jh, newHandler, oldHandler);
+                    currentHandler = Interlocked.CompareExchange(ref _fireAlarmEvent, newHandler, oldHandler);
                 } while (currentHandler != oldHandler);
             }
         }
@@ -281,7 +281,7 @@ namespace Zalleren.Net2.CommsServer
         {
             // Copy the field to a local first, so an unsubscribe on another thread between the
             // null check and the call cannot leave a null delegate to invoke.
-            Net2EventHandler handler = jh;
+            Net2EventHandler handler = _fireAlarmEvent;
             if (handler != null)
             {
                 handler(this, new Net2EventArgs(n2Event));
@@ -302,23 +302,23 @@ namespace Zalleren.Net2.CommsServer
             add
             {
                 Net2EventHandler oldHandler;
-                Net2EventHandler currentHandler = ji;
+                Net2EventHandler currentHandler = _antiPassbackEvent;
                 do
                 {
                     oldHandler = currentHandler;
                     Net2EventHandler newHandler = (Net2EventHandler)Delegate.Combine(oldHandler, value);
-                    currentHandler = System.Threading.Interlocked.CompareExchange(ref ji, newHandler, oldHandler);
+                    currentHandler = Interlocked.CompareExchange(ref _antiPassbackEvent, newHandler, oldHandler);
                 } while (currentHandler != oldHandler);
             }
             remove
             {
                 Net2EventHandler oldHandler;
-                Net2EventHandler currentHandler = ji;
+                Net2EventHandler currentHandler = _antiPassbackEvent;
                 do
                 {
                     oldHandler = currentHandler;
                     Net2EventHandler newHandler = (Net2EventHandler)Delegate.Remove(oldHandler, value);
-                    currentHandler = System.Threading.Interlocked.CompareExchange(ref ji, newHandler, oldHandler);
+                    currentHandler = Interlocked.CompareExchange(ref _antiPassbackEvent, newHandler, oldHandler);
                 } while (currentHandler != oldHandler);
             }
         }
@@ -326,7 +326,7 @@ namespace Zalleren.Net2.CommsServer
         private void RaiseAntiPassbackEvent(Net2Event n2Event)
         {
             // Local copy for the same reason as in RaiseFireAlarmEvent.
-            Net2EventHandler handler = ji;
+            Net2EventHandler handler = _antiPassbackEvent;
             if (handler != null)
             {
                 handler(this, new Net2EventArgs(n2Event));

@@ -258,7 +258,7 @@ namespace Zalleren.Net2.CommsServer
                 CommsChannelID = _channelId,
                 Online = acu.Online,
                 Addrs = acu.Address,
-                AcuStatus = (uint)acu.Status
+                AcuStatus = acu.Status
             };
 
             _eventNotificationPipe.AddNotification(acuOnlineNotificationStatus);
@@ -277,7 +277,7 @@ namespace Zalleren.Net2.CommsServer
                     EventDateTime = DateTime.Now,
                     CommsChannelID = _channelId,
                     Online = acu.Online,
-                    AcuStatus = (uint)acu.Status,
+                    AcuStatus = acu.Status,
                     AcuStatusChanged = true,
                     Addrs = acu.Address
                 };
@@ -451,8 +451,8 @@ namespace Zalleren.Net2.CommsServer
         {
             _logger.InfoFormat("Initialising channel {0}", channelID);
             _portSettings = new PortSettings(channelID);
-            _networkDelayCoefficientMs = (int)_portSettings.NetworkDelayCoefficientMs;
-            _portReopenDelay = (int)_portSettings.PortReopenDelay;
+            _networkDelayCoefficientMs = _portSettings.NetworkDelayCoefficientMs;
+            _portReopenDelay = _portSettings.PortReopenDelay;
             // A new start always asks for unit detection again.
             _detectRequested = true;
             _lastUpdatedACUAddress = 0;

@@ -33,12 +33,12 @@ namespace Zalleren.Net2.CommsServer
             // An AssortedReset is sent as a probe. Only an Acknowledge from the same address
             // counts as normal mode, so a reply from another unit on the bus is not accepted.
             INet2Message messageToSend = new Net2Message(FunctionCodes.AssortedReset) { Address = acuAddress };
-            INet2Message recievedMessage = SendMessage(messageToSend);
+            INet2Message reply = SendMessage(messageToSend);
 
             // make sure we are talking to the right acu
-            if (recievedMessage != null &&
-                recievedMessage.FunctionCode == FunctionCodes.Acknowledge &&
-                recievedMessage.Address == acuAddress)
+            if (reply != null &&
+                reply.FunctionCode == FunctionCodes.Acknowledge &&
+                reply.Address == acuAddress)
             {
                 isInNormalFirmwareMode = true;
                 _logger.InfoFormat("ACU {0} is really in normal mode", acuAddress);
@@ -72,30 +72,28 @@ namespace Zalleren.Net2.CommsServer
                 // The wait gives the ACU time to answer before the read; it grows with the
                 // channel's network delay coefficient.
                 App.SafeSleep(100 + _networkDelayCoefficientMs);
-                Net2Messages recievedMessages = Read(FunctionCodes.AcuVersion);
+                Net2Messages replies = Read(FunctionCodes.AcuVersion);
 
                 // Only a single AcuVersion reply from the addressed ACU counts. Several replies,
                 // or a reply from another address, are treated as failure and return 0.
-                if (recievedMessages != null && recievedMessages.Count == 1 && 
-                    recievedMessages.First.Value.FunctionCode == FunctionCodes.AcuVersion &&
-                    recievedMessages.First.Value.Address == acuAddress)
+                if (replies != null && replies.Count == 1 && 
+                    replies.First.Value.FunctionCode == FunctionCodes.AcuVersion &&
+                    replies.First.Value.Address == acuAddress)
                 {
                     // Data[6] is read below, so at least seven bytes are needed; a shorter reply
                     // leaves the version at 0.
-                    if (recievedMessages.First.Value.Data != null && recievedMessages.First.Value.Data.Length > 6)
+                    if (replies.First.Value.Data != null && replies.First.Value.Data.Length > 6)
                     {
-                        {
-                            var firmwareVer = recievedMessages.First.Value;
-                            // Builds the version by concatenating decimal digits: Data[0]
-                            // unpadded, then Data[1], Data[2] and Data[6] each padded to two
-                            // digits. For example bytes 4, 3, 12 and 7 give "4031207", so 4031207.
-                            // A byte above 99 adds three digits and shifts the rest.
-                            acuFirmwareVersion = int.Parse(firmwareVer.Data[0].ToString(CultureInfo.InvariantCulture) +
-                                                           firmwareVer.Data[1].ToString("00", CultureInfo.InvariantCulture) +
-                                                           firmwareVer.Data[2].ToString("00", CultureInfo.InvariantCulture) +
-                                                           firmwareVer.Data[6].ToString("00", CultureInfo.InvariantCulture), 
-                                                           CultureInfo.InvariantCulture);
-                        }
+                        var versionReply = replies.First.Value;
+                        // Builds the version by concatenating decimal digits: Data[0]
+                        // unpadded, then Data[1], Data[2] and Data[6] each padded to two
+                        // digits. For example bytes 4, 3, 12 and 7 give "4031207", so 4031207.
+                        // A byte above 99 adds three digits and shifts the rest.
+                        acuFirmwareVersion = int.Parse(versionReply.Data[0].ToString(CultureInfo.InvariantCulture) +
+                                                       versionReply.Data[1].ToString("00", CultureInfo.InvariantCulture) +
+                                                       versionReply.Data[2].ToString("00", CultureInfo.InvariantCulture) +
+                                                       versionReply.Data[6].ToString("00", CultureInfo.InvariantCulture), 
+                                                       CultureInfo.InvariantCulture);
                     }
                 }
             }
@@ -478,11 +476,11 @@ namespace Zalleren.Net2.CommsServer
                                     SetPollingConfig(acu.Address, acu.PollingSlot);
 
                                     // Store the flags in the datastore
-                                    Net2Event eTypeAcuFirmwareUpdated = new Net2Event(acu.Address)
+                                    Net2Event firmwareUpdatedEvent = new Net2Event(acu.Address)
                                     {
                                         EventType = Net2EventTypes.ACU_FIRMWARE_UPDATED
                                     };
-                                    if (!Net2EventDAO.WriteEventToDB(eTypeAcuFirmwareUpdated))
+                                    if (!Net2EventDAO.WriteEventToDB(firmwareUpdatedEvent))
                                     {
                                         _logger.Warn("Unable to store Firmware Updated in data store");
                                     }
@@ -629,8 +627,8 @@ namespace Zalleren.Net2.CommsServer
             // returned so the state machine can retry, giving up after seven tries.
             if (acu.Online)
             {
-                INet2Message netMessage = SendMessage(msgDownloadFirmware); 
-                if (netMessage != null && (netMessage.FunctionCode == FunctionCodes.Acknowledge))
+                INet2Message reply = SendMessage(msgDownloadFirmware); 
+                if (reply != null && reply.FunctionCode == FunctionCodes.Acknowledge)
                 {
                     // The ACU needs time to switch modes before the check. This pause can be tuned
                     // with PausePriorToFWModeCheck.
@@ -666,19 +664,19 @@ namespace Zalleren.Net2.CommsServer
                                            acu.Address);
 
                 // increase the retry counter
-                    Thread.Sleep(300);
+                Thread.Sleep(300);
 
-                    if (retryCounter++ > 5)
-                    {
-                         _logger.ErrorFormat("ERROR: ERROR_MODE Retry attempts exceeded for ACU at version {0}.  " +
-                                                                "COMMS Server restart required.",
-                                                                 acu.Address);
-                         acu.FirmwareUpdateMode = FirmwareUpdateMode.ERROR_MODE;
-                    }
+                if (retryCounter++ > 5)
+                {
+                    _logger.ErrorFormat("ERROR: ERROR_MODE Retry attempts exceeded for ACU at version {0}.  " +
+                                        "COMMS Server restart required.",
+                                        acu.Address);
+                    acu.FirmwareUpdateMode = FirmwareUpdateMode.ERROR_MODE;
+                }
             }
-             // The counter is returned because ints are passed by value. The caller has to store
-             // it for the limit to work across passes.
-             return retryCounter;
+            // The counter is returned because ints are passed by value. The caller has to store
+            // it for the limit to work across passes.
+            return retryCounter;
         }
 
         /// <summary>

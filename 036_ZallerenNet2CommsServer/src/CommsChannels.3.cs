@@ -55,7 +55,7 @@ namespace Zalleren.Net2.CommsServer
                 // many messages are still waiting (OutstandingMsgsEvent).
                 List<ICommsChannel> channels = Values.ToList();
                 _updatingFirmware = channels.Any(c => c.UpdatingFirmware);
-                RaiseMessageSendStatusEvent((uint)channels.Sum(c => (long)c.MsgsToSendCount));
+                RaiseMessageSendStatusEvent((uint)channels.Sum(c => c.MsgsToSendCount));
 
                 App.SafeSleep(MESSAGE_PUMP_PERIOD_MS);
             }

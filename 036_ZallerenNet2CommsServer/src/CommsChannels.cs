@@ -493,7 +493,7 @@ namespace Zalleren.Net2.CommsServer
 							// data, 6 function code.
 							int messageID = sqlReader.GetSqlInt32(0).Value;
 							channelID = (UInt32)sqlReader.GetSqlInt32(1).Value;
-							functionCode = (FunctionCodes)(Int16)sqlReader.GetSqlInt16(6).Value;
+							functionCode = (FunctionCodes)sqlReader.GetSqlInt16(6).Value;
 
 							if (!sqlReader.IsDBNull(5))
 							{

@@ -1450,11 +1450,11 @@ namespace Zalleren.Net2.CommsServer
             int ledstyle = Settings.LEDStyle;
             // The LED style is written twice, so style 3 gives "33". The HideLED pattern is
             // appended after it.
-            string s = ledstyle.ToString(CultureInfo.InvariantCulture) + ledstyle.ToString(CultureInfo.InvariantCulture);
+            string ledStyles = ledstyle.ToString(CultureInfo.InvariantCulture) + ledstyle.ToString(CultureInfo.InvariantCulture);
             bool IsAlarmIntegrated = Settings.IsAlarmIntegrated;
             bool HideLED = Settings.HideLED;
             StringBuilder configsetting = new StringBuilder();
-            configsetting.Append(s);
+            configsetting.Append(ledStyles);
             configsetting.Append(HideLED ? "00000000000000000000000000000000000" : "00000000000000000000000000000000010");
             bool multizoneAlarmEnabled = Settings.IsMultizoneAlarmsEnabled;
 
@@ -1486,8 +1486,8 @@ namespace Zalleren.Net2.CommsServer
             for (int i = 1; i <= raw.Length; i += 1)
             {
                 // Each character of raw is written as a three-digit number, so 5 becomes "005".
-                int num = Convert.ToInt32(raw.Substring(i, 1));
-                sb.Append(num.ToString("000"));
+                int digit = Convert.ToInt32(raw.Substring(i, 1));
+                sb.Append(digit.ToString("000"));
             }
 
             return sb.ToString();

@@ -148,7 +148,7 @@ namespace Zalleren.Net2.CommsServer
                 DataTable tb = null;
                 string name = null;
                 
-                string dbPrefix = Lang.LoadString((int)StringResources.StringResources.LN_EVENT_TYPE_BASE);
+                string dbPrefix = Lang.LoadString(StringResources.StringResources.LN_EVENT_TYPE_BASE);
                 bool updated = false;
 
                 using (SqlDataAdapter sda = new SqlDataAdapter
@@ -177,7 +177,7 @@ namespace Zalleren.Net2.CommsServer
                         dr.BeginEdit();
                         // Each category has its string at the event-type base id plus the category
                         // id. Category 3 reads the string at base + 3.
-                        name = Lang.LoadString((int)StringResources.StringResources.LN_EVENT_TYPE_BASE + Convert.ToInt32(dr["Category_ID"]));
+                        name = Lang.LoadString(StringResources.StringResources.LN_EVENT_TYPE_BASE + Convert.ToInt32(dr["Category_ID"]));
 
                         // When no translation exists, a readable placeholder is built from the
                         // category id so the text is never left empty.
@@ -220,7 +220,7 @@ namespace Zalleren.Net2.CommsServer
 
                 // The placeholder prefix is the event-type base string, the same one the
                 // event-type update uses.
-                string dbPrefix = Lang.LoadString((int)StringResources.StringResources.LN_EVENT_TYPE_BASE);
+                string dbPrefix = Lang.LoadString(StringResources.StringResources.LN_EVENT_TYPE_BASE);
                 bool updated = false;
 
                 using (SqlDataAdapter sda = new SqlDataAdapter
@@ -245,7 +245,7 @@ namespace Zalleren.Net2.CommsServer
                     foreach (DataRow dr in tb.Rows)
                     {
                         dr.BeginEdit();
-                        name = Lang.LoadString((int)StringResources.StringResources.LN_EVENT_SUBTYPES_BASE + Convert.ToInt32(dr["SubType_ID"]));
+                        name = Lang.LoadString(StringResources.StringResources.LN_EVENT_SUBTYPES_BASE + Convert.ToInt32(dr["SubType_ID"]));
 
                         // Subtype 0 and below never get a placeholder, so their name stays as Lang
                         // returned it.
@@ -280,7 +280,7 @@ namespace Zalleren.Net2.CommsServer
             _logger.Debug("Updating Default Access Levels");
 
             StringBuilder sql = new StringBuilder();
-            string[] dayTypeDescriptions = { Lang.LoadString((int)StringResources.StringResources.LN_DAY_TYPE_PUBLIC_HOLIDAY), Lang.LoadString((int)StringResources.StringResources.LN_DAY_TYPE_WEEKEND), Lang.LoadString((int)StringResources.StringResources.LN_DAY_TYPE_ALWAYS) };
+            string[] dayTypeDescriptions = { Lang.LoadString(StringResources.StringResources.LN_DAY_TYPE_PUBLIC_HOLIDAY), Lang.LoadString(StringResources.StringResources.LN_DAY_TYPE_WEEKEND), Lang.LoadString(StringResources.StringResources.LN_DAY_TYPE_ALWAYS) };
 
 
             // The index i is the row key of each default. 0 is public holiday, 1 is weekend and 2
@@ -302,7 +302,7 @@ namespace Zalleren.Net2.CommsServer
             _logger.Debug("Updating Default Time Zones");
 
             StringBuilder sql = new StringBuilder();
-            string[] dayTypeDescriptions = { Lang.LoadString((int)StringResources.StringResources.LN_TIMEZONE_ALL_DAY), Lang.LoadString((int)StringResources.StringResources.LN_TIMEZONE_ALL_EXCEPT_AM), Lang.LoadString((int)StringResources.StringResources.LN_TIMEZONE_ALL_DAY_SEVEN_TO_ELEVEN) };
+            string[] dayTypeDescriptions = { Lang.LoadString(StringResources.StringResources.LN_TIMEZONE_ALL_DAY), Lang.LoadString(StringResources.StringResources.LN_TIMEZONE_ALL_EXCEPT_AM), Lang.LoadString(StringResources.StringResources.LN_TIMEZONE_ALL_DAY_SEVEN_TO_ELEVEN) };
 
 
             // Same scheme as the access levels. The index i selects the default time zone to
@@ -322,7 +322,7 @@ namespace Zalleren.Net2.CommsServer
         {
             _logger.Debug("Updating Default Departments");
 
-            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_DEPARTMENTS, Lang.LoadString((int)StringResources.StringResources.LN_SQL_UPDATE_NEW_DEPARTMENT_DEFAULT)));
+            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_DEPARTMENTS, Lang.LoadString(StringResources.StringResources.LN_SQL_UPDATE_NEW_DEPARTMENT_DEFAULT)));
         }
 
         /// <summary>
@@ -332,8 +332,8 @@ namespace Zalleren.Net2.CommsServer
         {
             _logger.Debug("Updating the Default Admin User details");
 
-            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_ADMIN_UPDATE_SURNAME, Lang.LoadString((int)StringResources.StringResources.LN_ADMIN_SURNAME)) +
-                                           string.Format(StringResources.StringResources.LN_SQL_ADMIN_UPDATE_FIRSTNAME, Lang.LoadString((int)StringResources.StringResources.LN_ADMIN_FIRSTNAME)));
+            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_ADMIN_UPDATE_SURNAME, Lang.LoadString(StringResources.StringResources.LN_ADMIN_SURNAME)) +
+                                           string.Format(StringResources.StringResources.LN_SQL_ADMIN_UPDATE_FIRSTNAME, Lang.LoadString(StringResources.StringResources.LN_ADMIN_FIRSTNAME)));
         }
 
         /// <summary>
@@ -349,7 +349,7 @@ namespace Zalleren.Net2.CommsServer
             // key.
             for (int i = 0; i <= 5; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDREADERS, Lang.LoadString((int)StringResources.StringResources.LN_ADDREADERS + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDREADERS, Lang.LoadString(StringResources.StringResources.LN_ADDREADERS + i), i);
             }
 
             DataProvider.ExecuteNonQuery(sql.ToString());
@@ -367,7 +367,7 @@ namespace Zalleren.Net2.CommsServer
             // Two keypads, keys 0 and 1.
             for (int i = 0; i <= 1; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_SQL_UPDATEADDKEYPADS, Lang.LoadString((int)StringResources.StringResources.LN_SQL_ADDKEYPADS + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_SQL_UPDATEADDKEYPADS, Lang.LoadString(StringResources.StringResources.LN_SQL_ADDKEYPADS + i), i);
             }
 
             DataProvider.ExecuteNonQuery(sql.ToString());
@@ -385,7 +385,7 @@ namespace Zalleren.Net2.CommsServer
             // Nine card formats, keys 0 to 8.
             for (int i = 0; i <= 8; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDDEFAULTCARDFORMATS, Lang.LoadString((int)StringResources.StringResources.LN_CARD_FORMAT_NAME_MASTER + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDDEFAULTCARDFORMATS, Lang.LoadString(StringResources.StringResources.LN_CARD_FORMAT_NAME_MASTER + i), i);
             }
 
             DataProvider.ExecuteNonQuery(sql.ToString());
@@ -403,7 +403,7 @@ namespace Zalleren.Net2.CommsServer
             // Ten operating modes, keys 0 to 9.
             for (int i = 0; i <= 9; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDOPERATINGMODES, Lang.LoadString((int)StringResources.StringResources.LN_AUTHENTICATIONMODES_BASE + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDOPERATINGMODES, Lang.LoadString(StringResources.StringResources.LN_AUTHENTICATIONMODES_BASE + i), i);
             }
             DataProvider.ExecuteNonQuery(sql.ToString());
         }
@@ -420,7 +420,7 @@ namespace Zalleren.Net2.CommsServer
             // Two card types, keys 0 and 1.
             for (int i = 0; i <= 1; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDCARDTYPES, Lang.LoadString((int)StringResources.StringResources.LN_CARDTYPES_BASE + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDCARDTYPES, Lang.LoadString(StringResources.StringResources.LN_CARDTYPES_BASE + i), i);
             }
 
             DataProvider.ExecuteNonQuery(sql.ToString());
@@ -446,7 +446,7 @@ namespace Zalleren.Net2.CommsServer
             // becomes "In:".
             for (int i = 0; i <= 13; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDTIMESHEETCATEGORIES, Lang.LoadString((int)StringResources.StringResources.LN_TIMESHEETCATEGORIES_BASE + i).Replace(@" :", @":"), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDTIMESHEETCATEGORIES, Lang.LoadString(StringResources.StringResources.LN_TIMESHEETCATEGORIES_BASE + i).Replace(@" :", @":"), i);
             }
             DataProvider.ExecuteNonQuery(sql.ToString());
             // The builder is cleared after each batch so no statements run twice.
@@ -454,7 +454,7 @@ namespace Zalleren.Net2.CommsServer
 
             for (int i = 0; i <= 1; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDTIMESHEETCATEGORYSHORTNAMES, Lang.LoadString((int)StringResources.StringResources.LN_TIMESHEETCATEGORIESSHORTNAME_BASE + i).Replace(@" :", @":"), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDTIMESHEETCATEGORYSHORTNAMES, Lang.LoadString(StringResources.StringResources.LN_TIMESHEETCATEGORIESSHORTNAME_BASE + i).Replace(@" :", @":"), i);
             }
             DataProvider.ExecuteNonQuery(sql.ToString());
             sql.Clear();
@@ -491,10 +491,10 @@ namespace Zalleren.Net2.CommsServer
             // or not the list was empty.
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART8);
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART3);
-            sql.AppendLine(string.Format(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART9, Lang.LoadString((int)StringResources.StringResources.LN_TIMESHEETCATEGORIES_ACTIVITY_EXPIRY)));
+            sql.AppendLine(string.Format(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART9, Lang.LoadString(StringResources.StringResources.LN_TIMESHEETCATEGORIES_ACTIVITY_EXPIRY)));
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART10);
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART11);
-            sql.AppendLine(string.Format(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART12, Lang.LoadString((int)StringResources.StringResources.LN_TIMESHEETCATEGORIES_ACTIVITY_EXPIRY)));
+            sql.AppendLine(string.Format(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART12, Lang.LoadString(StringResources.StringResources.LN_TIMESHEETCATEGORIES_ACTIVITY_EXPIRY)));
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART10);
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART13);
             sql.AppendLine(StringResources.StringResources.LN_SQL_ACTIVITY_EXPIRY_PART14);
@@ -509,7 +509,7 @@ namespace Zalleren.Net2.CommsServer
         {
             _logger.Debug("Updating Default Areas");
 
-            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_AREA, Lang.LoadString((int)StringResources.StringResources.LN_SQL_UPDATE_NEW_AREA_DEFAULT)));
+            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_AREA, Lang.LoadString(StringResources.StringResources.LN_SQL_UPDATE_NEW_AREA_DEFAULT)));
         }
 
 
@@ -524,23 +524,23 @@ namespace Zalleren.Net2.CommsServer
             // by the parameter size.
             SqlParameter[] dbParameters = new[] {
                 new SqlParameter("@AReader0", SqlDbType.VarChar, 12) {
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AR0)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AR0)}, 
                 new SqlParameter("@AReader1", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AR1)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AR1)}, 
                 new SqlParameter("@BReader0", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_BR0) },
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_BR0) },
                 new SqlParameter("@BReader1", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_BR1)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_BR1)}, 
                 new SqlParameter("@OutputRelay1", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_RLY1)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_RLY1)}, 
                 new SqlParameter("@OutputRelay2", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_RLY2)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_RLY2)}, 
                 new SqlParameter("@OutputAux1", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AUX1) },
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AUX1) },
                 new SqlParameter("@OutputAux2", SqlDbType.VarChar, 12) { 
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AUX2)}, 
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_AUX2)}, 
                 new SqlParameter("@AldReqEx", SqlDbType.VarChar, 12) {
-                    Value = Lang.LoadString((int)StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_GEN1)}
+                    Value = Lang.LoadString(StringResources.StringResources.LN_SQL_UP_PERIPH_SUFF_GEN1)}
             };
 
             DataProvider.ExecuteNonQuery(StringResources.StringResources.LN_SQL_UPDATEADDPANELTABLEMANYPANELPERIPHERALSUFFIXES, dbParameters);
@@ -560,17 +560,17 @@ namespace Zalleren.Net2.CommsServer
                     {
                         dr.BeginEdit();
                         // Suffix_Name holds the string id that the display name is loaded from.
-                        var temp = Lang.LoadString(Convert.ToInt32(dr["Suffix_Name"]));
+                        var suffixName = Lang.LoadString(Convert.ToInt32(dr["Suffix_Name"]));
                         // The name is cut to 32 characters before it is wrapped in the prefix and
                         // suffix text.
-                        temp = temp.Substring(0, Math.Min(32, temp.Length));
+                        suffixName = suffixName.Substring(0, Math.Min(32, suffixName.Length));
                         dr["Suffix_NameStatus"] =
-                            StringResources.StringResources.LN_SQL_ADDPERIPHSUFFVALUE + temp + StringResources.StringResources.LN_SQL_ADDPERIPHSUFFVALUE2;
+                            StringResources.StringResources.LN_SQL_ADDPERIPHSUFFVALUE + suffixName + StringResources.StringResources.LN_SQL_ADDPERIPHSUFFVALUE2;
                         dr.EndEdit();
                     }
 
-                    var dd = new SqlCommandBuilder(sda);
-                    var cc = dd.GetUpdateCommand();
+                    var commandBuilder = new SqlCommandBuilder(sda);
+                    commandBuilder.GetUpdateCommand();
                     sda.Update(tb, "NET2_PERIPHERAL_SUFFIXES");
                 }
             }
@@ -583,7 +583,7 @@ namespace Zalleren.Net2.CommsServer
         {
             _logger.Debug("Updating Default Partitions");
 
-            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_PARTITION, Lang.LoadString((int)StringResources.StringResources.LN_SQL_UPDATE_NEW_PARTITION_DEFAULT)));
+            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPDATE_NEW_PARTITION, Lang.LoadString(StringResources.StringResources.LN_SQL_UPDATE_NEW_PARTITION_DEFAULT)));
         }
 
         /// <summary>
@@ -597,7 +597,7 @@ namespace Zalleren.Net2.CommsServer
 
             for (int i = 0; i <= 7; i++)
             {
-                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDCUSTOMDAYTYPES, Lang.LoadString((int)StringResources.StringResources.LN_CUSTOMDAYTYPES_BASE + i), i);
+                sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDCUSTOMDAYTYPES, Lang.LoadString(StringResources.StringResources.LN_CUSTOMDAYTYPES_BASE + i), i);
             }
 
             DataProvider.ExecuteNonQuery(sql.ToString());
@@ -671,7 +671,7 @@ namespace Zalleren.Net2.CommsServer
 
                 sql.AppendFormat(StringResources.StringResources.LN_UPDATEADDDEFAULTREPORTS,
                     i,
-                    Lang.LoadString(i + (int)StringResources.StringResources.LN_DEFAULT_REPORTS_BASE).Replace(StringResources.StringResources.LN_DEFAULT_REPORT_NAME_FIND, StringResources.StringResources.LN_DEFAULT_REPORT_NAME_REPLACE),
+                    Lang.LoadString(i + StringResources.StringResources.LN_DEFAULT_REPORTS_BASE).Replace(StringResources.StringResources.LN_DEFAULT_REPORT_NAME_FIND, StringResources.StringResources.LN_DEFAULT_REPORT_NAME_REPLACE),
                     1,
                     reportType,
                     reportParameter ?? StringResources.StringResources.LN_DEFAULT_REPORT_NO_PARAMETER);
@@ -1297,14 +1297,14 @@ namespace Zalleren.Net2.CommsServer
                         // The registration is upper-cased and its spaces are stripped before
                         // hashing. The same text is also written back as VehicleId, so the stored
                         // value and the hash input always agree.
-                        var temp = dr[StringResources.StringResources.LN_VEHICLE_REGISTRATION_COLUMN].ToString().ToUpper().Replace(@" ", string.Empty);
+                        var registration = dr[StringResources.StringResources.LN_VEHICLE_REGISTRATION_COLUMN].ToString().ToUpper().Replace(@" ", string.Empty);
 
                         // Both ids come from the normalised registration, so "ab 12 cd" and
                         // "AB12CD" get the same ids.
-                        long newId32 = GetVehicleID(temp, 8);
-                        long newId48 = GetVehicleID(temp, 6);
+                        long newId32 = GetVehicleID(registration, 8);
+                        long newId48 = GetVehicleID(registration, 6);
 
-                        dr["VehicleId"] = temp;
+                        dr["VehicleId"] = registration;
                         dr["NewId32"] = newId32;
                         dr["NewId48"] = newId48;
 
@@ -1424,31 +1424,31 @@ namespace Zalleren.Net2.CommsServer
 
                     if (File.Exists(path + discoveredString))
                     {
-                        string s;
+                        string revision;
 
                         using (StreamReader file = new StreamReader(path + discoveredString))
                         {
                             // Only the first line of the file is read. An empty file gives an
                             // empty string, not null.
-                            s = file.ReadLine() ?? "";
+                            revision = file.ReadLine() ?? "";
                         }
 
-                        if (s.Length > 0 && s.Substring(0, 1).Equals(StringResources.StringResources.LN_SQL_VERSION_CC_PART))
+                        if (revision.Length > 0 && revision.Substring(0, 1).Equals(StringResources.StringResources.LN_SQL_VERSION_CC_PART))
                         {
-                            s = s.Replace(StringResources.StringResources.LN_SQL_VERSION_CC_PART, string.Empty);
+                            revision = revision.Replace(StringResources.StringResources.LN_SQL_VERSION_CC_PART, string.Empty);
 
                             // For products 1 and 3, a leading marker character is removed and the
                             // version is padded to six characters. "12345" becomes "12345 ".
                             if (product == 3 || product == 1)
                             {
-                                if (s.Length > 0 && s.Substring(0, 1) == StringResources.StringResources.LN_SQL_RHT)
+                                if (revision.Length > 0 && revision.Substring(0, 1) == StringResources.StringResources.LN_SQL_RHT)
                                 {
-                                    s = s.Substring(1);
-                                    s = s.PadRight(6, ' ');
+                                    revision = revision.Substring(1);
+                                    revision = revision.PadRight(6, ' ');
                                 }
                             }
 
-                            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPD_FW_REV, s, product, iosp));
+                            DataProvider.ExecuteNonQuery(string.Format(StringResources.StringResources.LN_SQL_UPD_FW_REV, revision, product, iosp));
                         }
                     }
                 }
@@ -1460,13 +1460,13 @@ namespace Zalleren.Net2.CommsServer
         /// </summary>
         private static void UpdateOperatorPasswordsToHash()
         {
-            string id = StringResources.StringResources.LN_SQL_OPERATOR_DETAILS_GET;
+            string detailsSql = StringResources.StringResources.LN_SQL_OPERATOR_DETAILS_GET;
             string sql = StringResources.StringResources.LN_SQL_OPERATOR_PASSWORD_UPD;
             string salt;
             string loadedAuths;
             string operatorId;
 
-            using (DataTable tb = DataProvider.GetDataSet(id).Tables[0])
+            using (DataTable tb = DataProvider.GetDataSet(detailsSql).Tables[0])
             {
                 foreach (DataRow dr in tb.Rows)
                 {

@@ -148,7 +148,7 @@ namespace Zalleren.Net2.CommsServer
                         // An InvalidOperationException from the First lookup below, when no entry
                         // matches the descriptor, is caught and logged, and the result stays
                         // false.
-                        var x = Settings.FirmwareManifest;
+                        var manifest = Settings.FirmwareManifest;
 
                         string manifestDeviceString;
                         switch (this._deviceSignature)
@@ -169,9 +169,9 @@ namespace Zalleren.Net2.CommsServer
                                 break;
                         }
 
-                        System.Console.WriteLine("Firmware Manifest generated: " + x.ManifestDate);
+                        System.Console.WriteLine("Firmware Manifest generated: " + manifest.ManifestDate);
 
-                        var deviceInformation = x.DeviceInformationSet
+                        var deviceInformation = manifest.DeviceInformationSet
                             .First(deviceInfo => deviceInfo.DeviceType == manifestDeviceString);
 
                         // Splits the packed version in base 31, e.g. 1000 gives Major 1, Minor 1,

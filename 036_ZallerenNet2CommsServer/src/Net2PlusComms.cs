@@ -678,7 +678,7 @@ namespace Zalleren.Net2.CommsServer
                     acu.FirmwareUpdateMode = FirmwareUpdateMode.ERROR_MODE;
                     acu.FirmwareUpdatePending = FirmwareUpdateRequiredMode.FIRMWARE_NOT_REQUIRED;
 
-                    _stagedUpdateControlUnits.TryRemove(acu.Address, out var a);
+                    _stagedUpdateControlUnits.TryRemove(acu.Address, out _);
                     return true;
                 }
                 
@@ -689,7 +689,7 @@ namespace Zalleren.Net2.CommsServer
                     if (status != null && BitConverter.ToInt32(status, 0) == (int) PlusFaultingFirmwareStatus.Init)
                     {
                         _logger.InfoFormat("[{0}] Setting ACU:{1} failed", _verPrefix, acu.Address);
-                        _stagedUpdateControlUnits.TryRemove(acu.Address, out var a);
+                        _stagedUpdateControlUnits.TryRemove(acu.Address, out _);
                         _runningStagedFirmwareUpdate = false;
                     }
                     return false;

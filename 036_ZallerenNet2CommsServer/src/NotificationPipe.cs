@@ -222,8 +222,7 @@ namespace Zalleren.Net2.CommsServer
             this._throttletimeattendanceHandle = ThreadPool.RegisterWaitForSingleObject(this._timeattendancethrottle, this.ThrottleNewTAEventCallback, this, 30 * 1000, false);
             // The consumer wakes every 60 seconds even without a signal, so a shutdown request is
             // noticed and any queued notifications are drained on that timeout.
-            var temp = ThreadPool.RegisterWaitForSingleObject(this._triggerConsumption, this.NotificationConsumerCallback, this, 60 * 1000, false);
-            this._waitHandle = temp;
+            this._waitHandle = ThreadPool.RegisterWaitForSingleObject(this._triggerConsumption, this.NotificationConsumerCallback, this, 60 * 1000, false);
             // Poll notifications are coalesced: AddNotification only sets a flag, and this
             // callback sends one FIRE_POLL at most every 5 seconds, however many poll events
             // arrived in between.

@@ -270,7 +270,7 @@ namespace Zalleren.Net2.CommsServer
                 if (subKey == null)
                     return false;
                 else
-                    return subKey.GetValue("HideLED", (object)0).ToString().Equals("1");
+                    return subKey.GetValue("HideLED", 0).ToString().Equals("1");
             }
         }
 
@@ -645,7 +645,7 @@ namespace Zalleren.Net2.CommsServer
         {
             // 0x13 is 19, so this is the serial range 1 to 19, and serial ports always dial on
             // startup.
-            if (port >= (uint)0x00000001 && port <= (uint)0x00000013) // portNum is in the range COM1 (1) - COM19 (19), inclusive.
+            if (port >= 0x00000001 && port <= 0x00000013) // portNum is in the range COM1 (1) - COM19 (19), inclusive.
             {
                 return true;
             }

@@ -163,7 +163,7 @@ namespace Zalleren.Net2.CommsServer
                 // the entire stream.
                 for (int i = tcpComms._totalBytesRead - Net2Comms.kFINALBYTEOFFSET; i >= Net2Comms.kINITIALYOFFSET; i -= Net2Comms.kFINALBYTEOFFSET)
                 {
-                    if (tcpComms._inBuffer[i].Equals((byte)Net2Comms.CHAR_ETX))
+                    if (tcpComms._inBuffer[i].Equals(Net2Comms.CHAR_ETX))
                     {
                         _logger.DebugFormat("Got ETX");
                         // Once set, _receivedETX stays true in this method; nothing here clears
