@@ -33,16 +33,16 @@ namespace Zalleren.Net2.OemClientLibrary
         /// <returns>Dictionary with Department Id mapped to Department Name.</returns>
         public Dictionary<int, string> DepartmentsDictionary()
         {            
-            var t = new Dictionary<int, string>();
+            var departmentNames = new Dictionary<int, string>();
             // An empty Department table yields an empty dictionary.
             foreach (DepartmentsSet.DepartmentRow department in _departmentsSet.Department.Rows)
             {
                 // Add throws ArgumentException on a repeated DepartmentID, so ids must be unique
                 // for this call to succeed.
-                t.Add(department.DepartmentID, department.Name);
+                departmentNames.Add(department.DepartmentID, department.Name);
             }
 
-            return t;
+            return departmentNames;
         }
 
         public System.Data.DataSet InternalDataSource

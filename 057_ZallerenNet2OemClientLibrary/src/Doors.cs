@@ -64,15 +64,15 @@ namespace Zalleren.Net2.OemClientLibrary
         [Obsolete]
         public Dictionary<int, string> DoorsDictionary()
         {
-            var t = new Dictionary<int, string>();
+            var doorNames = new Dictionary<int, string>();
             // Dictionary.Add throws ArgumentException if two doors share an address, so duplicate
             // addresses fail the whole call.
             foreach(DoorsSet.DoorRow door in _doorDataSet.Door.Rows)
             {
-                t.Add(door.Address, door.Name);
+                doorNames.Add(door.Address, door.Name);
             }
 
-            return t;
+            return doorNames;
         }
 
         /// <summary>
@@ -83,14 +83,14 @@ namespace Zalleren.Net2.OemClientLibrary
         {
             // Rows are copied into an array first; the list keeps the set's row order and is empty
             // when there are no doors.
-            var t = new IDoorView[_doorDataSet.Door.Rows.Count];
+            var doorViews = new IDoorView[_doorDataSet.Door.Rows.Count];
             for (var count = 0; count < _doorDataSet.Door.Rows.Count; count++)
             {
                 // Cast assumes every row in the Door table is a DoorRow from the typed DoorsSet.
-                t[count] = new DoorView((DoorsSet.DoorRow)_doorDataSet.Door.Rows[count]);
+                doorViews[count] = new DoorView((DoorsSet.DoorRow)_doorDataSet.Door.Rows[count]);
             }
 
-            return new List<IDoorView>(t);
+            return new List<IDoorView>(doorViews);
         }
 
         public System.Data.DataSet InternalDataSource

@@ -99,7 +99,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				// The XML is loaded into the typed set under the root name "Result". The summary
 				// below uses "TimesheetSummary" instead, so the name has to match what each call
 				// returns.
-				PopulateTypedDataSet(set, newXml, "Result", (uint)0);
+				PopulateTypedDataSet(set, newXml, "Result", 0);
 
 				newTimesheetDetails = new TimesheetDetails(set);
 			}
@@ -149,7 +149,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				TimesheetDetailsSet set = new TimesheetDetailsSet();
 
-				PopulateTypedDataSet(set, newXml, "Result", (uint)0);
+				PopulateTypedDataSet(set, newXml, "Result", 0);
 
 				newTimesheetDetails = new TimesheetDetails(set);
 			}
@@ -192,7 +192,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				TimesheetSummarySet set = new TimesheetSummarySet();
 
-				PopulateTypedDataSet(set, newXml, "TimesheetSummary", (uint)0);
+				PopulateTypedDataSet(set, newXml, "TimesheetSummary", 0);
 
 				newTimesheetSummary = new TimesheetSummary(set);
 			}
@@ -225,7 +225,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				TimesheetUsersDetailSet set = new TimesheetUsersDetailSet();
 
-				PopulateTypedDataSet(set, newXml, "Result", (uint)0);
+				PopulateTypedDataSet(set, newXml, "Result", 0);
 
 				newTimesheetUsersDetails = new TimesheetUsersDetail(set);
 			}
@@ -260,23 +260,23 @@ namespace Zalleren.Net2.OemClientLibrary
 
 					// A null column becomes an empty field rather than being left out, so the
 					// field positions stay fixed for the receiver.
-					string str = row.IsStaffCategoryIDNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0}", row.StaffCategoryID);
-					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", str);
+					string fieldText = row.IsStaffCategoryIDNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0}", row.StaffCategoryID);
+					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", fieldText);
 
 					// Adjustments are written with two decimals in the current culture, so the
 					// decimal separator follows the client's regional settings.
-					str = row.IsHolidayAdjustmentPriorYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentPriorYear);
-					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", str);
+					fieldText = row.IsHolidayAdjustmentPriorYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentPriorYear);
+					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", fieldText);
 
-					str = row.IsHolidayAdjustmentThisYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentThisYear);
-					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", str);
+					fieldText = row.IsHolidayAdjustmentThisYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentThisYear);
+					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", fieldText);
 
-					str = row.IsHolidayAdjustmentNextYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentNextYear);
-					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", str);
+					fieldText = row.IsHolidayAdjustmentNextYearNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0:f2}", row.HolidayAdjustmentNextYear);
+					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}|", fieldText);
 
 					// ShowInViewer is sent as 1 or 0, or as an empty field when null.
-					str = row.IsShowInViewerNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0}", row.ShowInViewer ? 1 : 0);
-					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}#", str);
+					fieldText = row.IsShowInViewerNull() ? string.Empty : string.Format(CultureInfo.CurrentCulture, "{0}", row.ShowInViewer ? 1 : 0);
+					sb.AppendFormat(CultureInfo.CurrentCulture, "{0}#", fieldText);
 				}
 
 				// An empty row array sends an empty string to the server.
@@ -458,16 +458,16 @@ namespace Zalleren.Net2.OemClientLibrary
 					// are sent as empty fields so the positions do not shift.
 					sb.AppendFormat("{0}|{1}|", tdr.TimesheetID, tdr.UserID);
 
-					string str = tdr.IsEventDateNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}", tdr.EventDate);
-					sb.AppendFormat("{0}|", str);
+					string fieldText = tdr.IsEventDateNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}", tdr.EventDate);
+					sb.AppendFormat("{0}|", fieldText);
 
 					// The time is joined from date and time parts with a literal 'T', for example
 					// "2020-03-01T08:30:00".
-					str = tdr.IsInTimeNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}T{0:HH:mm:ss}", tdr.InTime);
-					sb.AppendFormat("{0}|", str);
+					fieldText = tdr.IsInTimeNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}T{0:HH:mm:ss}", tdr.InTime);
+					sb.AppendFormat("{0}|", fieldText);
 
-					str = tdr.IsOutTimeNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}T{0:HH:mm:ss}", tdr.OutTime);
-					sb.AppendFormat("{0}|", str);
+					fieldText = tdr.IsOutTimeNull() ? string.Empty : string.Format("{0:yyyy-MM-dd}T{0:HH:mm:ss}", tdr.OutTime);
+					sb.AppendFormat("{0}|", fieldText);
 
 					sb.AppendFormat("{0}|", tdr.IsSecondsNull() ? string.Empty : tdr.Seconds.ToString());
 					sb.AppendFormat("{0}|", tdr.IsCategoryIDNull() ? string.Empty : tdr.CategoryID.ToString());
@@ -556,7 +556,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				TimesheetEventLogsSet set = new TimesheetEventLogsSet();
 
-				PopulateTypedDataSet(set, newXml, "Result", (uint)0);
+				PopulateTypedDataSet(set, newXml, "Result", 0);
 
 				newEventLogs = new TimesheetEventLogs(set);
 			}

@@ -210,10 +210,10 @@ namespace Zalleren.Net2.OemClientLibrary
 		{
 			byte[] hashValues;
 			// SHA-1 always yields 20 bytes, so the indexes below lie in 0..19.
-			using (var inst = new SHA1CryptoServiceProvider())
+			using (var sha1 = new SHA1CryptoServiceProvider())
 			{
-				hashValues = inst.ComputeHash(Encoding.ASCII.GetBytes(sourceValue));
-				inst.Clear();
+				hashValues = sha1.ComputeHash(Encoding.ASCII.GetBytes(sourceValue));
+				sha1.Clear();
 			}
 
 			var startIndex = 0;
@@ -257,10 +257,9 @@ namespace Zalleren.Net2.OemClientLibrary
 			// Each byte becomes base-26 digits. For byte 200 the quotient is 7 and the remainder
 			// is 18.
 			var quotient = Math.DivRem(nextHash, 26, out var remainder);
-			var hashes = evens ? 0 : 1;
 			// In the even case both digits are appended, as value*676 + 7*26 + 18. Otherwise only
 			// the remainder is appended, as value*26 + 18.
-			if (hashes == 0)
+			if (evens)
 			{
 				hashValue *= 26;
 				hashValue += quotient;
@@ -348,22 +347,22 @@ namespace Zalleren.Net2.OemClientLibrary
 		/// </summary>
 		private bool GetServerInfo()
 		{
-			var result = string.Empty;
+			var serverStatusXml = string.Empty;
 
 			// The ticket is passed only while some ACU is monitored, for either events or status.
 			if (_monitoredAcus.Count > 0 || _monitoredStatusAcus.Count > 0)
 			{
-				result = _remotingLayer.ViewServerStatus(_userTicket);
+				serverStatusXml = _remotingLayer.ViewServerStatus(_userTicket);
 			}
 			else
 			{
-				result = _remotingLayer.ViewServerStatus();
+				serverStatusXml = _remotingLayer.ViewServerStatus();
 			}
 
 			var xmlDoc = new XmlDocument();
 			// LoadXml throws on an empty or malformed reply. The caller has to handle that
 			// exception.
-			xmlDoc.LoadXml(result);
+			xmlDoc.LoadXml(serverStatusXml);
 
 			// Add any new elements to the parser if further statuses are implmented in the future
 			var productVersionElement = xmlDoc.FirstChild;
@@ -371,21 +370,21 @@ namespace Zalleren.Net2.OemClientLibrary
 			// Only the children of the first node are read. Unknown element names are ignored.
 			if (productVersionElement.HasChildNodes)
 			{
-				foreach (XmlNode attribute in productVersionElement.ChildNodes)
+				foreach (XmlNode statusElement in productVersionElement.ChildNodes)
 				{
-					switch (attribute.Name)
+					switch (statusElement.Name)
 					{
 						case "DateTime":
-							ServerLastChecked = ConvertXmlDate(attribute.InnerText);
+							ServerLastChecked = ConvertXmlDate(statusElement.InnerText);
 							break;
 						case "Net2AppHost":
-							ServerHostName = attribute.InnerText;
+							ServerHostName = statusElement.InnerText;
 							break;
 						case "StartTime":
-							ServerLastStarted = ConvertXmlDate(attribute.InnerText);
+							ServerLastStarted = ConvertXmlDate(statusElement.InnerText);
 							break;
 						case "EventArray":
-							DispatchNotifications(attribute);
+							DispatchNotifications(statusElement);
 							break;
 					}
 				}

@@ -39,105 +39,105 @@ namespace Zalleren.Net2.OemClientLibrary
         {
             // The rows sit in the events node's EngineQueue; without one (the status sent without a
             // ticket) or with an empty queue this returns, so no table is built and no handler is raised.
-            var xCur = eventsNode.FirstChild?.FirstChild;
+            var eventNode = eventsNode.FirstChild?.FirstChild;
 
-            if (xCur == null)
+            if (eventNode == null)
                 return;
 
             // All rows are parsed before any handler runs. A conversion exception on any child
             // node stops the whole batch, and no event from it is dispatched.
             var tableData = new EventsSet.EventDataTable();
 
-            while (xCur != null)
+            while (eventNode != null)
             {
                 var nextEventRow = tableData.NewEventRow();
 
                 // The enumerator is disposed in the finally block so it is released even when a
                 // conversion throws part way through a node.
-                var e = xCur.ChildNodes.GetEnumerator();
+                var fieldEnumerator = eventNode.ChildNodes.GetEnumerator();
 
                 try
                 {
-                    while (e.MoveNext())
+                    while (fieldEnumerator.MoveNext())
                     {
-                        var nd = (XmlNode)e.Current;
+                        var fieldNode = (XmlNode)fieldEnumerator.Current;
 
                         // Child names that match no case are ignored, and the row keeps the
                         // default for any field whose element is absent.
-                        switch(nd.Name)
+                        switch(fieldNode.Name)
                         {
                             case "EventType":
                                 // Invariant culture keeps the numeric text independent of the
                                 // client's regional settings. Convert.ToInt16 throws on values
                                 // outside -32768..32767.
-                                nextEventRow.EventType = Convert.ToInt16(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.EventType = Convert.ToInt16(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "EventSubType":
-                                nextEventRow.EventSubType = Convert.ToInt16(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.EventSubType = Convert.ToInt16(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "Addrs":
-                                nextEventRow.Address = Convert.ToInt32(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.Address = Convert.ToInt32(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "SubAddrs":
-                                nextEventRow.SubAddr = Convert.ToInt16(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.SubAddr = Convert.ToInt16(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "DateTime":
                                 // An unparseable date does not throw. ConvertXmlDate returns
                                 // DateTime.MinValue for it.
-                                nextEventRow.EventDateTime = ConvertXmlDate(nd.InnerText);
+                                nextEventRow.EventDateTime = ConvertXmlDate(fieldNode.InnerText);
                                 break;
                             case "CardNumber":
-                                nextEventRow.CardNo = Convert.ToInt32(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.CardNo = Convert.ToInt32(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "UserID":
-                                nextEventRow.UserID = Convert.ToInt32(nd.InnerText, CultureInfo.InvariantCulture);
+                                nextEventRow.UserID = Convert.ToInt32(fieldNode.InnerText, CultureInfo.InvariantCulture);
                                 break;
                             case "UserName":
-                                nextEventRow.UserName = nd.InnerText;
+                                nextEventRow.UserName = fieldNode.InnerText;
                                 break;
                             case "AcuOnline":
                                 // Convert.ToBoolean accepts "True" or "False" in any letter case.
                                 // Numeric text such as "1" throws a FormatException.
-                                nextEventRow.OnLineInd = Convert.ToBoolean(nd.InnerText);
+                                nextEventRow.OnLineInd = Convert.ToBoolean(fieldNode.InnerText);
                                 break;
                             case "AcuFault":
-                                nextEventRow.AcuStatus = Convert.ToByte(nd.InnerText);
+                                nextEventRow.AcuStatus = Convert.ToByte(fieldNode.InnerText);
                                 break;
                             case "NotificationType":
-                                nextEventRow.Net2NotificationType = nd.InnerText;
+                                nextEventRow.Net2NotificationType = fieldNode.InnerText;
                                 break;
                             case "EventId":
                                 // int.Parse here uses the current culture, unlike the Convert
                                 // calls above that pass the invariant culture.
-                                nextEventRow.EventID = int.Parse(nd.InnerText);
+                                nextEventRow.EventID = int.Parse(fieldNode.InnerText);
                                 break;
                             case "EventDetail":
-                                nextEventRow.Details = nd.InnerText;
+                                nextEventRow.Details = fieldNode.InnerText;
                                 break;
                             case "IoBoardId":
-                                nextEventRow.IOBoardID = int.Parse(nd.InnerText);
+                                nextEventRow.IOBoardID = int.Parse(fieldNode.InnerText);
                                 break;
                             case "InputId":
-                                nextEventRow.InputID = int.Parse(nd.InnerText);
+                                nextEventRow.InputID = int.Parse(fieldNode.InnerText);
                                 break;
                             case "OutputId":
-                                nextEventRow.OutputID = int.Parse(nd.InnerText);
+                                nextEventRow.OutputID = int.Parse(fieldNode.InnerText);
                                 break;
                             case "DiagValues":
-                                nextEventRow.Base64EasyproxDiagValues = nd.InnerText;
+                                nextEventRow.Base64EasyproxDiagValues = fieldNode.InnerText;
                                 break;
                         }
                     }
                 }
                 finally
                 {
-                    (e as IDisposable)?.Dispose();
+                    (fieldEnumerator as IDisposable)?.Dispose();
                 }
 
                 // The row is added even when none of its children were recognised.
                 tableData.AddEventRow(nextEventRow);
 
-                xCur = xCur.NextSibling;
+                eventNode = eventNode.NextSibling;
             }
 
 
@@ -208,10 +208,10 @@ namespace Zalleren.Net2.OemClientLibrary
         #region ConvertXmlDate()
         private static DateTime ConvertXmlDate(string xmlDate)
         {
-            // TryParse leaves t at DateTime.MinValue when parsing fails, so callers receive
+            // TryParse leaves parsedDate at DateTime.MinValue when parsing fails, so callers receive
             // MinValue rather than an exception. Parsing uses the current culture.
-            DateTime.TryParse(xmlDate, out var t);
-            return t;
+            DateTime.TryParse(xmlDate, out var parsedDate);
+            return parsedDate;
         }
         #endregion
 
@@ -221,15 +221,15 @@ namespace Zalleren.Net2.OemClientLibrary
         #region SetUpPermissionsObject()
         private void SetUpPermissionsObject()
         {
-            var strRemotingObjRef = _channelUrl + "/NCPabPermissions";
+            var permissionsObjectUrl = _channelUrl + "/NCPabPermissions";
 
             // The URI is registered on the channel data before the proxy is created, so the proxy
             // can be bound to it.
-            _channelData.AddUri(strRemotingObjRef);
+            _channelData.AddUri(permissionsObjectUrl);
             
             // Activator.GetObject only builds a proxy and does not contact the server. A reachable
             // server is therefore not proven until the first call on _permissionsLayer.
-            _permissionsLayer = (IPermissions)Activator.GetObject(typeof(IPermissions), strRemotingObjRef, _channelData);
+            _permissionsLayer = (IPermissions)Activator.GetObject(typeof(IPermissions), permissionsObjectUrl, _channelData);
 
             if (_permissionsLayer == null)
             {

@@ -49,17 +49,17 @@ namespace Zalleren.Net2.OemClientLibrary
                 {
                     foreach (var channel in ChannelServices.RegisteredChannels)
                     {
-                        if (channel is ZallerenChannel channelName)
+                        if (channel is ZallerenChannel zallerenChannel)
                         {
-                            var port = (int)channelName
+                            var port = (int)zallerenChannel
                                 .Properties[ChannelProperties.RemotingPort];
-                            var host = (string)channelName
+                            var host = (string)zallerenChannel
                                 .Properties[ChannelProperties.RemotingHost];
 
                             if (port == _remotingPort &&
                                 host == _remotingHost)
                             {
-                                _remotingChannel = channelName;
+                                _remotingChannel = zallerenChannel;
                                 break;
                             }
                         }
@@ -296,9 +296,9 @@ namespace Zalleren.Net2.OemClientLibrary
                         return null;
                 }
                 
-                var lvl = _permissionsLayer.AuthenticateUser(userIdent, password);
+                var userPerms = _permissionsLayer.AuthenticateUser(userIdent, password);
                 
-                CheckUserPermissionLevel(lvl);
+                CheckUserPermissionLevel(userPerms);
             }
             catch (Exception ex)
             {
@@ -480,7 +480,7 @@ namespace Zalleren.Net2.OemClientLibrary
                     _userMethodList = userPerms.AllowableMethods;
                     CurrentUserID = userPerms.UserId;
                     AdvancedPermissionsEnabled =
-                        ((IOEMServices)_remotingLayer).AdvancedPermissionsEnabled();
+                        _remotingLayer.AdvancedPermissionsEnabled();
 
                     _logger.InfoFormat("Logged on as {0}",
                         userPerms.UserDisplayName);
@@ -530,18 +530,18 @@ namespace Zalleren.Net2.OemClientLibrary
             // The timesheet connection is tried only after authentication succeeds; if it fails,
             // the authenticated methods are still returned and the server's message goes into
             // LastErrorMessage.
-            Dictionary<string, int> authenticatedOperators = null;
+            Dictionary<string, int> userMethods = null;
 
             try
             {
-                authenticatedOperators = AuthenticateUser(userIdent, password);
+                userMethods = AuthenticateUser(userIdent, password);
 
-                if (authenticatedOperators != null)
+                if (userMethods != null)
                 {
-                    if (!((IOEMServices)_remotingLayer).ConnectTimesheetClient(userIdent))
+                    if (!_remotingLayer.ConnectTimesheetClient(userIdent))
                     {
                         LastErrorMessage =
-                            ((IOEMServices)_remotingLayer).LastErrorMessage;
+                            _remotingLayer.LastErrorMessage;
                     }
                 }
             }
@@ -554,7 +554,7 @@ namespace Zalleren.Net2.OemClientLibrary
                 LastErrorMessage = ex.Message;
             }
 
-            return authenticatedOperators;
+            return userMethods;
         }
 
         #region ViewDoors
@@ -570,7 +570,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
             try
             {
-                string xmlStr = ((IOEMServices)_remotingLayer).ViewDoors();
+                string xmlStr = _remotingLayer.ViewDoors();
 
                 doors =
                     DeriveSimpleList(xmlStr, OemXmlConstants.DOORS_TABLE, typeof(DoorsSet),
@@ -598,7 +598,7 @@ namespace Zalleren.Net2.OemClientLibrary
             IDoors doors = null;
             try
             {
-                var xmlStr = ((IOEMServices)_remotingLayer).ViewDoors();
+                var xmlStr = _remotingLayer.ViewDoors();
                 if (xmlStr != null)
                 {
                     var newDoorsSet = new DoorsSet();
@@ -633,7 +633,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
             try
             {
-                string xmlStr = ((IOEMServices)_remotingLayer).ViewDoors(serialNo);
+                string xmlStr = _remotingLayer.ViewDoors(serialNo);
 
                 doors =
                     DeriveSimpleList(xmlStr, OemXmlConstants.DOORS_TABLE, typeof(DoorsSet),
@@ -664,7 +664,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
             try
             {
-                string xmlStr = ((IOEMServices)_remotingLayer).ViewAccessLevels();
+                string xmlStr = _remotingLayer.ViewAccessLevels();
 
                 accessLevels = DeriveSimpleList(xmlStr, OemXmlConstants.ACCESS_LEVELS_TABLE,
                     typeof(AccessLevelsSet),
@@ -705,7 +705,7 @@ namespace Zalleren.Net2.OemClientLibrary
                     uUserId = (uint)userId;
                 }
 
-                string xmlStr = ((IOEMServices)_remotingLayer).ViewAccessLevels(uUserId);
+                string xmlStr = _remotingLayer.ViewAccessLevels(uUserId);
 
                 string tableName = OemXmlConstants.INDIVIDUAL_READER_AREAS_TABLE;
 
@@ -718,19 +718,19 @@ namespace Zalleren.Net2.OemClientLibrary
 
                         // The reader-areas table is expected first and the time zones table next;
                         // the index moves on only when the first table matched.
-                        int table = 0;
+                        int tableIndex = 0;
 
-                        if (ds.Tables[table].TableName.Equals(tableName))
+                        if (ds.Tables[tableIndex].TableName.Equals(tableName))
                         {
                             individualReaderAreasSet = new IndividualReaderAreasSet();
-                            DataTableReader dr = new DataTableReader(ds.Tables[table]);
+                            DataTableReader dr = new DataTableReader(ds.Tables[tableIndex]);
 
                             individualReaderAreasSet.Load(dr, LoadOption.OverwriteChanges,
                                 individualReaderAreasSet.IndividualReaderAreas);
 
                             dr.Dispose();
 
-                            table++;
+                            tableIndex++;
                         }
 
                         tableName = OemXmlConstants.TIME_ZONES;
@@ -738,9 +738,9 @@ namespace Zalleren.Net2.OemClientLibrary
                         // When the first table did not match, individualReaderAreasSet is still
                         // null here, the load throws, and the method returns null with the error
                         // recorded.
-                        if (ds.Tables[table].TableName.Equals(tableName))
+                        if (ds.Tables[tableIndex].TableName.Equals(tableName))
                         {
-                            DataTableReader dr = new DataTableReader(ds.Tables[table]);
+                            DataTableReader dr = new DataTableReader(ds.Tables[tableIndex]);
 
                             individualReaderAreasSet.Load(dr, LoadOption.OverwriteChanges,
                                 individualReaderAreasSet.Timezones);
@@ -779,7 +779,7 @@ namespace Zalleren.Net2.OemClientLibrary
             try
             {
                 string xmlStr =
-                    ((IOEMServices)_remotingLayer).ViewAccessLevelDetail((uint)accessLevelId);
+                    _remotingLayer.ViewAccessLevelDetail((uint)accessLevelId);
 
                 // The typed set is filled from table 0 of the server's XML.
                 accessLevelDetailSet = new AccessLevelDetailSet();
@@ -809,7 +809,7 @@ namespace Zalleren.Net2.OemClientLibrary
         public bool AddAccessLevel(string accessLevelName,
             AccessLevelDetailSet accessLevelDetail)
         {
-            bool success = false; ;
+            bool success = false;
 
             try
             {
@@ -825,12 +825,12 @@ namespace Zalleren.Net2.OemClientLibrary
 
                 // The new level is saved under the logged-on operator's id, so a login must have
                 // set CurrentUserID first.
-                success = ((IOEMServices)_remotingLayer).AddAccessLevel(accessLevelName,
+                success = _remotingLayer.AddAccessLevel(accessLevelName,
                     readerAreasData.ToString(), CurrentUserID);
 
                 if (!success)
                 {
-                    LastErrorMessage = (( IOEMServices ) _remotingLayer).LastErrorMessage;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
                 }
             }
             catch (Exception ex)

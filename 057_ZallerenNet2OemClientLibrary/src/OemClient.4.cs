@@ -83,9 +83,9 @@ namespace Zalleren.Net2.OemClientLibrary
 			try
 			{
 				string templateXmlString = _remotingLayer.ViewCardTemplates();
-				// TemplateId names the key column used when building the typed list from the
+				// CardTemplatesTable names the table used when building the typed list from the
 				// template XML.
-				cardTemplates = (CardTemplates)DeriveSimpleList(templateXmlString, TemplateId, typeof(CardTemplateSet), typeof(CardTemplates));
+				cardTemplates = (CardTemplates)DeriveSimpleList(templateXmlString, CardTemplatesTable, typeof(CardTemplateSet), typeof(CardTemplates));
 			}
 			catch (Exception ex)
 			{
@@ -108,7 +108,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (camerasXmlString != null)
 				{
 					CamerasSet camerasSet = new CamerasSet();
-					PopulateTypedDataSet(camerasSet, camerasXmlString, CameraId, 0);
+					PopulateTypedDataSet(camerasSet, camerasXmlString, CameraTable, 0);
 					cameras = new Cameras(camerasSet);
 				}
 				else
@@ -137,7 +137,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (userXMLString != null)
 				{
 					UsersSet usersSet = new UsersSet();
-					PopulateTypedDataSet(usersSet, userXMLString, UserId, 0);
+					PopulateTypedDataSet(usersSet, userXMLString, UserTable, 0);
 					users = new Users(usersSet);
 				}
 				else
@@ -180,7 +180,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (userXMLString != null)
 				{
 					UsersSet usersSet = new UsersSet();
-					PopulateTypedDataSet(usersSet, userXMLString, UserId, 0);
+					PopulateTypedDataSet(usersSet, userXMLString, UserTable, 0);
 					users = new Users(usersSet);
 				}
 				else
@@ -218,7 +218,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (eventXMLString != null)
 				{
 					EventsSet eventsSet = new EventsSet();
-					PopulateTypedDataSet(eventsSet, eventXMLString, EventId, 0);
+					PopulateTypedDataSet(eventsSet, eventXMLString, EventTable, 0);
 					events = new Events(eventsSet);
 				}
 				else
@@ -250,7 +250,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (eventXMLString != null)
 				{
 					EventsSet eventsSet = new EventsSet();
-					PopulateTypedDataSet(eventsSet, eventXMLString, EventId, 0);
+					PopulateTypedDataSet(eventsSet, eventXMLString, EventTable, 0);
 					events = new Events(eventsSet);
 				}
 				else
@@ -283,7 +283,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				if (eventXMLString != null)
 				{
 					EventsSet eventsSet = new EventsSet();
-					PopulateTypedDataSet(eventsSet, eventXMLString, EventId, 0);
+					PopulateTypedDataSet(eventsSet, eventXMLString, EventTable, 0);
 					events = new Events(eventsSet);
 				}
 				else
@@ -314,7 +314,7 @@ namespace Zalleren.Net2.OemClientLibrary
 			try
 			{
 				// Create a temporary dataset
-				eventsSet = (EventsSet)BuildEventDataSet(eventType, eventSubType,
+				eventsSet = BuildEventDataSet(eventType, eventSubType,
 					deviceAddress, deviceSubAddr, userId, cardNo, eventDetail, linkedEventId, ioBoardId, inputId, outputId);
 
 				string eventsXmlString = eventsSet.GetXml();
@@ -344,12 +344,12 @@ namespace Zalleren.Net2.OemClientLibrary
 		/// Private overload used by the clock-in and clock-out helpers; the event time is passed
 		/// straight through instead of going through a DataSet.
 		/// </summary>
-		private bool AddEventRecord(Net2EventTypes eventType, Net2EventSubTypes eventSubType, int UserId, DateTime eventDateTime, string eventDetail)
+		private bool AddEventRecord(Net2EventTypes eventType, Net2EventSubTypes eventSubType, int userId, DateTime eventDateTime, string eventDetail)
 		{
 			bool success = false;
 			try
 			{
-				success = _remotingLayer.AddEventRecord((int)eventType, (int)eventSubType, UserId, eventDateTime, eventDetail);
+				success = _remotingLayer.AddEventRecord((int)eventType, (int)eventSubType, userId, eventDateTime, eventDetail);
 
 				if (!success)
 				{

@@ -6,7 +6,7 @@ namespace Zalleren.Net2.OemClientLibrary {
     using System;
     using System.Data;
     
-    public partial class OemClient : global::System.IDisposable {
+    public partial class OemClient : IDisposable {
 
         /// <summary>
         /// This is a deprecated wrapper. It forwards to the full overload with lockdownExempt set
@@ -56,7 +56,6 @@ namespace Zalleren.Net2.OemClientLibrary {
                     return false;
                 }
 
-                //REC-533 & REC-534
                 string fileName = pictureFileName;
                 // A name is generated only when a picture is given and no file name is. An empty
                 // string counts as a given name and is kept as it is. Without a picture, a null
@@ -67,7 +66,7 @@ namespace Zalleren.Net2.OemClientLibrary {
                     fileName = this.MakePictureName(firstName, surname) + ".jpg";
                 }
 
-                Zalleren.Net2.OemClientLibrary.UsersSet ds = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, false, lockdownExempt);
+                UsersSet ds = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, false, lockdownExempt);
                 // The table is named "individualReaderAreas" here but "individualreaderareas" in
                 // the newer overload. The element name in the XML therefore differs between the
                 // two paths, and a server that matches names exactly would see them as different.
@@ -76,13 +75,13 @@ namespace Zalleren.Net2.OemClientLibrary {
                 // table. This gives a copy that belongs to this data set and leaves the caller's
                 // table where it is. A null readerAreas throws here, and the surrounding catch
                 // turns that into a false result.
-                global::System.Data.DataTableReader readerAreasReader = new global::System.Data.DataTableReader(readerAreas.IndividualReaderAreasDataSource.IndividualReaderAreas);
+                DataTableReader readerAreasReader = new DataTableReader(readerAreas.IndividualReaderAreasDataSource.IndividualReaderAreas);
                 ds.Tables["individualReaderAreas"].Load(readerAreasReader);
 
                 // GetXml writes the data only, with no schema. The server has to rely on the table
                 // and column names alone to read it back.
                 string xmlData = ds.GetXml();
-                Zalleren.Net2.Utils.NewOemEntityResult createUserResult;
+                NewOemEntityResult createUserResult;
 
                 //Save picture, if provided
                 if (userPicture != null) {
@@ -289,7 +288,6 @@ namespace Zalleren.Net2.OemClientLibrary {
                     return -1;
                 }
 
-                //REC-533 & REC-534
                 string fileName = pictureFileName;
                 if ((userPicture != null) && (pictureFileName == null)) {
                     fileName = this.MakePictureName(firstName, surname) + ".jpg";
@@ -297,10 +295,10 @@ namespace Zalleren.Net2.OemClientLibrary {
 
                 // The fixed true tells BuildUserDataSet that this user is an access level only
                 // user, which matches the single AccessLevel row added below.
-                Zalleren.Net2.OemClientLibrary.UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, true, lockdownExempt);
+                UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, true, lockdownExempt);
 
                 //Add access result
-                usersDataSet.Tables.Add(new Zalleren.Net2.OemClientLibrary.AccessLevelsSet.AccessLevelDataTable());
+                usersDataSet.Tables.Add(new AccessLevelsSet.AccessLevelDataTable());
                 // The AccessLevel table is looked up by name. This relies on the typed
                 // AccessLevelDataTable being named "AccessLevel", so renaming that table would
                 // make this lookup return null.
@@ -313,7 +311,7 @@ namespace Zalleren.Net2.OemClientLibrary {
 
                 string xmlData = usersDataSet.GetXml();
 
-                Zalleren.Net2.Utils.NewOemEntityResult createUserResult;
+                NewOemEntityResult createUserResult;
 
                 //Save picture, if provided
                 if (userPicture != null) {
@@ -503,7 +501,6 @@ namespace Zalleren.Net2.OemClientLibrary {
                     return result;
                 }
 
-                //REC-533 & REC-534
                 string fileName = pictureFileName;
                 if ((userPicture != null) && (pictureFileName == null)) {
                     fileName = this.MakePictureName(firstName, surname) + ".jpg";
@@ -511,17 +508,17 @@ namespace Zalleren.Net2.OemClientLibrary {
 
                 // The fixed false marks this user as not access level only, because its
                 // permissions come from the reader areas table added next.
-                Zalleren.Net2.OemClientLibrary.UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, false, lockdownExempt);
+                UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, false, lockdownExempt);
 
                 usersDataSet.Tables.Add("individualreaderareas");
                 // A null readerAreas or a null data source throws here, and the catch below turns
                 // that into -1 with the exception message.
-                global::System.Data.DataTableReader readerAreasReader = new global::System.Data.DataTableReader(readerAreas.IndividualReaderAreasDataSource.IndividualReaderAreas);
+                DataTableReader readerAreasReader = new DataTableReader(readerAreas.IndividualReaderAreasDataSource.IndividualReaderAreas);
                 usersDataSet.Tables["individualreaderareas"].Load(readerAreasReader);
 
                 string xmlData = usersDataSet.GetXml();
 
-                Zalleren.Net2.Utils.NewOemEntityResult createUserResult;
+                NewOemEntityResult createUserResult;
 
                 //Save picture, if provided
                 if (userPicture != null) {
@@ -581,8 +578,8 @@ namespace Zalleren.Net2.OemClientLibrary {
         /// <param name="lockdownExempt">True to make this user exempt from automated lockdown (PORTS if installed, otherwise internal lockdown).</param>
         /// <returns>System generated ID of the new user if successful, -1 if failed.</returns>
         public int AddNewAdvancedPermissionsUser(
-            Zalleren.Net2.OemClientLibrary.AccessLevelsSet.AccessLevelDataTable accessLevels,
-            Zalleren.Net2.OemClientLibrary.IndividualReaderAreasSet.IndividualReaderAreasDataTable readerAreas,
+            AccessLevelsSet.AccessLevelDataTable accessLevels,
+            IndividualReaderAreasSet.IndividualReaderAreasDataTable readerAreas,
             int departmentId,
             bool antiPassbackInd,
             bool alarmUserInd,
@@ -646,8 +643,8 @@ namespace Zalleren.Net2.OemClientLibrary {
         /// <param name="lockdownExempt">True to make this user exempt from automated lockdown (PORTS if installed, otherwise internal lockdown).</param>
         /// <returns>System generated ID of the new user if successful, -1 if failed.</returns>
         public int AddNewAdvancedPermissionsUser(
-            Zalleren.Net2.OemClientLibrary.AccessLevelsSet.AccessLevelDataTable accessLevels,
-            Zalleren.Net2.OemClientLibrary.IndividualReaderAreasSet.IndividualReaderAreasDataTable readerAreas,
+            AccessLevelsSet.AccessLevelDataTable accessLevels,
+            IndividualReaderAreasSet.IndividualReaderAreasDataTable readerAreas,
             int departmentId,
             bool antiPassbackInd,
             bool alarmUserInd,
@@ -720,13 +717,12 @@ namespace Zalleren.Net2.OemClientLibrary {
                     }
                 }
 
-                //REC-533 & REC-534
                 string fileName = pictureFileName;
                 if ((userPicture != null) && (pictureFileName == null)) {
                     fileName = this.MakePictureName(firstName, surname) + ".jpg";
                 }
 
-                Zalleren.Net2.OemClientLibrary.UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, accessLevelOnlyUser, lockdownExempt);
+                UsersSet usersDataSet = this.BuildUserDataSet(departmentId, antiPassbackInd, alarmUserInd, firstName, middleName, surname, telephoneNo, telephoneExtension, pinCode, fileName, activationDate, cardNumber, cardTypeId, active, faxNo, expiryDate, customFields, accessLevelOnlyUser, lockdownExempt);
 
                 if (accessLevels != null) {
                     //Don't let the client pass us an empty table
@@ -737,7 +733,7 @@ namespace Zalleren.Net2.OemClientLibrary {
                         usersDataSet.Tables.Add(accessLevels.Copy());
                     }
                     else {
-                        usersDataSet.Tables.Add(new Zalleren.Net2.OemClientLibrary.AccessLevelsSet.AccessLevelDataTable());
+                        usersDataSet.Tables.Add(new AccessLevelsSet.AccessLevelDataTable());
                         // The row added below has no values set, so every column must accept
                         // DBNull first. Without this, the typed table's non-null columns could
                         // throw when the blank row is added.
@@ -760,7 +756,7 @@ namespace Zalleren.Net2.OemClientLibrary {
                         // This mirrors the access level branch: an empty reader areas table is
                         // replaced by one all-null row, so the IndividualReaderAreas element is
                         // still present in the XML.
-                        usersDataSet.Tables.Add(new Zalleren.Net2.OemClientLibrary.IndividualReaderAreasSet.IndividualReaderAreasDataTable());
+                        usersDataSet.Tables.Add(new IndividualReaderAreasSet.IndividualReaderAreasDataTable());
                         foreach (DataColumn dataColumn in usersDataSet.Tables["IndividualReaderAreas"].Columns) {
                             dataColumn.AllowDBNull = true;
                         }
@@ -771,7 +767,7 @@ namespace Zalleren.Net2.OemClientLibrary {
 
                 string xmlData = usersDataSet.GetXml();
 
-                Zalleren.Net2.Utils.NewOemEntityResult createUserResult;
+                NewOemEntityResult createUserResult;
 
                 //Save picture, if provided
                 if (userPicture != null) {

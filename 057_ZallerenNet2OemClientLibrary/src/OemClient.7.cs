@@ -15,27 +15,26 @@ public partial class OemClient : IDisposable
     {
         public bool PrintCardTemplate(int userId, int cardId, string printer)
         {
-            // flag stays false on every path except a clean exit with no output, so any early
+            // printed stays false on every path except a clean exit with no output, so any early
             // throw reports failure.
-            var flag = false;
-            StreamReader streamReader = null!;
-            Process? process = null;
+            var printed = false;
+            StreamReader streamReader = null;
+            Process process = null;
             // This is the only method here that clears the previous error first. The others
             // overwrite it only when they fail, so after a success it may still hold an older
             // message.
             LastErrorMessage = string.Empty;
-            bool result;
             try
             {
                 // The printing tool gets the service's encrypted connection string on its command
                 // line, so it opens its own connection rather than going through this client.
-                var encryptedConnectionString = ((IOEMServices)_remotingLayer).EncryptedConnectionString;
-                var num = RegistryFunctions.ReadIntFromRegistry(
+                var encryptedConnectionString = _remotingLayer.EncryptedConnectionString;
+                var printTimeoutMs = RegistryFunctions.ReadIntFromRegistry(
                     RegistryFunctions.GetRegistryKey("bdb3e08c-ff14-4179-afd6-c49f00df8ed1"),
                     "241401e2-33a5-4b92-9a5d-e886f4684136");
                 // A stored zero, or a missing value read as zero, falls back to 400000 ms, which
                 // is 400 seconds. WaitForExit takes milliseconds.
-                if (num == 0) num = 400000;
+                if (printTimeoutMs == 0) printTimeoutMs = 400000;
                 // The backslash is appended before Path.Combine so that the stored folder value
                 // can end without a separator.
                 var pathRoot =
@@ -55,8 +54,8 @@ public partial class OemClient : IDisposable
                     !string.IsNullOrEmpty(printer)
                         ? "-print \"-compact\" \"-cmdkey:{0}\" \"-currentuid:{1}\" \"-conn:{2}\"\"%20%20-custompic=1%20-hidesave=1\" \"-extparams:{3}\""
                         : "-print \"-compact\" \"-cmdkey:{0}\" \"-currentuid:{1}\" \"-conn:{2}\"\"%20%20-custompic=1%20-hidesave=1\"";
-                processStartInfo.Arguments = string.Format(argumentsFormat, (object)cardId, (object)userId, (object)encryptedConnectionString,
-                    (object)printer);
+                processStartInfo.Arguments = string.Format(argumentsFormat, cardId, userId, encryptedConnectionString,
+                    printer);
                 processStartInfo.WindowStyle = ProcessWindowStyle.Hidden;
                 processStartInfo.CreateNoWindow = true;
                 processStartInfo.ErrorDialog = false;
@@ -69,7 +68,7 @@ public partial class OemClient : IDisposable
                 var outputTask = streamReader.ReadToEndAsync();
                 // The return value is not used. HasExited is checked below to tell whether the
                 // tool finished within the timeout.
-                process.WaitForExit(num);
+                process.WaitForExit(printTimeoutMs);
 
                 // The tool is still running after the wait, so it is treated as a print failure.
                 // Its output is not used on this path.
@@ -81,11 +80,11 @@ public partial class OemClient : IDisposable
                 {
                     // The tool reports problems as text on standard output. Empty output after a
                     // normal exit is the only success signal, and the exit code is not consulted.
-                    var end = outputTask.Result.Trim();
-                    if (!string.IsNullOrEmpty(end))
-                        LastErrorMessage = end;
+                    var toolOutput = outputTask.Result.Trim();
+                    if (!string.IsNullOrEmpty(toolOutput))
+                        LastErrorMessage = toolOutput;
                     else
-                        flag = true;
+                        printed = true;
                 }
             }
             catch (Exception ex)
@@ -100,113 +99,112 @@ public partial class OemClient : IDisposable
                 if (process != null) process.Dispose();
             }
 
-            result = flag;
-            return result;
+            return printed;
         }
 
         public bool PurgeUser(int userId)
         {
-            var flag = false;
+            var purged = false;
             try
             {
                 // The cast is unchecked by default, so a negative id wraps around. For example, -1
                 // becomes 4294967295.
-                flag = ((IOEMServices)_remotingLayer).PurgeUser((uint)userId);
+                purged = _remotingLayer.PurgeUser((uint)userId);
                 // A false result from the service takes the service's own error text. A thrown
                 // exception takes the exception message instead.
-                if (!flag) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                if (!purged) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return flag;
+            return purged;
         }
 
         public ITimezones ViewTimezones()
         {
-            ITimezones? result = null;
+            ITimezones result = null;
             try
             {
                 // The service returns a string payload, and null means the call failed. The
                 // overloads below differ only in the filter arguments they pass through.
-                var text = ((IOEMServices)_remotingLayer).ViewTimezones();
-                if (text == null)
+                var timezonesXml = _remotingLayer.ViewTimezones();
+                if (timezonesXml == null)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
                     // A service failure and a caught exception both give null. Callers must check
                     // for null and read LastErrorMessage.
-                    return null!;
+                    return null;
                 }
 
                 // Any exception thrown while the payload is turned into the time-zone data set is
                 // caught below, and the result stays null.
-                result = CreateTimeZoneDataSet(text);
+                result = CreateTimeZoneDataSet(timezonesXml);
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return result!;
+            return result;
         }
 
         public ITimezones ViewTimezones(bool tzOnly)
         {
-            ITimezones? result = null;
+            ITimezones result = null;
             try
             {
-                var text = ((IOEMServices)_remotingLayer).ViewTimezones(tzOnly);
-                if (text == null)
+                var timezonesXml = _remotingLayer.ViewTimezones(tzOnly);
+                if (timezonesXml == null)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
-                    return null!;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
+                    return null;
                 }
 
-                result = CreateTimeZoneDataSet(text);
+                result = CreateTimeZoneDataSet(timezonesXml);
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return result!;
+            return result;
         }
 
         public ITimezones ViewTimezones(int tzId, bool tzOnly)
         {
-            ITimezones? result = null;
+            ITimezones result = null;
             try
             {
-                var text = ((IOEMServices)_remotingLayer).ViewTimezones(tzId, tzOnly);
-                if (text == null)
+                var timezonesXml = _remotingLayer.ViewTimezones(tzId, tzOnly);
+                if (timezonesXml == null)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
-                    return null!;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
+                    return null;
                 }
 
-                result = CreateTimeZoneDataSet(text);
+                result = CreateTimeZoneDataSet(timezonesXml);
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return result!;
+            return result;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public ITimesheetCategories ViewTimesheetCategories()
         {
-            TimesheetCategories? timesheetCategories = null;
+            TimesheetCategories timesheetCategories = null;
             try
             {
-                var table = ((IOEMServices)_remotingLayer).ViewTimesheetCategories();
+                var table = _remotingLayer.ViewTimesheetCategories();
                 if (table == null)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
-                    return null!;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
+                    return null;
                 }
 
                 // The failure text and the set and list types are passed in, so one shared helper
@@ -214,39 +212,39 @@ public partial class OemClient : IDisposable
                 // instance of the list type it was given.
                 timesheetCategories =
                     (TimesheetCategories)DeriveSimpleList(table, ResourceString.GetCultureString("GetTimesheetCategoriesFailed"),
-                        typeof(TimesheetCategoriesSet), typeof(TimesheetCategories))!;
+                        typeof(TimesheetCategoriesSet), typeof(TimesheetCategories));
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return timesheetCategories!;
+            return timesheetCategories;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
         public IStaffCategories ViewStaffCategories()
         {
-            StaffCategories? staffCategories = null;
+            StaffCategories staffCategories = null;
             try
             {
-                var table = ((IOEMServices)_remotingLayer).ViewStaffCategories();
+                var table = _remotingLayer.ViewStaffCategories();
                 if (table == null)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
-                    return null!;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
+                    return null;
                 }
 
                 // Same pattern as the timesheet list, using the staff-category set and list types.
                 staffCategories = (StaffCategories)DeriveSimpleList(table, ResourceString.GetCultureString("GetStaffCategoriesFailed"),
-                    typeof(StaffCategoriesSet), typeof(StaffCategories))!;
+                    typeof(StaffCategoriesSet), typeof(StaffCategories));
             }
             catch (Exception ex)
             {
                 LastErrorMessage = ex.Message;
             }
 
-            return staffCategories!;
+            return staffCategories;
         }
 
         [EditorBrowsable(EditorBrowsableState.Never)]
@@ -267,8 +265,8 @@ public partial class OemClient : IDisposable
                     stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", staffCategoryRow.ExpectedBreakSeconds);
                 }
 
-                result = ((IOEMServices)_remotingLayer).AddStaffCategories(stringBuilder.ToString());
-                if (!result) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                result = _remotingLayer.AddStaffCategories(stringBuilder.ToString());
+                if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -296,28 +294,28 @@ public partial class OemClient : IDisposable
                     // A null name is sent as empty text rather than being skipped, so every row
                     // contributes the same number of appends.
                     stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}",
-                        (!staffCategoryRow.IsStaffCategoryNameNull() ? staffCategoryRow.StaffCategoryName : string.Empty)!);
+                        (!staffCategoryRow.IsStaffCategoryNameNull() ? staffCategoryRow.StaffCategoryName : string.Empty));
                     // Each nullable column is first turned into text, with null becoming empty,
                     // and then appended. This keeps the field count fixed whatever the row's null
                     // state.
-                    var text = !staffCategoryRow.IsHolidayAllowanceNull()
+                    var fieldText = !staffCategoryRow.IsHolidayAllowanceNull()
                         ? string.Format(CultureInfo.CurrentCulture, "1", staffCategoryRow.HolidayAllowance)
                         : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", text);
-                    text = !staffCategoryRow.IsWorkingDayNull() ? string.Format(CultureInfo.CurrentCulture, "1", staffCategoryRow.WorkingDay) : "";
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", text);
-                    text = !staffCategoryRow.IsExpectedStartTimeNull()
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", fieldText);
+                    fieldText = !staffCategoryRow.IsWorkingDayNull() ? string.Format(CultureInfo.CurrentCulture, "1", staffCategoryRow.WorkingDay) : "";
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", fieldText);
+                    fieldText = !staffCategoryRow.IsExpectedStartTimeNull()
                         ? string.Format(CultureInfo.CurrentCulture, "1", staffCategoryRow.ExpectedStartTime)
                         : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", text);
-                    text = !staffCategoryRow.IsExpectedBreakSecondsNull()
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "{0}", fieldText);
+                    fieldText = !staffCategoryRow.IsExpectedBreakSecondsNull()
                         ? string.Format(CultureInfo.CurrentCulture, "1", staffCategoryRow.ExpectedBreakSeconds)
                         : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", text);
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", fieldText);
                 }
 
-                result = ((IOEMServices)_remotingLayer).UpdateStaffCategories(stringBuilder.ToString());
-                if (!result) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                result = _remotingLayer.UpdateStaffCategories(stringBuilder.ToString());
+                if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -339,14 +337,14 @@ public partial class OemClient : IDisposable
             try
             {
                 // The separator is appended only between ids, never before the first one.
-                foreach (var num in catIds)
+                foreach (var catId in catIds)
                 {
                     if (stringBuilder.Length > 0) stringBuilder.Append("");
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", num);
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", catId);
                 }
 
-                result = ((IOEMServices)_remotingLayer).DeleteStaffCategories(stringBuilder.ToString());
-                if (!result) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                result = _remotingLayer.DeleteStaffCategories(stringBuilder.ToString());
+                if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -378,8 +376,8 @@ public partial class OemClient : IDisposable
                     stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "4", timesheetCategoryRow.TakeAsSickness ? 1 : 0);
                 }
 
-                result = ((IOEMServices)_remotingLayer).AddTimesheetCategories(stringBuilder.ToString());
-                if (!result) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                result = _remotingLayer.AddTimesheetCategories(stringBuilder.ToString());
+                if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -406,22 +404,22 @@ public partial class OemClient : IDisposable
                         !timesheetCategoryRow.IsNameNull() ? timesheetCategoryRow.Name : string.Empty);
                     // These two string.Format calls take no culture argument, unlike the appends
                     // around them, so they use the current culture implicitly.
-                    var text = !timesheetCategoryRow.IsDurationNull() ? string.Format("0", timesheetCategoryRow.Duration) : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", text);
-                    text = !timesheetCategoryRow.IsRateNull() ? string.Format("0", timesheetCategoryRow.Rate) : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", text);
+                    var fieldText = !timesheetCategoryRow.IsDurationNull() ? string.Format("0", timesheetCategoryRow.Duration) : string.Empty;
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", fieldText);
+                    fieldText = !timesheetCategoryRow.IsRateNull() ? string.Format("0", timesheetCategoryRow.Rate) : string.Empty;
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "0", fieldText);
                     // A null boolean column becomes empty text, which is kept apart from an
                     // explicit No.
-                    text = !timesheetCategoryRow.IsTakeAsHolidayNull() ? !timesheetCategoryRow.TakeAsHoliday ? "No" : "Yes" : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "3", text);
-                    text = !timesheetCategoryRow.IsShowInSummaryNull() ? !timesheetCategoryRow.ShowInSummary ? "No" : "Yes" : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "3", text);
-                    text = !timesheetCategoryRow.IsTakeAsSicknessNull() ? !timesheetCategoryRow.TakeAsSickness ? "No" : "Yes" : string.Empty;
-                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "4", text);
+                    fieldText = !timesheetCategoryRow.IsTakeAsHolidayNull() ? !timesheetCategoryRow.TakeAsHoliday ? "No" : "Yes" : string.Empty;
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "3", fieldText);
+                    fieldText = !timesheetCategoryRow.IsShowInSummaryNull() ? !timesheetCategoryRow.ShowInSummary ? "No" : "Yes" : string.Empty;
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "3", fieldText);
+                    fieldText = !timesheetCategoryRow.IsTakeAsSicknessNull() ? !timesheetCategoryRow.TakeAsSickness ? "No" : "Yes" : string.Empty;
+                    stringBuilder.AppendFormat(CultureInfo.CurrentCulture, "4", fieldText);
                 }
 
-                result = ((IOEMServices)_remotingLayer).UpdateTimesheetCategories(stringBuilder.ToString());
-                if (!result) LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                result = _remotingLayer.UpdateTimesheetCategories(stringBuilder.ToString());
+                if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {

@@ -27,10 +27,10 @@ namespace Zalleren.Net2.OemClientLibrary
 				// When the service returns false, its own LastErrorMessage is copied so callers
 				// see the reason from the server. A transport exception sets the message from the
 				// exception instead.
-				tranferredHolidays = ((IOEMServices)_remotingLayer).TransferHoliday(CurrentUserID, yearOfAdjustment, priorHolidayYearStart, priorHolidayYearEnd);
+				tranferredHolidays = _remotingLayer.TransferHoliday(CurrentUserID, yearOfAdjustment, priorHolidayYearStart, priorHolidayYearEnd);
 				if(tranferredHolidays == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch(Exception ex)
@@ -47,9 +47,9 @@ namespace Zalleren.Net2.OemClientLibrary
 			var importedHolidays = false;
 			try
 			{
-				importedHolidays = ((IOEMServices)_remotingLayer).ImportPublicHolidays();
+				importedHolidays = _remotingLayer.ImportPublicHolidays();
 				if (importedHolidays == false)
-					LastErrorMessage = ((IOEMServices) _remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 			}
 			catch (Exception ex)
 			{
@@ -71,17 +71,17 @@ namespace Zalleren.Net2.OemClientLibrary
 
 			try
 			{
-				var xml = ((IOEMServices)_remotingLayer).ViewIOBoards();
+				var xml = _remotingLayer.ViewIOBoards();
 				if (xml == null)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 					return null;
 				}
 
 				var ds = new IoBoardsSet();
 				// A null reply means the service failed. Otherwise the XML fills the IoBoard table
 				// of the typed set.
-				PopulateTypedDataSet(ds, xml, ds.IoBoard.TableName, (uint)0);
+				PopulateTypedDataSet(ds, xml, ds.IoBoard.TableName, 0);
 				results = new IoBoards(ds);
 			}
 			catch(Exception ex)
@@ -116,15 +116,15 @@ namespace Zalleren.Net2.OemClientLibrary
 			try
 			{
 				// A negative id is cast to uint and wraps before it is sent.
-				var xml = ((IOEMServices)_remotingLayer).ViewIOBoardInputs((uint)ioBoardId);
+				var xml = _remotingLayer.ViewIOBoardInputs((uint)ioBoardId);
 				if (xml == null)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 					return null;
 				}
 
 				var ds = new IoBoardInputsSet();
-				PopulateTypedDataSet(ds, xml, ds.IoBoardInput.TableName, (uint)0);
+				PopulateTypedDataSet(ds, xml, ds.IoBoardInput.TableName, 0);
 				results = new IoBoardInputs(ds);
 			}
 			catch(Exception ex)
@@ -157,15 +157,15 @@ namespace Zalleren.Net2.OemClientLibrary
 
 			try
 			{
-				var xml = ((IOEMServices)_remotingLayer).ViewIOBoardOutputs((uint)ioBoardId);
+				var xml = _remotingLayer.ViewIOBoardOutputs((uint)ioBoardId);
 				if (xml == null)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 					return null;
 				}
 
 				var ds = new IoBoardOutputsSet();
-				PopulateTypedDataSet(ds, xml, ds.IoBoardOutput.TableName, (uint)0);
+				PopulateTypedDataSet(ds, xml, ds.IoBoardOutput.TableName, 0);
 				results = new IoBoardOutputs(ds);
 			}
 			catch(Exception ex)
@@ -223,10 +223,10 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				// The id is cast to uint, so a negative id wraps to a large value instead of
 				// failing here.
-				activatedRelays = ((IOEMServices)_remotingLayer).ActivateIoBoardRelays((uint)ioBoardId, ioboardXml);
+				activatedRelays = _remotingLayer.ActivateIoBoardRelays((uint)ioBoardId, ioboardXml);
 				if (activatedRelays == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)
@@ -256,7 +256,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				// When a second table is present it is loaded into Timeslots before the first
 				// table is loaded into Timezones; this order must be kept. With only one table,
 				// only Timezones is filled.
-				if(tzDs.Tables.Count > 1) //Attempt to Load from second table first - NET-6525 must be loaded first.
+				if(tzDs.Tables.Count > 1) //Attempt to Load from second table first.
 				{
 					tableReader = new DataTableReader(tzDs.Tables[1]);
 					timezones.Load(tableReader, LoadOption.OverwriteChanges, timezones.Timeslots);
@@ -302,10 +302,10 @@ namespace Zalleren.Net2.OemClientLibrary
             try
             {
                 string xml = BuildTimeslotList(newSlots);
-                bSuccess = ((IOEMServices)_remotingLayer).AddTimezone(newTimezoneName, xml, CurrentUserID);
+                bSuccess = _remotingLayer.AddTimezone(newTimezoneName, xml, CurrentUserID);
 				if (bSuccess == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 
 
@@ -333,10 +333,10 @@ namespace Zalleren.Net2.OemClientLibrary
             {
                 var xml = BuildTimeslotList(newSlots);
 
-                bSuccess = ((IOEMServices)_remotingLayer).UpdateTimezone(timezoneId, newTimezoneName, xml, CurrentUserID);
+                bSuccess = _remotingLayer.UpdateTimezone(timezoneId, newTimezoneName, xml, CurrentUserID);
                 if (bSuccess == false)
                 {
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
                 }
 
 
@@ -361,9 +361,9 @@ namespace Zalleren.Net2.OemClientLibrary
             {
                 //We use empty string here because upon the serverside deserialise, empty strings are set to null.
                 //In the DAL we check for null not empty strings.
-                success = ((IOEMServices) _remotingLayer).UpdateTimezone(timezoneId, newTimezoneName, string.Empty, CurrentUserID);
+                success = _remotingLayer.UpdateTimezone(timezoneId, newTimezoneName, string.Empty, CurrentUserID);
                 if (success == false)
-                    LastErrorMessage = ((IOEMServices) _remotingLayer).LastErrorMessage;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -387,9 +387,9 @@ namespace Zalleren.Net2.OemClientLibrary
 
                 // An empty name leaves the existing name unchanged, just as an empty timeslot list
                 // does in the name-only overload.
-                success = ((IOEMServices)_remotingLayer).UpdateTimezone(timezoneId, string.Empty, xml, CurrentUserID);
+                success = _remotingLayer.UpdateTimezone(timezoneId, string.Empty, xml, CurrentUserID);
                 if (success == false)
-                    LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+                    LastErrorMessage = _remotingLayer.LastErrorMessage;
             }
             catch (Exception ex)
             {
@@ -411,10 +411,10 @@ namespace Zalleren.Net2.OemClientLibrary
 
             try
             {
-                bSuccess = ((IOEMServices)_remotingLayer).DeleteTimezone(timezoneId, CurrentUserID);
+                bSuccess = _remotingLayer.DeleteTimezone(timezoneId, CurrentUserID);
 				if (bSuccess == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 
 
@@ -471,7 +471,7 @@ namespace Zalleren.Net2.OemClientLibrary
 
 				// Nothing is tracked locally unless the service accepts the interest, so a failed
 				// registration can be retried.
-				bSuccess = ((IOEMServices)_remotingLayer).RegisterDeviceInterest(deviceInterest.InterestRequestXml);
+				bSuccess = _remotingLayer.RegisterDeviceInterest(deviceInterest.InterestRequestXml);
 
 				if (bSuccess == true)
 				{
@@ -483,7 +483,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				}
 				else
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)
@@ -504,7 +504,7 @@ namespace Zalleren.Net2.OemClientLibrary
 		/// <returns>Boolean - false if the method fails along with the retrievable error property</returns>
 		public Boolean MonitorAcuStatus(Int32 acuSerialNo)
 		{
-			Boolean bSuccess = default(Boolean);
+			Boolean bSuccess = false;
 
 			try
 			{
@@ -534,7 +534,7 @@ namespace Zalleren.Net2.OemClientLibrary
 					return false;
 				}
 
-				bSuccess = ((IOEMServices)_remotingLayer).RegisterDeviceInterest(deviceInterest.InterestRequestXml);
+				bSuccess = _remotingLayer.RegisterDeviceInterest(deviceInterest.InterestRequestXml);
 			
 				if (bSuccess == true)
 				{
@@ -546,7 +546,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				}
 				else
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)
@@ -573,10 +573,10 @@ namespace Zalleren.Net2.OemClientLibrary
 			{
 				// Both values are cast to uint, so negative inputs wrap rather than being
 				// rejected.
-				bSuccess = ((IOEMServices)_remotingLayer).FlashAccessPermitted((uint)acuAddress, (uint)readerId);
+				bSuccess = _remotingLayer.FlashAccessPermitted((uint)acuAddress, (uint)readerId);
 				if (bSuccess == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)
@@ -599,10 +599,10 @@ namespace Zalleren.Net2.OemClientLibrary
 
 			try
 			{
-				bSuccess = ((IOEMServices)_remotingLayer).FlashAccessDenied((uint)acuAddress, (uint)readerId);
+				bSuccess = _remotingLayer.FlashAccessDenied((uint)acuAddress, (uint)readerId);
 				if (bSuccess == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)
@@ -622,7 +622,7 @@ namespace Zalleren.Net2.OemClientLibrary
 				// sets is the only error information.
 				if (IsThirdPartyAppNameValid(appName))
 				{
-					var retValue = ((IOEMServices)_remotingLayer).AddThirdPartyApplication(appName);
+					var retValue = _remotingLayer.AddThirdPartyApplication(appName);
 					// A return of 0 means the service failed, so 0 is also this method's failure
 					// value.
 					if (retValue != 0)
@@ -631,7 +631,7 @@ namespace Zalleren.Net2.OemClientLibrary
 					}
 					else
 					{
-						LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+						LastErrorMessage = _remotingLayer.LastErrorMessage;
 					}
 				}
 			}
@@ -653,10 +653,10 @@ namespace Zalleren.Net2.OemClientLibrary
 				// An invalid name returns false without calling the service.
 				if (IsThirdPartyAppNameValid(appName))
 				{
-					retVal = ((IOEMServices)_remotingLayer).UpdateThirdPartyApplication(appId, appName);
+					retVal = _remotingLayer.UpdateThirdPartyApplication(appId, appName);
 					if (retVal == false)
 					{
-						LastErrorMessage = ((IOEMServices) _remotingLayer).LastErrorMessage;
+						LastErrorMessage = _remotingLayer.LastErrorMessage;
 					}
 				}
 			}
@@ -675,10 +675,10 @@ namespace Zalleren.Net2.OemClientLibrary
 			bool retVal = false;
 			try
 			{
-				retVal = ((IOEMServices)_remotingLayer).DeleteThirdPartyApplication(appId);
+				retVal = _remotingLayer.DeleteThirdPartyApplication(appId);
 				if (retVal == false)
 				{
-					LastErrorMessage = ((IOEMServices)_remotingLayer).LastErrorMessage;
+					LastErrorMessage = _remotingLayer.LastErrorMessage;
 				}
 			}
 			catch (Exception ex)

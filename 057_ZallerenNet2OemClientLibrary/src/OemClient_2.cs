@@ -238,10 +238,10 @@ namespace Zalleren.Net2.OemClientLibrary
             {
                 // A null parameter array throws here. The catch then records the message and the
                 // method returns null.
-                var sd = new DataSqlParamDescriptor[prms.Length];
+                var paramDescriptors = new DataSqlParamDescriptor[prms.Length];
                 for (var i = 0; i < prms.Length; i++)
-                    sd[i] = new DataSqlParamDescriptor(prms[i]);
-                var dsRes = _remotingLayer.QueryDb(storedProcName, sd);
+                    paramDescriptors[i] = new DataSqlParamDescriptor(prms[i]);
+                var dsRes = _remotingLayer.QueryDb(storedProcName, paramDescriptors);
                 if (dsRes != null) return dsRes;
                 _logger.DebugFormat(@"An unexpected error occurred while querying the database.\n{0}", LastErrorMessage);
                 LastErrorMessage = _remotingLayer.LastErrorMessage; 
@@ -344,14 +344,14 @@ namespace Zalleren.Net2.OemClientLibrary
             NullifyDataRow(thisRow);
 
             // get the data table this row belongs to.
-            var columns = thisRow.Table;
+            var table = thisRow.Table;
 
             // iterate over all the supplied columns and assign the values in the dictionary.
             foreach (var columnName in newValues.Keys)
             {
                 // Every dictionary key must name an existing column of the row's table. An unknown
                 // name gives no column here, and the assignment then fails.
-                var columnToUpdate = columns.Columns[columnName];
+                var columnToUpdate = table.Columns[columnName];
                 // Dictionary values must be convertible to the column's data type. Enum values
                 // such as EventType are stored through that conversion.
                 thisRow[columnToUpdate] = newValues[columnName];
@@ -453,7 +453,7 @@ namespace Zalleren.Net2.OemClientLibrary
         /// <returns>True if the users were added to the batch, false otherwise.</returns>
         public bool ImportAddUsersToBatch(ImportUserSet importUsers)
         {
-            string strData;
+            string usersXml;
 
             // Every staged batch operation is checked against the local flag first, so nothing
             // reaches the server before ImportStartBatch succeeded.
@@ -470,25 +470,25 @@ namespace Zalleren.Net2.OemClientLibrary
             // Mapping every column as an Element writes each value as a child element rather than
             // an attribute, so the XML shape does not depend on how the caller's tables were
             // configured. These three tables must exist in the set, or the column loop throws.
-            foreach (DataColumn dtClmn in importUsers.Tables["IndividualAttributes"].Columns)
-                dtClmn.ColumnMapping = MappingType.Element;
+            foreach (DataColumn column in importUsers.Tables["IndividualAttributes"].Columns)
+                column.ColumnMapping = MappingType.Element;
 
-            foreach (DataColumn dtClmn in importUsers.Tables["Individual"].Columns)
-                dtClmn.ColumnMapping = MappingType.Element;
+            foreach (DataColumn column in importUsers.Tables["Individual"].Columns)
+                column.ColumnMapping = MappingType.Element;
 
-            foreach (DataColumn dtClmn in importUsers.Tables["IndividualAccess"].Columns)
-                dtClmn.ColumnMapping = MappingType.Element;
+            foreach (DataColumn column in importUsers.Tables["IndividualAccess"].Columns)
+                column.ColumnMapping = MappingType.Element;
       
             var xmlFormat = new StringWriter();
             xmlFormat.WriteLine("<NewDataSet>");
             importUsers.WriteXml(xmlFormat);
             // The string is taken right after WriteXml, and the NewDataSet wrapper text is
             // stripped from it, so what is sent starts with the set's own root element.
-            strData = xmlFormat.ToString().Replace("<NewDataSet>", string.Empty);
-            strData = strData.Replace("</NewDataSet>", string.Empty);
+            usersXml = xmlFormat.ToString().Replace("<NewDataSet>", string.Empty);
+            usersXml = usersXml.Replace("</NewDataSet>", string.Empty);
             xmlFormat.WriteLine("</NewDataSet>");
 
-            var result = _remotingLayer.ImportAddUsersToBatch(strData);
+            var result = _remotingLayer.ImportAddUsersToBatch(usersXml);
             if (!result) LastErrorMessage = _remotingLayer.LastErrorMessage;
             return result;
         }
@@ -542,11 +542,11 @@ namespace Zalleren.Net2.OemClientLibrary
         /// <returns>The batch results, or an empty string if none could be retrieved.</returns>
         public string ImportGetBatchResults(bool invalidOnly=false)
         {
-            var list = _remotingLayer.ImportGetBatchResults(invalidOnly);
+            var batchResults = _remotingLayer.ImportGetBatchResults(invalidOnly);
             // An empty string is treated as failure. The comparison is ordinal, so a null result
             // is returned without setting an error.
-            if(string.Empty==list) LastErrorMessage = _remotingLayer.LastErrorMessage;
-            return list;
+            if(string.Empty==batchResults) LastErrorMessage = _remotingLayer.LastErrorMessage;
+            return batchResults;
         }
 
         /// <summary>

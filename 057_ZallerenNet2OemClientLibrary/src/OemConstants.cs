@@ -97,9 +97,9 @@ namespace Zalleren.Net2.OemClientLibrary
     public partial class OemClient
     {
         // Names of the tables the server's XML is loaded into.
-        private const string TemplateId = "CardTemplates";
-        private const string CameraId = "Camera";
-        private const string UserId = "User";
-        private const string EventId = "Event";
+        private const string CardTemplatesTable = "CardTemplates";
+        private const string CameraTable = "Camera";
+        private const string UserTable = "User";
+        private const string EventTable = "Event";
     }
 }

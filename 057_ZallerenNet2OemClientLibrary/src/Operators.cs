@@ -59,27 +59,27 @@ namespace Zalleren.Net2.OemClientLibrary
       var opers = new Dictionary<int, string>();
       string operatorName;
 
-      foreach (OperatorSet.OperatorRow xr in this._opsDataSet.Operator.Rows)
+      foreach (OperatorSet.OperatorRow operatorRow in this._opsDataSet.Operator.Rows)
       {
         // A row with both names null maps to an empty string rather than being skipped.
         operatorName = string.Empty;
-        if (!xr.IsFirstNameNull())
+        if (!operatorRow.IsFirstNameNull())
         {
-          operatorName = xr.FirstName;
+          operatorName = operatorRow.FirstName;
         }
 
-        if (!xr.IsSurnameNull())
+        if (!operatorRow.IsSurnameNull())
         {
-          if ((xr.Surname.Length > 0) && (operatorName.Length > 0))
+          if ((operatorRow.Surname.Length > 0) && (operatorName.Length > 0))
           {
             operatorName += " ";
           }
 
-          operatorName += xr.Surname;
+          operatorName += operatorRow.Surname;
         }
 
         // Add throws on a repeated UserID, so duplicate operator rows fail the whole call.
-        opers.Add(xr.UserID, operatorName);
+        opers.Add(operatorRow.UserID, operatorName);
       }
 
       return opers;

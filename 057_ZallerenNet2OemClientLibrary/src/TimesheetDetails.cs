@@ -24,17 +24,17 @@ namespace Zalleren.Net2.OemClientLibrary
         public Dictionary<int, ITimesheetDetailView> TimesheetDetailsList()
         {
             // A new dictionary is built on each call; an empty table gives an empty dictionary.
-            Dictionary<int, ITimesheetDetailView> tmp = new Dictionary<int, ITimesheetDetailView>();
+            Dictionary<int, ITimesheetDetailView> detailViews = new Dictionary<int, ITimesheetDetailView>();
 
-            TimesheetDetailView temp = null;
+            TimesheetDetailView detailView = null;
             foreach (TimesheetDetailsSet.TimesheetDetailRow row in _timesheetSet.TimesheetDetail.Rows)
             {
-                temp = new TimesheetDetailView(row);
+                detailView = new TimesheetDetailView(row);
                 // Dictionary.Add throws ArgumentException when two rows share a TimesheetId, so
                 // ids must be unique within the table.
-                tmp.Add(temp.TimesheetId, temp);
+                detailViews.Add(detailView.TimesheetId, detailView);
             }
-            return tmp;
+            return detailViews;
         }
     }
 }
