@@ -16,12 +16,12 @@ namespace Zalleren.Net2.OemDvrUniDriver
         private static readonly ILog _logger = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
 
 		private static string _installPath;
-        private static readonly StringBuilder _sb;
+        private static readonly StringBuilder _supplierName;
         private static readonly List<string> _fileExclusions;
 
         static OemDvrUnidriver()
         {
-            _sb = new StringBuilder();
+            _supplierName = new StringBuilder();
 
             _fileExclusions = new List<string>
             {
@@ -65,12 +65,12 @@ namespace Zalleren.Net2.OemDvrUniDriver
                 var paths = Directory.EnumerateFiles(_installPath, "*.dll")
                                         .Where(p => _fileExclusions.Contains(Path.GetFileName(p)) == false);
 
-                // Each element's friendly name is read from _sb just after IdentifyLibrary refills
-                // it, so this relies on the query running one element at a time; parallel or
+                // Each element's friendly name is read from _supplierName just after IdentifyLibrary
+                // refills it, so this relies on the query running one element at a time; parallel or
                 // reordered evaluation would pair names with the wrong library.
-                results = (from lst in paths
-                           select new { identOk = IdentifyLibrary(lst), libName = lst, fiendly = _sb.ToString()}).
-                                   Where(libs => libs.identOk).Select(lst => new OemDvrAssembly(lst.libName, lst.fiendly));
+                results = (from path in paths
+                           select new { identOk = IdentifyLibrary(path), libName = path, friendlyName = _supplierName.ToString()}).
+                                   Where(libs => libs.identOk).Select(lib => new OemDvrAssembly(lib.libName, lib.friendlyName));
 
 				// ToArray runs the deferred query here, so libraries are loaded and identified at
 				// this point; entries are appended, never replacing what the caller already holds.
@@ -196,12 +196,12 @@ namespace Zalleren.Net2.OemDvrUniDriver
         }
 
         /// <summary>
-        /// Clears _sb and, only on success, leaves the supplier name in it for the caller to read
-        /// straight away.
+        /// Clears _supplierName and, only on success, leaves the supplier name in it for the caller
+        /// to read straight away.
         /// </summary>
         private static bool IdentifyLibrary(string fileName)
         {
-            _sb.Length = 0;
+            _supplierName.Length = 0;
 
             try
             {
@@ -216,16 +216,16 @@ namespace Zalleren.Net2.OemDvrUniDriver
                     return false;
                 }
 
-                string friendyName = miniDriver.GetSupplierIdentity();
+                string friendlyName = miniDriver.GetSupplierIdentity();
 
                 // A library whose supplier name is null or empty is left out of the list.
-                if (friendyName == null || friendyName.Length <= 0) 
+                if (friendlyName == null || friendlyName.Length <= 0) 
                 {
                     _logger.ErrorFormat("friedlyname fails {0}", miniFile);
                     return false;
                 }
 
-                _sb.Append(friendyName);
+                _supplierName.Append(friendlyName);
 
                 return true;
             }
@@ -262,9 +262,9 @@ namespace Zalleren.Net2.OemDvrUniDriver
                     return null;
                 }
 
-				var className = libFile.CreateInstance(found.ToString());
+				var driverInstance = libFile.CreateInstance(found.ToString());
 
-				if (className == null)
+				if (driverInstance == null)
 				{
 					_logger.ErrorFormat("Unable to instantiate class {0} for assembly {1}", filePath, "OemDvrMiniDriver");
 					return null; 
@@ -272,7 +272,7 @@ namespace Zalleren.Net2.OemDvrUniDriver
 
 				// A type can match the name but not implement the interface, so this cast is
 				// checked separately.
-				var result = className as IOemDvrMiniDriver;
+				var result = driverInstance as IOemDvrMiniDriver;
 
 				if (result == null)
 				{
