@@ -40,7 +40,7 @@ namespace Zalleren.Net2.Queues
 
         private readonly AutoResetEvent _triggerConsumption = new AutoResetEvent(false);
 
-        private string _filesDirectoryTemplate;
+        private string _dataFilePathTemplate;
 
         private static string _dbConnectionString = string.Empty;
 
@@ -109,15 +109,15 @@ namespace Zalleren.Net2.Queues
             // Ids restart one above the highest id found on disk, so new files cannot overwrite
             // pending ones. For example, 3.dat and 7.dat make the next id 8.
             _msgID = 0;
-            var arraySqlFilesNames = Directory.GetFiles(this._dataPath, "*" + _DATA_FILE_SUFFIX);
+            var sqlFileNames = Directory.GetFiles(this._dataPath, "*" + _DATA_FILE_SUFFIX);
             // Directory.GetFiles gives no useful order ("10" may sort before "9"), so the
             // SortedList orders replay by numeric id.
             var toRead = new SortedList<ulong, SQLMessage>();
             string toSql;
             ulong id;
-            this._filesDirectoryTemplate = Path.Combine(this._dataPath, "{0}" + _DATA_FILE_SUFFIX);
+            this._dataFilePathTemplate = Path.Combine(this._dataPath, "{0}" + _DATA_FILE_SUFFIX);
 
-            foreach (var f in arraySqlFilesNames)
+            foreach (var f in sqlFileNames)
             {
                 // Every .dat file name must be an unsigned integer. Any other name makes Parse
                 // throw, and construction fails.
@@ -148,10 +148,10 @@ namespace Zalleren.Net2.Queues
                 }
             }
 
-            foreach (var s in toRead.Values)
+            foreach (var message in toRead.Values)
             {
-                this._sqlQueue.Enqueue(s);
-                _logger.WarnFormat("Enqueued file {0}{1}", s.MsgID, _DATA_FILE_SUFFIX);
+                this._sqlQueue.Enqueue(message);
+                _logger.WarnFormat("Enqueued file {0}{1}", message.MsgID, _DATA_FILE_SUFFIX);
             }
 
             _runConsumeCallback = true;
@@ -227,7 +227,7 @@ namespace Zalleren.Net2.Queues
                 // With id 42 this writes "<data path>\Server Data\42.dat".
                 File.WriteAllText(string.Format(
                     CultureInfo.InvariantCulture,
-                    this._filesDirectoryTemplate,
+                    this._dataFilePathTemplate,
                     id),
                     sqlStatement);
             }
@@ -290,7 +290,7 @@ namespace Zalleren.Net2.Queues
             SQLMessage toProcess;
             int attempts;
             var executed = false;
-            var aFilledTable = default(DataSet);
+            var filledDataSet = default(DataSet);
 
             using (var dbConnection = new SqlConnection(_dbConnectionString))
             {
@@ -321,12 +321,12 @@ namespace Zalleren.Net2.Queues
                                     "nsp_WriteEvent"))
                                 {
                                     aDataAdapter.SelectCommand = command;
-                                    aFilledTable = new DataSet();
-                                    aFilledTable.Locale = CultureInfo.InvariantCulture;
-                                    aDataAdapter.Fill(aFilledTable);
+                                    filledDataSet = new DataSet();
+                                    filledDataSet.Locale = CultureInfo.InvariantCulture;
+                                    aDataAdapter.Fill(filledDataSet);
                                     Zalleren.Net2.OccurrenceController.OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue(
                                         toProcess.Sql,
-                                        aFilledTable);
+                                        filledDataSet);
                                 }
                                 else
                                 {
@@ -392,7 +392,7 @@ namespace Zalleren.Net2.Queues
                 {
                     File.Delete(string.Format(
                         CultureInfo.InvariantCulture,
-                        this._filesDirectoryTemplate,
+                        this._dataFilePathTemplate,
                         msgID));
                     aFileDeleted = true;
                     // This runs only after a successful delete. If deletion never succeeds, the
@@ -406,7 +406,7 @@ namespace Zalleren.Net2.Queues
                         "Exception on deleting file {0} : attempt number {1}, exception {2}",
                         string.Format(
                         CultureInfo.InvariantCulture,
-                        this._filesDirectoryTemplate,
+                        this._dataFilePathTemplate,
                         msgID),
                         retries,
                         e.ToString());
@@ -426,7 +426,7 @@ namespace Zalleren.Net2.Queues
                         "Error deleting file {0}",
                         string.Format(
                         CultureInfo.InvariantCulture,
-                        this._filesDirectoryTemplate,
+                        this._dataFilePathTemplate,
                         msgID));
             }
 
