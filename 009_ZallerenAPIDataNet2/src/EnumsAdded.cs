@@ -1,6 +1,6 @@
 namespace Zalleren.APIData.Net2
 {
-    // Enums the first commit uses but does not hold; each has only the members its callers name.
+    // Enums the models and services use; each has only the members its callers name.
 
     /// <summary>
     /// Outcome of an executed command.
