@@ -96,12 +96,11 @@ namespace Zalleren.APIData.Net2.Mocks
             await Task.Delay(Datastore.Latency).ConfigureAwait(false);
             // Refresh tokens are stored per user id as lists; the token list is flattened to find
             // the owning user id, and the first match wins.
-            var x = Datastore.RefreshTokenHashStore
+            return Datastore.RefreshTokenHashStore
                 .SelectMany(item => item.Value, (item, token) => new { item, token })
                 .Where(a => a.token.Equals(refreshToken))
                 .Select(a => Datastore.authorizedUsers.SingleOrDefault(u => u.Id.Equals(a.item.Key)))
                 .FirstOrDefault();
-            return x;
         }
 
         private async Task<string> GenerateRefreshToken(int userId)

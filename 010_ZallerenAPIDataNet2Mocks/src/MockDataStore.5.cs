@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace Zalleren.APIData.Net2.Mocks
 {
     /// <summary>
-    /// Members the constructor in MockDataStore.2.cs sets or calls that no other piece declares.
+    /// Members the constructor in MockDataStore.TestData.cs sets or calls that no other piece declares.
     /// </summary>
     public partial class MockDataStore
     {

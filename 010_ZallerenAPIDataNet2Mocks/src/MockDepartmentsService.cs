@@ -50,9 +50,9 @@ namespace Zalleren.APIData.Net2.Mocks
             // Sleep as if this call is done asynchronously
             await Task.Delay(this.Datastore.Latency);
 
-            var session = this.Datastore.Departments.SingleOrDefault(s => s.Id.Equals(id));
+            var department = this.Datastore.Departments.SingleOrDefault(s => s.Id.Equals(id));
 
-            return await Task.FromResult(session);
+            return await Task.FromResult(department);
         }
 
         /// <inheritdoc/>
@@ -61,9 +61,9 @@ namespace Zalleren.APIData.Net2.Mocks
             // Sleep as if this call is done asynchronously
             await Task.Delay(this.Datastore.Latency);
 
-            var users = this.Datastore.Departments;
+            var departments = this.Datastore.Departments;
 
-            return await Task.FromResult(users);
+            return await Task.FromResult(departments);
         }
 
         /// <inheritdoc/>
@@ -71,9 +71,9 @@ namespace Zalleren.APIData.Net2.Mocks
         {
             // Throws not-found when no user has this id, even though membership comes only from
             // UsersDepartments.
-            var users = this.Datastore.Users.Select(s => s.Id.Equals(userId)).ToList();
+            var userIdMatches = this.Datastore.Users.Select(s => s.Id.Equals(userId)).ToList();
 
-            if (!users.Contains(true))
+            if (!userIdMatches.Contains(true))
             {
                 throw new DataServiceDataNotFoundException();
             }

@@ -184,10 +184,7 @@ namespace Zalleren.APIData.Net2.Mocks
             }
 
 
-            var user = await Task.FromResult(this.Datastore.Users.SingleOrDefault(d => d.Id.Equals(id)));
-
-
-            return user;
+            return await Task.FromResult(this.Datastore.Users.SingleOrDefault(d => d.Id.Equals(id)));
         }
 
         public async Task<IEnumerable<User>> GetAllAsync()
@@ -355,18 +352,18 @@ namespace Zalleren.APIData.Net2.Mocks
                 throw new DataServiceDataNotFoundException();
             }
 
-            var t = this.Datastore.UserTokens.Find(i => i.Id == token.Id);
+            var storedToken = this.Datastore.UserTokens.Find(i => i.Id == token.Id);
 
             await Task.Delay(this.Datastore.Latency);
 
-            t.TokenType = token.TokenType;
-            t.IsLost = token.IsLost;
+            storedToken.TokenType = token.TokenType;
+            storedToken.IsLost = token.IsLost;
         }
 
         public async Task DeleteUserTokenAsync(int userId, int tokenId)
         {
-            var t = await GetUserTokenByTokenIdAsync(userId, tokenId);
-            this.Datastore.UserTokens.Remove(t);
+            var token = await GetUserTokenByTokenIdAsync(userId, tokenId);
+            this.Datastore.UserTokens.Remove(token);
             // Every link to this token id is removed, whichever user it belongs to.
             this.Datastore.UserTokenRelationships.RemoveAll(i => i.Item2 == tokenId);
         }
@@ -427,12 +424,12 @@ namespace Zalleren.APIData.Net2.Mocks
 
             // SingleOrDefault on a dictionary yields a default KeyValuePair when the key is
             // absent, whose Value is null; that null is what selects NoAccess below.
-            var u = await Task.FromResult(this.Datastore.UserPermissions.SingleOrDefault(kv => kv.Key == userId));
-            if (u.Value == null)
+            var userPermissions = await Task.FromResult(this.Datastore.UserPermissions.SingleOrDefault(kv => kv.Key == userId));
+            if (userPermissions.Value == null)
             {
                 return this.Datastore.NoAccess;
             }
-            return u.Value;
+            return userPermissions.Value;
 
         }
 
@@ -461,9 +458,9 @@ namespace Zalleren.APIData.Net2.Mocks
 
             // A missing entry comes back as a default KeyValuePair with a null Value, which the
             // next check uses to tell "no permissions yet" from an existing set.
-            var u = await Task.FromResult(this.Datastore.UserPermissions.SingleOrDefault(kv => kv.Key == userId));
+            var userPermissions = await Task.FromResult(this.Datastore.UserPermissions.SingleOrDefault(kv => kv.Key == userId));
 
-            if (u.Value == null)
+            if (userPermissions.Value == null)
             {
                 this.Datastore.UserPermissions[userId] = permissions;
                 return;
@@ -471,8 +468,8 @@ namespace Zalleren.APIData.Net2.Mocks
 
             // The stored set is changed in place, so any caller already holding that object sees
             // the new access levels and individual permissions.
-            u.Value.AccessLevels = permissions.AccessLevels;
-            u.Value.IndividualPermissions = permissions.IndividualPermissions;
+            userPermissions.Value.AccessLevels = permissions.AccessLevels;
+            userPermissions.Value.IndividualPermissions = permissions.IndividualPermissions;
         }
         #endregion
         #region IUserDepartmentsService
@@ -495,13 +492,13 @@ namespace Zalleren.APIData.Net2.Mocks
 
             // Only the first pair for this user is replaced; the user is treated as belonging to
             // at most one department.
-            var t = this.Datastore.UsersDepartments.FirstOrDefault(x => x.Item1 == userId);
-            if (t != null)
+            var userDepartment = this.Datastore.UsersDepartments.FirstOrDefault(x => x.Item1 == userId);
+            if (userDepartment != null)
             {
                 // Tuple equality compares the items, so this new tuple matches and removes the
                 // stored pair even though it is a different object.
-                var u = new Tuple<int, int>(userId, t.Item2);
-                this.Datastore.UsersDepartments.Remove(u);
+                var storedPair = new Tuple<int, int>(userId, userDepartment.Item2);
+                this.Datastore.UsersDepartments.Remove(storedPair);
             }
 
             var id = department.Id;
@@ -522,13 +519,13 @@ namespace Zalleren.APIData.Net2.Mocks
                 throw new DataServiceDataNotFoundException();
             }
 
-            var t = this.Datastore.UsersDepartments.FirstOrDefault(x => x.Item1 == userId);
-            if (t != null)
+            var userDepartment = this.Datastore.UsersDepartments.FirstOrDefault(x => x.Item1 == userId);
+            if (userDepartment != null)
             {
                 // Tuple compares by value, so a fresh (userId, departmentId) tuple removes the
                 // stored pair.
-                var u = new Tuple<int, int>(userId, t.Item2);
-                this.Datastore.UsersDepartments.Remove(u);
+                var storedPair = new Tuple<int, int>(userId, userDepartment.Item2);
+                this.Datastore.UsersDepartments.Remove(storedPair);
             }
         }
         #endregion
