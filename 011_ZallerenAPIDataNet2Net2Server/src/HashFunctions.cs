@@ -10,9 +10,9 @@ namespace Zalleren.APIData.Net2.Net2Server
     {
         public static string GetHashFromBase64String(string input)
         {
-            SHA1CryptoServiceProvider m = new SHA1CryptoServiceProvider();
+            SHA1CryptoServiceProvider sha1 = new SHA1CryptoServiceProvider();
             // BitConverter produces dash-separated uppercase hex, such as "0A-1B-...".
-            return BitConverter.ToString(m.ComputeHash(Convert.FromBase64String(input)));
+            return BitConverter.ToString(sha1.ComputeHash(Convert.FromBase64String(input)));
         }
 
         public static string ToHashWithSalt(this string value)
@@ -53,36 +53,36 @@ namespace Zalleren.APIData.Net2.Net2Server
             bool evens = (truncPoint % 2) == 0;
             if (!evens) --startIdx;
 
-            long h = 0;
+            long hash = 0;
             for (int i = startIdx; i < bytes.Length; ++i)
             {
-                h = UpdateHash(h, bytes[i], evens || i > startIdx);
+                hash = UpdateHash(hash, bytes[i], evens || i > startIdx);
             }
 
-            string s = h.ToString();
-            // Keeps only the last digitCount decimal digits. For example, h = 43981 with
+            string hashDigits = hash.ToString();
+            // Keeps only the last digitCount decimal digits. For example, hash = 43981 with
             // digitCount 3 gives 981.
-            if (s.Length > digitCount) s = s.Remove(0, s.Length - (digitCount));
-            return int.Parse(s);
+            if (hashDigits.Length > digitCount) hashDigits = hashDigits.Remove(0, hashDigits.Length - (digitCount));
+            return int.Parse(hashDigits);
         }
 
         private static long UpdateHash(long oldValue, byte nextHash, bool evens)
         {
-            long x = oldValue;
+            long hash = oldValue;
 
-            int Y;
+            int remainder;
             // Splits the byte into its high and low hex digits.
-            int quotient = Math.DivRem(nextHash, 16, out Y);
+            int quotient = Math.DivRem(nextHash, 16, out remainder);
 
             if (evens)
             {
-                x *= 16;
-                x += quotient;
+                hash *= 16;
+                hash += quotient;
             }
-            x *= 16;
-            x += Y;
+            hash *= 16;
+            hash += remainder;
 
-            return x;
+            return hash;
        }
 
 

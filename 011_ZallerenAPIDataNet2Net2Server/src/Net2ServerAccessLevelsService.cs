@@ -61,8 +61,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         public async Task<IEnumerable<ActiveArea>> GetActiveAreasAsync()
         {
             var command = Zalleren.APIData.Net2.Net2Server.Sql.AccessLevels.GetActiveAreas;
-            var activeDevices = await _sqlClient.GetCollectionAsync<ActiveArea>(command, _abortToken);
-            return activeDevices;
+            return await _sqlClient.GetCollectionAsync<ActiveArea>(command, _abortToken);
         }
 
         public async Task RemoveAsync(int id)

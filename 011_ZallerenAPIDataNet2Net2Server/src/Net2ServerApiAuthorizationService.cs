@@ -252,7 +252,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 			// cast the integer permissions value to the nice enum form
 			var rights = CastOperatorRights(op.UserID, op.OperatorRightsHash, op.EncryptionType);
 
-			var response = new AuthorizationResponse
+			return new AuthorizationResponse
 			{
 				RefreshToken = newToken,
 				Claims = new UserClaims
@@ -264,8 +264,6 @@ namespace Zalleren.APIData.Net2.Net2Server
 					Tenant = _siteName
 				}
             };
-
-			return response;
 		}
 
 		private async Task<string> CreateRefreshToken(int userId)

@@ -25,14 +25,12 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             try
             {
-                var result = await _sqlClient.GetSingleAsync<AreaGroup>(
+                return await _sqlClient.GetSingleAsync<AreaGroup>(
                     Sql.AreaGroups.GetById, new Dictionary<string, object>
                     {
                         {"@AreaGroupId", id}
                     },
                     _abortToken);
-
-                return result;
             }
             catch (KeyNotFoundException)
             {
@@ -44,9 +42,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             // This returns every area group, with no filtering by the current principal, and stops
             // early if the abort token is cancelled.
-            var result = await _sqlClient.GetCollectionAsync<AreaGroup>(Sql.AreaGroups.GetAll, _abortToken);
-
-            return result;
+            return await _sqlClient.GetCollectionAsync<AreaGroup>(Sql.AreaGroups.GetAll, _abortToken);
         }
     }
 }

@@ -631,7 +631,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// </returns>
         private bool ValidateAccessAsync(int userId, int doorId, Command result)
         {
-            if (!DoorManager.IsUserPermittedThroughDoor((uint)userId, (uint)doorId, (uint)1, DateTime.Now))
+            if (!DoorManager.IsUserPermittedThroughDoor((uint)userId, (uint)doorId, 1, DateTime.Now))
             {
                 var errors = new Dictionary<string, string[]>()
                 {

@@ -57,8 +57,7 @@ namespace Zalleren.APIData.Net2.Net2Server
             List<CustomDayType> customDayTypes = await GetAllDayTypesAsync();
             try
             {
-                var customDayType = customDayTypes.Single(i => i.Id == id);
-                return customDayType;
+                return customDayTypes.Single(i => i.Id == id);
             }
             catch
             {
@@ -75,9 +74,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
             var request = string.Format(CustomDays.GetCustomDayTypeByName, name?.Replace("'", "''"));
             
-            var customDayTypeResult = await _sqlClient.GetSingleAsync<CustomDayType>(request, _abortToken);
-
-            return customDayTypeResult;
+            return await _sqlClient.GetSingleAsync<CustomDayType>(request, _abortToken);
         }
 
         public async Task<CustomDayType> RenameCustomDayTypeAsync(int typeID, string newName)
@@ -264,9 +261,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
             var request = string.Format(CustomDays.GetCustomDayByName, name?.Replace("'", "''"));
 
-            var customDayResult = await _sqlClient.GetSingleAsync<CustomDay>(request, _abortToken);
-
-            return customDayResult;
+            return await _sqlClient.GetSingleAsync<CustomDay>(request, _abortToken);
         }
     }
 }

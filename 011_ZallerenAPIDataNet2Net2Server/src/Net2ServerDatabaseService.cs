@@ -32,8 +32,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             try
             {
-                var result = await Task.Run(() => DataProvider.ExecuteSdkQuery(query).Tables[0]);
-                return result;
+                return await Task.Run(() => DataProvider.ExecuteSdkQuery(query).Tables[0]);
             }
             catch (SqlException err)
             {

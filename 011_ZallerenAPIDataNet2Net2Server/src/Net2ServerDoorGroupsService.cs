@@ -33,12 +33,10 @@ namespace Zalleren.APIData.Net2.Net2Server
 
             try
             {
-                var doorGroup = await _sqlClient.GetSingleAsync<DoorGroup>(sql, new Dictionary<string, object> 
+                return await _sqlClient.GetSingleAsync<DoorGroup>(sql, new Dictionary<string, object> 
                 {
                     { "@id", id }
                 }, _abortToken);
-
-                return doorGroup;
             }
             catch (KeyNotFoundException)
             {
@@ -55,8 +53,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
             // An empty table yields whatever the client returns for zero rows, not a not-found
             // error.
-            var doorGroup = await _sqlClient.GetCollectionAsync<DoorGroup>(sql, _abortToken);
-            return doorGroup;
+            return await _sqlClient.GetCollectionAsync<DoorGroup>(sql, _abortToken);
         }
     }
 }

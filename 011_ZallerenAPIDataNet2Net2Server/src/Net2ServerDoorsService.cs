@@ -216,7 +216,7 @@ namespace Zalleren.APIData.Net2.Net2Server
             // A user id of zero or below means no signed-in operator to restrict by, so null is
             // returned and callers pick the UnrestrictedAccess query; any positive id selects the
             // OpenDoorPermittedAccess query with userId bound.
-            if (userId <= default(int))
+            if (userId <= 0)
                 return null;
             return new Dictionary<string, object>()
             {

@@ -118,7 +118,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             // Runs on the thread pool because the EventManager and DoorManager calls are
             // synchronous. The caller only sees the returned task, and it never carries
-            // resultCode.
+            // the UpdateLinkedEvent result.
             return Task.Run(async () =>
             {
                 var userId = _currentPrincipal.GetUserId();
@@ -159,12 +159,12 @@ namespace Zalleren.APIData.Net2.Net2Server
                             // toward the fire-door close above.
                             if (Convert.ToInt32(row[Fields.EvSubtype]) != (int) Net2EventSubTypes.FIREALARM) continue;
                             
-                            var dr = row[Fields.AcuAddr] == DBNull.Value ? 0 : Convert.ToUInt32(row[Fields.AcuAddr]);
+                            var alarmAcuAddr = row[Fields.AcuAddr] == DBNull.Value ? 0 : Convert.ToUInt32(row[Fields.AcuAddr]);
                     
                             // A null or zero controller address is never silenced.
-                            if (dr == 0) continue;
+                            if (alarmAcuAddr == 0) continue;
                     
-                            if (!alarms.Exists(x => x == dr))
+                            if (!alarms.Exists(x => x == alarmAcuAddr))
                                 alarms.Add(Convert.ToUInt32(row[Fields.AcuAddr]));        
                         }
                         
@@ -177,9 +177,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                             SilenceAlarm(alarms.ToArray());
 
                         // Linking happens last, after doors and sirens have been handled.
-                        var resultCode = EventManager.UpdateLinkedEvent(result, eventId, eventsIds);
-
-                        return resultCode;
+                        return EventManager.UpdateLinkedEvent(result, eventId, eventsIds);
                     }
                     // This is thrown inside the try, so the catch below rewraps it. Callers
                     // receive a DataServiceException carrying its message, not the not-found type.

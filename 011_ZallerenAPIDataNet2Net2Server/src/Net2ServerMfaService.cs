@@ -83,9 +83,9 @@ namespace Zalleren.APIData.Net2.Net2Server
                 throw Exception(ErrorCodesMFA.MfaUserLockedOut);
             if (info.MfaType == MfaType.Email && !_mfaProvider.OperatorHasEmail(info.OperatorId))
                 throw Exception(ErrorCodesMFA.MfaNotAuthorizedToSendMfaToNoEmail);
-            // Type value 1 may only be sent while the operator is still on first-time app
+            // An App code may only be sent while the operator is still on first-time app
             // authentication; otherwise it is refused as already registered.
-            if ((int)info.MfaType == 1 && !_mfaProvider.IsFirstTimeAppAuth(info.OperatorId))
+            if (info.MfaType == MfaType.App && !_mfaProvider.IsFirstTimeAppAuth(info.OperatorId))
                 throw Exception(ErrorCodesMFA.MfaAlreadyRegistered);
 
             try

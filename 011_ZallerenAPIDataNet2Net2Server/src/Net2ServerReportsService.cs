@@ -41,12 +41,10 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             try
             {
-                var report = await _sqlClient.GetSingleAsync<Report>(
+                return await _sqlClient.GetSingleAsync<Report>(
                     Reports.GetById,
                     new Dictionary<string, object> { { "id", id } },
                     _abortToken);
-
-                return report;
             }
             catch (KeyNotFoundException)
             {
@@ -125,14 +123,14 @@ namespace Zalleren.APIData.Net2.Net2Server
 
                             // Window runs from midnight today to midnight tomorrow, for example
                             // 2000-01-05 00:00:00 to 2000-01-06 00:00:00.
-                            var yesterday = DateTimeExtensions.BeginningOfDay(DateTime.Today);
+                            var startOfToday = DateTimeExtensions.BeginningOfDay(DateTime.Today);
 
-                            var today = DateTimeExtensions.BeginningOfDay(DateTime.Today.AddDays(1));
+                            var startOfTomorrow = DateTimeExtensions.BeginningOfDay(DateTime.Today.AddDays(1));
 
                             return GetReportItems(
                                 reportCriteria.SQL,
-                                yesterday.ToString("yyyy-MM-dd HH:mm:ss"),
-                                today.ToString("yyyy-MM-dd HH:mm:ss"),
+                                startOfToday.ToString("yyyy-MM-dd HH:mm:ss"),
+                                startOfTomorrow.ToString("yyyy-MM-dd HH:mm:ss"),
                                 offset,
                                 limit).Result;
                         case (int)ReportCriteriaDateRange.Tomorrow:
@@ -150,13 +148,13 @@ namespace Zalleren.APIData.Net2.Net2Server
                                 limit).Result;
 
                         case (int)ReportCriteriaDateRange.ThisWeek:
-                            var thisWeekBegining = DateTime.Today.BeginningOfWeek();
+                            var thisWeekBeginning = DateTime.Today.BeginningOfWeek();
 
                             var thisWeekEnd = DateTime.Today.EndOfWeek();
 
                             return GetReportItems(
                                 reportCriteria.SQL,
-                                thisWeekBegining.ToString("yyyy-MM-dd HH:mm:ss"),
+                                thisWeekBeginning.ToString("yyyy-MM-dd HH:mm:ss"),
                                 thisWeekEnd.ToString("yyyy-MM-dd HH:mm:ss"),
                                 offset,
                                 limit).Result;
@@ -333,12 +331,10 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             try
             {
-                var reportCriteria = await _sqlClient.GetSingleAsync<ReportCriteria>(
+                return await _sqlClient.GetSingleAsync<ReportCriteria>(
                     Reports.GetReportCriteriaById,
                     new Dictionary<string, object> { { "@reportId", id } },
                     _abortToken);
-
-                return reportCriteria;
             }
             catch (KeyNotFoundException)
             {

@@ -44,11 +44,9 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc/>
         public async Task<ServerProperties> GetServerPropertiesAsync()
         {
-            var result = await _sqlClient.GetSingleAsync<ServerProperties>(
+            return await _sqlClient.GetSingleAsync<ServerProperties>(
                 Settings.SystemSettings,
                 _abortToken);
-
-            return result;
         }
 
         /// <inheritdoc/>

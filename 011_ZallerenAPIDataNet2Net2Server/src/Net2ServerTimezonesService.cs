@@ -30,8 +30,7 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
 
     public async Task<IEnumerable<Timezone>> GetAllAsync()
     {
-        IEnumerable<Timezone> timezones = await _sqlClient.GetCollectionAsync<Timezone>(Timezones.GetAllTimezones, _abortToken);
-        return timezones;
+        return await _sqlClient.GetCollectionAsync<Timezone>(Timezones.GetAllTimezones, _abortToken);
     }
 
     public async Task<Timezone> GetByIdAsync(int id)
@@ -40,11 +39,10 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
         {
             // A missing row surfaces as KeyNotFoundException and is translated into the service's
             // not-found exception.
-            Timezone timezone = await _sqlClient.GetSingleAsync<Timezone>(Timezones.GetTimezoneById, new Dictionary<string, object>
+            return await _sqlClient.GetSingleAsync<Timezone>(Timezones.GetTimezoneById, new Dictionary<string, object>
             {
                 { "@Id", id }
             }, _abortToken);
-            return timezone;
         }
         catch (KeyNotFoundException)
         {
@@ -56,12 +54,10 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
     {
         try
         {
-            CustomDayType customDayType = await _sqlClient.GetSingleAsync<CustomDayType>(Timezones.GetDayType, new Dictionary<string, object>
+            return await _sqlClient.GetSingleAsync<CustomDayType>(Timezones.GetDayType, new Dictionary<string, object>
             {
                 { "@CustomDayTypeID", id }
             }, _abortToken);
-
-            return customDayType;
         }
         catch (KeyNotFoundException)
         {
@@ -71,8 +67,7 @@ public class Net2ServerTimezonesService : ITimezonesServiceLocal
 
     public async Task<IEnumerable<CustomDayType>> GetDayTypesAsync()
     {
-        IEnumerable<CustomDayType> customDayTypes = await _sqlClient.GetCollectionAsync<CustomDayType>(Timezones.GetDayTypes, _abortToken);
-        return customDayTypes;
+        return await _sqlClient.GetCollectionAsync<CustomDayType>(Timezones.GetDayTypes, _abortToken);
     }
 
     public async Task<TimezoneDetail> GetTimezoneDetailAsync(int id)

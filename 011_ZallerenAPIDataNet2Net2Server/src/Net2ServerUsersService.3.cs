@@ -138,12 +138,10 @@ namespace Zalleren.APIData.Net2.Net2Server
         {
             // Returns whatever the query yields for this id; this method adds no not-found
             // handling of its own.
-            var user = (UserFull)await _sqlClient.GetSingleAsync<UserFull>(Sql.Users.GetUsersByUserId, new Dictionary<string, object>()
+            return await _sqlClient.GetSingleAsync<UserFull>(Sql.Users.GetUsersByUserId, new Dictionary<string, object>()
             {
                 { BindingNames.Repeated.UserId, userId }
             }, _abortToken);
-
-            return user;
         }
 
         public bool IsUserPermittedThroughDoor(int userId, int acuAddress, int acuSubAddress, DateTime datetime)
@@ -155,8 +153,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         public async Task<User> GetUsersWithAccessPermissions(int userId)
         {
-            var userQuery = await _sqlClient.GetSingleAsync<User>(Sql.Users.GetUsersWithAccessPermissions, new Dictionary<string, object> { { BindingNames.Repeated.UserId, userId } }, _abortToken);
-            return userQuery;
+            return await _sqlClient.GetSingleAsync<User>(Sql.Users.GetUsersWithAccessPermissions, new Dictionary<string, object> { { BindingNames.Repeated.UserId, userId } }, _abortToken);
         }
 
         #endregion

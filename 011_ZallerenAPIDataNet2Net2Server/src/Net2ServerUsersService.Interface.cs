@@ -7,14 +7,15 @@ using Zalleren.APIData.Net2.Net2Server.Sql;
 namespace Zalleren.APIData.Net2.Net2Server
 {
     /// <summary>
-    /// The interface members whose only copies stood in Net2ServerUsersService.2.cs (left out: it
-    /// is written against an entity context and another User model). They are built here on the
-    /// SQL client like the rest of the class, from the other versions .4, .5 and .8 where those
+    /// The interface members whose only copies stood in Net2ServerUsersService.EntityContext.cs (left
+    /// out: it is written against an entity context and another User model). They are built here on
+    /// the SQL client like the rest of the class, from the other versions
+    /// Net2ServerUsersService.DeleteAndGetAll.cs, .Queries.cs and .UpdateOverloads.cs where those
     /// hold the member.
     /// </summary>
     public partial class Net2ServerUsersService
     {
-        /// <summary>A RAISERROR without a message number raises 50000 (as .7's update checks).</summary>
+        /// <summary>A RAISERROR without a message number raises 50000 (as ModifyAsync in Net2ServerUsersService.DeleteAndModify.cs checks).</summary>
         const int NumberForStoredProcRaiseError = 50000;
 
         /// <inheritdoc />
@@ -52,7 +53,7 @@ namespace Zalleren.APIData.Net2.Net2Server
             await _eventWriter.AddNewSystemEvent(_currentPrincipal.GetUserId().Value,
                 SystemEventTypes.UserModify, SystemEventSubTypes.Modified, CreateUsername(user));
 
-            // Controllers get new rights only when permissions were part of the update (.7).
+            // Controllers get new rights only when permissions were part of the update (as in ModifyAsync).
             if (item.DoorAccessPermissionSet != null)
             {
                 _checkpointControl.UpdateUserAccessRights((uint)id.Value, true);
@@ -73,7 +74,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc />
         public async Task<UserToken> GetUserTokenByTokenIdAsync(int userId, int tokenId)
         {
-            // From .5: a token of another user finds no row and is also not found.
+            // As in Net2ServerUsersService.Queries.cs: a token of another user finds no row and is also not found.
             try
             {
                 return await _sqlClient.GetSingleAsync<UserToken>(Users.UserTokenOfUserById,
@@ -88,7 +89,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc />
         public async Task UpdateUserTokenAsync(int userId, UserToken token)
         {
-            // From .8: the stored token is compared with the request; the value cannot change.
+            // As in Net2ServerUsersService.UpdateOverloads.cs: the stored token is compared with the request; the value cannot change.
             var userToken = await GetUserTokenByTokenIdAsync(userId, token.Id.Value);
             var user = await GetByIdAsync(userId);
 
@@ -127,7 +128,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc />
         public async Task<DoorAccessPermissionSet> GetDoorAccessPermissionsByUser(int userId)
         {
-            // From .5.
+            // As in Net2ServerUsersService.Queries.cs.
             await GetByIdAsync(userId);
             var parameters = new Dictionary<string, object> { { "@UserID", userId } };
             return new DoorAccessPermissionSet
@@ -140,7 +141,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc />
         public async Task UpdateUserDoorAccessPermissions(int userId, DoorAccessPermissionSet permissions)
         {
-            // From .8's UpdateAsync(int, DoorAccessPermissionSet).
+            // As UpdateAsync(int, DoorAccessPermissionSet) in Net2ServerUsersService.UpdateOverloads.cs.
             var user = await GetByIdAsync(userId);
             if (permissions.AccessLevels.Count > 0)
             {
@@ -163,7 +164,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         /// <inheritdoc />
         public async Task UpdateUserDepartmentsAsync(int userId, Department departments)
         {
-            // From .8's UpdateAsync(int, Department); the department check is the one in .9.
+            // As UpdateAsync(int, Department) in Net2ServerUsersService.UpdateOverloads.cs; the department check is CheckDepartment.
             var user = await GetByIdAsync(userId);
             await CheckDepartment(departments);
             await SetUserDepartment(userId, departments.Id ?? 0);
@@ -189,7 +190,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         async Task ValidateAccessLevelExists(int accessLevelId)
         {
-            // From .8: an unknown access level is a validation error on its id.
+            // As in Net2ServerUsersService.UpdateOverloads.cs: an unknown access level is a validation error on its id.
             try
             {
                 await _sqlClient.GetSingleAsync<AccessLevel>(AccessLevels.GetById,
@@ -206,7 +207,7 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         void ValidatePinLength(User item)
         {
-            // From .2: an empty PIN is accepted; any other must be exactly _pinLength characters.
+            // As in Net2ServerUsersService.EntityContext.cs: an empty PIN is accepted; any other must be exactly _pinLength characters.
             if (!string.IsNullOrEmpty(item.PIN) && item.PIN.Length != _pinLength)
                 throw new DataServiceDataValidationException(new Dictionary<string, string[]>
                 {

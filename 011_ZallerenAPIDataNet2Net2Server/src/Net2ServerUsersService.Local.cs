@@ -6,8 +6,8 @@ namespace Zalleren.APIData.Net2.Net2Server
 {
     /// <summary>
     /// The IUsersServiceLocal members the Local API's users controller (053) calls under the names
-    /// of its version, joined to the members of this class that do the work (.6's
-    /// GetUsersInDepartment and GetUsersNotInDepartments are the other versions of the lists).
+    /// of its version, joined to the members of this class that do the work (GetUsersInDepartment and
+    /// GetUsersNotInDepartments in Net2ServerUsersService.SimpleSqlCalls.cs are the other versions of the lists).
     /// </summary>
     public partial class Net2ServerUsersService
     {

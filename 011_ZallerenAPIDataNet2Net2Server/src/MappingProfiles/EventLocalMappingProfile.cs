@@ -38,7 +38,7 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
                 .ForMember(m => m.PeripheralID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puPeripheralID")) ? (int?)null : (int)ird["puPeripheralID"]); })
                 .ForMember(m => m.IOBoardID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puIOBoardID")) ? (int?)null : (int)ird["puIOBoardID"]); })
                 .ForMember(m => m.DoorGroupID, options => { options.AllowNull(); options.MapFrom(ird => ird.IsDBNull(ird.GetOrdinal("puDoorGroupID")) ? (int?)null : (int)ird["puDoorGroupID"]); })
-                .ForMember(m => m.DeviceDeleted, options => options.MapFrom(ird => !ird.IsDBNull(ird.GetOrdinal("puDeviceDeleted")) && (int)ird["puDeviceDeleted"] == 1 ? true : false));
+                .ForMember(m => m.DeviceDeleted, options => options.MapFrom(ird => !ird.IsDBNull(ird.GetOrdinal("puDeviceDeleted")) && (int)ird["puDeviceDeleted"] == 1));
         }
     }
 }

@@ -12,8 +12,8 @@ namespace Zalleren.APIData.Net2.Net2Server.MappingProfiles
       // Only the value 1 maps to true; 0, 2 or any other number gives false. Convert.ToInt32
       // accepts any numeric column type, but a DBNull value makes it throw.
       this.CreateMap<IDataRecord, LockdownRulesExist>()
-          .ForMember(d => d.Activate, options => options.MapFrom(record => Convert.ToInt32(record["CIA_Activate"]) == 1 ? true : false))
-          .ForMember(d => d.Deactivate, options => options.MapFrom(record => Convert.ToInt32(record["CIA_Deactivate"]) == 1 ? true : false));
+          .ForMember(d => d.Activate, options => options.MapFrom(record => Convert.ToInt32(record["CIA_Activate"]) == 1))
+          .ForMember(d => d.Deactivate, options => options.MapFrom(record => Convert.ToInt32(record["CIA_Deactivate"]) == 1));
     }
   }
 }
