@@ -18,8 +18,7 @@ namespace Zalleren.APIData.Net2.Routes
             // The route match is unused because listing takes no parameters.
             routeTable.AddRouteFunction<IEnumerable<Command>>(Verb.GET, "/commands", async match =>
             {
-                var result = await commandsService.GetAllAsync();
-                return result;
+                return await commandsService.GetAllAsync();
             });
 
             // Guid.Parse throws on a malformed id (FormatException) and on a missing key in

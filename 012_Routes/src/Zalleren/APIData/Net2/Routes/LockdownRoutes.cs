@@ -22,20 +22,17 @@ namespace Zalleren.APIData.Net2.Routes
             // The handlers ignore matchedRoute, so each route takes no path parameters.
             routeTable.AddRouteFunction< IEnumerable<LockdownSummary>>(Verb.GET, Net2Paths.Lockdowns, async (matchedRoute) => 
             {
-                var lockdowns = await lockdownService.GetLockdownSummaryAsync();
-                return lockdowns;
+                return await lockdownService.GetLockdownSummaryAsync();
             });
 
             routeTable.AddRouteFunction<LockdownStatus>(Verb.GET, Net2Paths.LockdownStatus, async (matchedRoute) =>
             {
-                var lockdownStatus = await lockdownService.GetLockdownStatusAsync();
-                return lockdownStatus;
+                return await lockdownService.GetLockdownStatusAsync();
             });
 
             routeTable.AddRouteFunction<LockdownRulesExist>(Verb.GET, Net2Paths.LockdownRulesExist, async (matchedRoute) =>
             {
-                var lockdownRulesExist = await lockdownService.LockdownRulesExistAsync();
-                return lockdownRulesExist;
+                return await lockdownService.LockdownRulesExistAsync();
             });
         }
 

@@ -24,9 +24,7 @@ namespace Zalleren.APIData.Net2.Routes
             routeTable.AddRouteFunction<IEnumerable<User>>(Verb.GET, RoutePath.V1_USERS, async (matchedRoute) =>
             {
                 matchedRoute.Request.Headers.TryGetValue(HttpHeader.IfNoneMatch, out string ifNoneMatch);
-                var result = await usersService.GetAllAsync();
-
-                return result;
+                return await usersService.GetAllAsync();
             });
             
             // GET /v1/users/{userId}
@@ -70,9 +68,7 @@ namespace Zalleren.APIData.Net2.Routes
             // GET /v1/users/summary
             routeTable.AddRouteFunction<IEnumerable<User>>(Verb.GET, RoutePath.V1_USERS_SUMMARY, async (matchedRoute) =>
             {  
-                var result = await usersService.GetAllUsersSummaryInfoAsync();
-
-                return result;
+                return await usersService.GetAllUsersSummaryInfoAsync();
             });        
                          
             // GET /v1/users/{userId}/full
