@@ -35,15 +35,15 @@ namespace Zalleren.ApplicationShared {
                 }
             }
 
-            var headerId1 = 0;
+            var headerTextId = 0;
             // An id that is null or not an integer leaves that part of the tooltip empty.
-            if ((headerId != null) && int.TryParse(headerId.ToString(), out headerId1)) {
-                header = GetText(headerId1);
+            if ((headerId != null) && int.TryParse(headerId.ToString(), out headerTextId)) {
+                header = GetText(headerTextId);
             }
 
-            int bodyId1 = 0;
-            if ((bodyId != null) && int.TryParse(bodyId.ToString(), out bodyId1)) {
-                body = GetText(bodyId1);
+            int bodyTextId = 0;
+            if ((bodyId != null) && int.TryParse(bodyId.ToString(), out bodyTextId)) {
+                body = GetText(bodyTextId);
             }
 
             return new SuperTooltipInfo(header + hotkeys, null, body, null, null, eTooltipColor.Gray);
@@ -53,11 +53,11 @@ namespace Zalleren.ApplicationShared {
             if (p != null) {
                 if (p.Tag != null) {
                     var tag = p.Tag.ToString();
-                    int tag1 = 0;
+                    int textId = 0;
                     // Only controls whose Tag parses as an integer get new text. Child controls
                     // are visited recursively, whatever the parent's Tag holds.
-                    if (int.TryParse(tag, out tag1)) {
-                        p.Text = Lang.LoadString(tag1);
+                    if (int.TryParse(tag, out textId)) {
+                        p.Text = Lang.LoadString(textId);
                     }
                 }
             }
