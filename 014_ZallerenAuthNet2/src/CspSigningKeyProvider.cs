@@ -35,13 +35,11 @@ namespace Zalleren.Auth.Net2
             _rsaPublicKey = rsa.ToXmlString(false);
 
             // We need public/private key material for signing.
-            var output = new RsaKeyGenerationResult
+            return new RsaKeyGenerationResult
                          {
                              PublicAndPrivateKey = rsa.ToXmlString(true),
                              PublicKeyOnly = rsa.ToXmlString(false)
                          };
-
-            return output;
 
             
         }

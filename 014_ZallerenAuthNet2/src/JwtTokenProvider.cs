@@ -48,13 +48,12 @@ namespace Zalleren.Auth.Net2
 
         private void UseRsa(IAsymetricKeyProvider signingKeyProvider, string containerKey)
         {
-            var result = signingKeyProvider.GetOrCreateKey(containerKey);
-            RSACryptoServiceProvider rsa;
-            rsa = new RSACryptoServiceProvider();
+            var keyPair = signingKeyProvider.GetOrCreateKey(containerKey);
+            var rsa = new RSACryptoServiceProvider();
 
             // The private half is loaded into a new in-memory provider, so signing does not keep a
             // handle on the machine container.
-            rsa.FromXmlString(result.PublicAndPrivateKey);
+            rsa.FromXmlString(keyPair.PublicAndPrivateKey);
             _key = new RsaSecurityKey(rsa);
 
             _algorithm = SecurityAlgorithms.RsaSha256Signature;
@@ -98,8 +97,7 @@ namespace Zalleren.Auth.Net2
                 Expires = expiry.ToUniversalTime(),
                 Subject = identity
             });
-            var result = tokenHandler.WriteToken(token);
-            return result;
+            return tokenHandler.WriteToken(token);
             
         }
 

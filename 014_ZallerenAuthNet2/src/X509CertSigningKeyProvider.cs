@@ -14,8 +14,6 @@ namespace Zalleren.Auth.Net2
 
         public RsaKeyGenerationResult GetOrCreateKey(string containerName)
         {
-            RsaKeyGenerationResult output = null;
-
             var store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadOnly);
 
@@ -34,13 +32,11 @@ namespace Zalleren.Auth.Net2
 
             // We need public/private key material for signing.
            
-             output = new RsaKeyGenerationResult
+            return new RsaKeyGenerationResult
                          {
                              PublicAndPrivateKey = rsa.ToXmlString(true),
                              PublicKeyOnly = rsa.ToXmlString(false)
                          };
-
-            return output;
 
         }
 
