@@ -40,8 +40,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
             {
                 await _requestClient.SendAsync(requestMessage);
                 string sessionId = requestMessage.ReplyToSessionId;
-                var response = await ReceiveResponse(sessionId);
-                return response;
+                return await ReceiveResponse(sessionId);
 
             }
             catch (MessagingEntityNotFoundException notFoundException)
@@ -92,8 +91,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
             {
                 messageSession = await GetMessageSession(sessionId);
                 var responseMessage = await GetResponseFromMessageSession(messageSession);
-                var result = DeserializeResponse(responseMessage);
-                return result;
+                return DeserializeResponse(responseMessage);
             }
             finally
             {
