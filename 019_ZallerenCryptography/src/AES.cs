@@ -5,7 +5,7 @@ namespace Zalleren.Cryptography
 {
 	public class AES
 	{
-		#region Private Class Memebrs
+		#region Private Class Members
 
 		private const CipherMode DEFAULT_CIPHER_MODE = CipherMode.CBC;
 		private const PaddingMode DEFAULT_PADDING_MODE = PaddingMode.ISO10126;

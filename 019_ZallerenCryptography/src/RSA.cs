@@ -7,7 +7,7 @@ namespace Zalleren.Cryptography
 {
 	public class RSA
 	{
-		#region Private Class Memebrs
+		#region Private Class Members
 
 		private RSACryptoServiceProvider _rsa;
 
