@@ -292,13 +292,13 @@ namespace Zalleren.Data.SqlClient
 			{
 				switch (sqlException.Number)
 				{
-					case -2: // Timeout
+					case SqlExceptionErrorNumber.TIMEOUT:
 						return new TimeoutException(
 							Resources.Exceptions.TimeoutException_Message,
 							e
 						);
 					// Error numbers 18456 and 18452 both map to the same login-failed message.
-					case 18456:
+					case SqlExceptionErrorNumber.LOGINFAILED:
 						return new UnauthorizedAccessException(
 							Resources.Exceptions.LoginFailedException_Message,
 							e
@@ -310,7 +310,7 @@ namespace Zalleren.Data.SqlClient
 						);
 					// 547 surfaces as an ArgumentException so callers handle a constraint conflict
 					// as bad input rather than as a database fault.
-					case 547:
+					case SqlExceptionErrorNumber.FOREIGNKEYVIOLATION:
 						return new ArgumentException(
 							Resources.Exceptions.DataConstraintException_Message,
 							e
