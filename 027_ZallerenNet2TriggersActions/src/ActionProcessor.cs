@@ -427,11 +427,11 @@ namespace Zalleren.Net2.TriggersActions
 		private bool UpdateStdWiegandSiteCode(ActionDetail action)
 		{
 			// refresh site code based on card format
-			var tmpWiegandSiteCode = GetWiegandSiteCode();
+			var wiegandSiteCode = GetWiegandSiteCode();
 
 			// The site code is written to tblConfig only when it differs from the stored value. An
 			// unchanged value returns false.
-			if (action.Data != tmpWiegandSiteCode)
+			if (action.Data != wiegandSiteCode)
 			{
 				const string cardFormatSql = @"update tblConfig set Data = @format where Attribute = 'CARDFORMAT'";
 				var pMeters = new[]
@@ -770,7 +770,7 @@ namespace Zalleren.Net2.TriggersActions
 				if (expt.Ticks > dt.Ticks)
 				{
 					valid = true;
-					var dtSpan = (DateTime)exp - dt;
+					var dtSpan = expt - dt;
 					recalc = ((int)dtSpan.TotalDays) + 1;
 				}
 			}

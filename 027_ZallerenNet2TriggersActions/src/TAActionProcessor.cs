@@ -638,17 +638,16 @@ namespace Zalleren.Net2.TriggersActions
             // The input is materialised once so that it can be enumerated both for the MAC pass
             // and the per-MAC filter without querying again.
             IList<IOBoardOutputDetails> outs = outputs as IList<IOBoardOutputDetails> ?? outputs.ToList();
-            IList<IOBoardOutputDetails> outsList = outs;
             // The query is deferred, so macs.Contains sees the MACs added earlier in this same
             // loop. This leaves each MAC once, in the order it was first seen.
             using (IEnumerator<IOBoardOutputDetails> enumerator =
-                (from output in outsList
+                (from output in outs
                  where macs.Contains(output.macAddress) == false
                  select output).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {
-                    var output = (enumerator.Current);
+                    var output = enumerator.Current;
                     macs.Add(output.macAddress);
                 }
             }

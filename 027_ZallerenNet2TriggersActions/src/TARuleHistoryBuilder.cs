@@ -218,8 +218,8 @@ namespace Zalleren.Net2.TriggersActions
 							ruleUsers.Users.Add(userinfo);
 							break;
 						case "D":
-							var departmenttinfo = GetDepartment(userordept);
-							ruleUsers.Departments.Add(departmenttinfo);
+							var departmentInfo = GetDepartment(userordept);
+							ruleUsers.Departments.Add(departmentInfo);
 							break;
 					}
 				}
@@ -527,8 +527,8 @@ namespace Zalleren.Net2.TriggersActions
                                 item.Users.Add(userinfo);
                                 break;
                             case "D":
-                                var departmenttinfo = GetDepartment(userordept);
-                                item.Departments.Add(departmenttinfo);
+                                var departmentInfo = GetDepartment(userordept);
+                                item.Departments.Add(departmentInfo);
                                 break;
 
                         }
