@@ -45,8 +45,6 @@ namespace Zalleren.Net2.DesktopReaderClient
         /// </summary>
         public DesktopReaderSubscriber()
         {
-            EndpointAddress subscriberEndpoint;
-
             // ReceiveTimeout is set to the maximum so the idle duplex channel is not dropped
             // between reader events, which can be hours apart.
             var publisherBinding = new NetNamedPipeBinding
@@ -56,7 +54,7 @@ namespace Zalleren.Net2.DesktopReaderClient
 
             // The InstanceContext wraps this object, making it the target of the service's
             // callback calls.
-            _publisherClient = new DesktopReaderPublisherClient(new InstanceContext(this), publisherBinding, (subscriberEndpoint = new EndpointAddress("net.pipe://localhost/DesktopReaderPublisher")));
+            _publisherClient = new DesktopReaderPublisherClient(new InstanceContext(this), publisherBinding, new EndpointAddress("net.pipe://localhost/DesktopReaderPublisher"));
             _publisherClient.Open();
         }
 
