@@ -20,10 +20,10 @@ namespace Zalleren.Net2.DesktopReaderSrv
         {
             // The callback channel is only available inside a duplex operation, so it must be
             // captured here during the call.
-            Guid ID = DesktopReaderSupport.AddConsumer(
+            Guid subscriberId = DesktopReaderSupport.AddConsumer(
                 OperationContext.Current.GetCallbackChannel<IDesktopReaderSubscriber>());
-            _logger.InfoFormat($"Subscriber ID : {ID}");
-            clientId = ID;
+            _logger.InfoFormat($"Subscriber ID : {subscriberId}");
+            clientId = subscriberId;
         }
 
         void IDesktopReaderPublisher.Unsubscribe(Guid clientId)

@@ -309,9 +309,9 @@ namespace Zalleren.Net2.DesktopReaderSrv
                     _logger.Error("usbReader is null");
                 }
             }
-            catch (Exception vEx)
+            catch (Exception ex)
             {
-                _logger.Error(vEx);
+                _logger.Error(ex);
                 _logger.Warn("Disposing as we are now unplugged");
                 // Clearing the field makes IsDtrConnected create a new device on the next probe
                 // while the reader is still mounted.
@@ -322,9 +322,9 @@ namespace Zalleren.Net2.DesktopReaderSrv
 
         private static bool AutoTuneUSBReader(UsbReader usbReader)
         {
-            byte[] buff = null;
-            byte[] buff1 = null;
-            byte[] bufferQ = null;
+            byte[] antennaLevel = null;
+            byte[] closeRegisterWrite = null;
+            byte[] openRegisterWrite = null;
             var retVal = false;
             try
             {
@@ -336,17 +336,17 @@ namespace Zalleren.Net2.DesktopReaderSrv
                     {
                         var received = usbReader._reply._data[0];
                         _logger.InfoFormat("Current Antenna level is {0}", received);
-                        buff = new byte[1];
+                        antennaLevel = new byte[1];
                         // The new level is (received * 2 - 1) mod 256. For example 64 gives 127,
                         // and 0 wraps to 255.
-                        buff[0] = (byte) (0xFF & (received * 2 + 0xFF));
-                        bufferQ = new byte[] { 0x0E, 0x01 };
-                        buff1 = new byte[] { 0x0E, 0x00 };
+                        antennaLevel[0] = (byte) (0xFF & (received * 2 + 0xFF));
+                        openRegisterWrite = new byte[] { 0x0E, 0x01 };
+                        closeRegisterWrite = new byte[] { 0x0E, 0x00 };
 
-                        // The gain change is bracketed by two register writes: bufferQ before it
-                        // and buff1 after it. The closing write is sent only when both earlier
-                        // steps were acknowledged.
-                        if (!usbReader.SendMessage(BOARD_CMD.CMD_TRAN_SET_REG, bufferQ))
+                        // The gain change is bracketed by two register writes: openRegisterWrite
+                        // before it and closeRegisterWrite after it. The closing write is sent only
+                        // when both earlier steps were acknowledged.
+                        if (!usbReader.SendMessage(BOARD_CMD.CMD_TRAN_SET_REG, openRegisterWrite))
                         {
                             _logger.Error("CMD_TRAN_SET_REG failed");
                         }
@@ -354,7 +354,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
                         {
                             _logger.Error("Error reading CMD_TRAN_SET_REG response");
                         }
-                        else if (!usbReader.SendMessage(BOARD_CMD.CMD_ADJ_GAIN, buff))
+                        else if (!usbReader.SendMessage(BOARD_CMD.CMD_ADJ_GAIN, antennaLevel))
                         {
                             _logger.Error("CMD_ADJ_GAIN failed");
                         }
@@ -364,9 +364,9 @@ namespace Zalleren.Net2.DesktopReaderSrv
                         }
                         else
                         {
-                            usbReader.SendMessage(BOARD_CMD.CMD_TRAN_SET_REG, buff1);
+                            usbReader.SendMessage(BOARD_CMD.CMD_TRAN_SET_REG, closeRegisterWrite);
                             retVal = true;
-                            _logger.InfoFormat("Antenna level set to {0}", buff[0]);
+                            _logger.InfoFormat("Antenna level set to {0}", antennaLevel[0]);
                         }
                     }
                     else
@@ -462,8 +462,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
         {
             // Uses only the low three bytes; data[0] is ignored. For example 12 34 56 78 gives
             // 0x345678 = 3430008.
-            int retVal = rdr._reply._data[1] * 0x10000 + rdr._reply._data[2] * 0x100 + rdr._reply._data[3];
-            return retVal;
+            return rdr._reply._data[1] * 0x10000 + rdr._reply._data[2] * 0x100 + rdr._reply._data[3];
         }
 
         /// <summary>
@@ -473,17 +472,17 @@ namespace Zalleren.Net2.DesktopReaderSrv
         /// </summary>
         private static bool IsReversionToModeOneRequired(IDictionary<string, string> pageSet)
         {
-            var vRegisteryKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\HELPSVC");
-            if (vRegisteryKey == null)
+            var helpServiceKey = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\HELPSVC");
+            if (helpServiceKey == null)
             {
                 return false;
             }
-            object vRegKeyValue = vRegisteryKey.GetValue("DisplayName");
-            if (vRegKeyValue == null)
+            object displayName = helpServiceKey.GetValue("DisplayName");
+            if (displayName == null)
             {
                 return false;
             }
-            if (Convert.ToString(vRegKeyValue) != "Microsoft Help and Support")
+            if (Convert.ToString(displayName) != "Microsoft Help and Support")
             {
                 return false;
             }
@@ -500,12 +499,12 @@ namespace Zalleren.Net2.DesktopReaderSrv
         private static void SetUsbReaderDataOffset(byte[] buffer, int offset, IEnumerable<char> hexData)
         {
             var data = new byte[4];
-            var hd = hexData.ToArray();
+            var hexChars = hexData.ToArray();
             for (var i = 0; i < data.Length; i++)
             {
-                var idx = i*2;
-                var val = hd[idx].ToString() + hd[idx + 1];
-                data[i] = Convert.ToByte(val, 16);
+                var charIndex = i*2;
+                var byteHex = hexChars[charIndex].ToString() + hexChars[charIndex + 1];
+                data[i] = Convert.ToByte(byteHex, 16);
             }
             Array.Copy(data, 0, buffer, offset, data.Length);
         }
@@ -590,7 +589,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
             for (int i = 0; i < pages4And5Bin.Length - 23; )
             {
                 var part = pages4And5Bin.Substring(i, 23);
-                string two;
+                string rest;
                 // A matching first group is replaced, and so is each group straight after it,
                 // until a group differs.
                 if (i == 0 && part == "01 10 57 7F 67 E2 9D A8")
@@ -615,8 +614,8 @@ namespace Zalleren.Net2.DesktopReaderSrv
                 // digits gathered so far. Any other unknown group makes the whole token 0.
                 if (!b2dPats.ContainsKey(part))
                 {
-                    two = pages4And5Bin.Substring(i);
-                    if (String.Equals(new String('0', two.Length), two))
+                    rest = pages4And5Bin.Substring(i);
+                    if (String.Equals(new String('0', rest.Length), rest))
                     {
                         _logger.Info("Possible Unauthorised read");
                         break;
@@ -681,9 +680,9 @@ namespace Zalleren.Net2.DesktopReaderSrv
             int? wiegandNo = null;
             var buffString = string.Empty;
             _logger.InfoFormat("Token type {0} read in mode {1}", tokenType, _tokenReadMode);
-            for (var x = 0; x < usbReader._reply._data.Length; x++)
+            for (var i = 0; i < usbReader._reply._data.Length; i++)
             {
-                buffString += string.Format("0x{0} ", usbReader._reply._data[x]);
+                buffString += string.Format("0x{0} ", usbReader._reply._data[i]);
             }
             _logger.InfoFormat("Raw returned from readers {0}", buffString);
 
@@ -759,19 +758,19 @@ namespace Zalleren.Net2.DesktopReaderSrv
                         // The read mode rotates through TokenReadSeq whether or not a card was
                         // found. The starting default is not in the list, so IndexOf returns -1
                         // and the first step selects the first entry.
-                        int m = TokenReadSeq.IndexOf(_tokenReadMode);
-                        m += 1;
-                        if (m >= MaxTokenReadSeq)
-                            m = 0;
-                        _tokenReadMode = TokenReadSeq[m];
+                        int nextModeIndex = TokenReadSeq.IndexOf(_tokenReadMode);
+                        nextModeIndex += 1;
+                        if (nextModeIndex >= MaxTokenReadSeq)
+                            nextModeIndex = 0;
+                        _tokenReadMode = TokenReadSeq[nextModeIndex];
                         // Only a failed PWM send or an exception leaves retVal false. That moves
                         // the state machine to Disconnected.
                         retVal = true;
                     }
                 }
-                catch (Exception vEx)
+                catch (Exception ex)
                 {
-                    _logger.Warn("Error occured sending usb command", vEx);
+                    _logger.Warn("Error occured sending usb command", ex);
                 }
             }
             return retVal;
@@ -784,7 +783,7 @@ namespace Zalleren.Net2.DesktopReaderSrv
             {
                 if (rdr.SendMessage(req, new byte[0]))
                 {
-                    Console.WriteLine((int)rdr._reply._command);
+                    Console.WriteLine(rdr._reply._command);
                     if (rdr._reply._command == (int)ACK_CODE.ACK_RESP_OK)
                     {
                         // Replies shorter than 34 bytes are treated as "no card", even when
@@ -797,9 +796,9 @@ namespace Zalleren.Net2.DesktopReaderSrv
                     _logger.Warn("Request to send message failed");
                 }
             }
-            catch (Exception vEx)
+            catch (Exception ex)
             {
-                _logger.Warn(vEx);
+                _logger.Warn(ex);
             }
             return retVal;
         }
