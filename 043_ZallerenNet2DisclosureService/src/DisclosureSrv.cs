@@ -237,11 +237,11 @@ namespace Zalleren.Net2.DisclosureService
 			string result = string.Empty;
 			try
 			{
-				ManagementObjectSearcher win32Rom = new ManagementObjectSearcher(new WqlObjectQuery(key));
-				foreach (ManagementObject objrom in win32Rom.Get())
+				ManagementObjectSearcher searcher = new ManagementObjectSearcher(new WqlObjectQuery(key));
+				foreach (ManagementObject managementObject in searcher.Get())
 				{
 					// Only the first word of the property is kept.
-					foreach (PropertyData property in objrom.Properties)
+					foreach (PropertyData property in managementObject.Properties)
 					{
 						result = property.Value.ToString().Split(' ')[0];
 						break;
@@ -268,7 +268,7 @@ namespace Zalleren.Net2.DisclosureService
 					Dispose();
 				}
 				_running = true;
-				_disclosureServiceThread = (new Thread(PeriodicUpdates));
+				_disclosureServiceThread = new Thread(PeriodicUpdates);
 				_disclosureServiceThread.Name = "DisclosureService";
 				_disclosureServiceThread.Start();
 				// IsBackground is set after Start(), so the thread is already running for a brief
@@ -436,7 +436,7 @@ namespace Zalleren.Net2.DisclosureService
 		private static DriveInfoDetailsVo CreateDriveInfoDetails(string driveInfo)
 		{
 			string[] parts;
-			DriveInfoDetailsVo d;
+			DriveInfoDetailsVo driveDetails;
 
 			try
 			{
@@ -452,7 +452,7 @@ namespace Zalleren.Net2.DisclosureService
 					return null;
 				}
 
-				d = new DriveInfoDetailsVo(parts[0],
+				driveDetails = new DriveInfoDetailsVo(parts[0],
 											  long.Parse(parts[1]),
 											  long.Parse(parts[2]));
 			}
@@ -462,7 +462,7 @@ namespace Zalleren.Net2.DisclosureService
 				return null;
 			}
 
-			return d;
+			return driveDetails;
 		}
 
 		private bool HasSignificantChanges()

@@ -88,14 +88,14 @@ namespace Zalleren.Net2.DisclosureService
                                    AddXElement("UWPSiteName", activationInfo.SiteName),
                                    AddXElement("RAMDescription", includesSystemInfo ? disclosureSystemInfo.RamDescription : string.Empty));
                              
-            byte[] reqcodedBytes;
+            byte[] requestBytes;
             WebResponse response;
             bool gotReply;
             #region Build And Send Web Request
             try
             {
                 #region Build Web Request
-                reqcodedBytes = BuildDisclosureRequest(info);
+                requestBytes = BuildDisclosureRequest(info);
                 // ActivationWebServiceUrl is a format string; {0} is replaced with the operation
                 // name, for example ".../{0}" becomes ".../confirmInstall".
                 var webRequest = (HttpWebRequest)WebRequest.Create(String.Format(activationInfo.ActivationWebServiceUrl, "confirmInstall"));
@@ -109,13 +109,13 @@ namespace Zalleren.Net2.DisclosureService
                 }
                 // ContentLength must be set before GetRequestStream and must equal the bytes
                 // written, or the request fails.
-                webRequest.ContentLength = reqcodedBytes.Length;
+                webRequest.ContentLength = requestBytes.Length;
                 webRequest.ContentType = "application/soap+xml";
                 webRequest.Method = "POST";
 
                 var requestStream = webRequest.GetRequestStream();
 
-                requestStream.Write(reqcodedBytes, 0, reqcodedBytes.Length);
+                requestStream.Write(requestBytes, 0, requestBytes.Length);
                 requestStream.Close();
                 #endregion
 
@@ -189,23 +189,23 @@ namespace Zalleren.Net2.DisclosureService
             }
 
             #region Serialize XML document to byte array
-            var doc = new XmlWriterSettings();
+            var writerSettings = new XmlWriterSettings();
             // With UTF-8 set, XmlWriter emits a byte-order mark at the start of the output. That
             // byte-order mark is included in the request body.
-            doc.Encoding = Encoding.UTF8;
-            doc.ConformanceLevel = ConformanceLevel.Document;
-            doc.Indent = false;
-            XmlWriter scriber = null;
+            writerSettings.Encoding = Encoding.UTF8;
+            writerSettings.ConformanceLevel = ConformanceLevel.Document;
+            writerSettings.Indent = false;
+            XmlWriter xmlWriter = null;
             var outStream = new MemoryStream();
-            scriber = XmlWriter.Create(outStream, doc);
-            if(scriber == null)
+            xmlWriter = XmlWriter.Create(outStream, writerSettings);
+            if(xmlWriter == null)
             {
                 return new byte[0];
             }
-            requestDoc.Save(scriber);
+            requestDoc.Save(xmlWriter);
             // Save leaves the bytes in the writer's buffer; closing the writer (which leaves the
             // stream open) flushes them, so the length read next includes all written bytes.
-            scriber.Close();
+            xmlWriter.Close();
             var outReqData = new byte[outStream.Length];
 
             outStream.Position = 0;
