@@ -26,7 +26,7 @@ namespace Zalleren.Net2.FingerprintRegistration
         private readonly int _readerTimeout;
         private Bitmap _scannedImage;
         private System.Collections.Generic.IEnumerable<int> _originalTemplates;
-        private Timer _tmr;
+        private Timer _scanTimer;
 
         private IContainer components;
         private PictureBox picImages;
@@ -84,32 +84,32 @@ namespace Zalleren.Net2.FingerprintRegistration
                 var timeout = 3000;
 
                 // find entry for timeout
-                var timerval = DataProvider.GetApplicationSetting("Zalleren Net2", "ScanTimer",
+                var scanTimerSetting = DataProvider.GetApplicationSetting("Zalleren Net2", "ScanTimer",
                     "Prevent scan timeouts code");
 
-                if (timerval != null)
+                if (scanTimerSetting != null)
                 {
                     // The stored setting is read as big-endian, so the bytes are reversed on
                     // little-endian hosts before conversion. For example, bytes 00 00 0B B8 become
                     // 3000.
                     if (BitConverter.IsLittleEndian)
                     {
-                        Array.Reverse(timerval);
+                        Array.Reverse(scanTimerSetting);
                     }
 
-                    timeout = BitConverter.ToInt32(timerval, 0);
+                    timeout = BitConverter.ToInt32(scanTimerSetting, 0);
                 }
 
                 // Snapshot of the user's templates before any enrollment. Cancel removes only the
                 // templates that are not in this set.
                 _originalTemplates = UserFunctions.GetTemplateSetForUser(_telbenor_detail.UserID);
 
-                _tmr = new Timer();
+                _scanTimer = new Timer();
 
-                _tmr.Tick += tmr_elapsed;
+                _scanTimer.Tick += tmr_elapsed;
                 // A 500 ms margin is added on top of the configured timeout. The default 3000
                 // gives a 3500 ms interval.
-                _tmr.Interval = timeout + 500;
+                _scanTimer.Interval = timeout + 500;
 
                 EnrollUser();
 
@@ -319,7 +319,7 @@ namespace Zalleren.Net2.FingerprintRegistration
 
                 // The timer is armed before the reader call. If no image or outcome event arrives
                 // within the interval, tmr_elapsed reports a failure.
-                _tmr.Start();
+                _scanTimer.Start();
 
                 lblMessage.Text = Language.Language.GetText((int) WorkflowMessagesEnum.PlaceFinger);
                 lblSubMessage.Text = "";
@@ -340,7 +340,7 @@ namespace Zalleren.Net2.FingerprintRegistration
                 cmdCancel.Enabled = true;
                 lblSubMessage.Text = string.Empty;
                 _telbenor_detail.ScanSucessful = false;
-                _tmr.Stop();
+                _scanTimer.Stop();
                 cmdNext.Enabled = true;
                 cmdAdd.Enabled = true;
             }
@@ -390,7 +390,7 @@ namespace Zalleren.Net2.FingerprintRegistration
 
             // The timer is stopped first so that a tick arriving later cannot overwrite this
             // outcome with a timeout failure.
-            _tmr.Stop();
+            _scanTimer.Stop();
 
             _telbenor_detail.EnrollmentSucessful = (outcome == TelbenorReaderStatus.Success);
 
@@ -410,7 +410,7 @@ namespace Zalleren.Net2.FingerprintRegistration
 
             // Stops the stall timer so that a deletion result is not followed by a timeout
             // failure.
-            _tmr.Stop();
+            _scanTimer.Stop();
 
             var msg = outcome == TelbenorReaderStatus.Success
                 ? Language.Language.GetText((int) WorkflowMessagesEnum.EnrollSuccessMessage)
@@ -427,7 +427,7 @@ namespace Zalleren.Net2.FingerprintRegistration
             {
                 // The stall timer restarts in the finally block after every image. The timeout
                 // therefore measures the gap between scans, not the whole enrollment.
-                _tmr.Stop();
+                _scanTimer.Stop();
 
                 _telbenor_detail.ScanSucessful = true;
 
@@ -457,7 +457,7 @@ namespace Zalleren.Net2.FingerprintRegistration
             {
                 // Runs even when displaying the image throws, so a bad image never leaves the
                 // timer disarmed.
-                _tmr.Start();
+                _scanTimer.Start();
             }
         }
 
@@ -465,7 +465,7 @@ namespace Zalleren.Net2.FingerprintRegistration
         {
             // A Windows Forms timer keeps ticking until stopped, so it is stopped at once to
             // report the stall only once.
-            _tmr.Stop();
+            _scanTimer.Stop();
 
             _telbenor_detail.ScanSucessful = false;
 
@@ -520,43 +520,42 @@ namespace Zalleren.Net2.FingerprintRegistration
         private Bitmap ResizeFingerprintImage(Image imgToResize, Size size)
         {
             // Creates a new bitmap scaled to the given size. The source image is left untouched.
-            var imgScanned = new Bitmap(imgToResize, size);
-            return imgScanned;
+            return new Bitmap(imgToResize, size);
         }
 
         private string GetTELBENOROutcomeMessage(TelbenorReaderStatus outcome)
         {
-            WorkflowMessagesEnum wfm;
+            WorkflowMessagesEnum message;
 
             switch (outcome)
             {
                 case TelbenorReaderStatus.Exception_ARGO_FP_SCAN_EXCEPTION:
-                    wfm = WorkflowMessagesEnum.Exception_ARGO_FP_SCAN_EXCEPTION;
+                    message = WorkflowMessagesEnum.Exception_ARGO_FP_SCAN_EXCEPTION;
                     break;
                 case TelbenorReaderStatus.Error_CommunicationLost:
-                    wfm = WorkflowMessagesEnum.Error_CommunicationLost;
+                    message = WorkflowMessagesEnum.Error_CommunicationLost;
                     break;
                 case TelbenorReaderStatus.Error_NoFingerprintOnWorkflowDatabase:
-                    wfm = WorkflowMessagesEnum.Error_NoFingerprintOnWorkflowDatabase;
+                    message = WorkflowMessagesEnum.Error_NoFingerprintOnWorkflowDatabase;
                     break;
                 case TelbenorReaderStatus.Error_ReaderDisconnected:
-                    wfm = WorkflowMessagesEnum.Error_ReaderDisconnected;
+                    message = WorkflowMessagesEnum.Error_ReaderDisconnected;
                     break;
                 case TelbenorReaderStatus.Success:
-                    wfm = WorkflowMessagesEnum.EnrollSuccessMessage;
+                    message = WorkflowMessagesEnum.EnrollSuccessMessage;
                     break;
                 case TelbenorReaderStatus.Error_TimeOut:
-                    wfm = WorkflowMessagesEnum.Error_TimeOut;
+                    message = WorkflowMessagesEnum.Error_TimeOut;
                     break;
                 case TelbenorReaderStatus.Error_FingerprintUnverified:
-                    wfm = WorkflowMessagesEnum.Error_ReaderDisconnected;
+                    message = WorkflowMessagesEnum.Error_ReaderDisconnected;
                     break;
                 default:
-                    wfm = WorkflowMessagesEnum.Failed;
+                    message = WorkflowMessagesEnum.Failed;
                     break;
             }
 
-            return Language.Language.GetText((int) wfm);
+            return Language.Language.GetText((int) message);
         }
 
         #endregion

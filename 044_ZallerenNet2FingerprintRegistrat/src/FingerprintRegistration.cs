@@ -31,7 +31,7 @@ namespace Zalleren.Net2.FingerprintRegistration
         [ComVisible(false)]
         public bool _FormClosed { get; private set; }
 
-        private EnrollmentForm ef;
+        private EnrollmentForm _enrollmentForm;
         private bool _disposed;
 
         public FingerprintRegistration()
@@ -47,8 +47,8 @@ namespace Zalleren.Net2.FingerprintRegistration
 
             // The form reads the user (name, templates, enrolment) while it is built.
             _detail.UserID = userId;
-            ef = new EnrollmentForm(timeout, dbCnn, ref _detail);
-            ef.FormClosed += SetFormClosed;
+            _enrollmentForm = new EnrollmentForm(timeout, dbCnn, ref _detail);
+            _enrollmentForm.FormClosed += SetFormClosed;
         }
 
         /// <summary>
@@ -145,8 +145,8 @@ namespace Zalleren.Net2.FingerprintRegistration
             // The flag makes repeated Dispose calls leave the form alone.
             if (!_disposed)
             {
-                if (disposing && ef != null)
-                    ef.Dispose();
+                if (disposing && _enrollmentForm != null)
+                    _enrollmentForm.Dispose();
             }
             _disposed = true;
         }

@@ -28,11 +28,11 @@ namespace Zalleren.Net2.FingerprintRegistration.Language
             {
                 if (p.Tag != null)
                 {
-                    int num;
+                    int stringId;
                     // Tags that do not parse as an integer leave Text unchanged.
-                    if (int.TryParse(p.Tag.ToString(), out num))
+                    if (int.TryParse(p.Tag.ToString(), out stringId))
                     {
-                        p.Text = Lang.LoadString(num);
+                        p.Text = Lang.LoadString(stringId);
                     }
                 }
             }
@@ -50,16 +50,15 @@ namespace Zalleren.Net2.FingerprintRegistration.Language
         /// <returns></returns>
         public static string GetText(int id)
         {
-            string s = Lang.LoadString(id);
+            string text = Lang.LoadString(id);
             // A missing id is logged at Info level and returned as an empty string, so callers
             // never receive null.
-            if (s == null)
+            if (text == null)
             {
-                string message = string.Format("Fault Code:{0}", id);
-                _logger.Info(message);
+                _logger.Info(string.Format("Fault Code:{0}", id));
                 return string.Empty;
             }
-            return s;
+            return text;
         }
 
         /// <summary>
@@ -73,17 +72,17 @@ namespace Zalleren.Net2.FingerprintRegistration.Language
         /// <returns></returns>
         public static string GetTextParams(int id, params object[] args)
         {
-            string s = Lang.LoadString(id.ToString());
-            if (!string.IsNullOrEmpty(s))
+            string text = Lang.LoadString(id.ToString());
+            if (!string.IsNullOrEmpty(text))
             {
                 // Placeholders are 1-based: args[0] replaces {1}. For example, "{1} of {2}" with
                 // (3, 5) gives "3 of 5". A null or empty lookup result is returned unchanged.
                 for (int i = 0; i < args.Length; i++)
                 {
-                    s = s.Replace(string.Format("{{{0}}}", i + 1), args[i].ToString());
+                    text = text.Replace(string.Format("{{{0}}}", i + 1), args[i].ToString());
                 }
             }
-            return s;
+            return text;
         }
     }
 }

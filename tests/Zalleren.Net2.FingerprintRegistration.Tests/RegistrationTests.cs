@@ -23,7 +23,7 @@ namespace Zalleren.Net2.FingerprintRegistration.Tests
 
                 // The title gets " - <name>" only for a user whose name is known; this user's name is
                 // empty, so a bare " - " would mean the dialog read the user before it was given.
-                var form = (Form)typeof(FingerprintRegistration).GetField("ef", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(registration);
+                var form = (Form)typeof(FingerprintRegistration).GetField("_enrollmentForm", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(registration);
                 Assert.Equal("Fingerprint Registration", form.Text);
                 Assert.False(registration.EnrollmentSucessful());
             }
