@@ -660,13 +660,13 @@ namespace Zalleren.Net2.TelbenorReaderComms
             Rectangle rectLock = new Rectangle(0, 0, bmp.Width, bmp.Height);
             System.Drawing.Imaging.BitmapData bmpdata = bmp.LockBits(rectLock, System.Drawing.Imaging.ImageLockMode.ReadOnly, bmp.PixelFormat);
 
-            // Despite its name, pixelSize is the absolute stride: the length of one row in bytes,
-            // including any padding.
-            int pixelSize = Math.Abs(bmpdata.Stride);
+            // rowStride is the absolute stride: the length of one row in bytes, including any
+            // padding.
+            int rowStride = Math.Abs(bmpdata.Stride);
             IntPtr rgbvalues = bmpdata.Scan0;
             // For example, an 8 bits per pixel bitmap 250 pixels wide has a stride of 252, because
             // rows are padded to four bytes. Over 250 rows that gives 63000 bytes copied.
-            int bytesCount = pixelSize * bmp.Height;
+            int bytesCount = rowStride * bmp.Height;
 
             byte[] imageData = new byte[bytesCount];
             System.Runtime.InteropServices.Marshal.Copy(rgbvalues, imageData, 0, bytesCount);
@@ -675,27 +675,27 @@ namespace Zalleren.Net2.TelbenorReaderComms
 
             // The output holds exactly Width * Height bytes with the row padding dropped. A
             // 256x256 image gives 65536 bytes.
-            byte[] iev = new byte[bmp.Width * bmp.Height];
-            int j = 0;
-            int tempIndex;
+            byte[] pixels = new byte[bmp.Width * bmp.Height];
+            int pixelIndex = 0;
+            int rowStart;
             for (int i = 0; i < bmp.Height; i += 1)
             {
-                tempIndex = pixelSize * i;
+                rowStart = rowStride * i;
                 // When the stride is negative, rows are taken in reverse order.
                 if (bmpdata.Stride < 0)
                 {
-                    tempIndex = pixelSize * (bmp.Height - i - 1);
+                    rowStart = rowStride * (bmp.Height - i - 1);
                 }
 
-                for (int r = 0; r < bmp.Width; r += 1)
+                for (int column = 0; column < bmp.Width; column += 1)
                 {
                     // Only the first Width bytes of each row are kept, so padding bytes never
                     // reach the reader.
-                    iev[j++] = imageData[tempIndex + r];
+                    pixels[pixelIndex++] = imageData[rowStart + column];
                 }
             }
 
-            return iev;
+            return pixels;
         }
 
         /// <summary>

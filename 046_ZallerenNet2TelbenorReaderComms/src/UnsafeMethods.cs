@@ -142,37 +142,37 @@ namespace Zalleren.Net2.TelbenorReaderComms
                 return null;
             }
             var bmp = new Bitmap(width, height, PixelFormat.Format8bppIndexed);
-            var Entries = bmp.Palette;
+            var palette = bmp.Palette;
             // An 8bpp indexed palette has 256 entries, so entry i becomes grey level i and each
             // byte maps directly to its own shade.
-            for (var iter = 0; iter < Entries.Entries.Length; iter += 1)
+            for (var iter = 0; iter < palette.Entries.Length; iter += 1)
             {
-                Entries.Entries[iter] = Color.FromArgb(255, iter, iter, iter);
+                palette.Entries[iter] = Color.FromArgb(255, iter, iter, iter);
             }
-            bmp.Palette = Entries;
+            bmp.Palette = palette;
             var bmd = bmp.LockBits(new Rectangle(0, 0, width, height), ImageLockMode.WriteOnly,
                 bmp.PixelFormat);
             // Stride is padded to a multiple of 4, so a 250-pixel row occupies 252 bytes. Rows are
             // laid out using the stride and not the width.
             var step = bmd.Stride > 0 ? bmd.Stride : -bmd.Stride;
             var size = step * height;
-            var rdata = new byte[size];
+            var pixelData = new byte[size];
             var pos = bmd.Scan0;
             for (var y = 0; y < height; y += 1)
             {
-                var scaled = step * y;
+                var rowStart = step * y;
                 // A negative stride means the bitmap is stored bottom-up, so source row y goes to
                 // the mirrored row instead.
                 if (bmd.Stride < 0)
                 {
-                    scaled = step * (height - y - 1);
+                    rowStart = step * (height - y - 1);
                 }
                 for (var x = 0; x < width; x += 1)
                 {
-                    rdata[scaled + x] = data[0 + width * y + x];
+                    pixelData[rowStart + x] = data[width * y + x];
                 }
             }
-            Marshal.Copy(rdata, 0, pos, size);
+            Marshal.Copy(pixelData, 0, pos, size);
             bmp.UnlockBits(bmd);
             return bmp;
         }
@@ -418,10 +418,10 @@ namespace Zalleren.Net2.TelbenorReaderComms
             _gFpEnumerate[nPos].FingerNum = fingerNo;
             _gFpEnumerate[nPos].Manager = 0;
             _gFpEnumerate[nPos].Reserved = 0;
-            var num = OemCmdEnumerateW(Convert.ToUInt16(nPos));
-            if (num != 0)
+            var writeResult = OemCmdEnumerateW(Convert.ToUInt16(nPos));
+            if (writeResult != 0)
             {
-                return num;
+                return writeResult;
             }
             return 0;
         }
@@ -475,8 +475,8 @@ namespace Zalleren.Net2.TelbenorReaderComms
             {
                 *outParam = dwData;
             }
-            int num = cmdRet;
-            if (num >= 0)
+            int result = cmdRet;
+            if (result >= 0)
             {
                 if (outSize > 0u)
                 {
@@ -484,24 +484,24 @@ namespace Zalleren.Net2.TelbenorReaderComms
                     {
                         // The receive branch and the send branch are exclusive. A nonzero outSize
                         // always takes the receive path, and any input buffer is then ignored.
-                        num = ((!bBigData)
-                            ? ((UnsafeNativeMethods.RecDataX((char*)outBuffer, outSize) == 1) ? num : OemError.ERROR_GET_RESPONSE_TIMEOUT)
-                            : ((UnsafeNativeMethods.RecBigDataX((char*)outBuffer, outSize) == 1) ? num : OemError.ERROR_GET_RESPONSE_TIMEOUT));
+                        result = ((!bBigData)
+                            ? ((UnsafeNativeMethods.RecDataX((char*)outBuffer, outSize) == 1) ? result : OemError.ERROR_GET_RESPONSE_TIMEOUT)
+                            : ((UnsafeNativeMethods.RecBigDataX((char*)outBuffer, outSize) == 1) ? result : OemError.ERROR_GET_RESPONSE_TIMEOUT));
                     }
                 }
                 else
                 {
                     if (inSize != 0u && inBuffer != null)
                     {
-                        num = ((!bBigData)
-                            ? ((UnsafeNativeMethods.SendDataX((char*)inBuffer, inSize) == 1) ? num : OemError.ERROR_COMMUNICATION_TIMEOUT)
-                            : ((UnsafeNativeMethods.SendBigDataX((char*)inBuffer, inSize) == 1) ? num : OemError.ERROR_COMMUNICATION_TIMEOUT));
+                        result = ((!bBigData)
+                            ? ((UnsafeNativeMethods.SendDataX((char*)inBuffer, inSize) == 1) ? result : OemError.ERROR_COMMUNICATION_TIMEOUT)
+                            : ((UnsafeNativeMethods.SendBigDataX((char*)inBuffer, inSize) == 1) ? result : OemError.ERROR_COMMUNICATION_TIMEOUT));
                         // After the payload has been sent, the reader replies with a second
                         // result. That result is read once, with no polling loop. A send failure
                         // stops here before it is read.
-                        if (num != 0)
+                        if (result != 0)
                         {
-                            return num;
+                            return result;
                         }
                         if (UnsafeNativeMethods.RecExeResultX(&cmdRet, &dwData) != 1)
                         {
@@ -511,10 +511,10 @@ namespace Zalleren.Net2.TelbenorReaderComms
                         {
                             *outParam = dwData;
                         }
-                        num = cmdRet;
-                        if (num < 0)
+                        result = cmdRet;
+                        if (result < 0)
                         {
-                            return num;
+                            return result;
                         }
                     }
                 }
@@ -522,12 +522,12 @@ namespace Zalleren.Net2.TelbenorReaderComms
             // A zero status is replaced by the reply's data word. A successful command therefore
             // returns its payload, such as an enrol count or a slot position, rather than 0.
             // Callers that test for 0 get success only when that payload is also 0.
-            if (num == 0)
+            if (result == 0)
             {
-                num = Convert.ToInt32(dwData);
+                result = Convert.ToInt32(dwData);
             }
 
-            return num;
+            return result;
         }
 
         private unsafe static bool OemCmdEnumCheckPos(uint nPos)
@@ -583,28 +583,28 @@ namespace Zalleren.Net2.TelbenorReaderComms
             {
                 *outParam = dwData;
             }
-            int num = cmdRet;
-            if (num >= 0)
+            int result = cmdRet;
+            if (result >= 0)
             {
                 if (outSize > 0u)
                 {
                     if (outBuffer != null)
                     {
-                        num = ((!bBigData)
-                            ? ((UnsafeNativeMethods.RecDataX((char*)outBuffer, outSize) == 1) ? num : OemError.ERROR_GET_RESPONSE_TIMEOUT)
-                            : ((UnsafeNativeMethods.RecBigDataX((char*)outBuffer, outSize) == 1) ? num : OemError.ERROR_GET_RESPONSE_TIMEOUT));
+                        result = ((!bBigData)
+                            ? ((UnsafeNativeMethods.RecDataX((char*)outBuffer, outSize) == 1) ? result : OemError.ERROR_GET_RESPONSE_TIMEOUT)
+                            : ((UnsafeNativeMethods.RecBigDataX((char*)outBuffer, outSize) == 1) ? result : OemError.ERROR_GET_RESPONSE_TIMEOUT));
                     }
                 }
                 else
                 {
                     if (inSize != 0u && inBuffer != null)
                     {
-                        num = ((!bBigData)
-                            ? ((UnsafeNativeMethods.SendDataX((char*)inBuffer, inSize) == 1) ? num : OemError.ERROR_COMMUNICATION_TIMEOUT)
-                            : ((UnsafeNativeMethods.SendBigDataX((char*)inBuffer, inSize) == 1) ? num : OemError.ERROR_COMMUNICATION_TIMEOUT));
-                        if (num != 0)
+                        result = ((!bBigData)
+                            ? ((UnsafeNativeMethods.SendDataX((char*)inBuffer, inSize) == 1) ? result : OemError.ERROR_COMMUNICATION_TIMEOUT)
+                            : ((UnsafeNativeMethods.SendBigDataX((char*)inBuffer, inSize) == 1) ? result : OemError.ERROR_COMMUNICATION_TIMEOUT));
+                        if (result != 0)
                         {
-                            return num;
+                            return result;
                         }
                         if (UnsafeNativeMethods.RecExeResultX(&cmdRet, &dwData) != 1)
                         {
@@ -614,19 +614,19 @@ namespace Zalleren.Net2.TelbenorReaderComms
                         {
                             *outParam = dwData;
                         }
-                        num = cmdRet;
-                        if (num < 0)
+                        result = cmdRet;
+                        if (result < 0)
                         {
-                            return num;
+                            return result;
                         }
                     }
                 }
             }
-            if (num == 0)
+            if (result == 0)
             {
-                num = Convert.ToInt32(dwData);
+                result = Convert.ToInt32(dwData);
             }
-            return num;
+            return result;
         }
 
         private unsafe static int OemCmdCaptureImg2(int dwTimeout)
@@ -637,12 +637,12 @@ namespace Zalleren.Net2.TelbenorReaderComms
 
         public unsafe static ushort[] GetIndicesByUserId(uint userId)
         {
-            int n;
-            ushort[] array;
+            int checkResult;
+            ushort[] indices;
             // The check's result is ignored, so the returned array is whatever the check produced,
             // including on failure.
-            UnsafeMethods.OemCmdEnumCheckId(userId, &n, out array);
-            return array;
+            UnsafeMethods.OemCmdEnumCheckId(userId, &checkResult, out indices);
+            return indices;
         }
 
         private unsafe static bool OemCmdEnumSearchId(uint* pdwId)
@@ -706,10 +706,10 @@ namespace Zalleren.Net2.TelbenorReaderComms
         public unsafe static bool sb_api_search_finger(int* pnPosition)
         {
             *pnPosition = OemCmdEnumSearchPos();
-            int num = *pnPosition;
+            int position = *pnPosition;
             // The reader returns 65535 (FpEnumerateCount) when no finger matches. That value and
             // any negative error both become -1 and false.
-            if (num < 0 || num == FpEnumerateCount)
+            if (position < 0 || position == FpEnumerateCount)
             {
                 *pnPosition = -1;
                 return false;
