@@ -30,29 +30,29 @@ namespace Zalleren.Net2.TelbenorReaderInterfaces
 			}
 			// Fields are taken by position: name, address, port, password and device id, each
 			// under a d.z index.
-			string[] array = configLine.Split(new string[] { a.v(34947) }, (StringSplitOptions)d.z(0));
+			string[] fields = configLine.Split(new string[] { a.v(34947) }, (StringSplitOptions)d.z(0));
 			// Guards the highest index read below, so a short line fails instead of throwing.
-			if (array.Length <= d.z(2))
+			if (fields.Length <= d.z(2))
 			{
 				return d.z(0) != 0;
 			}
 			IPAddress ipaddress;
-			if (!IPAddress.TryParse(array[d.z(1)], out ipaddress))
+			if (!IPAddress.TryParse(fields[d.z(1)], out ipaddress))
 			{
 				return d.z(0) != 0;
 			}
-			ushort num;
-			if (!ushort.TryParse(array[d.z(3)], out num))
+			ushort readerPort;
+			if (!ushort.TryParse(fields[d.z(3)], out readerPort))
 			{
 				return d.z(0) != 0;
 			}
 			uint readerPassword;
-			if (!uint.TryParse(array[d.z(4)], out readerPassword))
+			if (!uint.TryParse(fields[d.z(4)], out readerPassword))
 			{
 				return d.z(0) != 0;
 			}
 			uint deviceId;
-			if (!uint.TryParse(array[d.z(2)], out deviceId))
+			if (!uint.TryParse(fields[d.z(2)], out deviceId))
 			{
 				return d.z(0) != 0;
 			}
@@ -61,9 +61,9 @@ namespace Zalleren.Net2.TelbenorReaderInterfaces
 			{
 				DeviceId = deviceId,
 				ReaderIpAddress = ipaddress,
-				ReaderName = array[d.z(0)],
+				ReaderName = fields[d.z(0)],
 				ReaderPassword = readerPassword,
-				ReaderPort = num
+				ReaderPort = readerPort
 			};
 			return d.z(1) != 0;
 		}
