@@ -25,26 +25,26 @@ namespace Zalleren.Net2.TelbenorReaderSrv
         /// </summary>
         public void IsSoftwareInstalled(out bool isInstalled, out Guid clientId, out int wiegandNo)
         {
-            bool iev = false;
-            int wieg = 0;
+            bool installed = false;
+            int readerWiegandNo = 0;
             // An empty Guid means the reader software is not installed and no client was
             // registered, so the later calls have no session to use.
-            Guid cId = TelbenorReaderServiceHost.AcceptNewTelbenorReaderClient(OperationContext.Current.GetCallbackChannel<ITelbenorReaderSubscriber>());
+            Guid acceptedClientId = TelbenorReaderServiceHost.AcceptNewTelbenorReaderClient(OperationContext.Current.GetCallbackChannel<ITelbenorReaderSubscriber>());
 
-            if (cId != Guid.Empty)
+            if (acceptedClientId != Guid.Empty)
             {
-                iev = true;
+                installed = true;
             }
             // The Wiegand number is read only once a client is accepted, because the state machine
             // exists only after that; otherwise it stays 0.
-            if (iev)
+            if (installed)
             {
-                // Check to see if the reader already has Wiegand. If so, the Client App can't change the wieg string
-                wieg = TelbenorReaderStateMachine.GetWiegandNo();
+                // Check to see if the reader already has Wiegand. If so, the Client App can't change the Wiegand string
+                readerWiegandNo = TelbenorReaderStateMachine.GetWiegandNo();
             }
-            isInstalled = iev;
-            clientId = cId;
-            wiegandNo = wieg;
+            isInstalled = installed;
+            clientId = acceptedClientId;
+            wiegandNo = readerWiegandNo;
         }
 
 

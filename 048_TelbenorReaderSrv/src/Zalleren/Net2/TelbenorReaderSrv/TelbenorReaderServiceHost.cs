@@ -109,8 +109,8 @@ namespace Zalleren.Net2.TelbenorReaderSrv
         public static Guid AcceptNewTelbenorReaderClient(ITelbenorReaderSubscriber callbackClient)
         {
             // Clients are refused before registering when the reader software is missing.
-            bool iev = TelbenorReaderStateMachine.IsTelbenorInstalled();
-            if (iev == false)
+            bool installed = TelbenorReaderStateMachine.IsTelbenorInstalled();
+            if (installed == false)
                 return Guid.Empty;           // Telbenor reader or software is not installed so quit
             
             _logger.Info("TelbenorReaderServiceHost - AcceptNewTelbenorReaderClient");

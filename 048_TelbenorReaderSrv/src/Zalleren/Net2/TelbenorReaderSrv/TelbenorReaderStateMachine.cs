@@ -499,14 +499,14 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                             Direction = System.Data.ParameterDirection.Input,
                             Value = 1
                         };
-                        SqlParameter sqlParameter = new SqlParameter
+                        var userIdParameter = new SqlParameter
                         {
                             ParameterName = "@UserId",
                             SqlDbType = System.Data.SqlDbType.Int,
                             Direction = System.Data.ParameterDirection.Input,
                             Value = userId
                         };
-                        var sqlParameter2 = new SqlParameter
+                        var ethernetReaderAddress = new SqlParameter
                         {
                             ParameterName = "@EthernetReaderAddress",
                             SqlDbType = System.Data.SqlDbType.VarChar,
@@ -514,14 +514,14 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                             Direction = System.Data.ParameterDirection.Input,
                             Value = enrollmentReader.ToString()
                         };
-                        var sqlParameter4 = new SqlParameter
+                        var readerTypeFilter = new SqlParameter
                         {
                             ParameterName = "@ReaderTypeFilter",
                             SqlDbType = System.Data.SqlDbType.Int,
                             Direction = System.Data.ParameterDirection.Input,
                             Value = 2
                         };
-                        cmd.Parameters.AddRange(new SqlParameter[] { commandResult, sqlParameter, sqlParameter2, sqlParameter4 });
+                        cmd.Parameters.AddRange(new SqlParameter[] { commandResult, userIdParameter, ethernetReaderAddress, readerTypeFilter });
 
                         cmd.Connection.Open();
                         cmd.ExecuteNonQuery();
@@ -770,14 +770,14 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                 {
                     using (var cmd = new SqlCommand("dbo.AccessControl_CDTelbenorWorkItemForPropagationOnDelete", cn) { CommandType = System.Data.CommandType.StoredProcedure })
                     {
-                        var sqlParameter = new SqlParameter
+                        var userIdParameter = new SqlParameter
                         {
                             ParameterName = "@UserId",
                             SqlDbType = System.Data.SqlDbType.Int,
                             Direction = System.Data.ParameterDirection.Input,
                             Value = userId
                         };
-                        var sqlParameter2 = new SqlParameter
+                        var commandResult = new SqlParameter
                         {
                             ParameterName = "@CommandResult",
                             SqlDbType = System.Data.SqlDbType.Int,
@@ -809,7 +809,7 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                         };
                         // Parameters are matched by name for a stored procedure, so their order in
                         // this array doesn't matter.
-                        cmd.Parameters.AddRange(new SqlParameter[] { sqlParameter2, sqlParameter, ethernetReaderAddress, workItemWorkType, slotList });
+                        cmd.Parameters.AddRange(new SqlParameter[] { commandResult, userIdParameter, ethernetReaderAddress, workItemWorkType, slotList });
 
                         cmd.Connection.Open();
                         cmd.ExecuteNonQuery();
@@ -941,10 +941,10 @@ namespace Zalleren.Net2.TelbenorReaderSrv
                 //
                 //  Try to get our DEFAULT READER index
                 //
-                string defaultIconReader = Utils.GetDefaultEnrollmentReaderPath();
-                if (File.Exists(defaultIconReader))
+                string defaultReaderPath = Utils.GetDefaultEnrollmentReaderPath();
+                if (File.Exists(defaultReaderPath))
                 {
-                    using (TextReader txtReader = File.OpenText(defaultIconReader))
+                    using (TextReader txtReader = File.OpenText(defaultReaderPath))
                     {
                         if ((!int.TryParse(txtReader.ReadLine(), out enrollmentReaderIndex)))
                         {
