@@ -195,14 +195,14 @@ namespace Zalleren.Net2.ImportExportManager
 						systemEngineers = GetNet2SystemEngineers();
 					}
 
-					SqlParameter[] insertInvalidData =
+					SqlParameter[] systemEngineerParams =
 					{
 						new SqlParameter("@ReplaceExistingUsers", SqlDbType.Bit){ Value = deleteExistingUsers },
 						new SqlParameter("@NewSysEngineers", SqlDbType.NVarChar){ Value = systemEngineers }
 					};
 
 					importDataCommand.CommandType = CommandType.StoredProcedure;
-					importDataCommand.Parameters.AddRange(insertInvalidData);
+					importDataCommand.Parameters.AddRange(systemEngineerParams);
 					importDataCommand.ExecuteNonQuery();
 				}
 
@@ -400,7 +400,7 @@ namespace Zalleren.Net2.ImportExportManager
 
 		public int ImportValidUserDetailsToDatabase(int opId)
 		{
-			int newUser;
+			int newUserId;
 
 			// The {0} placeholder is not formatted here. It reaches the procedure as literal text.
 			string netBeforeImport = Lang.LoadString((int)Language.LanguageIds.ActivityLogBeforeImport) + " {0} " + Lang.LoadString((int)Language.LanguageIds.ActivityLogImportSummary);
@@ -414,7 +414,7 @@ namespace Zalleren.Net2.ImportExportManager
 
 				using (SqlCommand importDataCommand = new SqlCommand(ImportTableQueries.InsertImportData, sqlConnection))
 				{
-					SqlParameter[] insertInvalidData =
+					SqlParameter[] importParams =
 					{
 						new SqlParameter("@RemoveExistingUsers", SqlDbType.Bit){ Value = this.deleteExistingUsers },
 						new SqlParameter("@ActivityLogDefaultValue", SqlDbType.Bit){ Value = activityOnByDefault ? 1 : 0 },
@@ -427,16 +427,16 @@ namespace Zalleren.Net2.ImportExportManager
 					// The commit can take far longer than the 30-second default, so the timeout is
 					// raised to 1000 seconds.
 					importDataCommand.CommandTimeout = 1000;
-					importDataCommand.Parameters.AddRange(insertInvalidData);
+					importDataCommand.Parameters.AddRange(importParams);
 					importDataCommand.ExecuteNonQuery();
 
 					// If the procedure leaves @NewUserDbId as NULL, its value is DBNull and
 					// Convert.ToInt32 throws.
-					newUser = Convert.ToInt32(importDataCommand.Parameters["@NewUserDbId"].Value);
+					newUserId = Convert.ToInt32(importDataCommand.Parameters["@NewUserDbId"].Value);
 				}
 			}
 
-			return newUser;
+			return newUserId;
 		}
 
 		public void ResetImportTables()
@@ -461,14 +461,14 @@ namespace Zalleren.Net2.ImportExportManager
 
 				using (SqlCommand cmd = new SqlCommand(DataAccessLayer.AssaDoor.ImporterQueries.SetExcludedFlagById, sqlConnection))
 				{
-					SqlParameter[] queryRowId =
+					SqlParameter[] excludedFlagParams =
 					{
 						new SqlParameter("@RowId", SqlDbType.Int){ Value = rowId },
 						new SqlParameter("@Excluded", SqlDbType.Bit){ Value = excluded ? 1 : 0 },
 					};
 
 					cmd.CommandType = CommandType.StoredProcedure;
-					cmd.Parameters.AddRange(queryRowId);
+					cmd.Parameters.AddRange(excludedFlagParams);
 					cmd.ExecuteNonQuery();
 				}
 			}
