@@ -21,13 +21,12 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
 
         public string GetInstallLocation()
         {
-            var dir = Registry.GetValue(
+            // Returns null when the key or value is absent; a non-string value makes the cast
+            // throw.
+            return (string)Registry.GetValue(
                 installLocationRegPath,
                 installLocationValue,
                 null);
-            // Returns null when the key or value is absent; a non-string value makes the cast
-            // throw.
-            return (string)dir;
         }
 
         public void UpdateCustomCertificateRegKey(bool isCustom)
@@ -57,7 +56,7 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
                 value = key?.GetValue(certificateKeyValue);
             }
             // A missing value counts as false; any stored value other than "0" counts as true.
-            return (value != null && value.ToString() != "0") ? true : false;
+            return value != null && value.ToString() != "0";
         }
 
         public void UpdateCustomExpiryDate(DateTime expiry)

@@ -19,20 +19,20 @@ namespace Zalleren.Net2.LocalAPI.ConfigurationUtility
 
         public string ReadCurrentCertificate()
         {
-            string CertificateName = string.Empty;
+            string certificateName = string.Empty;
             try
             {
                 // Get certificate info
-                string[] allines = File.ReadAllLines(certificateConfigLocation + @"\ssl-cert.conf");
+                string[] allLines = File.ReadAllLines(certificateConfigLocation + @"\ssl-cert.conf");
                 // UpdateConfigFile writes "ssl on;" first, so the certificate is then on the next line.
-                string certLine = allines[0].StartsWith("ssl on") ? allines[1] : allines[0];
+                string certLine = allLines[0].StartsWith("ssl on") ? allLines[1] : allLines[0];
                 // Takes the directive's value and the text after its last '/', so the result is a
                 // file name only, not a path.
                 string[] row = { certLine.Substring(certLine.IndexOf(' ') + 1).Split('/').Last() };
                 // Drops the last character, the trailing ';' of the directive, and the quotes that
                 // UpdateConfigFile writes, e.g. "a.crt;" gives "a.crt". An empty line throws.
-                CertificateName = row[0].Substring(0, row[0].Length - 1).Trim('"');
-                return CertificateName;
+                certificateName = row[0].Substring(0, row[0].Length - 1).Trim('"');
+                return certificateName;
             }
             catch (Exception)
             {
