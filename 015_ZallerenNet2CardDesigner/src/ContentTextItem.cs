@@ -58,14 +58,8 @@ internal partial class ContentTextItem : TextItem
   protected override void InitialiseCanSetList()
   {
     base.InitialiseCanSetList();
-    List<string> canSetList1 = this._canSetList;
-    PropertyBehaviour propertyBehaviour = PropertyBehaviour.ReadOnly;
-    string str1 = propertyBehaviour.ToString();
-    canSetList1.Add(str1);
-    List<string> canSetList2 = this._canSetList;
-    propertyBehaviour = PropertyBehaviour.Ignore;
-    string str2 = propertyBehaviour.ToString();
-    canSetList2.Add(str2);
+    this._canSetList.Add(PropertyBehaviour.ReadOnly.ToString());
+    this._canSetList.Add(PropertyBehaviour.Ignore.ToString());
   }
 
   public ContentTextItem()
@@ -78,7 +72,7 @@ internal partial class ContentTextItem : TextItem
 
   public override void GotoLongestField()
   {
-    Font font = new Font(this._fontName, (float) this._fontSize, this._fontStyle);
+    Font font = new Font(this._fontName, this._fontSize, this._fontStyle);
     MainHandler.LiveData.GotoLongestField(this._liveField, this._liveFormat, font);
   }
 
@@ -157,10 +151,10 @@ internal partial class ContentTextItem : TextItem
         // the field ID. If there is no underscore or the ID is not a number, the label stays
         // empty.
         string s = this._liveField.ToLower().Replace("field:user", string.Empty);
-        int num = s.IndexOf('_');
-        if (num > 0)
+        int underscoreIndex = s.IndexOf('_');
+        if (underscoreIndex > 0)
         {
-          s = s.Substring(0, num);
+          s = s.Substring(0, underscoreIndex);
           int fieldId;
           if (int.TryParse(s, out fieldId))
           {
@@ -209,23 +203,23 @@ internal partial class ContentTextItem : TextItem
   /// </summary>
   private void ProcessFormattedLiveData(string value)
   {
-    int num1 = 0;
-    string valueString1;
-    string valueString2 = valueString1 = string.Empty;
+    int separatorIndex = 0;
+    string propertyName;
+    string propertyValue = propertyName = string.Empty;
     bool handled = false;
     try
     {
       foreach (string str in value.Split(new char[1]{ '\u00B6' }))
       {
-        num1 = str.IndexOf('=');
+        separatorIndex = str.IndexOf('=');
         // A pair must have a non-empty name before the '=' to count.
-        if (num1 > 0)
+        if (separatorIndex > 0)
         {
-          valueString1 = str.Substring(0, num1);
-          valueString2 = str.Substring(num1 + 1);
-          if (System.Enum.IsDefined(typeof (PropertyType), (object) valueString1))
+          propertyName = str.Substring(0, separatorIndex);
+          propertyValue = str.Substring(separatorIndex + 1);
+          if (System.Enum.IsDefined(typeof (PropertyType), propertyName))
           {
-            PropertyType type = (PropertyType) System.Enum.Parse(typeof (PropertyType), valueString1);
+            PropertyType type = (PropertyType) System.Enum.Parse(typeof (PropertyType), propertyName);
             switch (type)
             {
               // Identity and lock properties are never taken from the data, so formatted data
@@ -238,11 +232,11 @@ internal partial class ContentTextItem : TextItem
               case PropertyType.Text:
                 // Text is written straight to the field, because SetProperty(Text) could end up
                 // back in UpdateTextField.
-                this.HandleSetProperty<string>(valueString2, ref this._text, PropertyType.Text);
+                this.HandleSetProperty<string>(propertyValue, ref this._text, PropertyType.Text);
                 handled = true;
                 continue;
             }
-            this.SetProperty(type, valueString2);
+            this.SetProperty(type, propertyValue);
             handled = true;
           }
         }
@@ -250,7 +244,7 @@ internal partial class ContentTextItem : TextItem
     }
     catch (Exception ex)
     {
-      ContentTextItem._logger.Error((object) string.Format("UpdateTextField: Problem splitting LiveData - {0}", (object) value), ex);
+      ContentTextItem._logger.Error(string.Format("UpdateTextField: Problem splitting LiveData - {0}", value), ex);
     }
     finally
     {

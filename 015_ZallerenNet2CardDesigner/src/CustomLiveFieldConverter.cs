@@ -18,7 +18,7 @@ internal class CustomLiveFieldConverter : StringConverter
   public override TypeConverter.StandardValuesCollection GetStandardValues(
     ITypeDescriptorContext context)
   {
-    return new TypeConverter.StandardValuesCollection((ICollection) CustomLiveFieldConverter.GetFormats(context.Instance as BaseItem));
+    return new TypeConverter.StandardValuesCollection(CustomLiveFieldConverter.GetFormats(context.Instance as BaseItem));
   }
 
   /// <summary>

@@ -82,13 +82,13 @@ namespace Zalleren.Net2.CardDesigner
         public string GetSelectedImage()
 		{
 			// MultiSelect is off, so at most one item is selected.
-			string s = string.Empty;
+			string imageKey = string.Empty;
 
             if (listThumbs.SelectedItems.Count > 0)
             {
-                s = listThumbs.SelectedItems[0].ImageKey;
+                imageKey = listThumbs.SelectedItems[0].ImageKey;
             }
-			return s;
+			return imageKey;
 		}
 
 		/// <summary>

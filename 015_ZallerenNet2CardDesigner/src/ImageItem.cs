@@ -451,9 +451,9 @@ namespace Zalleren.Net2.CardDesigner
       {
         float drawWidth = _widthPx - 2 * borderSize;
         float drawHeight = _heightPx - 2 * borderSize;
-        float scale1 = drawWidth / bmpIn.Width;
-        float scale2 = drawHeight / bmpIn.Height;
-        float zoomScale = Math.Min(scale1, scale2);
+        float widthScale = drawWidth / bmpIn.Width;
+        float heightScale = drawHeight / bmpIn.Height;
+        float zoomScale = Math.Min(widthScale, heightScale);
         // The offsets are measured from the full width and height, not the area inside the border,
         // and they are never negative.
         offsetX = (float)(Math.Max(_widthPx - zoomScale * bmpIn.Width, 0) / 2);

@@ -16,35 +16,35 @@ namespace Zalleren.Net2.CardDesigner
         {
             add
             {
-                EventHandler x;
-                System.EventHandler s;
+                EventHandler updated;
+                System.EventHandler expected;
 
-                System.EventHandler e = finished;
+                System.EventHandler current = finished;
                 // Compare-and-swap loop. If another thread changes finished between the read and
                 // the swap, the loop retries with the new value, so no concurrent add or remove is
                 // lost.
                 do
                 {
-                    s = e;
-                    x = (EventHandler)System.Delegate.Combine(s, value);
-                    e = System.Threading.Interlocked.CompareExchange(ref finished, x, s);
+                    expected = current;
+                    updated = (EventHandler)System.Delegate.Combine(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref finished, updated, expected);
                 }
-                while ((object)e != s);
+                while ((object)current != expected);
             }
             remove
             {
-                EventHandler x;
-                System.EventHandler s;
+                EventHandler updated;
+                System.EventHandler expected;
 
-                System.EventHandler e = finished;
+                System.EventHandler current = finished;
 
                 do
                 {
-                    s = e;
-                    x = (EventHandler)System.Delegate.Remove(s, value);
-                    e = System.Threading.Interlocked.CompareExchange(ref finished, x, s);
+                    expected = current;
+                    updated = (EventHandler)System.Delegate.Remove(expected, value);
+                    current = System.Threading.Interlocked.CompareExchange(ref finished, updated, expected);
                 }
-                while ((object)e != s);
+                while ((object)current != expected);
             }
         }
 

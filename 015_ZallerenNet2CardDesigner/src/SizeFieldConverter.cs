@@ -41,7 +41,7 @@ internal class SizeFieldConverter : StringConverter
       return base.ConvertFrom(context, culture, value);
     // Throws on text that is not an integer, and the grid shows that as an invalid value.
     result = int.Parse(value.ToString());
-    return (object) result;
+    return result;
   }
 
   public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
@@ -52,6 +52,6 @@ internal class SizeFieldConverter : StringConverter
   public override TypeConverter.StandardValuesCollection GetStandardValues(
     ITypeDescriptorContext context)
   {
-    return new TypeConverter.StandardValuesCollection((ICollection) SizeFieldConverter.FontSizes);
+    return new TypeConverter.StandardValuesCollection(SizeFieldConverter.FontSizes);
   }
 }

@@ -124,24 +124,24 @@ namespace Zalleren.Net2.CardDesigner
 
 		private void Initialise()
 		{
-			string res = string.Empty;
+			string contentFieldsXml = string.Empty;
 			try
 			{
 				// get the Content fields
-				res = new DataAccess().GetSetting("CardContentFields", false );
+				contentFieldsXml = new DataAccess().GetSetting("CardContentFields", false );
 				// An empty setting is treated as an error, and the message in the catch includes
 				// the raw XML.
-				if (res.Equals(string.Empty) )
+				if (contentFieldsXml.Equals(string.Empty) )
 					throw new Exception("Invalid Content Fields returned from database");
 
 
 				// decode the content fields
-				DecodeContentFields( res);
+				DecodeContentFields( contentFieldsXml);
 						
 			}
 			catch (Exception exception)
 			{
-				throw new Exception( "ToolboxObject.Initialise() error combining XML for Group and XML for ContentFields (200302). XML is as follows: " + res, exception);
+				throw new Exception( "ToolboxObject.Initialise() error combining XML for Group and XML for ContentFields (200302). XML is as follows: " + contentFieldsXml, exception);
 			}
 		}
 		#endregion
@@ -201,13 +201,13 @@ namespace Zalleren.Net2.CardDesigner
 					// the current zoom.
 					itemClone.SetZoomScale( _currentScale );
 
-					DragHandler.DragObject obj = new DragHandler.DragObject();
-					obj.BaseItem = itemClone;
-					obj.DragMode = DragHandler.DragMode.Content;
+					DragHandler.DragObject dragObject = new DragHandler.DragObject();
+					dragObject.BaseItem = itemClone;
+					dragObject.DragMode = DragHandler.DragMode.Content;
 
 					CreateCursor( itemClone );
 
-					this.DoDragDrop( obj, DragDropEffects.Copy);
+					this.DoDragDrop( dragObject, DragDropEffects.Copy);
 				}
 			}
 			catch (Exception exception)

@@ -96,28 +96,28 @@ namespace Zalleren.Net2.CardDesigner
 		/// </summary>
 		public System.Object Redo()
 		{
-			object obj = null;
+			object entry = null;
 			if (this.CanRedo() == true)
 			{
 				// set object to current item in list
-				obj = _undoList[_readPointer];
+				entry = _undoList[_readPointer];
 				// increment read pointer
 				_readPointer++;
 			}
-			return obj;
+			return entry;
 		}
 
 		public System.Object Undo()
 		{
-			object obj = null;
+			object entry = null;
 			if (this.CanUndo() == true)
 			{
 				// decrement readpointer
 				_readPointer--;
 				// set object to current item in list
-				obj = _undoList[_readPointer];
+				entry = _undoList[_readPointer];
 			}
-			return obj;
+			return entry;
 		}
 		#endregion
 	}
