@@ -56,8 +56,7 @@ namespace Zalleren.Net2.Core
                 // The exception propagates to the caller; no database call is made on this path.
                 throw new System.Security.Authentication.AuthenticationException();
             }
-            string xml = DataProvider.ObtainXmlFromDatabase("TSM_VIEWTIMESHEETCATEGORIES");
-            return xml;
+            return DataProvider.ObtainXmlFromDatabase("TSM_VIEWTIMESHEETCATEGORIES");
         }
 
         /// <summary>
@@ -77,8 +76,7 @@ namespace Zalleren.Net2.Core
                 _logger.Error("Assembly does not have a valid strong name. Please recompile!");
                 throw new System.Security.Authentication.AuthenticationException();
             }
-            string xml = DataProvider.ObtainXmlFromDatabase("TSM_VIEWSTAFFCATEGORIES");
-            return xml;
+            return DataProvider.ObtainXmlFromDatabase("TSM_VIEWSTAFFCATEGORIES");
         }
 
         /// <summary>
