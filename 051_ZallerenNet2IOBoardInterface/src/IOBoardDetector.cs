@@ -696,21 +696,21 @@ namespace Zalleren.Net2.IOBoardInterface
                 foundIOBoards.Add(m.MacAddress);
             }
 
-            var tN = new Thread[foundIOBoards.Count];
+            var workerThreads = new Thread[foundIOBoards.Count];
 
             _logger.InfoFormat("ParallelTest found: {0} boards, IDs:\n {1} Oldcount: {2}", foundIOBoards.Count, sb, oldCount);
 
-            var x = 0;
+            var threadIndex = 0;
             foreach (var m in foundIOBoards)
             {
-                tN[x] = new Thread(PTest)
+                workerThreads[threadIndex] = new Thread(PTest)
                 {
                     Name = "WorkerThread: " + m.FormattedValue,
                     IsBackground = true
                 };
                 Thread.Sleep(1024);
-                tN[x].Start(m.FormattedValue);
-                x++;
+                workerThreads[threadIndex].Start(m.FormattedValue);
+                threadIndex++;
             }
         }
 

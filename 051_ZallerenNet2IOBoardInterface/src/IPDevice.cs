@@ -1414,9 +1414,9 @@ namespace Zalleren.Net2.IOBoardInterface
         {
             try
             {
-                var temp = Heartbeat;
+                var handlers = Heartbeat;
                 System.Console.Write(".");
-                if (temp != null)
+                if (handlers != null)
                 {
                     Heartbeat(this, new EventArgs());
                 }

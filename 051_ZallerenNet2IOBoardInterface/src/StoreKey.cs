@@ -27,8 +27,7 @@ namespace Zalleren.Net2.IOBoardInterface
 
 		    // Opens the named container, or creates it with a new 2048-bit key if it does not
 		    // exist yet.
-		    RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(2048, cspParams);
-		    return rsa;
+		    return new RSACryptoServiceProvider(2048, cspParams);
 	    }
 
 	    /// <summary>
@@ -41,8 +40,7 @@ namespace Zalleren.Net2.IOBoardInterface
 		    cspParams.KeyContainerName = ContainerName;
 
 		    // Open the key container
-		    RSACryptoServiceProvider rsa = new RSACryptoServiceProvider(cspParams);
-		    return rsa;
+		    return new RSACryptoServiceProvider(cspParams);
 	    }
 
 	    /// <summary>
