@@ -236,8 +236,7 @@ namespace Zalleren.Net2.Timeline
         private static int GetAutologOutInterval()
         {
             DataAccess da = new DataAccess();
-            int i = da.GetAutoLogoutInterval();
-            return i;
+            return da.GetAutoLogoutInterval();
         }
 
         private void HandleSetUserLastActive(object sender, EventArgs e)
