@@ -743,7 +743,7 @@ namespace Zalleren.Net2.Timeline.Control
 
 			// Minutes are divided by 1440, so a DayWidth spans a whole day. For example, 13:30
 			// gives 810 / 1440 = 0.5625 day widths past the start of today.
-			width = (float)ts.TotalMinutes / 1440 * _viewControl.DayWidth;
+			width = (float)ts.TotalMinutes / UserDay.MINUTES_IN_DAY * _viewControl.DayWidth;
 
 			top    = new PointF( x + width, 10);
 			bottom = new PointF( x + width, height);

@@ -48,7 +48,7 @@ namespace Zalleren.Net2.Timeline.Control
         {
             // Minutes map onto the width over a 1440-minute day, e.g. 720 mins at width 400 gives
             // x = 200.
-            float curX = (float)TimeMins / 1440 * width;
+            float curX = (float)TimeMins / UserDay.MINUTES_IN_DAY * width;
             // Hit rectangle is 10 wide, centred on the event's x, in a thin band at y 8.
             return new RectangleF(curX - 5, 8, 10, 2);
         }
@@ -94,8 +94,8 @@ namespace Zalleren.Net2.Timeline.Control
         {
             // Same minutes-to-pixels scale as access events; e.g. 480 to 1020 at width 1440 spans
             // x 480 to 1020.
-            float startX = (float)StartMins / 1440 * width;
-            float endX = (float)EndMins / 1440 * width;
+            float startX = (float)StartMins / UserDay.MINUTES_IN_DAY * width;
+            float endX = (float)EndMins / UserDay.MINUTES_IN_DAY * width;
             // Full 15-pixel band height, so a period covers the whole row.
             return new RectangleF(startX, 0, endX - startX, 15);
         }

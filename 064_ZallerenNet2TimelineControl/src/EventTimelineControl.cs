@@ -834,26 +834,26 @@ namespace Zalleren.Net2.Timeline.Control
 
         private void RefreshCentreDayDisplay()
         {
-            int a;
+            int minuteOfDay;
 
             DateTime date;
 
-            float dd2 = _viewControl.GetCentreDay();
+            float centreDay = _viewControl.GetCentreDay();
 
             // Turns the fractional part of the centre day into minutes of the day. For example,
             // 2.75 gives 0.75 * 1440 = 1080 minutes (18:00), so the time label reads T:18:00.
-            a = (int)((float)( dd2 - (int)dd2 ) * 1440);
+            minuteOfDay = (int)((float)( centreDay - (int)centreDay ) * UserDay.MINUTES_IN_DAY);
 
             date = _dataDocument.StartDate;
 
-            date = date.AddMinutes(a);
+            date = date.AddMinutes(minuteOfDay);
 
             cursorTimeLabel.Text = string.Format(@"T:{0}", date.ToShortTimeString());
 
             // The whole-day part is added only after the time label is written. Both labels
             // therefore come from the same start date, and the date label here moves on 2 days for
             // a centre day of 2.75.
-            date = date.AddDays((int)dd2);
+            date = date.AddDays((int)centreDay);
 
             cursorDateLabel.Text = string.Format(@"D:{0}", date.ToShortDateString());
             cursorDateLabel.Refresh();

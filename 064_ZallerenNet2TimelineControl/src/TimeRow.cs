@@ -190,8 +190,8 @@ namespace Zalleren.Net2.Timeline.Control
 
         private void MediumDraw(Graphics dc)
         {
-            PointF p = default(PointF);
-            string s = default(string);
+            PointF position = default(PointF);
+            string dayText = default(string);
             Int32 width = 0;
 
             // width builds up one DayWidth per visible day, so day i starts at OffsetX + (i -
@@ -200,16 +200,16 @@ namespace Zalleren.Net2.Timeline.Control
             {
                 DateTime day = _startDate.AddDays(i);
 
-                p = new PointF(_viewControl.OffsetX + width, 2);
+                position = new PointF(_viewControl.OffsetX + width, 2);
 
                 // Odd months use MonthAColour and even months MonthBColour.
-                DrawBackground(dc, p, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
+                DrawBackground(dc, position, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
 
-                p = new PointF(_viewControl.OffsetX + width, 21);
+                position = new PointF(_viewControl.OffsetX + width, 21);
 
-                s = String.Format("{0}", day);
+                dayText = String.Format("{0}", day);
 
-                dc.DrawString(s, new Font("Arial", 8), Brushes.Black, p);
+                dc.DrawString(dayText, new Font("Arial", 8), Brushes.Black, position);
 
                 DrawCalibration(dc, _viewControl.OffsetX + width, 2, _viewControl.DayWidth, _viewControl.CurrentDrawMode);
 
@@ -219,7 +219,7 @@ namespace Zalleren.Net2.Timeline.Control
 
         private void LightDraw(Graphics dc)
         {
-            PointF p = default(PointF);
+            PointF position = default(PointF);
             Int32 width = 0;
 
             // Indexes of visible days that fall on the 1st, used for the month labels once all
@@ -232,13 +232,13 @@ namespace Zalleren.Net2.Timeline.Control
             {
                 var day = _startDate.AddDays(i);
 
-                p = new PointF(_viewControl.OffsetX + width, 2);
+                position = new PointF(_viewControl.OffsetX + width, 2);
 
-                DrawBackground(dc, p, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
+                DrawBackground(dc, position, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
 
-                p = new PointF(_viewControl.OffsetX + width, 21);
+                position = new PointF(_viewControl.OffsetX + width, 21);
 
-                dc.DrawString(day.Day.ToString(), new Font("Arial", 8), Brushes.Black, p);
+                dc.DrawString(day.Day.ToString(), new Font("Arial", 8), Brushes.Black, position);
 
                 if (day.Day == 1)
                     monthChange.Add(i);
@@ -251,30 +251,30 @@ namespace Zalleren.Net2.Timeline.Control
                 // The month label starts two days to the left of the 1st; with StartDayIndex 0, a
                 // 1st at index 10 and DayWidth 12 it is drawn at OffsetX + 96.
                 var dayWidth = (Int32)((monthIndex - _viewControl.StartDayIndex - 2) * _viewControl.DayWidth);
-                p = new PointF(_viewControl.OffsetX + dayWidth, 7);
-                dc.DrawString(String.Format("{0}", day), new Font("Arial", 8), Brushes.Black, p);
+                position = new PointF(_viewControl.OffsetX + dayWidth, 7);
+                dc.DrawString(String.Format("{0}", day), new Font("Arial", 8), Brushes.Black, position);
             }
         }
 
         private void DetailDraw(Graphics dc)
         {
-            PointF p = default(PointF);
-            string s = default(string);
+            PointF position = default(PointF);
+            string dayText = default(string);
             Int32 width = 0;
 
             for (Int32 i = _viewControl.StartDayIndex; i <= _viewControl.EndDayIndex; i++)
             {
                 DateTime day = _startDate.AddDays(i);
 
-                p = new PointF(_viewControl.OffsetX + width, 2);
+                position = new PointF(_viewControl.OffsetX + width, 2);
 
-                DrawBackground(dc, p, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
+                DrawBackground(dc, position, ((day.Month & 1) == 1), _viewControl.DayWidth, 6);
 
-                p = new PointF(_viewControl.OffsetX + width, 21);
+                position = new PointF(_viewControl.OffsetX + width, 21);
 
-                s = String.Format("{0}", day);
+                dayText = String.Format("{0}", day);
 
-                dc.DrawString(s, new Font("Verdana", 8), Brushes.Black, p);
+                dc.DrawString(dayText, new Font("Verdana", 8), Brushes.Black, position);
 
                 DrawCalibration(dc, _viewControl.OffsetX + width, 2, _viewControl.DayWidth, _viewControl.CurrentDrawMode);
 
