@@ -92,7 +92,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
                 // OpenDoorAsync is reached through a cast to ICommandsService, so the injected
                 // instance must implement that interface as well, or the cast throws
                 // InvalidCastException, which this action does not catch.
-                var response = await ((ICommandsService)_commandsService).OpenDoorAsync(input);
+                var response = await _commandsService.OpenDoorAsync(input);
                 return Ok(response);
             }
             catch (DataServiceDataValidationException dse)

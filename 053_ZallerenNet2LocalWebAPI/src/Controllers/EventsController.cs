@@ -49,7 +49,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
         [ResponseType(typeof(Event[]))]
         public async Task<IHttpActionResult> GetLatestUnknownTokens(int? max = null)
         {
-            var data = await ((IEventsQueryService)_eventsService).GetLatestUnknownTokenAccessEventsAsync(max ?? 50);
+            var data = await _eventsService.GetLatestUnknownTokenAccessEventsAsync(max ?? 50);
             return Ok(data);
         }
 
@@ -68,7 +68,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
         {
             try
             {
-                await ((IEventWriterService)_eventsService).AddNewSystemEvent(newEvent.UserId, newEvent.SystemEventID, newEvent.SystemEventSubTypeID, newEvent.EventDetails);
+                await _eventsService.AddNewSystemEvent(newEvent.UserId, newEvent.SystemEventID, newEvent.SystemEventSubTypeID, newEvent.EventDetails);
                 return StatusCode(HttpStatusCode.Created);
             }
             catch (Exception)

@@ -126,7 +126,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
             // This cast assumes the injected report service also implements
             // IRollCallReportsQueryService. If it does not, the request fails with an
             // InvalidCastException rather than a 404.
-            var result = await ((IRollCallReportsQueryService)_rollCallReportsService).GetRollCallReportItems(rollCallReportId: id);
+            var result = await _rollCallReportsService.GetRollCallReportItems(rollCallReportId: id);
             return Ok(result);
         }
 
@@ -144,7 +144,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
         {
             try
             {
-                var result = await ((IRollCallReportsQueryService)_rollCallReportsService).GetRollCallReportItem(rollCallReportId: id, userId: userId);
+                var result = await _rollCallReportsService.GetRollCallReportItem(rollCallReportId: id, userId: userId);
                 return Ok(result);
             }
             catch (DataServiceDataNotFoundException)
@@ -192,7 +192,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
         [HttpPost, Route("{id}/reportitems/{userId}/safeupdates")]
         public async Task<IHttpActionResult> CreateSafeUserRecord(int id, int userId, [FromBody] RollCallReportSafeUser safeUser)
         {
-            var rollCallReportItem = await ((IRollCallReportsQueryService)_rollCallReportsService).GetRollCallReportItem(rollCallReportId: id, userId: userId);
+            var rollCallReportItem = await _rollCallReportsService.GetRollCallReportItem(rollCallReportId: id, userId: userId);
             // This null check covers a query that returns null. GetRollCallReportItem above
             // instead maps DataServiceDataNotFoundException to 404, and that exception is not
             // caught here, so it propagates from this action.
@@ -219,7 +219,7 @@ namespace Zalleren.Net2.LocalWebApi.Controllers
         [HttpDelete, Route("{id}/reportitems/{userId}/safeupdates/{safeById}")]
         public async Task<IHttpActionResult> DeleteSafeUserRecord(int id, int userId, int safeById)
         {
-            var rollCallReportItem = await ((IRollCallReportsQueryService)_rollCallReportsService).GetRollCallReportItem(rollCallReportId: id, userId: userId);
+            var rollCallReportItem = await _rollCallReportsService.GetRollCallReportItem(rollCallReportId: id, userId: userId);
             if (rollCallReportItem == null)
             {
                 return NotFound();

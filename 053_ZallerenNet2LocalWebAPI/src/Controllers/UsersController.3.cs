@@ -175,14 +175,14 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         private bool IsGif(byte[] data)
         {
             // The signature bytes are the ASCII codes of the three letters.
-            byte[] jpegSignature = { Convert.ToByte('G'), Convert.ToByte('I'), Convert.ToByte('F') };
-            return data.Take(jpegSignature.Length).SequenceEqual(jpegSignature);
+            byte[] gifSignature = { Convert.ToByte('G'), Convert.ToByte('I'), Convert.ToByte('F') };
+            return data.Take(gifSignature.Length).SequenceEqual(gifSignature);
         }
 
         private bool IsBmp(byte[] data)
         {
-            byte[] jpegSignature = { 0x42, 0x4D };
-            return data.Take(jpegSignature.Length).SequenceEqual(jpegSignature);
+            byte[] bmpSignature = { 0x42, 0x4D };
+            return data.Take(bmpSignature.Length).SequenceEqual(bmpSignature);
         }
 
         #endregion

@@ -42,8 +42,8 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
         {
             try
             {
-                IEnumerable<Zalleren.APIData.Net2.Department> iEnum = await _departmentsService.GetUsersDepartmentsAsync(userId);
-                return Ok(iEnum);
+                IEnumerable<Zalleren.APIData.Net2.Department> departments = await _departmentsService.GetUsersDepartmentsAsync(userId);
+                return Ok(departments);
             }
             catch (DataServiceDataNotFoundException)
             {
@@ -60,8 +60,8 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
     {
         try
         {
-            IEnumerable<Zalleren.APIData.Net2.User> iEnum = await _net2UserService.GetUsersInDepartmentAsync(departmentId);
-            return Ok(iEnum);
+            IEnumerable<Zalleren.APIData.Net2.User> users = await _net2UserService.GetUsersInDepartmentAsync(departmentId);
+            return Ok(users);
         }
         catch (DataServiceDataNotFoundException)
         {
@@ -76,8 +76,8 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
     public async Task<IHttpActionResult> GetUsersInNoDepartmentAsync()
     {
         // No not-found handling here: an empty result is returned as an empty list with 200.
-        IEnumerable<Zalleren.APIData.Net2.User> collection = await _net2UserService.GetUsersInNoDepartmentAsync();
-        return Ok(collection);
+        IEnumerable<Zalleren.APIData.Net2.User> users = await _net2UserService.GetUsersInNoDepartmentAsync();
+        return Ok(users);
     }
 
             /// <summary>
@@ -92,7 +92,7 @@ namespace Zalleren.Net2.LocalWebAPI.Controllers
                 var permitted = _net2UserService.IsUserPermittedThroughDoor(data.UserId, data.AcuAddress, data.AcuSubAddress, data.DateTime);
 
                 // Return OK
-                return Ok(new i<bool>(permitted));
+                return Ok(new WrappedValue<bool>(permitted));
             }
             catch (Exception)
             {
