@@ -45,7 +45,7 @@ namespace Zalleren.Net2.Net2Server.Events
 
                         // Net2 events only provide the user id for events that have a source of USER
                         // In the cases where there is no direct association with a user, we map the event to a generic user.
-                        var user = _eventsRepository.GetEventUser((int)net2NotificationEventArgs.Notification.Addrs, net2NotificationEventArgs.Notification.SubAddrs, (int)net2NotificationEventArgs.Notification.EventType,
+                        var user = _eventsRepository.GetEventUser((int)net2NotificationEventArgs.Notification.Addrs, net2NotificationEventArgs.Notification.SubAddrs, net2NotificationEventArgs.Notification.EventType,
                                           (int)net2NotificationEventArgs.Notification.CardNumber);
 
                         // The area is looked up from the same device address and sub address used
