@@ -289,8 +289,7 @@ namespace Zalleren.Net2.Net2SvrComms
             string sql = string.Format("SELECT * FROM NET2_Operator WHERE OperatorID = {0}", userID);
             System.Data.DataSet ds = DataProvider.GetDataSet(sql);
             // Assumes the operator row exists. A missing row throws at Rows[0].
-            string rights = ds.Tables[0].Rows[0]["UserRights"].ToString();
-            return rights;
+            return ds.Tables[0].Rows[0]["UserRights"].ToString();
         }
 
         /// <summary>

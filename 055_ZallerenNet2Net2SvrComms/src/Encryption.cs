@@ -12,15 +12,15 @@ namespace Zalleren.Net2.Net2SvrComms
 
         static string BinaryToHex(byte[] bytes)
         {
-            string str = string.Empty;
+            string hex = string.Empty;
             for (int index = 0; index < bytes.Length; ++index)
             {
-                byte num = bytes[index];
+                byte currentByte = bytes[index];
                 // Writes two uppercase digits per byte, so {0x0A, 0xFF} becomes "0AFF", the form
                 // HexToBinary reads back.
-                str += string.Format("{0:X2}", (object)num);
+                hex += string.Format("{0:X2}", currentByte);
             }
-            return str;
+            return hex;
         }
 
         static byte[] HexToBinary(string text)

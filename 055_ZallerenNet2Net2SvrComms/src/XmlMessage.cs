@@ -68,8 +68,7 @@ namespace Zalleren.Net2.Net2SvrComms
             // Parses any pending bytes first, so a message received as bytes can still be added
             // to.
             LoadDocument();
-            XmlNode node = XmlFunctions.SetValue(ref _xmlDoc, path, value);
-            return node;
+            return XmlFunctions.SetValue(ref _xmlDoc, path, value);
         }
 
         /// <summary>
@@ -83,8 +82,7 @@ namespace Zalleren.Net2.Net2SvrComms
         {
             // Like the string overload, this parses any pending bytes first.
             LoadDocument();
-            XmlNode node = XmlFunctions.SetValue(ref _xmlDoc, path, bytes);
-            return node;
+            return XmlFunctions.SetValue(ref _xmlDoc, path, bytes);
         }
         #endregion
         #region Reading the message back
