@@ -26,7 +26,7 @@ namespace Zalleren.Net2.Telemetry
             // Resets this parameter to 0 before any data is read, so it happens even if a later
             // step throws. Both methods are static, so each call runs the reset again.
             DataProvider.ExecuteNonQuery("UPDATE tblParameters SET intData = 0 WHERE strName = 'Last Event Incremental Analyze Identity'");
-            var pc = await SystemManager.GetSystemDetails();
+            var systemDetails = await SystemManager.GetSystemDetails();
 
             // Rows come back newest first, so index 0 of versionHistories is taken below as the
             // current version.
@@ -55,7 +55,7 @@ namespace Zalleren.Net2.Telemetry
 
             // EventCount starts at 0 and keeps that value unless the "Database Ver" setting below
             // overwrites it. Month and year come from two separate reads of local time.
-            summaryRow = new TelemetrySummaryRow { SiteId = siteId, CurrentVersion = versionHistories[0].Version, CurrentInstallDate = versionHistories[0].InstallDate, VersionHistory = versionInfo.History, UpgradeCount = versionInfo.NumberOfUpgrades, PCNumberOfCores = pc.NumberOfCores, PCWindowsVersion = pc.WindowsVersion, PCWindowsBuild = pc.WindowsBuild, PCOSArchitecture = pc.OSArchecture, PCInstalledRAM = pc.InstalledRAM, PCFreeRAM = pc.FreeRAM, PCVisableVirtualRAM = pc.VisableVirtualRAM, PCFreeVirutalRAM = pc.FreeVirutalRAM, EventCount = 0, UploadMonth = DateTime.Now.Month, UploadYear = DateTime.Now.Year, Language = lngInfo };
+            summaryRow = new TelemetrySummaryRow { SiteId = siteId, CurrentVersion = versionHistories[0].Version, CurrentInstallDate = versionHistories[0].InstallDate, VersionHistory = versionInfo.History, UpgradeCount = versionInfo.NumberOfUpgrades, PCNumberOfCores = systemDetails.NumberOfCores, PCWindowsVersion = systemDetails.WindowsVersion, PCWindowsBuild = systemDetails.WindowsBuild, PCOSArchitecture = systemDetails.OSArchecture, PCInstalledRAM = systemDetails.InstalledRAM, PCFreeRAM = systemDetails.FreeRAM, PCVisableVirtualRAM = systemDetails.VisableVirtualRAM, PCFreeVirutalRAM = systemDetails.FreeVirutalRAM, EventCount = 0, UploadMonth = DateTime.Now.Month, UploadYear = DateTime.Now.Year, Language = lngInfo };
 
             // The stored procedure returns Setting/SettingValue pairs, one per row. Each
             // recognised Setting fills one field of the summary.

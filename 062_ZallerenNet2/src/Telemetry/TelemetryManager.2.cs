@@ -21,8 +21,8 @@ namespace Zalleren.Net2.Telemetry
                 {
                     try
                     {
-                        var s = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_USER_NAME, SETTING_SETTING_NAME);
-                        telemetryEnabled = s != null && BitConverter.ToBoolean(s, 0);
+                        var storedState = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_USER_NAME, SETTING_SETTING_NAME);
+                        telemetryEnabled = storedState != null && BitConverter.ToBoolean(storedState, 0);
                         stateLoaded = true;
                     }
                     catch (Exception ex)

@@ -101,7 +101,7 @@ namespace Zalleren.Net2.Telemetry
         {
             if (!nextUploadTime.HasValue)
             {
-                return default(bool);
+                return false;
             }
 
             DateTime now = DateTime.Now;
@@ -143,18 +143,18 @@ namespace Zalleren.Net2.Telemetry
         private static DateTime? GetLastUploadDateTime()
         {
             // load last upload time 
-           DateTime? dt = null;
-           var s = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_USER_NAME, SETTING_DATE_LAST_UPDATE);
+           DateTime? lastUploadDate = null;
+           var storedTicks = DataProvider.GetApplicationSetting(SETTING_APPLICATION_NAME, SETTING_USER_NAME, SETTING_DATE_LAST_UPDATE);
 
-            if (s != null)
+            if (storedTicks != null)
             {
                 // The stored value holds the eight bytes of DateTime.Ticks written by
                 // StoreLastUploadDate. The Kind is lost, so the value comes back Unspecified.
-                Int64 timeStamp = BitConverter.ToInt64(s, 0);
-                dt = new DateTime(timeStamp);
+                Int64 timeStamp = BitConverter.ToInt64(storedTicks, 0);
+                lastUploadDate = new DateTime(timeStamp);
             }
 
-            return dt;
+            return lastUploadDate;
 
         }
 
