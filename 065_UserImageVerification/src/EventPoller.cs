@@ -86,7 +86,7 @@ public class EventPoller
                     UserId = row.Field<int?>("UserId") ?? 0,
                     CardNumber = row.Field<int?>("SerialNo") ?? 0,
                     EventDateTime = row.Field<DateTime?>("EvtTimeDate") ?? DateTime.MinValue,
-                    EventType = row.Field<short?>("EventType") ?? (short)-1
+                    EventType = row.Field<short?>("EventType") ?? -1
                 };
 
                 // Copying the delegate first means a subscriber that detaches between the null

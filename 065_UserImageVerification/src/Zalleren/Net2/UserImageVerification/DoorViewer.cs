@@ -99,7 +99,7 @@ namespace Zalleren.Net2.UserImageVerification
                     _logger.Info(String.Format("Operator Id: \"{0}\"", newOperatorId));
                     _logger.Info(String.Format("Operator Name: \"{0}\"", operatorName));
                     _userID = newOperatorId;
-                    _logger.Info(String.Format("Operator Level: \"{0}\"", (int)operatorLevel));
+                    _logger.Info(String.Format("Operator Level: \"{0}\"", operatorLevel));
 
                     // Later queries through DataProvider rely on this string, and it is set only
                     // after a successful login.
@@ -347,7 +347,7 @@ namespace Zalleren.Net2.UserImageVerification
                             string description;
                             // Event types missing from the dictionary show their raw number, e.g.
                             // type 42 becomes "<Event Type: 42>".
-                            if (_eventDescriptions.TryGetValue((int)(e.EventType), out description) == false)
+                            if (_eventDescriptions.TryGetValue(e.EventType, out description) == false)
                             {
                                 description = string.Format("<Event Type: {0}>", e.EventType);
                             }
@@ -386,7 +386,7 @@ namespace Zalleren.Net2.UserImageVerification
                     }
 
                     string eventDescription;
-                    if (_eventDescriptions.TryGetValue((int)(e.EventType), out eventDescription) == false)
+                    if (_eventDescriptions.TryGetValue(e.EventType, out eventDescription) == false)
                     {
                         eventDescription = string.Format("<Event Type: {0}>", e.EventType);
                     }
