@@ -179,12 +179,12 @@ namespace Zalleren.Net2.Utils
         #region GetDataSet
         public static DataSet GetDataSet(string commandText)
         {
-            return GetDataSet(commandText, (IEnumerable<SqlParameter>)null, ConnectionString);
+            return GetDataSet(commandText, null, ConnectionString);
         }
 
         public static DataSet GetDataSet(string commandText, string connectionString)
         {
-            return GetDataSet(commandText, (IEnumerable<SqlParameter>)null, connectionString);
+            return GetDataSet(commandText, null, connectionString);
         }
 
         public static DataSet GetDataSet(string commandText, params SqlParameter[] parameters)

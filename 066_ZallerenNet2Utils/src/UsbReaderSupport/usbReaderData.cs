@@ -34,7 +34,7 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
 
                 if (rxMsg.Length >= 5)
                 {
-                    int s = rxMsg[2] & 0x0f;
+                    int keyIndex = rxMsg[2] & 0x0f;
 
                     if (l_bLen <= 64)
                     {
@@ -43,8 +43,8 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
 
                         if (secure)
                         {
-                            key = (byte)(rxMsg[3] ^ SCI_KEY[s]);
-                            s++;
+                            key = (byte)(rxMsg[3] ^ SCI_KEY[keyIndex]);
+                            keyIndex++;
                         }
                         else
                         {
@@ -55,12 +55,12 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
 
                         for (int i = 4; i < l_bLen; i++)
                         {
-                            s = s & 0x0f;
+                            keyIndex = keyIndex & 0x0f;
 
                             if (secure)
                             {
-                                l_pbyData[i - 4] = (byte)(rxMsg[i] ^ SCI_KEY[s]);
-                                s++;
+                                l_pbyData[i - 4] = (byte)(rxMsg[i] ^ SCI_KEY[keyIndex]);
+                                keyIndex++;
                             }
                             else
                             {
@@ -109,17 +109,17 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
             if (secure)
                 MessageId |= 0x80;
 
-            int s = MessageId & 0x0f;
+            int keyIndex = MessageId & 0x0f;
 
             data = new byte[5 + rxMsg.Length];
-            data[0] = StartByte = (byte)(0x02);
+            data[0] = StartByte = 0x02;
             data[1] = _len = (byte)(5 + rxMsg.Length);
             data[2] = MessageId;
 
             if (secure)
             {
-                data[3] = (byte)(cmd ^ SCI_KEY[s]);
-                s++;
+                data[3] = (byte)(cmd ^ SCI_KEY[keyIndex]);
+                keyIndex++;
             }
             else
                 data[3] = cmd;
@@ -129,11 +129,11 @@ namespace Zalleren.Net2.Utils.UsbReaderSupport
             _checksum = (byte)(StartByte + MessageId + _len + _command);
             for (int i = 0; i < rxMsg.Length; i++)
             {
-                s = s & 0x0f;
+                keyIndex = keyIndex & 0x0f;
                 if (secure)
                 {
-                    data[4 + i] = (byte)(rxMsg[i] ^ SCI_KEY[s]);
-                    s++;
+                    data[4 + i] = (byte)(rxMsg[i] ^ SCI_KEY[keyIndex]);
+                    keyIndex++;
                 }
                 else
                 {
