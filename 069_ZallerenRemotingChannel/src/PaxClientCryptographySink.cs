@@ -40,21 +40,19 @@ namespace Zalleren.Remoting.Channel
 
 		private Stream EncryptStream (ITransportHeaders requestHeaders, Stream requestStream)
 		{
-			PaxChannelData m_PaxChannelData = (PaxChannelData)m_Channel.ChannelData;
+			PaxChannelData channelData = (PaxChannelData)m_Channel.ChannelData;
 			if (PaxEncryptionHelper.m_StartedByServer)
 			{
-				PaxEncryptionHelper.m_aes = PaxEncryptionHelper.m_SessionList[m_PaxChannelData.EncryptionSession];
-				requestHeaders[PaxConstant.SessionId] = m_PaxChannelData.EncryptionSession.ToString();
+				PaxEncryptionHelper.m_aes = PaxEncryptionHelper.m_SessionList[channelData.EncryptionSession];
+				requestHeaders[PaxConstant.SessionId] = channelData.EncryptionSession.ToString();
 			}
 			else
 			{
-				var eInfo = PaxEncryptionHelper.m_ClientSessionsInfo[m_PaxChannelData.Guid];
-				requestHeaders[PaxConstant.SessionId] = eInfo.SessionId.ToString();
+				var sessionInfo = PaxEncryptionHelper.m_ClientSessionsInfo[channelData.Guid];
+				requestHeaders[PaxConstant.SessionId] = sessionInfo.SessionId.ToString();
 			}
 
-			var encryptedResponseStream = PaxEncryptionHelper.EncryptStream(requestStream, true, m_PaxChannelData.Guid);
-
-			return encryptedResponseStream;
+			return PaxEncryptionHelper.EncryptStream(requestStream, true, channelData.Guid);
 		}
 		
 		private Stream DecryptStream (Stream encryptedResponseStream)
@@ -62,8 +60,8 @@ namespace Zalleren.Remoting.Channel
 			Stream responseStream = null;
 			try
 			{
-				PaxChannelData m_PaxChannelData = (PaxChannelData)m_Channel.ChannelData;
-				responseStream = PaxEncryptionHelper.DecryptStream(encryptedResponseStream, true, m_PaxChannelData.Guid);
+				PaxChannelData channelData = (PaxChannelData)m_Channel.ChannelData;
+				responseStream = PaxEncryptionHelper.DecryptStream(encryptedResponseStream, true, channelData.Guid);
 			}
 			catch (Exception e)
 			{
@@ -103,7 +101,7 @@ namespace Zalleren.Remoting.Channel
 				Encoding.ASCII.GetString(PaxEncryptionHelper.m_rsa.Decrypt(encryptedResponse));
 
 			Regex regExp = new Regex(@"(?<key>[^|=]*)=(?<value>[^|]*)", RegexOptions.Compiled);
-			Match m = regExp.Match(responseValue);
+			Match match = regExp.Match(responseValue);
 
 			Guid sessionId = Guid.Empty;
 			Guid guid = Guid.Empty;
@@ -111,27 +109,27 @@ namespace Zalleren.Remoting.Channel
 			var encryptionInfo = new byte[]{};
 			var hashSizeInfo = new byte[]{};
 
-			while (m.Success)
+			while (match.Success)
 			{
-				var k = m.Groups["key"].Value;
+				var key = match.Groups["key"].Value;
 
-				if (k == PaxConstant.SessionId)
+				if (key == PaxConstant.SessionId)
 				{
-					sessionId = new Guid(m.Groups["value"].Value);
-					var m_ch = (PaxChannelData) m_Channel.ChannelData;
-					m_ch.EncryptionSession = sessionId;
-					guid = m_ch.Guid;
+					sessionId = new Guid(match.Groups["value"].Value);
+					var channelData = (PaxChannelData) m_Channel.ChannelData;
+					channelData.EncryptionSession = sessionId;
+					guid = channelData.Guid;
 				}
-				else if (k == PaxConstant.EncryptionInfo)
+				else if (key == PaxConstant.EncryptionInfo)
 				{
-					encryptionInfo = Convert.FromBase64String(m.Groups["value"].Value);
+					encryptionInfo = Convert.FromBase64String(match.Groups["value"].Value);
 				}
-				else if (k == PaxConstant.HashSizeInfo)
+				else if (key == PaxConstant.HashSizeInfo)
 				{
-					hashSizeInfo = Convert.FromBase64String(m.Groups["value"].Value);
+					hashSizeInfo = Convert.FromBase64String(match.Groups["value"].Value);
 				}
 
-				m = m.NextMatch();
+				match = match.NextMatch();
 			}
 
 			var info = new PaxClientEncryptionInfo(sessionId, hashSizeInfo, encryptionInfo);
@@ -217,15 +215,15 @@ namespace Zalleren.Remoting.Channel
 				PaxMessage.DisposeSinkStream(stream);
 			}
 
-			sinkStack.AsyncProcessResponse(headers, (Stream) cryptographicResponseStream);
+			sinkStack.AsyncProcessResponse(headers, cryptographicResponseStream);
 		}
 
 		public Stream GetRequestStream(System.Runtime.Remoting.Messaging.IMessage msg, ITransportHeaders headers)
 		{
-			Stream str;
+			Stream requestStream;
 
-			str = this.m_NextSink.GetRequestStream(msg, headers);
-			return (str != null) ? str : new MemoryStream();
+			requestStream = this.m_NextSink.GetRequestStream(msg, headers);
+			return (requestStream != null) ? requestStream : new MemoryStream();
 		}
 
 		public IDictionary Properties

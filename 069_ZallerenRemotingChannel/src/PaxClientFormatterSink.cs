@@ -244,7 +244,7 @@ namespace Zalleren.Remoting.Channel
 
                     MethodInfo mi = nextSinkType.GetMethod("Dispose", new Type[] { typeof(bool) });
 
-                    if (mi != (MethodInfo)null)
+                    if (mi != null)
                     {
                         mi.Invoke(m_NextSink, new object[] { serverIsDown });
                     }

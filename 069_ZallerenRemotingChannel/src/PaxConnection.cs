@@ -123,7 +123,7 @@ namespace Zalleren.Remoting.Channel
                 List<string> addresses = new List<string>();
                 foreach(string address in connections.Keys)
                 {
-                    if (((PaxConnection)connections[address]) == connection)
+                    if (connections[address] == connection)
                     {
                         addresses.Add(address);
                     }

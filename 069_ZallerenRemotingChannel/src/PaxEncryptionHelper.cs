@@ -78,16 +78,16 @@ namespace Zalleren.Remoting.Channel
             inStream.Read(normalData, 0, normalData.Length);
 
             //Convert to a base 64 string and then to ASCII Byte[]
-            byte[] balh64 = System.Text.Encoding.ASCII.GetBytes(Convert.ToBase64String(normalData));
+            byte[] base64Data = System.Text.Encoding.ASCII.GetBytes(Convert.ToBase64String(normalData));
 
-            object l = _keyAccessLock;
+            object keyLock = _keyAccessLock;
             bool gotLock = false;
             try
             {
-                Monitor.Enter(l, ref gotLock);
+                Monitor.Enter(keyLock, ref gotLock);
 
                 PresetLocalKey(localId, isOnClient);
-                byte[] encryptedData = m_aes.Encrypt(balh64);
+                byte[] encryptedData = m_aes.Encrypt(base64Data);
 
                 MemoryStream encryptedMemStream = new MemoryStream();
                 encryptedMemStream.Write(encryptedData, 0, encryptedData.Length);
@@ -97,7 +97,7 @@ namespace Zalleren.Remoting.Channel
             }
             finally
             {
-                if (gotLock) Monitor.Exit(l);
+                if (gotLock) Monitor.Exit(keyLock);
             }
         }
 
@@ -123,18 +123,18 @@ namespace Zalleren.Remoting.Channel
             string encTempFilePath = encTempFile.Name;
             encTempFile.Close();
 
-            object l = _keyAccessLock;
+            object keyLock = _keyAccessLock;
             bool gotLock = false;
             try
             {
-                Monitor.Enter(l, ref gotLock);
+                Monitor.Enter(keyLock, ref gotLock);
 
                 PresetLocalKey(localId, isOnClient);
                 m_aes.EncryptFile(localTempPath, encTempFilePath);
             }
             finally
             {
-                if (gotLock) Monitor.Exit(l);
+                if (gotLock) Monitor.Exit(keyLock);
             }
 
             PaxMessage.DisposeSinkStream(tempFile);
@@ -143,18 +143,18 @@ namespace Zalleren.Remoting.Channel
 
         private static Stream DecryptSmallStream(Stream inStream, Guid localId, bool isOnClient)
         {
-            byte[] blah64EncryptedData = new byte[inStream.Length];
+            byte[] encryptedBase64Data = new byte[inStream.Length];
             inStream.Position = 0;
-            inStream.Read(blah64EncryptedData, 0, blah64EncryptedData.Length);
+            inStream.Read(encryptedBase64Data, 0, encryptedBase64Data.Length);
 
-            object l = _keyAccessLock;
+            object keyLock = _keyAccessLock;
             bool gotLock = false;
             try
             {
-                Monitor.Enter(l, ref gotLock);
+                Monitor.Enter(keyLock, ref gotLock);
 
                 PresetLocalKey(localId, isOnClient);
-                byte[] decryptedData = m_aes.Decrypt(blah64EncryptedData);
+                byte[] decryptedData = m_aes.Decrypt(encryptedBase64Data);
 
                 byte[] properDecryptedData = Convert.FromBase64String(System.Text.Encoding.ASCII.GetString(decryptedData));
 
@@ -166,7 +166,7 @@ namespace Zalleren.Remoting.Channel
             }
             finally
             {
-                if (gotLock) Monitor.Exit(l);
+                if (gotLock) Monitor.Exit(keyLock);
             }
         }
 
@@ -190,18 +190,18 @@ namespace Zalleren.Remoting.Channel
             string localTempPath = encryptedTemp.Name;
             encryptedTemp.Close();
 
-            object l = _keyAccessLock;
+            object keyLock = _keyAccessLock;
             bool gotLock = false;
             try
             {
-                Monitor.Enter(l, ref gotLock);
+                Monitor.Enter(keyLock, ref gotLock);
 
                 PresetLocalKey(localId, isOnClient);
                 m_aes.DecryptFile(localTempPath, encryptedPath);
             }
             finally
             {
-                if (gotLock) Monitor.Exit(l);
+                if (gotLock) Monitor.Exit(keyLock);
             }
 
             File.Delete(localTempPath);

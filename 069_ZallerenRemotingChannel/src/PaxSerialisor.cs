@@ -66,42 +66,42 @@ namespace Zalleren.Remoting.Channel
 			
 			while (iDictionaryEnumerator.MoveNext())
 			{
-				object o1;
+				object propertyValue;
 				System.Type type;
 				
-				if ((o1 = iDictionaryEnumerator.Value) == null)
+				if ((propertyValue = iDictionaryEnumerator.Value) == null)
 				{
-					paxMessage.Properties [(string)iDictionaryEnumerator.Key] = o1;
+					paxMessage.Properties [(string)iDictionaryEnumerator.Key] = propertyValue;
 					continue;
 				}
 				type = iDictionaryEnumerator.Value.GetType ();
 				if (type == typeof(PaxSerialisor))
 				{
 					if ((string)((PaxSerialisor)iDictionaryEnumerator.Value).Properties ["__MethodName"] == ".ctor")
-						o1 = new ConstructionCall ((System.Runtime.Remoting.Messaging.IMessage)(PaxSerialisor)iDictionaryEnumerator.Value);
+						propertyValue = new ConstructionCall ((PaxSerialisor)iDictionaryEnumerator.Value);
 					else
-						o1 = new MethodCall ((System.Runtime.Remoting.Messaging.IMessage)(PaxSerialisor)iDictionaryEnumerator.Value);
+						propertyValue = new MethodCall ((PaxSerialisor)iDictionaryEnumerator.Value);
 				}
 				else if (type.IsArray)
 				{
-					Array a = (Array)iDictionaryEnumerator.Value;
-					for (int i = 0; i < a.Length; i++)
+					Array elements = (Array)iDictionaryEnumerator.Value;
+					for (int i = 0; i < elements.Length; i++)
 					{
-						object obj2 = a.GetValue (i);
-						if (obj2 != null && obj2.GetType () == typeof(PaxSerialisor))
+						object element = elements.GetValue (i);
+						if (element != null && element.GetType () == typeof(PaxSerialisor))
 						{
-							a.SetValue (((PaxSerialisor)obj2).ConvertMessagePropertiesToMethodCall (), i);
+							elements.SetValue (((PaxSerialisor)element).ConvertMessagePropertiesToMethodCall (), i);
 						}
 					}
-					o1 = iDictionaryEnumerator.Value;
+					propertyValue = iDictionaryEnumerator.Value;
 				}
-				paxMessage.Properties [(string)iDictionaryEnumerator.Key] = o1;
+				paxMessage.Properties [(string)iDictionaryEnumerator.Key] = propertyValue;
 			}
 			
 			if ((string)paxMessage.Properties ["__MethodName"] == ".ctor")
-				return new ConstructionCall ((IMessage)paxMessage);
+				return new ConstructionCall (paxMessage);
 
-			return new MethodCall ((IMessage)paxMessage);
+			return new MethodCall (paxMessage);
 		}	
 		
 		public MethodResponse ConvertMessagePropertiesToMethodResponse (IMethodCallMessage mc)
@@ -112,12 +112,12 @@ namespace Zalleren.Remoting.Channel
 			
 			while (iDictionaryEnumerator.MoveNext())
 			{
-				object o1;
+				object propertyValue;
 				System.Type type;
 				
-				if ((o1 = iDictionaryEnumerator.Value) == null)
+				if ((propertyValue = iDictionaryEnumerator.Value) == null)
 				{
-					requestMessageAsPaxMessage.Properties [(string)iDictionaryEnumerator.Key] = o1;
+					requestMessageAsPaxMessage.Properties [(string)iDictionaryEnumerator.Key] = propertyValue;
 					continue;
 				}
 				type = iDictionaryEnumerator.Value.GetType ();
@@ -126,31 +126,31 @@ namespace Zalleren.Remoting.Channel
 					PaxSerialisor ps =(PaxSerialisor)iDictionaryEnumerator.Value;
 					if ((string)ps.Properties ["__MethodName"] == "RemotingServices-invoke")
 					{
-						o1 = new ConstructionResponse (ps.ToHeaders (), (IMethodCallMessage)mc);
+						propertyValue = new ConstructionResponse (ps.ToHeaders (), mc);
 					}					
 					else
 					{
-						o1 = new MethodCall (ps.ToHeaders ());
+						propertyValue = new MethodCall (ps.ToHeaders ());
 					}
 				}
 				else if (type.IsArray)
 				{
-					Array a = (Array)iDictionaryEnumerator.Value;
-					for (int i = 0; i < a.Length; i++)
+					Array elements = (Array)iDictionaryEnumerator.Value;
+					for (int i = 0; i < elements.Length; i++)
 					{
-						object obj2 = a.GetValue (i);
-						if (obj2 != null && obj2.GetType () == typeof(PaxSerialisor))
+						object element = elements.GetValue (i);
+						if (element != null && element.GetType () == typeof(PaxSerialisor))
 						{
-							a.SetValue (((PaxSerialisor)obj2).ConvertMessagePropertiesToMethodResponse (mc), i);
+							elements.SetValue (((PaxSerialisor)element).ConvertMessagePropertiesToMethodResponse (mc), i);
 						}
 					}
-					o1 = iDictionaryEnumerator.Value;
+					propertyValue = iDictionaryEnumerator.Value;
 				}
 
-				requestMessageAsPaxMessage.Properties [(string)iDictionaryEnumerator.Key] = o1;
+				requestMessageAsPaxMessage.Properties [(string)iDictionaryEnumerator.Key] = propertyValue;
 			}
 
-			return new MethodResponse (requestMessageAsPaxMessage.ToHeaders (), (IMethodCallMessage)mc);
+			return new MethodResponse (requestMessageAsPaxMessage.ToHeaders (), mc);
 		}
 				
 		#region IMessage Members

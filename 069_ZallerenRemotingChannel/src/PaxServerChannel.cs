@@ -46,14 +46,14 @@ namespace Zalleren.Remoting.Channel
             m_ChannelName = "Pax";
             if (m_Props.ContainsKey("priority"))
             {
-                object os = m_Props["priority"];
-                if (os.GetType() == typeof(string))
+                object priority = m_Props["priority"];
+                if (priority.GetType() == typeof(string))
                 {
-                    m_Priority = Convert.ToInt32(os, CultureInfo.InvariantCulture);
+                    m_Priority = Convert.ToInt32(priority, CultureInfo.InvariantCulture);
                 }
                 else
                 {
-                    m_Priority = (int)os;
+                    m_Priority = (int)priority;
                 }
             }
             else
@@ -158,14 +158,14 @@ namespace Zalleren.Remoting.Channel
             _listeningSocket = PaxUtilites.StartListening(port, this);
             m_Props["port"] = port;
 
-            PaxServerTransportSink os = m_FirstSink;
+            PaxServerTransportSink firstSink = m_FirstSink;
 
             //Receive messages on multiple threads
             for (int i = 0; i < urls.Length; i++)
             {
                 // Received messages are keyed by the connection's local address, "ip:port", without the scheme.
-                string s = PaxUtilites.Parse(urls[i], out _);
-                PaxUtilites.BeginReadMessage(s, null, os.ReceiveMessage, s);
+                string localAddress = PaxUtilites.Parse(urls[i], out _);
+                PaxUtilites.BeginReadMessage(localAddress, null, firstSink.ReceiveMessage, localAddress);
             }
         }
 

@@ -46,8 +46,7 @@ namespace Zalleren.Remoting.Channel
 			_logger.Debug("Serialising request");
 
 			object newRequestObj = formatter.Deserialize(requestStream);
-			var firstRequestMessage = (IMessage)((PaxSerialisor)newRequestObj).ConvertMessagePropertiesToMethodCall();
-			return firstRequestMessage;
+			return ((PaxSerialisor)newRequestObj).ConvertMessagePropertiesToMethodCall();
 		}
 
 		private static void SerialiseResponse(IMessage responseMsg, Stream stream)

@@ -47,13 +47,13 @@ namespace Zalleren.Remoting.Channel
         /// </summary>
         public static string Parse(string url, out string objectID)
         {
-            Match m = regUrl.Match(url);
+            Match match = regUrl.Match(url);
 
-            if (m.Success)
+            if (match.Success)
             {
-                objectID = m.Groups["objectId"].Value;
+                objectID = match.Groups["objectId"].Value;
 
-                return m.Groups["address"].Value;
+                return match.Groups["address"].Value;
             }
 
             else
@@ -216,11 +216,11 @@ namespace Zalleren.Remoting.Channel
                 {
                     while (stack.Count > 0)
                     {
-                        object[] cm = stack.Pop() as object[];
+                        object[] connectionAndMessage = stack.Pop() as object[];
 
-                        if (cm != null)
+                        if (connectionAndMessage != null)
                         {
-                            PaxConnection connection = cm[0] as PaxConnection;
+                            PaxConnection connection = connectionAndMessage[0] as PaxConnection;
 
                             if (connection != null)
                             {
@@ -426,11 +426,11 @@ namespace Zalleren.Remoting.Channel
             }
         }
 
-        private static void CompleteOrClose(AsyncResult ar, bool connectionsLive, PaxConnection connection, PaxMessage m)
+        private static void CompleteOrClose(AsyncResult ar, bool connectionsLive, PaxConnection connection, PaxMessage message)
         {
             if (connectionsLive)
             {
-                ar.Complete(connection, m);
+                ar.Complete(connection, message);
             }
 
             else
@@ -558,13 +558,13 @@ namespace Zalleren.Remoting.Channel
 
                     if (outstandingMessages.ContainsKey(key))
                     {
-                        Stack<Object> m = outstandingMessages[key];
+                        Stack<Object> pendingMessages = outstandingMessages[key];
 
-                        if (m.Count > 0)
+                        if (pendingMessages.Count > 0)
                         {
-                            object[] cm = (object[]) m.Pop();
+                            object[] connectionAndMessage = (object[]) pendingMessages.Pop();
                             
-                            ar.Complete((PaxConnection)cm[0], (PaxMessage)cm[1]);
+                            ar.Complete((PaxConnection)connectionAndMessage[0], (PaxMessage)connectionAndMessage[1]);
 
                             return ar;
                         }
@@ -644,7 +644,7 @@ namespace Zalleren.Remoting.Channel
                 this.asyncState = asyncState;
             }
 
-            public void Complete(PaxConnection connection, PaxMessage m)
+            public void Complete(PaxConnection connection, PaxMessage message)
             {
                 lock (this)
                 {
@@ -653,7 +653,7 @@ namespace Zalleren.Remoting.Channel
                         throw new InvalidOperationException("Already completed");
                     }
 
-                    this.m = m;
+                    this.message = message;
 
                     this.connection = connection;
 
@@ -726,7 +726,7 @@ namespace Zalleren.Remoting.Channel
             {
                 get
                 {
-                    return m;
+                    return message;
                 }
             }
 
@@ -783,7 +783,7 @@ namespace Zalleren.Remoting.Channel
 
             #endregion
 
-            private PaxMessage m;
+            private PaxMessage message;
 
             private PaxConnection connection;
 

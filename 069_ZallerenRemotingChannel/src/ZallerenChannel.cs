@@ -163,12 +163,12 @@ namespace Zalleren.Remoting.Channel
       }
 
       private int DerivePort(IDictionary<string, object> properties) {
-         object pobj = properties["port"];
-         if (pobj.GetType() == typeof(string)) {
-            return Convert.ToInt32((String)pobj);
+         object port = properties["port"];
+         if (port.GetType() == typeof(string)) {
+            return Convert.ToInt32((String)port);
          }
          else {
-            return (int)pobj;
+            return (int)port;
          }
       }
 
@@ -184,12 +184,12 @@ namespace Zalleren.Remoting.Channel
          }
 
          if (m_Props.ContainsKey("channelPriority")) {
-            var pobj = m_Props["channelPriority"];
-            if (pobj.GetType() == typeof(string)) {
-               m_Priority = Convert.ToInt32(pobj);
+            var priority = m_Props["channelPriority"];
+            if (priority.GetType() == typeof(string)) {
+               m_Priority = Convert.ToInt32(priority);
             }
             else {
-               m_Priority = (int)pobj;
+               m_Priority = (int)priority;
             }
          }
          else {
@@ -217,11 +217,11 @@ namespace Zalleren.Remoting.Channel
 
             object namePrefixObj = "";
             if (m_Props.ContainsKey("namePrefix")) {
-               String temp = m_Props["namePrefix"] as String;
-               if (temp == null) {
-                  temp = "";
+               String namePrefix = m_Props["namePrefix"] as String;
+               if (namePrefix == null) {
+                  namePrefix = "";
                }
-               namePrefixObj = temp;
+               namePrefixObj = namePrefix;
             }
 
             this.m_Name = namePrefixObj + "NameNotUsed" + m_Props["ChannelGuid"] + "SendOnly";
