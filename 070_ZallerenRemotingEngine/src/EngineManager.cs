@@ -1059,7 +1059,7 @@ namespace Zalleren.Remoting.Engine
 
                 UnsubscribeFromEvents();
 
-                ((IDisposable)_commsSvr).Dispose();
+                _commsSvr.Dispose();
                 _commsSvr = null;
                 _triggerActionsSvr = null;
 

@@ -77,9 +77,9 @@ namespace Zalleren.Remoting.Engine
 
       while (messageProps.MoveNext())
       {
-        object msgType = messageProps.Value;
+        object propertyValue = messageProps.Value;
 
-        if (msgType != null)
+        if (propertyValue != null)
         {
           Type type = messageProps.Value.GetType();
 
@@ -88,30 +88,30 @@ namespace Zalleren.Remoting.Engine
             // The __TypeName string decides whether a construction call or an ordinary method call
             // is created. Any other value yields a MethodCall.
             if ((string)(((MessageWrapper)messageProps.Value).Properties["__TypeName"]) == "System.Runtime.Remoting.Messaging.ConstructionCall")
-              msgType = new ConstructionCall((MessageWrapper)messageProps.Value);
+              propertyValue = new ConstructionCall((MessageWrapper)messageProps.Value);
             else
-              msgType = new MethodCall((MessageWrapper)messageProps.Value);
+              propertyValue = new MethodCall((MessageWrapper)messageProps.Value);
           }
           else if (type.IsArray)
           {
             //handle incoming object[] params
-            Array objArr = (Array)messageProps.Value;
+            Array elements = (Array)messageProps.Value;
             // Array elements are converted in place, so the original array in this wrapper's
             // properties is changed too. A null element is left as it is.
-            for (int obj = 0; obj < objArr.Length; obj++)
+            for (int index = 0; index < elements.Length; index++)
             {
-              object objVal = objArr.GetValue(obj);
-              if (objVal != null && objVal.GetType() == typeof(MessageWrapper))
+              object element = elements.GetValue(index);
+              if (element != null && element.GetType() == typeof(MessageWrapper))
               {
-                objArr.SetValue(((MessageWrapper)objVal).ConvertMessagePropertiesToMethodCall(), obj);
+                elements.SetValue(((MessageWrapper)element).ConvertMessagePropertiesToMethodCall(), index);
               }
             }
-            msgType = messageProps.Value;
+            propertyValue = messageProps.Value;
           }
-          newMessageWrapper.Properties[messageProps.Key] = msgType;
+          newMessageWrapper.Properties[messageProps.Key] = propertyValue;
         }
         else
-          newMessageWrapper.Properties[messageProps.Key] = msgType;
+          newMessageWrapper.Properties[messageProps.Key] = propertyValue;
       }
 
       // This requires the __TypeName property. If it is absent, the Dictionary indexer throws
@@ -131,9 +131,9 @@ namespace Zalleren.Remoting.Engine
 
       while (messageProps.MoveNext())
       {
-        object msgType = messageProps.Value;
+        object propertyValue = messageProps.Value;
 
-        if (msgType != null)
+        if (propertyValue != null)
         {
           Type type = messageProps.Value.GetType();
 
@@ -142,28 +142,28 @@ namespace Zalleren.Remoting.Engine
             MessageWrapper msg = (MessageWrapper)messageProps.Value;
 
             if ((string)msg.Properties["__TypeName"] == "System.Runtime.Remoting.Messaging.ConstructionResponse")
-              msgType = new ConstructionResponse(msg.ToHeaders(), mc);
+              propertyValue = new ConstructionResponse(msg.ToHeaders(), mc);
             else
-              msgType = new MethodCall(msg.ToHeaders());
+              propertyValue = new MethodCall(msg.ToHeaders());
           }
           else if (type.IsArray)
           {
             //handle incoming object[] params
-            Array objArr = (Array)messageProps.Value;
-            for (int obj = 0; obj < objArr.Length; obj++)
+            Array elements = (Array)messageProps.Value;
+            for (int index = 0; index < elements.Length; index++)
             {
-              object objVal = objArr.GetValue(obj);
-              if (objVal != null && objVal.GetType() == typeof(MessageWrapper))
+              object element = elements.GetValue(index);
+              if (element != null && element.GetType() == typeof(MessageWrapper))
               {
-                objArr.SetValue(((MessageWrapper)objVal).ConvertMessagePropertiesToMethodResponse(mc), obj);
+                elements.SetValue(((MessageWrapper)element).ConvertMessagePropertiesToMethodResponse(mc), index);
               }
             }
-            msgType = messageProps.Value;
+            propertyValue = messageProps.Value;
           }
-          newMessageWrapper.Properties[messageProps.Key] = msgType;
+          newMessageWrapper.Properties[messageProps.Key] = propertyValue;
         }
         else
-          newMessageWrapper.Properties[messageProps.Key] = msgType;
+          newMessageWrapper.Properties[messageProps.Key] = propertyValue;
       }
 
       // Properties are passed as headers, so the response is rebuilt from name/value pairs in the

@@ -156,7 +156,7 @@ namespace Zalleren.Remoting.Engine
                             _logger.DebugFormat("The user {0} with Guid {1} is calling a Restricted Method {2} with this message.",
                                 permLevel.UserDisplayName, permLevel.UserTicket.ToString(), methodName);
                             permission = permLevel.AllowableMethods.ContainsKey(methodName);
-                            _logger.DebugFormat("The user has permission to call this method = {0}.", (object)permission);
+                            _logger.DebugFormat("The user has permission to call this method = {0}.", permission);
                             _currentUserPerms = permLevel;
                         }
                         break;

@@ -385,7 +385,7 @@ namespace Zalleren.Remoting.Engine
             {
                 int UserId = GetContextUserId();
 
-                bool isUserPermitted = (byte)function == 2 || (byte)function == 1 ? DoorManager.IsUserPermittedThroughDoor((uint)UserId, (uint)address, 4, DateTime.Now) : true;
+                bool isUserPermitted = function == 2 || function == 1 ? DoorManager.IsUserPermittedThroughDoor((uint)UserId, (uint)address, 4, DateTime.Now) : true;
 
                 if (isUserPermitted)
                 {   // 4 == default passage mode for engine "OpenDoor"

@@ -176,8 +176,8 @@ namespace Zalleren.Remoting.Engine
                 return;
             }
 
-            string m = retMsg.MethodName;
-            _logger.DebugFormat("Received a return message from method : {0}.", m);
+            string methodName = retMsg.MethodName;
+            _logger.DebugFormat("Received a return message from method : {0}.", methodName);
 
             switch (retMsg.MethodName)
             {
