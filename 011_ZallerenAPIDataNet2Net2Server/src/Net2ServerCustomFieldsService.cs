@@ -91,7 +91,7 @@ namespace Zalleren.APIData.Net2.Net2Server
         }
         /// <summary>
         /// Renames the field and reads it back, as the Local API's custom field rename does
-        /// (UsersController.6). Where show-on-photo is stored is not in the source: the given SQL
+        /// (UsersController.DepartmentsAndSetters.cs). Where show-on-photo is stored is not in the source: the given SQL
         /// and upd_setFieldname set the name only, so showOnPhoto is not written.
         /// </summary>
         public async Task<CustomFieldName> SetCustomFieldName(int fieldId, string newName, bool showOnPhoto)
