@@ -93,13 +93,13 @@ public class FilesFoundPage : InternalWizardPage
         // Add files found by collector
         foreach (string fileName in _net2Diagnostics.Files)
         {
-            var c = new CheckBoxListItem
+            var item = new CheckBoxListItem
             {
                 FileName = fileName,
                 Text = Path.GetFileName(fileName)
             };
 
-            fileList.Items.Add(c);
+            fileList.Items.Add(item);
         }
 
         // Check the first file and enable the view log button

@@ -22,13 +22,13 @@ namespace Zalleren.LogCollector
             {
                 if (control.Tag != null)
                 {
-                    string s = control.Tag.ToString();
-                    int i = 0;
+                    string tag = control.Tag.ToString();
+                    int languageId = 0;
                     // A Tag that is not an integer is skipped without error, so Tags may be used
                     // for other purposes.
-                    if (int.TryParse(s, out i))
+                    if (int.TryParse(tag, out languageId))
                     {
-                        var text = Lang.LoadString(i);
+                        var text = Lang.LoadString(languageId);
                         if (!string.IsNullOrEmpty(text))
                         {
                             control.Text = text;

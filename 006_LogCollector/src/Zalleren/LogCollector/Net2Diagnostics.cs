@@ -214,8 +214,8 @@ namespace Zalleren.LogCollector
                 var regexsqlUpgrade = new Regex(@"sql_server\d+_esql_Setup_\w+\.log", RegexOptions.IgnoreCase);
                 var regexsqlInstall = new Regex(@"sql_server\d+_esql_Install_\w+\.log", RegexOptions.IgnoreCase);
                 var regexChromeInstall = new Regex(@"ChromeInstall\w+\.log", RegexOptions.IgnoreCase);
-                var regexsqlSetup1 = new Regex(@"SetupFramework\.txt", RegexOptions.IgnoreCase);
-                var regexsqlSetup2 = new Regex(@"SqlSetup\.txt", RegexOptions.IgnoreCase);
+                var regexSetupFramework = new Regex(@"SetupFramework\.txt", RegexOptions.IgnoreCase);
+                var regexSqlSetup = new Regex(@"SqlSetup\.txt", RegexOptions.IgnoreCase);
 
                 // The four report files are listed first, so the Create methods must have written
                 // them before this runs, or AddToList skips them.
@@ -320,11 +320,11 @@ namespace Zalleren.LogCollector
                     {
                         AddToList(logFile);
                     }
-                    else if (regexsqlSetup1.IsMatch(fileName))
+                    else if (regexSetupFramework.IsMatch(fileName))
                     {
                         AddToList(logFile);
                     }
-                    else if (regexsqlSetup2.IsMatch(fileName))
+                    else if (regexSqlSetup.IsMatch(fileName))
                     {
                         AddToList(logFile);
                     }
@@ -362,7 +362,7 @@ namespace Zalleren.LogCollector
                 {
                     fileName = Path.GetFileName(file);
 
-                    if (regexsqlSetup2.IsMatch(fileName))
+                    if (regexSqlSetup.IsMatch(fileName))
                     {
                         AddToList(file);
                     }
@@ -1102,14 +1102,14 @@ namespace Zalleren.LogCollector
                 for (var i = 0; i < keyNames.Length; i++)
                 {
                     var name = keyNames[i];
-                    var keyS = key.OpenSubKey(name);
-                    var displayName = (string)keyS.GetValue(@"DisplayName");
-                    var displayVersion = (string)keyS.GetValue(@"DisplayVersion");
-                    var installDate = (string)keyS.GetValue(@"InstallDate");
-                    var keyExecutable = (string)keyS.GetValue(null);
+                    var subKey = key.OpenSubKey(name);
+                    var displayName = (string)subKey.GetValue(@"DisplayName");
+                    var displayVersion = (string)subKey.GetValue(@"DisplayVersion");
+                    var installDate = (string)subKey.GetValue(@"InstallDate");
+                    var keyExecutable = (string)subKey.GetValue(null);
                     // The cast assumes a DWORD; a value of another type throws and ends the whole
                     // listing in the catch below.
-                    var systemComponent = (int)keyS.GetValue(@"SystemComponent", 0);
+                    var systemComponent = (int)subKey.GetValue(@"SystemComponent", 0);
 
                     // Entries flagged as SystemComponent, entries with no DisplayName, and entries
                     // with a default value set are all left out of the list.
@@ -1517,8 +1517,8 @@ namespace Zalleren.LogCollector
                 // writes indexes 1199 down to 701.
                 for (var i = eventLog.Entries.Count - 1; i > Math.Max(0, eventLog.Entries.Count - 500); --i)
                 {
-                    var ee = eventLog.Entries[i];
-                    eventLogWriter.WriteLine(@"{0} {1}: {2} [{3}] {4}", ee.TimeWritten, ee.EntryType.ToString(), ee.Source, GetEventID(ee.InstanceId), ee.Message);
+                    var entry = eventLog.Entries[i];
+                    eventLogWriter.WriteLine(@"{0} {1}: {2} [{3}] {4}", entry.TimeWritten, entry.EntryType.ToString(), entry.Source, GetEventID(entry.InstanceId), entry.Message);
                 }
 
                 eventLogWriter.WriteLine();
@@ -1532,8 +1532,8 @@ namespace Zalleren.LogCollector
                 // holding one entry writes nothing.
                 for (var i = eventLog.Entries.Count - 1; i > Math.Max(0, eventLog.Entries.Count - 500); --i)
                 {
-                    var ee = eventLog.Entries[i];
-                    eventLogWriter.WriteLine(@"{0} {1}: {2} [{3}] {4}", ee.TimeWritten, ee.EntryType.ToString(), ee.Source, GetEventID(ee.InstanceId), ee.Message);
+                    var entry = eventLog.Entries[i];
+                    eventLogWriter.WriteLine(@"{0} {1}: {2} [{3}] {4}", entry.TimeWritten, entry.EntryType.ToString(), entry.Source, GetEventID(entry.InstanceId), entry.Message);
                 }
 
                 eventLogWriter.WriteLine();
@@ -1863,8 +1863,8 @@ namespace Zalleren.LogCollector
             // Processor architecture 9 is the Windows value for x64. It comes from native system
             // information, so the "(64-bit)" suffix describes the machine even when this process
             // runs as 32-bit.
-            var bVistaAbove = psi.uProcessorInfo.wProcessorArchitecture == 9;
-            var sFullArc = (bVistaAbove ? " (64-bit)" : string.Empty);
+            var is64Bit = psi.uProcessorInfo.wProcessorArchitecture == 9;
+            var architectureSuffix = (is64Bit ? " (64-bit)" : string.Empty);
 
             switch (Environment.OSVersion.Platform)
             {
@@ -1884,43 +1884,43 @@ namespace Zalleren.LogCollector
                         }
                         else if (ver.Major == 5 && ver.Minor == 1)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows XP{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows XP{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 5 && ver.Minor == 2 && osVersionInfo.wProductType == (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION && bVistaAbove)
+                        else if (ver.Major == 5 && ver.Minor == 2 && osVersionInfo.wProductType == UnsafeNativeMethods.VER_NT_WORKSTATION && is64Bit)
                         {
                             OS = "Microsoft " + "Windows XP Professional x64 Edition";
                         }
-                        else if (ver.Major == 5 && ver.Minor == 2 && osVersionInfo.wProductType != (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 5 && ver.Minor == 2 && osVersionInfo.wProductType != UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2003{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2003{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 0 && osVersionInfo.wProductType == (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 0 && osVersionInfo.wProductType == UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Vista{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Vista{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 0 && osVersionInfo.wProductType != (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 0 && osVersionInfo.wProductType != UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2008{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2008{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 1 && osVersionInfo.wProductType == (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 1 && osVersionInfo.wProductType == UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows 7{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows 7{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 1 && osVersionInfo.wProductType != (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 1 && osVersionInfo.wProductType != UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2008 R2{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2008 R2{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 2 && osVersionInfo.wProductType == (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 2 && osVersionInfo.wProductType == UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows 8{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows 8{0}", architectureSuffix);
                         }
-                        else if (ver.Major == 6 && ver.Minor == 2 && osVersionInfo.wProductType != (Byte)UnsafeNativeMethods.VER_NT_WORKSTATION)
+                        else if (ver.Major == 6 && ver.Minor == 2 && osVersionInfo.wProductType != UnsafeNativeMethods.VER_NT_WORKSTATION)
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2012{0}", sFullArc);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Microsoft Windows Server 2012{0}", architectureSuffix);
                         }
                         else
                         {
-                            OS = string.Format(CultureInfo.InvariantCulture, @"Unknown: {0} {1} {2}", ver.ToString(), sFullArc, osVersionInfo.wProductType);
+                            OS = string.Format(CultureInfo.InvariantCulture, @"Unknown: {0} {1} {2}", ver.ToString(), architectureSuffix, osVersionInfo.wProductType);
                         }
 
                         break;
@@ -1966,20 +1966,20 @@ namespace Zalleren.LogCollector
 
         private static void WriteMemoryInformation(StringWriter sw)
         {
-            var psi = new UnsafeNativeMethods.MEMORYSTATUSEX();
+            var memoryStatus = new UnsafeNativeMethods.MEMORYSTATUSEX();
 
             // The memory lines are written only when the native call succeeds; on failure the
             // section is left out with no message.
-            if (UnsafeNativeMethods.GlobalMemoryStatusEx(psi))
+            if (UnsafeNativeMethods.GlobalMemoryStatusEx(memoryStatus))
             {
-                sw.WriteLine(@"Memory Load: {0} percent in use", psi.dwMemoryLoad);
-                sw.WriteLine(@"Total Physical Memory: " + FormatFileSize(psi.ullTotalPhys));
+                sw.WriteLine(@"Memory Load: {0} percent in use", memoryStatus.dwMemoryLoad);
+                sw.WriteLine(@"Total Physical Memory: " + FormatFileSize(memoryStatus.ullTotalPhys));
                 sw.WriteLine();
-                sw.WriteLine(@"Available Physical Memory: " + FormatFileSize(psi.ullAvailPhys));
-                sw.WriteLine(@"Total Virtual Memory: " + FormatFileSize(psi.ullTotalVirtual));
-                sw.WriteLine(@"Available Virtual Memory: " + FormatFileSize(psi.ullAvailVirtual));
-                sw.WriteLine(@"Total Page File: " + FormatFileSize(psi.ullTotalPageFile));
-                sw.WriteLine(@"Available Page File: " + FormatFileSize(psi.ullAvailPageFile));
+                sw.WriteLine(@"Available Physical Memory: " + FormatFileSize(memoryStatus.ullAvailPhys));
+                sw.WriteLine(@"Total Virtual Memory: " + FormatFileSize(memoryStatus.ullTotalVirtual));
+                sw.WriteLine(@"Available Virtual Memory: " + FormatFileSize(memoryStatus.ullAvailVirtual));
+                sw.WriteLine(@"Total Page File: " + FormatFileSize(memoryStatus.ullTotalPageFile));
+                sw.WriteLine(@"Available Page File: " + FormatFileSize(memoryStatus.ullAvailPageFile));
                 sw.WriteLine();
             }
         }

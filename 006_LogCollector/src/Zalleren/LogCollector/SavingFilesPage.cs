@@ -248,7 +248,7 @@ namespace Zalleren.LogCollector
                     // Per-entry percentage, e.g. 512 of 2048 bytes gives 25. A zero-byte entry
                     // gives NaN or infinity, Convert throws, and the catch below drops that
                     // update.
-                    saveFiles.ReportProgress((int)Convert.ToInt16((e.BytesTransferred) * 100.0 / e.TotalBytesToTransfer));
+                    saveFiles.ReportProgress(Convert.ToInt16((e.BytesTransferred) * 100.0 / e.TotalBytesToTransfer));
                 }
                 else if (e.EventType == ZipProgressEventType.Saving_Completed)
                 {
