@@ -45,20 +45,20 @@ namespace Zalleren.ExacqControl
             var widgetDate = new DateTime(e.DvrDate.Year, e.DvrDate.Month, e.DvrDate.Day);
             // e.Timer is turned into text and parsed as an unsigned count of seconds; a negative
             // or non-numeric value throws here, before any label update.
-            var tzAdj = TimeSpan.FromSeconds((double)Convert.ToUInt32(e.Timer.ToString()));
+            var tzAdj = TimeSpan.FromSeconds(Convert.ToUInt32(e.Timer.ToString()));
             // Local midnight of the recorder's date minus its UTC form gives the local UTC offset
             // for that day, so daylight saving is taken into account. For UTC-5 this is -05:00:00.
-            var usaTime = widgetDate - widgetDate.ToUniversalTime();
+            var utcOffset = widgetDate - widgetDate.ToUniversalTime();
             
 
             // Days are dropped and only hours, minutes and seconds of the offset are kept before
             // it is added to the timer seconds.
-            var eh = new TimeSpan(usaTime.Hours, usaTime.Minutes, usaTime.Seconds);
+            var offsetTime = new TimeSpan(utcOffset.Hours, utcOffset.Minutes, utcOffset.Seconds);
 
             // For example 50400 seconds (14:00:00) plus -05:00:00 gives 09:00:00. Only the Hours,
             // Minutes and Seconds parts are shown, so a sum that crosses midnight wraps without
             // the date changing.
-            tzAdj = tzAdj.Add(eh);
+            tzAdj = tzAdj.Add(offsetTime);
 
             // The lambda captures e and tzAdj from this call, so the snd and evt arguments passed
             // by Invoke are ignored.
