@@ -44,11 +44,11 @@ namespace Zalleren.Legacy
 			int i = 0;
 			for ( i = 0; i < bytes.Length; i += 1 )
 			{
-				uint temp = Convert.ToUInt32( ( crc & mask ) );
+				uint byteValue = crc & mask;
 				// Shifts the masked byte down to the bottom eight bits so Convert.ToByte never
 				// overflows.
-				temp = temp >> ( 8 * i & 31 );
-				bytes[i] = Convert.ToByte( temp );
+				byteValue = byteValue >> ( 8 * i );
+				bytes[i] = Convert.ToByte( byteValue );
 				//move to the next byte
 				mask = mask << 8;
 			}
