@@ -34,16 +34,16 @@ namespace Zalleren.MilestoneControl
         /// <param name="authenticationType"></param>
         internal Cameras(List<VideoOS.Platform.ConfigurationItems.Camera> coll, VideoOS.Platform.SDK.Config.AuthenticationType authenticationType)
 		{
-            foreach (VideoOS.Platform.ConfigurationItems.Camera e in coll)
+            foreach (VideoOS.Platform.ConfigurationItems.Camera milestoneCamera in coll)
 			{
-				Camera x = new Camera(e, authenticationType);
+				Camera camera = new Camera(milestoneCamera, authenticationType);
 				// A duplicate id replaces the earlier camera: it is removed from the list and the
 				// new one is appended, so the later item wins and moves to the end. Without this
 				// the list would hold both while the id lookup held one.
-				if (_names.ContainsKey(x.Id)) 
-					_list.Remove(_names[x.Id]);
-				_list.Add(x);
-				_names[x.Id] = x;
+				if (_names.ContainsKey(camera.Id)) 
+					_list.Remove(_names[camera.Id]);
+				_list.Add(camera);
+				_names[camera.Id] = camera;
 			}
 		}
 		

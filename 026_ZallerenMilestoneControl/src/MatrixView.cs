@@ -482,42 +482,42 @@ namespace Zalleren.MilestoneControl
             for (int i = 0; i < _views.Count; i++)
             {
                 // Skal der indsættes et billede, i stedet for et item?
-                Control c;
+                Control slotControl;
                 if (VisibleItems[i] == null)
                 {
                     // Empty slots reuse pooled PictureBox placeholders in order. The counter is
                     // reset at the start of each Redraw, and a new PictureBox is created only when
                     // the pool is too small.
                     _logoImageListCounter++;
-                    PictureBox p;
+                    PictureBox logoImage;
                     if (_logoImages.Count < _logoImageListCounter)
                     {
-                        p = new PictureBox();
-                        p.Click += new EventHandler(this.MatrixView_Click);
-                        p.BackColor = Color.White;
-                        p.BorderStyle = BorderStyle.FixedSingle;
-                        p.DoubleClick += new EventHandler(this.MatrixView_DoubleClick);
-                        p.SizeMode = PictureBoxSizeMode.StretchImage;
+                        logoImage = new PictureBox();
+                        logoImage.Click += new EventHandler(this.MatrixView_Click);
+                        logoImage.BackColor = Color.White;
+                        logoImage.BorderStyle = BorderStyle.FixedSingle;
+                        logoImage.DoubleClick += new EventHandler(this.MatrixView_DoubleClick);
+                        logoImage.SizeMode = PictureBoxSizeMode.StretchImage;
                         Assembly.GetExecutingAssembly().GetManifestResourceStream(Assembly.GetExecutingAssembly().GetName().Name + ".mileston.bmp");
-                        _logoImages.Add(p);
+                        _logoImages.Add(logoImage);
                     }
-                    c = _logoImages[_logoImageListCounter - 1] as Control;
+                    slotControl = _logoImages[_logoImageListCounter - 1] as Control;
                 }
-                else c = VisibleItems[i] as Control;
+                else slotControl = VisibleItems[i] as Control;
 
                 // View
                 View view = _views[i] as View;
 
                 // Opdater position og størrelse
-                c.Location = new Point(view.PixelX, view.PixelY);
-                c.Size = new Size(view.PixelWidth, view.PixelHeight);
-                c.Visible = true;
-                newControls.Add(c);
+                slotControl.Location = new Point(view.PixelX, view.PixelY);
+                slotControl.Size = new Size(view.PixelWidth, view.PixelHeight);
+                slotControl.Visible = true;
+                newControls.Add(slotControl);
 
                 // Tilføj control
-                if (this.Controls.Contains(c) == false)
+                if (this.Controls.Contains(slotControl) == false)
                 {
-                    this.Controls.Add(c);
+                    this.Controls.Add(slotControl);
                 }
             }
 
@@ -553,17 +553,17 @@ namespace Zalleren.MilestoneControl
 private void RedrawMaximized(IList newControls)
         {
             // Hent maximeret
-            Control c = MaximizedViewItem as Control;
+            Control maximizedControl = MaximizedViewItem as Control;
 
             // Opdater position og størrelse
-            c.Location = new Point(this.DockPadding.Left, this.DockPadding.Top);
-            c.Size = new Size(this.Width - this.DockPadding.Left - this.DockPadding.Right,
+            maximizedControl.Location = new Point(this.DockPadding.Left, this.DockPadding.Top);
+            maximizedControl.Size = new Size(this.Width - this.DockPadding.Left - this.DockPadding.Right,
                 this.Height - this.DockPadding.Top - this.DockPadding.Bottom);
-            c.Visible = true;
-            newControls.Add(c);
+            maximizedControl.Visible = true;
+            newControls.Add(maximizedControl);
 
             // Tilføj control
-            if (this.Controls.Contains(c) == false) this.Controls.Add(c);
+            if (this.Controls.Contains(maximizedControl) == false) this.Controls.Add(maximizedControl);
         }
 
         /// <summary>

@@ -36,12 +36,12 @@ namespace Zalleren.MilestoneControl
 
 			// Each child's design-unit rectangle is stored in Tag after the layout above. Resize
 			// scales from these stored values, so they must be captured before any resize happens.
-			foreach (Control c in _backgroundPanel.Controls)
+			foreach (Control child in _backgroundPanel.Controls)
 			{
-				Rectangle r = new Rectangle();
-				r.Offset(c.Location);
-				r.Size = c.ClientRectangle.Size;
-				c.Tag = r;
+				Rectangle designBounds = new Rectangle();
+				designBounds.Offset(child.Location);
+				designBounds.Size = child.ClientRectangle.Size;
+				child.Tag = designBounds;
 			}
 			_dragButtonFinePictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
 			_dragButtonCoarsePictureBox.SizeMode = PictureBoxSizeMode.StretchImage;
@@ -662,12 +662,12 @@ namespace Zalleren.MilestoneControl
 			_scalex = InternalWidth / 130;
 			_scaley = InternalHeight / 120;
 			_backgroundPanel.Invalidate();
-			foreach (Control c in _backgroundPanel.Controls)
+			foreach (Control child in _backgroundPanel.Controls)
 			{
 				// Every child of the panel must carry a Rectangle Tag, or this cast throws.
-				Rectangle r = (Rectangle)(c.Tag);
-				c.Location = new Point((int)(r.Left * _scalex), (int)(r.Top * _scaley));
-				c.Size = new Size((int)(r.Width * _scalex), (int)(r.Height * _scaley));
+				Rectangle designBounds = (Rectangle)(child.Tag);
+				child.Location = new Point((int)(designBounds.Left * _scalex), (int)(designBounds.Top * _scaley));
+				child.Size = new Size((int)(designBounds.Width * _scalex), (int)(designBounds.Height * _scaley));
 			}
 		}
 
@@ -747,9 +747,9 @@ namespace Zalleren.MilestoneControl
 
 				// The Tag rectangle is updated with the new left edge in design units, so that a
 				// resize keeps the dragged position.
-				Rectangle r = (Rectangle)pb.Tag;
-				r.Location = new Point((int)(newLeft / _scalex), r.Top);
-				pb.Tag = r;
+				Rectangle designBounds = (Rectangle)pb.Tag;
+				designBounds.Location = new Point((int)(newLeft / _scalex), designBounds.Top);
+				pb.Tag = designBounds;
 
 				// _dx is the thumb centre's signed offset from its rest point, in design units.
 				// The sign chooses forward or backward, and the size drives the speed.
@@ -782,8 +782,8 @@ namespace Zalleren.MilestoneControl
 		{
 			// The position is converted back to design units (130x120) so the spring behaves the
 			// same at any control size.
-			double vx = (_currentDragPictureBox.Left / _scalex);
-			_dx = vx - 3 + ((_currentDragPictureBox.Width / 2) / _scalex);
+			double designLeft = (_currentDragPictureBox.Left / _scalex);
+			_dx = designLeft - 3 + ((_currentDragPictureBox.Width / 2) / _scalex);
 
 			// The thumb springs back only while it is at least 25 design units off centre or still
 			// has whole-unit velocity. Otherwise it snaps to the rest position and the timer
@@ -795,7 +795,7 @@ namespace Zalleren.MilestoneControl
 				// jump.
 				_fineVx = _fineVx - (_dx * 0.025);
 				_fineVx = _fineVx * 0.975;
-				_currentDragPictureBox.Left = (int)((vx + _fineVx) * _scalex);
+				_currentDragPictureBox.Left = (int)((designLeft + _fineVx) * _scalex);
 			}
 			else
 			{
@@ -803,9 +803,9 @@ namespace Zalleren.MilestoneControl
 				_dragTimer.Enabled = false;
 			}
 
-			Rectangle r = (Rectangle)_currentDragPictureBox.Tag;
-			r.Location = new Point((int)(_currentDragPictureBox.Left / _scalex), r.Top);
-			_currentDragPictureBox.Tag = r;
+			Rectangle designBounds = (Rectangle)_currentDragPictureBox.Tag;
+			designBounds.Location = new Point((int)(_currentDragPictureBox.Left / _scalex), designBounds.Top);
+			_currentDragPictureBox.Tag = designBounds;
 		}
 
 		private void _updateTimer_Tick(Object sender, EventArgs e)
@@ -900,43 +900,43 @@ namespace Zalleren.MilestoneControl
 				// Bullet label.
 				int speedInt = (int)_speed;
 				speed = speedInt.ToString(CultureInfo.InvariantCulture);
-				int remainder = (int)(_speed * 10) % 10;
-				int remainder2 = (int)(_speed * 100) % 10;
-				if (remainder == 0 && remainder2 == 0)
+				int tenths = (int)(_speed * 10) % 10;
+				int hundredths = (int)(_speed * 100) % 10;
+				if (tenths == 0 && hundredths == 0)
 				{
 					speed += @"x";
 				}
-				else if (remainder != 0 && remainder2 == 0)
+				else if (tenths != 0 && hundredths == 0)
 				{
-					speed = speed + "." + remainder + @"x";
+					speed = speed + "." + tenths + @"x";
 				}
 				else
 				{
-					speed = speed + "." + remainder + remainder2 + @"x";
+					speed = speed + "." + tenths + hundredths + @"x";
 				}
 			}
 
-			Rectangle r = new Rectangle(10, 10, 124, 16);
+			Rectangle textBounds = new Rectangle(10, 10, 124, 16);
 
-			var fV = new StringFormat();
+			var stringFormat = new StringFormat();
 
-			g.DrawString(Time.ToLongDateString(), dateFont, Brushes.Black, (RectangleF)r, fV);
+			g.DrawString(Time.ToLongDateString(), dateFont, Brushes.Black, textBounds, stringFormat);
 
-			fV.Alignment = StringAlignment.Far;
-			g.DrawString(speed, dateFont, Brushes.Black, (RectangleF)r, fV);
+			stringFormat.Alignment = StringAlignment.Far;
+			g.DrawString(speed, dateFont, Brushes.Black, textBounds, stringFormat);
 
-			r.Offset(0, 50);
-			fV.Alignment = StringAlignment.Center;
+			textBounds.Offset(0, 50);
+			stringFormat.Alignment = StringAlignment.Center;
 			// An invariant culture is used so the time of day shows the same digits under every
 			// regional setting.
-			g.DrawString(Time.ToString(@"HH:mm:ss", CultureInfo.InvariantCulture), timeOfDayFont, Brushes.Black, (RectangleF)r, fV);
+			g.DrawString(Time.ToString(@"HH:mm:ss", CultureInfo.InvariantCulture), timeOfDayFont, Brushes.Black, textBounds, stringFormat);
 
-			g.DrawString((string)_resources.GetObject("Pause"), labelFont, Brushes.Black, 29f, 15f, fV);
-			g.DrawString((string)_resources.GetObject("Backwards"), labelFont, Brushes.Black, 34f, 15f, fV);
-			g.DrawString((string)_resources.GetObject("Forwards"), labelFont, Brushes.Black, 85f, 15f, fV);
-			g.DrawString((string)_resources.GetObject("10"), labelFont, Brushes.Black, 29f, 18f, fV);
-			g.DrawString((string)_resources.GetObject("100"), labelFont, Brushes.Black, 85f, 18f, fV);
-			g.DrawString((string)_resources.GetObject("Bullet"), labelFont, Brushes.Black, 34f, 9f, fV);
+			g.DrawString((string)_resources.GetObject("Pause"), labelFont, Brushes.Black, 29f, 15f, stringFormat);
+			g.DrawString((string)_resources.GetObject("Backwards"), labelFont, Brushes.Black, 34f, 15f, stringFormat);
+			g.DrawString((string)_resources.GetObject("Forwards"), labelFont, Brushes.Black, 85f, 15f, stringFormat);
+			g.DrawString((string)_resources.GetObject("10"), labelFont, Brushes.Black, 29f, 18f, stringFormat);
+			g.DrawString((string)_resources.GetObject("100"), labelFont, Brushes.Black, 85f, 18f, stringFormat);
+			g.DrawString((string)_resources.GetObject("Bullet"), labelFont, Brushes.Black, 34f, 9f, stringFormat);
 		}
 
 		private void _stopPictureBox_Click(Object sender, EventArgs e)
@@ -1031,7 +1031,7 @@ namespace Zalleren.MilestoneControl
         {
             get
             {
-                return (double)Width - (double)DockPadding.Left - (double)DockPadding.Right;
+                return (double)Width - DockPadding.Left - DockPadding.Right;
             }
         }
 
@@ -1039,7 +1039,7 @@ namespace Zalleren.MilestoneControl
         {
             get
             {
-                return (double)Height - (double)DockPadding.Top - (double)DockPadding.Bottom;
+                return (double)Height - DockPadding.Top - DockPadding.Bottom;
             }
         }
 

@@ -65,7 +65,7 @@ namespace Zalleren.MilestoneControl
                     IMatrixViewItem item = viewItems[index];
                     // Compares by reference through the interface, so only this same instance
                     // counts as the hotspot.
-                    if (item == (IMatrixViewItem)this)
+                    if (item == this)
                     {
                         isHotspot = true;
                         break;
@@ -82,9 +82,7 @@ namespace Zalleren.MilestoneControl
         {
             get
             {
-                // Object casts force a reference comparison, so an overloaded equality operator is
-                // not used.
-                return (object)MatrixView.MaximizedViewItem == (object)this;
+                return MatrixView.MaximizedViewItem == this;
             }
 
         }
