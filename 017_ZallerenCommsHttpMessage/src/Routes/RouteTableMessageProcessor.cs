@@ -58,15 +58,15 @@ namespace Zalleren.Comms.HttpMessage.Routes
                 }
                 else if (matchedRoute.Route is RouteFunction)
                 {
-                    var action = (RouteFunction)matchedRoute.Route;
-                    var data = await action.ProcessRouteFunction(matchedRoute);
-                    response = CreateSuccessResponse(data, action.TResponseBody);
+                    var function = (RouteFunction)matchedRoute.Route;
+                    var data = await function.ProcessRouteFunction(matchedRoute);
+                    response = CreateSuccessResponse(data, function.TResponseBody);
                 }
                 else if (matchedRoute.Route is RouteFunctionParam)
                 {
-                    var action = (RouteFunctionParam)matchedRoute.Route;
-                    var data = await action.ProcessRouteFunction(matchedRoute, DeserializeRequestBody(message, action.TRequestBody));
-                    response = CreateSuccessResponse(data, action.TResponseBody);
+                    var function = (RouteFunctionParam)matchedRoute.Route;
+                    var data = await function.ProcessRouteFunction(matchedRoute, DeserializeRequestBody(message, function.TRequestBody));
+                    response = CreateSuccessResponse(data, function.TResponseBody);
                 }
                 else
                 {
