@@ -125,8 +125,8 @@ namespace Zalleren.TelvoTorControl
 					}
 					else
 					{
-                        MultiViewer.UpdateCursorCallback d = new MultiViewer.UpdateCursorCallback(UpdateCursor);
-                        this.Invoke(d, new Object[] { Cursors.Default, ResourceStringLoader.GetResourceString(16608) + reason.ToString() });
+                        MultiViewer.UpdateCursorCallback updateCursor = new MultiViewer.UpdateCursorCallback(UpdateCursor);
+                        this.Invoke(updateCursor, new Object[] { Cursors.Default, ResourceStringLoader.GetResourceString(16608) + reason.ToString() });
 					    // return here to avoid the resetting of _error - the connection 
 					    // needs to be restablished before it is safe to operate
 					    return;
@@ -210,8 +210,8 @@ namespace Zalleren.TelvoTorControl
 			// left in place and not cleared.
 			if (!_error)
 			{
-                MultiViewer.UpdateCursorCallback d = new MultiViewer.UpdateCursorCallback(UpdateCursor);
-                this.Invoke(d, new Object[] { Cursors.Default, "" });
+                MultiViewer.UpdateCursorCallback updateCursor = new MultiViewer.UpdateCursorCallback(UpdateCursor);
+                this.Invoke(updateCursor, new Object[] { Cursors.Default, "" });
 			}
         }
 
@@ -239,8 +239,8 @@ namespace Zalleren.TelvoTorControl
 
 			if (!_error)
 			    {
-                    MultiViewer.UpdateCursorCallback d = new MultiViewer.UpdateCursorCallback(UpdateCursor);
-                    this.Invoke(d, new Object[] { Cursors.Default, "" });
+                    MultiViewer.UpdateCursorCallback updateCursor = new MultiViewer.UpdateCursorCallback(UpdateCursor);
+                    this.Invoke(updateCursor, new Object[] { Cursors.Default, "" });
 			    }
 
             _logger.Info(ResourceStringLoader.GetResourceString(17357));
@@ -409,8 +409,8 @@ namespace Zalleren.TelvoTorControl
             {
                 // Callbacks arrive on the DLL's thread, so label and cursor changes are marshalled
                 // to the UI thread with Invoke.
-                MultiViewer.UpdateCursorCallback d = new MultiViewer.UpdateCursorCallback(UpdateCursor);
-                this.Invoke(d, new Object[] { Cursors.WaitCursor, Zalleren.Net2.Language.Lang.LoadString(509) });
+                MultiViewer.UpdateCursorCallback updateCursor = new MultiViewer.UpdateCursorCallback(UpdateCursor);
+                this.Invoke(updateCursor, new Object[] { Cursors.WaitCursor, Zalleren.Net2.Language.Lang.LoadString(509) });
 
                 try
                 {
@@ -418,7 +418,7 @@ namespace Zalleren.TelvoTorControl
                     // cameraPanelPos stays 0 and the single-camera connect below is skipped.
                     if (_displayMode == DMApiEnum.DMAPIMode_Single)
                     {
-                        DMImportedFunctions.ChangeCameraMulti(_slot, 0, 1, Convert.ToInt32(_cameraNumbers[0]));
+                        DMImportedFunctions.ChangeCameraMulti(_slot, DMApiEnum.DMAPIMode_Single, 1, Convert.ToInt32(_cameraNumbers[0]));
                         _displayMode = _originaldisplayMode;
                     }
                     else
@@ -492,7 +492,7 @@ namespace Zalleren.TelvoTorControl
                     if (_displayMode == DMApiEnum.DMAPIMode_Single)
                     {
                         DMImportedFunctions.Connect1(_slot, _host, Convert.ToInt32(_cameraNumbers[cameraPanelPos - 1]), _userName, _password);
-                        DMImportedFunctions.ChangeCameraMulti(_slot, 0, 1, Convert.ToInt32(_cameraNumbers[cameraPanelPos - 1]));
+                        DMImportedFunctions.ChangeCameraMulti(_slot, DMApiEnum.DMAPIMode_Single, 1, Convert.ToInt32(_cameraNumbers[cameraPanelPos - 1]));
                     }
                 }
                 catch (Exception ex)
@@ -501,8 +501,8 @@ namespace Zalleren.TelvoTorControl
                 }
                 finally
                 {
-                    MultiViewer.UpdateCursorCallback d2 = new MultiViewer.UpdateCursorCallback(UpdateCursor);
-                    this.Invoke(d2, new Object[] { Cursors.Default, "" });
+                    MultiViewer.UpdateCursorCallback restoreCursor = new MultiViewer.UpdateCursorCallback(UpdateCursor);
+                    this.Invoke(restoreCursor, new Object[] { Cursors.Default, "" });
                 }
             }
         }

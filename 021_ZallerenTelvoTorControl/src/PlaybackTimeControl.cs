@@ -27,7 +27,7 @@ namespace Zalleren.TelvoTorControl
         /// Speed code: 1 is stop, 8 is reverse play, 9 is forward play, and 2 to 7 and 10 to 16 are
         /// the rewind and forward steps.
         /// </summary>
-        private int _playbackSpeed = 1;
+        private int _playbackSpeed = (int)DM3_MODE_STATE.DM3_MODE_PAUSE;
 
         public delegate void PlaybackSpeedEventHandler(object sender, PlaybackSpeedEventArgs e);
 
@@ -399,21 +399,21 @@ namespace Zalleren.TelvoTorControl
             switch ((sender as StatePictureBox).Name)
             {
                 case "_playReversePictureBox":
-                    _playbackSpeed = 8;
+                    _playbackSpeed = (int)DM3_MODE_STATE.DM3_MODE_REWIND;
                     break;
                 case "_stopPictureBox":
-                    _playbackSpeed = 1;
+                    _playbackSpeed = (int)DM3_MODE_STATE.DM3_MODE_PAUSE;
                     break;
                 case "_playForwardPictureBox":
                 case "_fastForwardPictureBox":
                     // Forward steps up from 9 and stops at 16. From stop or any reverse speed (1
                     // to 8) the first press gives 9, and each later press adds one, e.g. 9, 10,
                     // ... 16, 16.
-                    if (_playbackSpeed < 9)
+                    if (_playbackSpeed < (int)DM3_MODE_STATE.DM3_MODE_PLAY)
                     {
-                        _playbackSpeed = 9;
+                        _playbackSpeed = (int)DM3_MODE_STATE.DM3_MODE_PLAY;
                     }
-                    else if (_playbackSpeed != 16)
+                    else if (_playbackSpeed != (int)DM3_MODE_STATE.DM3_MODE_FORWARD_x64)
                     {
                         _playbackSpeed++;
                     }
@@ -422,11 +422,11 @@ namespace Zalleren.TelvoTorControl
                 case "_fastRewindPictureBox":
                     // Rewind runs the other way. From stop or any forward speed the first press
                     // gives 8, then each press subtracts one down to 2, e.g. 8, 7, ... 2, 2.
-                    if (_playbackSpeed > 8 || _playbackSpeed == 1)
+                    if (_playbackSpeed > (int)DM3_MODE_STATE.DM3_MODE_REWIND || _playbackSpeed == (int)DM3_MODE_STATE.DM3_MODE_PAUSE)
                     {
-                        _playbackSpeed = 8;
+                        _playbackSpeed = (int)DM3_MODE_STATE.DM3_MODE_REWIND;
                     }
-                    else if (_playbackSpeed != 2)
+                    else if (_playbackSpeed != (int)DM3_MODE_STATE.DM3_MODE_REWIND_x64)
                     {
                         _playbackSpeed--;
                     }
