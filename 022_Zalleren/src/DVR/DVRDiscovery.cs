@@ -43,7 +43,7 @@ namespace Zalleren.DVR
             {
 
                 _logger.Info("Getting Initialise DLL for Netvu");
-                ((TelvoTorDiscovery)new TelvoTorDiscovery()).InitialiseDll();
+                new TelvoTorDiscovery().InitialiseDll();
             }
 
             if (_dvrType == CameraServerType.MilestoneXProtect)

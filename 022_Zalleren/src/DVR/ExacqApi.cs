@@ -411,11 +411,11 @@ namespace Zalleren.DVR
         private static void CheckProgress()
         {
             // Progress is measured from the segment start toward the target time. With start 1000,
-            // target 1040 and a frame at 1020, _div is 40 and _neum is 20, giving 50 percent.
-            float _div = Convert.ToSingle(_frameStartTime - _startStamp);
-            float _neum = Convert.ToSingle(_frameStartTime - Convert.ToUInt32(_currentPload.Time));
+            // target 1040 and a frame at 1020, targetSpan is 40 and remainingSpan is 20, giving 50 percent.
+            float targetSpan = Convert.ToSingle(_frameStartTime - _startStamp);
+            float remainingSpan = Convert.ToSingle(_frameStartTime - Convert.ToUInt32(_currentPload.Time));
 
-            float progressPct = (_div - _neum) / _div * 100;
+            float progressPct = (targetSpan - remainingSpan) / targetSpan * 100;
 
             // Frames past the target would give more than 100, so the value is capped.
             if (progressPct > 100.0)
@@ -547,23 +547,23 @@ namespace Zalleren.DVR
 		private static void OrderMoreFrames(UInt32[] cameraId)
         {
             // Work out where we're at and job accordingly
-            UInt32 s1;
+            UInt32 windowStart;
             // Forward orders the next window [end, end + buffer]. Reverse orders [start - buffer,
             // start + 1]. With a buffer of 30 and start 1000, reverse orders 970 to 1001.
             if (DirectionOfPlay > 0)
-                s1 = _endStamp;
+                windowStart = _endStamp;
             else
-                s1 = _startStamp - _bufferReOrderSecs;
+                windowStart = _startStamp - _bufferReOrderSecs;
 
-            Int32 s1i = Convert.ToInt32(s1);
+            Int32 signedWindowStart = Convert.ToInt32(windowStart);
 
-            UInt32 s2;
+            UInt32 windowEnd;
             if (DirectionOfPlay > 0)
-                s2 = _endStamp + _bufferReOrderSecs;
+                windowEnd = _endStamp + _bufferReOrderSecs;
             else
-                s2 = _startStamp + 1;
+                windowEnd = _startStamp + 1;
 
-            Int32 s2i = Convert.ToInt32(s2);
+            Int32 signedWindowEnd = Convert.ToInt32(windowEnd);
 
             // Reverse playback begins two thirds into the new window, near its later edge. Forward
             // playback begins at the window start.
@@ -585,7 +585,7 @@ namespace Zalleren.DVR
             else
                 progressFrac = 0.0f;
 
-            if (OrderFootageFromServer(s1i, s2i, cameraId, progressFrac) == false)
+            if (OrderFootageFromServer(signedWindowStart, signedWindowEnd, cameraId, progressFrac) == false)
                 _logger.Warn(Strings.message_10);
         }
 

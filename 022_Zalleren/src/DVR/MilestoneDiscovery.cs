@@ -27,7 +27,7 @@ namespace Zalleren.DVR
         /// </summary>
         public void Connect(string host, string username, string password, int authenticationType)
         {
-            ManagementServer ms;
+            ManagementServer managementServer;
             List<Camera> cameras;
             _logger.Info(Resources.DiscoverMilestoneCameras);
             VideoOS.Platform.SDK.Config.AuthenticationType methodOfAuthentication = (AuthenticationType)authenticationType;
@@ -36,34 +36,34 @@ namespace Zalleren.DVR
             {
                 // UriBuilder accepts a bare host name and supplies the http scheme, so host need
                 // not be a full URL.
-                var builder = new UriBuilder(host).Uri;
+                var serverUri = new UriBuilder(host).Uri;
 
                 switch (methodOfAuthentication)
                 {
                     case AuthenticationType.Basic:
-                        var ccBasic = VideoOS.Platform.Login.Util.BuildCredentialCache(builder, username, password, "Basic");
-                        VideoOS.Platform.SDK.Environment.AddServer(builder, ccBasic, true);
+                        var ccBasic = VideoOS.Platform.Login.Util.BuildCredentialCache(serverUri, username, password, "Basic");
+                        VideoOS.Platform.SDK.Environment.AddServer(serverUri, ccBasic, true);
                         break;
                     case AuthenticationType.Windows:
                         var ncWindow = new System.Net.NetworkCredential(username, password);
-                        VideoOS.Platform.SDK.Environment.AddServer(builder, ncWindow, true);
+                        VideoOS.Platform.SDK.Environment.AddServer(serverUri, ncWindow, true);
                         break;
                 }
 
                 // Login must follow AddServer for the same Uri; MasterSite is read from the
                 // environment that this login fills.
-                VideoOS.Platform.SDK.Environment.Login(builder, true);
+                VideoOS.Platform.SDK.Environment.Login(serverUri, true);
 
-                ms = new ManagementServer(EnvironmentManager.Instance.MasterSite);
+                managementServer = new ManagementServer(EnvironmentManager.Instance.MasterSite);
 
-                cameras = this.GetCameras(ms);
+                cameras = this.GetCameras(managementServer);
 
                 // Name is read through IConfigurationChildItem rather than a member of Camera
                 // itself.
-                foreach (Camera c in cameras)
+                foreach (Camera camera in cameras)
                 {
-                    _logger.Info("Found camera " + c.Id + "-" + ((IConfigurationChildItem)c).Name);
-                    _detectedCameras.AddCamera(new CameraDetail(c.Id, ((IConfigurationChildItem)c).Name, "METADATA_OVERLAY"));
+                    _logger.Info("Found camera " + camera.Id + "-" + ((IConfigurationChildItem)camera).Name);
+                    _detectedCameras.AddCamera(new CameraDetail(camera.Id, ((IConfigurationChildItem)camera).Name, "METADATA_OVERLAY"));
                 }
 
                 _logger.Info(_detectedCameras.Count + " cameras detected");
@@ -90,11 +90,11 @@ namespace Zalleren.DVR
         /// Walks only top-level camera groups and their direct camera folders; cameras in nested
         /// subgroups are not visited.
         /// </summary>
-        private List<Camera> GetCameras(ManagementServer ms)
+        private List<Camera> GetCameras(ManagementServer managementServer)
         {
             var enabledCams = new List<Camera>();
 
-            foreach (CameraGroup group in ms.CameraGroupFolder.CameraGroups)
+            foreach (CameraGroup group in managementServer.CameraGroupFolder.CameraGroups)
             {
                 foreach (Camera cam in group.CameraFolder.Cameras)
                 {

@@ -63,9 +63,7 @@ namespace Zalleren.DVR
             // cbSize must hold the marshalled struct size before the call, or the native side may
             // reject or misread the struct.
             siteInfo.cbSize = Marshal.SizeOf(typeof(NativeMethods.DVRSiteInfo));
-            var info = siteInfo;
-
-            result = NativeMethods.DVRGetSiteInfo(_dvrHandle, ref info);
+            result = NativeMethods.DVRGetSiteInfo(_dvrHandle, ref siteInfo);
 
             if (0 != result)
             {
@@ -80,9 +78,9 @@ namespace Zalleren.DVR
 
             // The native camera index is 1-based, so loop index 0 asks for camera 1, and the id
             // stored is the same i + 1.
-            for (var i = 0; i < info.nCameraCount; i++)
+            for (var i = 0; i < siteInfo.nCameraCount; i++)
             {
-                result = NativeMethods.DVRGetCameraInfo(_dvrHandle, (int)i + 1, ref cameraInfo);
+                result = NativeMethods.DVRGetCameraInfo(_dvrHandle, i + 1, ref cameraInfo);
 
                 if (0 != result)
                 {

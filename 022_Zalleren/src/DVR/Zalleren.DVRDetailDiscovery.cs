@@ -183,7 +183,7 @@ namespace Zalleren.DVR
                 _logger.Info("In InitialiseDLL");
 
                 // The result is only logged; a negative value here does not stop the method.
-                int error = (int)DMImportedFunctions.Initialize();
+                int error = DMImportedFunctions.Initialize();
                 _logger.InfoFormat("DMImportedFunctions.Initialize returned: {0}", error);
 
                 // The library stays initialised here; Connect shuts it down once it has finished.
@@ -303,9 +303,9 @@ namespace Zalleren.DVR
         private void StatusCallBackFunction(int slot, int reason, int data)
         {
             // Set for the details reply, which ends the wait in Connect.
-            bool syncObjectlockTaken = false;
+            bool detailsReceived = false;
             // Set for failure reasons, which also end the wait in Connect.
-            bool lockTaken = false;
+            bool failureReceived = false;
 
             try
             {
@@ -318,7 +318,7 @@ namespace Zalleren.DVR
                     case (int)DM3_STATUS_CODE.DM3_STATUS_CONNECTION_TIMEOUT:
                     case (int)DM3_STATUS_CODE.DM3_STATUS_ERROR:
                         _logger.Error("StatusCallBackFunction returned error. Reason : " + reason);
-                        lockTaken = true;
+                        failureReceived = true;
                         break;
 
                     case (int)DM3_STATUS_CODE.DM3_STATUS_VIDEO_DETAILS:                                                
@@ -339,20 +339,20 @@ namespace Zalleren.DVR
                             {
                                 //get camera title...
 
-                                byte[] b = new byte[16];
+                                byte[] titleBytes = new byte[16];
                                 // Titles are packed as fixed 16-byte records. Camera 3, for
                                 // example, reads bytes 32 to 47.
-                                for (int l = 0; l <= 15; l++)
+                                for (int byteIndex = 0; byteIndex <= 15; byteIndex++)
                                 {
                                     //convert to an array of bytes the camera title
-                                    b[l] = connection.CameraTitles[(iCam - 1) * 16 + l];
+                                    titleBytes[byteIndex] = connection.CameraTitles[(iCam - 1) * 16 + byteIndex];
                                 }
 
                                 //add to collection
                                 _detectedCameras.AddCamera(
                                     new CameraDetail(iCam.ToString(),
-                                    ByteArrayToStr(b),
-                                    Convert.ToString(((connection.ViewableCamMask & Convert.ToInt64(Math.Pow((double)2, iCam - (int)1))) != 0) ? true : false)
+                                    ByteArrayToStr(titleBytes),
+                                    Convert.ToString(((connection.ViewableCamMask & Convert.ToInt64(Math.Pow(2, iCam - 1))) != 0) ? true : false)
                                     )
                                 );
                             }
@@ -360,19 +360,19 @@ namespace Zalleren.DVR
 
                         // Set even when no details arrived, so Connect never waits out the full
                         // timeout after this reply.
-                        syncObjectlockTaken = true;
+                        detailsReceived = true;
                         
                         break;
                 }
 
                 // Pulse must be called under the same lock Connect waits on, or Monitor throws.
-                if (syncObjectlockTaken)
+                if (detailsReceived)
                     lock (_syncConnectObject)
                     {
                         System.Threading.Monitor.Pulse(_syncConnectObject);
                     }
 
-                if (lockTaken)
+                if (failureReceived)
                     lock (_syncConnectObject)
                     {                        
                         System.Threading.Monitor.Pulse(_syncConnectObject);
