@@ -123,7 +123,7 @@ namespace Zalleren.OemDvrControl
             }
 
             // Matching is an exact, case-sensitive comparison against each listed DllName.
-            OemDvrAssembly driver = assemblies.FirstOrDefault(asl => asl.DllName == dllPath);
+            OemDvrAssembly driver = assemblies.FirstOrDefault(assembly => assembly.DllName == dllPath);
             if (driver == null)
             {
                 _logger.ErrorFormat("The driver selected ({0}) could not be found", dllPath);

@@ -359,10 +359,10 @@ namespace Zalleren.OemDvrControl
             Int32 speed = Math.Abs(_playbackSpeed) / 100;
             // Zero is the only value shown as a pause label; every other speed, forward or
             // reverse, shows as a multiple.
-            String text = _playbackSpeed != 0 ? string.Concat("   x", speed) : "PAUSE";
+            String speedText = _playbackSpeed != 0 ? string.Concat("   x", speed) : "PAUSE";
 
             // Update Label
-            txtSpeed.Text = text;
+            txtSpeed.Text = speedText;
             // The label is moved back to a fixed left offset each time its text changes.
             txtSpeed.Left = 8;
             UpdateImages();
