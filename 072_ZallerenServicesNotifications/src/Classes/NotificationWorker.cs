@@ -22,7 +22,7 @@ namespace Zalleren.Services.Notifications.Classes
         private readonly int _maxWorkerSleepTimeMilliseconds;
         private readonly INotificationHttpService _httpService;
 
-        private bool IsWorkingRunning
+        private bool IsRunning
         {
             get
             {
@@ -71,19 +71,19 @@ namespace Zalleren.Services.Notifications.Classes
 
         public bool IsWorkerRunning()
         {
-            return IsWorkingRunning;
+            return IsRunning;
         }
 
         public async Task StartNotificationWorker(CancellationToken cancellationToken)
         {
-            IsWorkingRunning = true;
+            IsRunning = true;
 
             while (true)
             {
                 // An empty queue ends the run rather than waiting, so the caller must start the
                 // worker again once new items arrive; a stop request also only takes effect after
                 // a successful dequeue.
-                if (!_notificationQueue.TryDequeue(out var notification) || !IsWorkingRunning)
+                if (!_notificationQueue.TryDequeue(out var notification) || !IsRunning)
                 {
                     StopNotificationWorker();
                     return;
@@ -151,7 +151,7 @@ namespace Zalleren.Services.Notifications.Classes
 
         private void StopNotificationWorker()
         {
-            IsWorkingRunning = false;
+            IsRunning = false;
         }
 
         private void ResetWorkerSleepTimeout()
@@ -179,12 +179,10 @@ namespace Zalleren.Services.Notifications.Classes
         {
             // Internal server error is retried too, so a message that always gets that status
             // keeps returning to the queue.
-            bool shouldRetry = (responseId == 429 /* Too Many Requests: no name for it in .NET Framework 4.8 */ ||
-                                responseId == (int) HttpStatusCode.BadGateway ||
-                                responseId == (int) HttpStatusCode.GatewayTimeout ||
-                                responseId == (int) HttpStatusCode.InternalServerError);
-
-            return shouldRetry;
+            return (responseId == 429 /* Too Many Requests: no name for it in .NET Framework 4.8 */ ||
+                    responseId == (int) HttpStatusCode.BadGateway ||
+                    responseId == (int) HttpStatusCode.GatewayTimeout ||
+                    responseId == (int) HttpStatusCode.InternalServerError);
         }
     }
 }

@@ -54,9 +54,7 @@ namespace Zalleren.Services.Notifications.Services
                 // Only errors raised while sending are turned into a failure result; a failure
                 // while building the request reaches the caller.
                 var httpResponseMessage = await _httpClient.SendAsync(httpRequestMessage); 
-                (bool success, string contents, HttpStatusCode statusCode) = ProcessHttpResponse(httpResponseMessage);
-
-                return (success, contents, statusCode);
+                return ProcessHttpResponse(httpResponseMessage);
             }
             catch (Exception ex)
             {
