@@ -223,7 +223,7 @@ namespace SQLMaintenance
         {
             try
             {
-                var result = DataProvider.ExecuteScalar("psp_RepairTimeAndAttendanceData");
+                DataProvider.ExecuteScalar("psp_RepairTimeAndAttendanceData");
             }
             catch (Exception e)
             {
@@ -233,10 +233,10 @@ namespace SQLMaintenance
         public void ArchiveEvents()
         {
             // 1200 seconds (20 minutes), because archiving events can move a large number of rows.
-            int commadTimeoutSeconds = 1200;
+            int commandTimeoutSeconds = 1200;
             try
             {
-                DataProvider.ExecuteNonQuery("nsp_ArchiveEvents", new SqlParameter[] { }, DataProvider.ConnectionStringNet2Master, commadTimeoutSeconds);
+                DataProvider.ExecuteNonQuery("nsp_ArchiveEvents", new SqlParameter[] { }, DataProvider.ConnectionStringNet2Master, commandTimeoutSeconds);
             }
             catch (Exception e)
             {
@@ -251,25 +251,25 @@ namespace SQLMaintenance
         {
             try
             {
-                string get_appSettingGroupKey = "Net2Server";
-                string get_appSettingGroupIdentity = "SYSTEM";
-                string get_appSettingFieldLabel = "EventRetentionPeriod";
+                string appSettingGroupKey = "Net2Server";
+                string appSettingGroupIdentity = "SYSTEM";
+                string appSettingFieldLabel = "EventRetentionPeriod";
                 int eventRetentionPeriod = 0;
 
-                byte[] get_eventRetentionPeriod = DataProvider.GetApplicationSetting(get_appSettingGroupKey, get_appSettingFieldLabel, get_appSettingGroupIdentity);
-                if (get_eventRetentionPeriod != null)
+                byte[] eventRetentionPeriodBytes = DataProvider.GetApplicationSetting(appSettingGroupKey, appSettingFieldLabel, appSettingGroupIdentity);
+                if (eventRetentionPeriodBytes != null)
                 {
                     // The setting bytes are reversed before BitConverter reads them, so they are
                     // taken as big-endian. On a little-endian machine, bytes 00 00 00 1E read as
                     // 30.
-                    Array.Reverse(get_eventRetentionPeriod);
+                    Array.Reverse(eventRetentionPeriodBytes);
                     // The retention value is used only in the log message; the stored procedure is
                     // called without parameters.
-                    eventRetentionPeriod = BitConverter.ToInt32(get_eventRetentionPeriod, 0);
+                    eventRetentionPeriod = BitConverter.ToInt32(eventRetentionPeriodBytes, 0);
 
-                    int sucess = DataProvider.ExecuteScalar("psp_PurgeNonRetentionUserEvents");
+                    int purgeResult = DataProvider.ExecuteScalar("psp_PurgeNonRetentionUserEvents");
                     // Any non-zero scalar from the procedure is treated as failure.
-                    if (sucess != 0)
+                    if (purgeResult != 0)
                     {
                         logger.Log("ERROR: - Event maintenance failed");
                     }
@@ -410,7 +410,7 @@ namespace SQLMaintenance
                 // The name is passed as an N'' literal, so single quotes are doubled;
                 // targetPercent is the free-space percentage left after shrinking.
                 string sql = $"DBCC SHRINKDATABASE (N'{databaseName.Replace("'", "''")}', {targetPercent}) WITH NO_INFOMSGS";
-                int result = DataProvider.ExecuteScalar(sql);
+                DataProvider.ExecuteScalar(sql);
                 return true;
             }
             catch (Exception)
@@ -429,8 +429,8 @@ namespace SQLMaintenance
             {
                 // The database name is a bracketed identifier, so ']' is doubled; the file paths
                 // are literals, so quotes are doubled.
-                string sql1 = $"CREATE DATABASE [{databaseName.Replace("]", "]]")}] ON (FILENAME = N'{dataFile.Replace("'", "''")}'), (FILENAME = N'{logFile.Replace("'", "''")}') FOR ATTACH";
-                DataProvider.ExecuteNonQuery(sql1);
+                string sql = $"CREATE DATABASE [{databaseName.Replace("]", "]]")}] ON (FILENAME = N'{dataFile.Replace("'", "''")}'), (FILENAME = N'{logFile.Replace("'", "''")}') FOR ATTACH";
+                DataProvider.ExecuteNonQuery(sql);
                 return true;
             }
             catch (Exception e)
