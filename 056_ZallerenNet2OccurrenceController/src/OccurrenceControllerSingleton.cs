@@ -161,12 +161,10 @@ namespace Zalleren.Net2.OccurrenceController
                         net2Event.EventDateTime = DateTime.Parse(value);
                         break;
                     case "EventType":
-                        int eventType = int.Parse(value);
-                        net2Event.EventType = (Net2EventTypes)eventType;
+                        net2Event.EventType = (Net2EventTypes)int.Parse(value);
                         break;
                     case "EventSubType":
-                        int eventSubType = int.Parse(value);
-                        net2Event.EventSubType = (Net2EventSubTypes)eventSubType;
+                        net2Event.EventSubType = (Net2EventSubTypes)int.Parse(value);
                         break;
                     case "Address":
                         net2Event.Addrs = uint.Parse(value);

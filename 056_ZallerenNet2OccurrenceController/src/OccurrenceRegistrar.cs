@@ -100,11 +100,11 @@ namespace Zalleren.Net2.OccurrenceController
                     return false;
                 }
 
-                var i = _distributor.InterestWithIdentifier(interestId);
+                var interest = _distributor.InterestWithIdentifier(interestId);
 
                 // The interest is taken from the throttle before the distributor so the throttle
                 // stops matching it first.
-                OccurrenceThrottle.Instance.RemoveInterest(i);
+                OccurrenceThrottle.Instance.RemoveInterest(interest);
                 result = _distributor.RemoveInterest(interestId);
             }
             catch (Exception ex)
@@ -165,8 +165,8 @@ namespace Zalleren.Net2.OccurrenceController
                     case DeviceInterestCriteria.KeyStatus:
                         // Only the first value of this criterion is used; an empty list makes
                         // First throw, which the caller catches.
-                        var showUnknown = searchRequest.ObtainValuesForCriterion<bool>(ic);
-                        net2Int.AddStatusChangedSelection(showUnknown.First());
+                        var keyStatuses = searchRequest.ObtainValuesForCriterion<bool>(ic);
+                        net2Int.AddStatusChangedSelection(keyStatuses.First());
                         break;
                     case DeviceInterestCriteria.UserID:
                         userIds = searchRequest.ObtainValuesForCriterion<int>(ic);

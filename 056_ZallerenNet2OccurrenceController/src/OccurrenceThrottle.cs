@@ -83,16 +83,16 @@ namespace Zalleren.Net2.OccurrenceController
             try
             {
                 // Each consumed notification is offered to the interests in list order.
-                foreach (var n in OccurrenceControllerSingleton.ConsumeINotify())
+                foreach (var notify in OccurrenceControllerSingleton.ConsumeINotify())
                 {
                     List<Net2NotifyInterest> interests;
                     lock (_interestLock)
                     {
                         interests = new List<Net2NotifyInterest>(_iNet2EventInterest);
                     }
-                    foreach (var znt in interests)
+                    foreach (var interest in interests)
                     {
-                        if (!znt.OccurrenceExists(n))
+                        if (!interest.OccurrenceExists(notify))
                         {
                             continue;
                         }
@@ -102,7 +102,7 @@ namespace Zalleren.Net2.OccurrenceController
                         // handler attached nothing is raised.
                         if (EventOfInterestHandler != null)
                         {
-                            EventOfInterestHandler(this, new Net2NotifyInterestEventArgs(n));
+                            EventOfInterestHandler(this, new Net2NotifyInterestEventArgs(notify));
                             break;
                         }
                     }
