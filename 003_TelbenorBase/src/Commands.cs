@@ -287,7 +287,7 @@ namespace Telbenor.Base
 			if (template.Length != 1404)
 				return -1;
 
-			int type = index;
+			int requestedIndex = index;
 			DeviceConnection mainConn = Conn;
 			for (int i = 0; i < IP_Addr.Length; i++)
 			{
@@ -326,7 +326,7 @@ namespace Telbenor.Base
 				mConn.Conn.Close();
 			}
 			Conn = mainConn;
-			if (type == 0)
+			if (requestedIndex == 0)
 				return index;
 			
 			return 0;
@@ -341,7 +341,7 @@ namespace Telbenor.Base
 			if (scan1 == null || scan2 == null)
 				return -106;
 
-			int type = index;
+			int requestedIndex = index;
 			if (index == 0)
 			{
 				if (EnumSearchPos() != 0)
@@ -382,7 +382,7 @@ namespace Telbenor.Base
 			gFpEnumerate[index].ID = ID;
 			EnumerateOneWrite(index);
 
-			if (type == 0)
+			if (requestedIndex == 0)
 				return index;
 			return 0;
 		}
@@ -467,7 +467,7 @@ namespace Telbenor.Base
 		{
 			indices = new ushort[0];
 
-			int err = Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_ENUM_CHECK_ID, (ushort)0, dwId);
+			int err = Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_ENUM_CHECK_ID, 0, dwId);
 			if (err < 0)
 				return err;
 			
@@ -530,7 +530,7 @@ namespace Telbenor.Base
 		public int DeviceTimeSet()
 		{
 			uint dwSeconds = Util.RtcGetSecondsForWindows();
-			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_DEV_TIME_SET, (ushort)0, dwSeconds);
+			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_DEV_TIME_SET, 0, dwSeconds);
 		}
 
 		public int Restart()
@@ -540,17 +540,17 @@ namespace Telbenor.Base
 
 		public int RedFlagCommit(uint RedFlagUserId)
 		{
-			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_COMMIT, (ushort)0, RedFlagUserId);
+			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_COMMIT, 0, RedFlagUserId);
 		}
 
 		public int RedFlagGet(uint RedFlagVal)
 		{
-			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_GET, (ushort)0, RedFlagVal);
+			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_GET, 0, RedFlagVal);
 		}
 
 		public int RedFlagRemove(uint RedFlagUserId)
 		{
-			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_REMOVE, (ushort)0, RedFlagUserId);
+			return Conn.SimpleOperation((ushort)Protocol.CMDNUM.CMD_REDFLAG_REMOVE, 0, RedFlagUserId);
 		}
 
 		public int GetAllIDs(out uint[] ids)

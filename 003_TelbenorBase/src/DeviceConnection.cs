@@ -128,12 +128,12 @@ namespace Telbenor.Base
 
 				byte[] readArr = new byte[8];
 				Read(readArr);
-				Protocol.ACKPKT pkt2 = new Protocol.ACKPKT();
+				Protocol.ACKPKT ack = new Protocol.ACKPKT();
 				// Acknowledge 1 is success and 2 gives -103. Any other value or a bad packet
 				// throws into the catch, which reports -101.
-				if (!pkt2.Deserialize(readArr, DeviceID) || pkt2.Acknowledge != 1)
+				if (!ack.Deserialize(readArr, DeviceID) || ack.Acknowledge != 1)
 				{
-					if (pkt2.Acknowledge == 2)
+					if (ack.Acknowledge == 2)
 					{
 						LastShortResult = -103;
 						return false;
@@ -227,9 +227,9 @@ namespace Telbenor.Base
 				if (byteLen > 1020)
 					byteLen = 1020;
 
-				byte[] tempbyte = new byte[byteLen];
-				Array.Copy(data, startPos, tempbyte, 0, byteLen);
-				if (!SendSmallData(tempbyte))
+				byte[] chunk = new byte[byteLen];
+				Array.Copy(data, startPos, chunk, 0, byteLen);
+				if (!SendSmallData(chunk))
 				{
 					LastShortResult = -101;
 					return false;
@@ -256,19 +256,19 @@ namespace Telbenor.Base
 				if (byteLen > 1020)
 					byteLen = 1020;
 
-				byte[] tempbyte = null;
-				if (!RecvSmallData(out tempbyte, byteLen))
+				byte[] chunk = null;
+				if (!RecvSmallData(out chunk, byteLen))
 				{
 					LastShortResult = -102;
 					return false;
 				}
 
 				// A null unwrap still advances, leaving zeros in that part of data.
-				if (tempbyte == null)
+				if (chunk == null)
 					startPos += byteLen;
 				else
 				{
-					Array.Copy(tempbyte, 0, data, startPos, byteLen);
+					Array.Copy(chunk, 0, data, startPos, byteLen);
 					startPos += byteLen;
 				}
 			}

@@ -14,9 +14,9 @@ namespace Telbenor.Base
 			// A buffer that is too short yields a default T instead of throwing.
 			if (Marshal.SizeOf(typeof(T)) > rawData.Length)
 				return new T();
-			GCHandle Gh = GCHandle.Alloc(rawData, GCHandleType.Pinned);
-			T item = (T)Marshal.PtrToStructure(Gh.AddrOfPinnedObject(), typeof(T));
-			Gh.Free();
+			GCHandle handle = GCHandle.Alloc(rawData, GCHandleType.Pinned);
+			T item = (T)Marshal.PtrToStructure(handle.AddrOfPinnedObject(), typeof(T));
+			handle.Free();
 			return item;
 		}
 		
@@ -28,11 +28,11 @@ namespace Telbenor.Base
 			if (sz * arrLength > rawData.Length)
 				return out_arr;
 
-			GCHandle Gh1 = GCHandle.Alloc(rawData, GCHandleType.Pinned);
-			GCHandle Gh2 = GCHandle.Alloc(out_arr, GCHandleType.Pinned);
-			PInvoke.CopyMemory(Gh2.AddrOfPinnedObject(), Gh1.AddrOfPinnedObject(), (uint)(sz * out_arr.Length));
-			Gh1.Free();
-			Gh2.Free();
+			GCHandle bytesHandle = GCHandle.Alloc(rawData, GCHandleType.Pinned);
+			GCHandle arrayHandle = GCHandle.Alloc(out_arr, GCHandleType.Pinned);
+			PInvoke.CopyMemory(arrayHandle.AddrOfPinnedObject(), bytesHandle.AddrOfPinnedObject(), (uint)(sz * out_arr.Length));
+			bytesHandle.Free();
+			arrayHandle.Free();
 			return out_arr;
 		}
 		
@@ -43,11 +43,11 @@ namespace Telbenor.Base
 			if (sz * objLen > rawData.Length)
 				return false;
 			
-			GCHandle Gh1 = GCHandle.Alloc(rawData, GCHandleType.Pinned);
-			GCHandle Gh2 = GCHandle.Alloc(objarr, GCHandleType.Pinned);
-			PInvoke.CopyMemory(Gh2.AddrOfPinnedObject(), Gh1.AddrOfPinnedObject(), (uint)(sz * objarr.Length));
-			Gh1.Free();
-			Gh2.Free();
+			GCHandle bytesHandle = GCHandle.Alloc(rawData, GCHandleType.Pinned);
+			GCHandle arrayHandle = GCHandle.Alloc(objarr, GCHandleType.Pinned);
+			PInvoke.CopyMemory(arrayHandle.AddrOfPinnedObject(), bytesHandle.AddrOfPinnedObject(), (uint)(sz * objarr.Length));
+			bytesHandle.Free();
+			arrayHandle.Free();
 			return true;
 		}
 
@@ -62,23 +62,23 @@ namespace Telbenor.Base
 			if (sz * count > rawData.Length)
 				return false;
 			
-			GCHandle Gh1 = GCHandle.Alloc(rawData, GCHandleType.Pinned);
-			GCHandle Gh2 = GCHandle.Alloc(objarr, GCHandleType.Pinned);
+			GCHandle bytesHandle = GCHandle.Alloc(rawData, GCHandleType.Pinned);
+			GCHandle arrayHandle = GCHandle.Alloc(objarr, GCHandleType.Pinned);
 			// The destination is offset by index * sz, e.g. an 8-byte entry at slot 10 starts 80
 			// bytes in.
-			PInvoke.CopyMemory((IntPtr)(Gh2.AddrOfPinnedObject().ToInt64() + (index * sz)), Gh1.AddrOfPinnedObject(),
+			PInvoke.CopyMemory((IntPtr)(arrayHandle.AddrOfPinnedObject().ToInt64() + (index * sz)), bytesHandle.AddrOfPinnedObject(),
 			             (uint)(sz * count));
-			Gh1.Free();
-			Gh2.Free();
+			bytesHandle.Free();
+			arrayHandle.Free();
 			return true;
 		}
 
 		public static byte[] RawSerialize(T item)
 		{
 			byte[] rawData = new byte[Marshal.SizeOf(typeof(T))];
-			GCHandle Gh = GCHandle.Alloc(rawData, GCHandleType.Pinned);
-			Marshal.StructureToPtr(item, Gh.AddrOfPinnedObject(), false);
-			Gh.Free();
+			GCHandle handle = GCHandle.Alloc(rawData, GCHandleType.Pinned);
+			Marshal.StructureToPtr(item, handle.AddrOfPinnedObject(), false);
+			handle.Free();
 			return rawData;
 		}
 		
@@ -86,11 +86,11 @@ namespace Telbenor.Base
 		{
 			int sz = Marshal.SizeOf(typeof(T));
 			byte[] out_bytes = new byte[sz * objarr.Length];
-			GCHandle Gh1 = GCHandle.Alloc(out_bytes, GCHandleType.Pinned);
-			GCHandle Gh2 = GCHandle.Alloc(objarr, GCHandleType.Pinned);
-			PInvoke.CopyMemory(Gh1.AddrOfPinnedObject(), Gh2.AddrOfPinnedObject(), (uint)(sz * objarr.Length));
-			Gh1.Free();
-			Gh2.Free();
+			GCHandle bytesHandle = GCHandle.Alloc(out_bytes, GCHandleType.Pinned);
+			GCHandle arrayHandle = GCHandle.Alloc(objarr, GCHandleType.Pinned);
+			PInvoke.CopyMemory(bytesHandle.AddrOfPinnedObject(), arrayHandle.AddrOfPinnedObject(), (uint)(sz * objarr.Length));
+			bytesHandle.Free();
+			arrayHandle.Free();
 			return out_bytes;
 		}
 
@@ -103,12 +103,12 @@ namespace Telbenor.Base
 			
 			int sz = Marshal.SizeOf(typeof(T));
 			byte[] out_bytes = new byte[sz * count];
-			GCHandle Gh1 = GCHandle.Alloc(out_bytes, GCHandleType.Pinned);
-			GCHandle Gh2 = GCHandle.Alloc(objarr, GCHandleType.Pinned);
-			PInvoke.CopyMemory(Gh1.AddrOfPinnedObject(), (IntPtr)(Gh2.AddrOfPinnedObject().ToInt64() + (index * sz)),
+			GCHandle bytesHandle = GCHandle.Alloc(out_bytes, GCHandleType.Pinned);
+			GCHandle arrayHandle = GCHandle.Alloc(objarr, GCHandleType.Pinned);
+			PInvoke.CopyMemory(bytesHandle.AddrOfPinnedObject(), (IntPtr)(arrayHandle.AddrOfPinnedObject().ToInt64() + (index * sz)),
 			                   (uint)(sz * count));
-			Gh1.Free();
-			Gh2.Free();
+			bytesHandle.Free();
+			arrayHandle.Free();
 			return out_bytes;
 		}
 	}

@@ -32,17 +32,17 @@ namespace Telbenor.Base
 			
 			// The trailing '-' lets the last pair pass the same three-character check as the
 			// others.
-			string szMacAddr2 = szMacAddr + "-";
-			szMacAddr2= szMacAddr2.ToUpper();
+			string paddedMacAddr = szMacAddr + "-";
+			paddedMacAddr= paddedMacAddr.ToUpper();
 			
 			// check format
 			for (int i = 0; i < 6; i++)
-				if (!isxdigit(szMacAddr2[i * 3]) || !isxdigit(szMacAddr2[i * 3 + 1]) || szMacAddr2[i * 3 + 2] != '-')
+				if (!isxdigit(paddedMacAddr[i * 3]) || !isxdigit(paddedMacAddr[i * 3 + 1]) || paddedMacAddr[i * 3 + 2] != '-')
 					return null;
 			
 			byte[] mac = new byte[6];
 			for (int i = 0; i < 6; i++)
-				mac[i] = (byte)(xdigit2i(szMacAddr2[i * 3]) * 16 + xdigit2i(szMacAddr2[i * 3 + 1]));
+				mac[i] = (byte)(xdigit2i(paddedMacAddr[i * 3]) * 16 + xdigit2i(paddedMacAddr[i * 3 + 1]));
 
 			return mac;
 		}
@@ -174,14 +174,14 @@ namespace Telbenor.Base
 		{
 			int nYear, nMonth, nDay, nHour, nMinute, nSecond;
 
-			DateTime DateTime = DateTime.Now;
+			DateTime now = DateTime.Now;
 			// Only the two-digit year is kept, so the count restarts at each century.
-			nYear = (DateTime.Year % 100);
-			nMonth = DateTime.Month;
-			nDay = DateTime.Day;
-			nHour = DateTime.Hour;
-			nMinute = DateTime.Minute;
-			nSecond = DateTime.Second;
+			nYear = (now.Year % 100);
+			nMonth = now.Month;
+			nDay = now.Day;
+			nHour = now.Hour;
+			nMinute = now.Minute;
+			nSecond = now.Second;
 
 			// Day 1 starts at second 0, e.g. Jan 2 of year 0 at 00:00:10 gives 86410.
 			return (uint)((RtcYMD2Days(nYear, nMonth, nDay) - 1) * 24 * 3600 + nHour * 3600 + nMinute * 60 + nSecond);
