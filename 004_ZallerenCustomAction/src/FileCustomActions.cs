@@ -99,18 +99,18 @@ namespace Zalleren.CustomAction
                 
                 // Each value is one row's nested, serialized data, applied in order, so a later
                 // row sees earlier replacements in the same file.
-                foreach (var index in session.CustomActionData.Values)
+                foreach (var serializedData in session.CustomActionData.Values)
                 {
-                    var actionData = new CustomActionData(index);
+                    var actionData = new CustomActionData(serializedData);
 
                     var file = actionData["File"];
-                    var sar = actionData["Search"];
-                    var rep = actionData["Replace"];
+                    var search = actionData["Search"];
+                    var replacement = actionData["Replace"];
                     
                     var content = File.ReadAllText(file);
                     // Replace is ordinal and case-sensitive and changes every match. An empty
                     // search string throws and fails the action.
-                    content = content.Replace(sar, rep);
+                    content = content.Replace(search, replacement);
                     // The file is rewritten with WriteAllText's default encoding, not necessarily
                     // the original encoding.
                     File.WriteAllText(file, content);
