@@ -16,7 +16,8 @@ namespace Zalleren.CustomAction
         public static ActionResult ShowEncWarningDialog(Session session)
         {
             // Check if Symmetric key exists (Only for upgrades)
-            long SymmetricKeyFirstCreatedVersion = 607140235015;            
+            // 6.07.14023.5015, laid out as the registry's "0.00.00000.0000".
+            var SymmetricKeyFirstCreatedVersion = new Version(6, 7, 14023, 5015);
             try
             {
                 // Get current language selected.
@@ -26,7 +27,7 @@ namespace Zalleren.CustomAction
                 var installedVersion = GetInstalledVersion();
                 // Zero means no readable installed version, i.e. a fresh install, so no warning
                 // appears.
-                if (installedVersion <= SymmetricKeyFirstCreatedVersion && installedVersion != 0)
+                if (installedVersion <= SymmetricKeyFirstCreatedVersion && installedVersion != new Version(0, 0, 0, 0))
                 {
                     switch (enc.ShowDialog())
                     {
@@ -58,7 +59,7 @@ namespace Zalleren.CustomAction
             }
         }
 
-        private static long GetInstalledVersion()
+        private static Version GetInstalledVersion()
         {
             // Get build number eg: "6.01.0392.0000"
             var serverBuildRegKeyPath = @"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Zalleren Access\Access Control";
@@ -68,12 +69,10 @@ namespace Zalleren.CustomAction
             // value, which gives the default.
             if (serverBuildDetails == null) serverBuildDetails = "0.00.00000.0000";
 
-            // Remove fullstops from build number
-            serverBuildDetails = serverBuildDetails.Replace(".", "");
-
-            long BuildNumber;
-            // An unparsable string leaves BuildNumber at 0, which is treated as not installed.
-            long.TryParse(serverBuildDetails, out BuildNumber);
+            // Each part compares as a number, so a shorter build part is no smaller version.
+            Version BuildNumber;
+            // An unparsable string gives 0.0.0.0, which is treated as not installed.
+            if (!Version.TryParse(serverBuildDetails, out BuildNumber)) BuildNumber = new Version(0, 0, 0, 0);
 
             return BuildNumber;
         }

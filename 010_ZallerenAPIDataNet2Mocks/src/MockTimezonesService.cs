@@ -135,9 +135,9 @@ namespace Zalleren.APIData.Net2.Mocks
         /// <summary>Asynchronous UpdateAsync method.</summary>
         public async Task<TimezoneDetail> UpdateAsync(int id, TimezoneDetail timezone)
         {
-            // The name check runs against every stored timezone, including the one being updated,
-            // so resubmitting a timezone with its unchanged name throws NAME_EXISTS.
-            NameValid(timezone.Name);
+            // Keeping the timezone's own name skips the duplicate check, which would otherwise
+            // match the timezone itself.
+            if (!Datastore.TimezoneDetails.Any(d => d.Id == id && d.Name == timezone.Name)) { NameValid(timezone.Name); }
             // An unknown id throws DataServiceDataNotFoundException here, before anything is
             // removed from the store.
             await GetTimezoneDetailAsync(id);

@@ -375,7 +375,7 @@ namespace Zalleren.APIData.Net2.Mocks
                 throw new DataServiceDataNotFoundException();
             }
 
-            //A token's Id is the decimal equivalent of its token value.
+            //A token's Id is the decimal equivalent of its token value (its low 32 bits when it does not fit an int).
             token.TokenValue = token.TokenValue.Trim();
             if(token.TokenType == UserTokenTypes.PC_Barcode)
             {
@@ -386,10 +386,12 @@ namespace Zalleren.APIData.Net2.Mocks
 
                 if (token.TokenValue.Length > 19) //if it overflows, take the last 19 digits
                 {
-                    token.Id = int.Parse(token.TokenValue.Substring(token.TokenValue.Length - 19));
+                    token.Id = (int)ulong.Parse(token.TokenValue.Substring(token.TokenValue.Length - 19));
                 }
-
-                token.Id = int.Parse(token.TokenValue); //leading zeros are dropped - 0000000000123 ends up as 123.
+                else
+                {
+                    token.Id = (int)ulong.Parse(token.TokenValue); //leading zeros are dropped - 0000000000123 ends up as 123.
+                }
             }
 
             // Token ids are unique across all users, not only within this user.

@@ -34,7 +34,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 { DbParameters.Deleted, 1 }
             };
 
-            await _sqlClient.ExecuteNonQueryAsync(Sql.Users.UpdateUserDepartment, parameters, _abortToken);
+            await _sqlClient.ExecuteNonQueryAsync(Sql.Users.SoftDeleteUser, parameters, _abortToken);
 
             // GetUserId() must have a value; an operator-less principal throws after the database
             // change has already been made.

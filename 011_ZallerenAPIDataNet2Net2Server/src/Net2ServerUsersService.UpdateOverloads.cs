@@ -48,17 +48,17 @@ namespace Zalleren.APIData.Net2.Net2Server
             {
                 await ValidateAccessLevelExists(permissions.AccessLevels[0]);
 
-                // The flag is false only when the set has neither access levels nor individual
+                // The flag is true only when the set has neither access levels nor individual
                 // permissions.
-                isSoftDelete = true;
+                isSoftDelete = false;
             }
             else if (permissions.IndividualPermissions.Count < 1)
             {
-                isSoftDelete = false;
+                isSoftDelete = true;
             }
             else
             {
-                isSoftDelete = true;
+                isSoftDelete = false;
             }
 
             var parameters = new Dictionary<string, object>

@@ -464,8 +464,8 @@ namespace Zalleren.Net2.CardDesigner
         }
 
         /// <summary>
-        /// A null value means no card is active: selections are cleared and the panels return to
-        /// their disabled state. The active name is left unchanged in that case.
+        /// A null value means no card is active: selections are cleared, the active name is cleared
+        /// and the panels return to their disabled state.
         /// </summary>
         private void SetActiveCardHandler(object data)
         {
@@ -476,6 +476,7 @@ namespace Zalleren.Net2.CardDesigner
                 _popup.MainCommand(this,
                     new MainEventArgs(MainEventType.UnselectItem, null));
                 ResetPanelStatus();
+                _activeCardName = null;
 
                 return;
             }

@@ -101,9 +101,8 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
         }
         private string ExtractChunk(IBrokeredMessage receivedMessage)
         {
-            // Chunk bodies are read as UTF-16, while the request body at 202 is written as UTF-8.
-            // Senders must encode each chunk in UTF-16.
-            var streamReader = new StreamReader(receivedMessage.GetBody<Stream>(), Encoding.Unicode);
+            // Chunk bodies are read as UTF-8, as the server writes them.
+            var streamReader = new StreamReader(receivedMessage.GetBody<Stream>(), Encoding.UTF8);
             return streamReader.ReadToEnd();
         }
 
@@ -179,17 +178,17 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
             // The property value must render exactly as "true" in lower case. A bool true renders
             // as "True" and does not match.
             return receivedMessages.Any(m =>
-                m.Properties != null && m.Properties.ContainsKey("EndMessage") &&
-                m.Properties["EndMessage"].ToString() == "true");
+                m.Properties != null && m.Properties.ContainsKey("lastofsession") &&
+                m.Properties["lastofsession"].ToString() == "true");
         }
 
         private bool IsAckMessage(IBrokeredMessage receivedMessage)
         {
             if (receivedMessage.Properties != null)
             {
-                if (receivedMessage.Properties.ContainsKey("AckMessage"))
+                if (receivedMessage.Properties.ContainsKey("ack"))
                 {
-                    return receivedMessage.Properties["AckMessage"].ToString() == "true";
+                    return receivedMessage.Properties["ack"].ToString() == "true";
                 }
             }
             return false;

@@ -43,6 +43,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                     while (!cancellationToken.IsCancellationRequested)
                     {
                         IBrokeredMessage currentMessage = null;
+                        var processed = false;
                         try
                         {
                             currentMessage = await _queueClient.ReceiveAsync().ConfigureAwait(false);
@@ -51,6 +52,7 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                             if (currentMessage != null)
                             {
                                 await ProcessMessage(currentMessage);
+                                processed = true;
                             }
                             else
                             {
@@ -103,10 +105,10 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                         }
                         finally
                         {
-                            // Runs on every path out of the try, so in peek-lock mode a message is
-                            // completed even when processing threw; a failed message is not left
-                            // for redelivery.
-                            CompleteMessageIfRequired(currentMessage);
+                            // Runs on every path out of the try, but in peek-lock mode only a message
+                            // that was processed is completed; a failed message stays on the queue
+                            // and is delivered again once its lock ends.
+                            if (processed) CompleteMessageIfRequired(currentMessage);
                         }
                     }
                 }).ConfigureAwait(false);

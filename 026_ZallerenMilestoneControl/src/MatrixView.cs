@@ -540,7 +540,7 @@ namespace Zalleren.MilestoneControl
                     }
                 }
 
-                if (newSelectedItemTurnOn == null)
+                if (newSelectedItemTurnOn == null && ImageViews.SelectedItem == null)
                 {
                     if (newSelectedItemTurnOff != null) newSelectedItemTurnOff.IsSelected = true;
                 }

@@ -72,8 +72,10 @@ namespace Zalleren.Net2.TriggersActions
         private static bool CheckACUAlarmStatus(TriggerDetail trigger)
         {
 			bool bTriggerStillValid = true;
-			string strPanelOnlineSQL = "SELECDoorStatusFlagbitmaskECT Cast(DoorStatusFlagbitmask as Varchar) FROM tblDoorStatus WHERE DoorStatusFlagValue = @PanelOnline AND DoorStatusFlagDoorID = @DoorID ORDER BY DoorStatusFlagID DESC";
-			using (DataSet dsPanelOnline = DataProvider.GetDataSet(String.Format(strPanelOnlineSQL, trigger.EventID, trigger.Address, (int)DoorStatusFlagEnum.FLAG_PANELONLINE)))
+			string strPanelOnlineSQL = "SELECT DoorStatusFlagbitmask, EventType FROM tblDoorStatus WHERE DoorStatusFlagValue = @PanelOnline AND DoorStatusFlagDoorID = @DoorID ORDER BY DoorStatusFlagID DESC";
+			using (DataSet dsPanelOnline = DataProvider.GetDataSet(strPanelOnlineSQL,
+				new System.Data.SqlClient.SqlParameter("@PanelOnline", SqlDbType.Int) { Value = (int)DoorStatusFlagEnum.FLAG_PANELONLINE },
+				new System.Data.SqlClient.SqlParameter("@DoorID", SqlDbType.Int) { Value = trigger.Address }))
 			{
 				// Only the first row of the first table is read. A result with no rows throws here
 				// instead of returning false.

@@ -71,13 +71,13 @@ namespace Zalleren.Net2.AirCommsServer
                         {
                             hashBytes.Append(line);
                         }
-                        else if (line.StartsWith("S8", StringComparison.InvariantCultureIgnoreCase))
-                        {
-                            hashBytes.Append(line);
-                        }
                         else if (line.StartsWith("S804", StringComparison.InvariantCultureIgnoreCase))
                         {
                             fileHash = line.Substring(5);
+                        }
+                        else if (line.StartsWith("S8", StringComparison.InvariantCultureIgnoreCase))
+                        {
+                            hashBytes.Append(line);
                         }
                     }
                     computedHash = Convert.ToBase64String(mySHA1.ComputeHash(Encoding.ASCII.GetBytes(hashBytes.ToString())));

@@ -1,8 +1,11 @@
 using System;
+using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Net.Sockets;
 using System.Reflection;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Serialization;
 using System.Runtime.Serialization.Formatters.Binary;
 using System.Threading;
 
@@ -220,6 +223,21 @@ namespace Zalleren.Remoting.Channel
 		private static String _serverDataPath = "";
 		private static readonly BinaryFormatter formatter;
 
+		// The header bytes hold transport headers of text only; the binder admits TransportHeaders and the types of its own store.
+		private sealed class HeaderBinder : SerializationBinder
+		{
+			private static readonly Type[] allowed = { typeof(TransportHeaders), typeof(ArrayList), typeof(DictionaryEntry), typeof(Hashtable),
+				typeof(CaseInsensitiveComparer), typeof(CaseInsensitiveHashCodeProvider), typeof(CompareInfo) };
+
+			public override Type BindToType(string assemblyName, string typeName)
+			{
+				Type type = Type.GetType(typeName + ", " + assemblyName);
+				if (type == null || Array.IndexOf(allowed, type) < 0)
+					throw new SerializationException("Type not permitted in message headers: " + typeName);
+				return type;
+			}
+		}
+
 		public static void DisposeSinkStream(Stream sinkStream)
 		{
 			if (sinkStream is FileStream)
@@ -411,7 +429,7 @@ namespace Zalleren.Remoting.Channel
 		static PaxMessage()
 		{
         	_logger = LogManager.GetLogger(System.Reflection.MethodBase.GetCurrentMethod().DeclaringType);
-			formatter = new BinaryFormatter();
+			formatter = new BinaryFormatter { Binder = new HeaderBinder() };
 		}
 	}
 }

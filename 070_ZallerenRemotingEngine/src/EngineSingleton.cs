@@ -335,9 +335,9 @@ namespace Zalleren.Remoting.Engine
             {
                 if (FindCurrentChannel() == null)
                 {
-                    // Increase the allowable usage of the IPC channel
+                    // The engine's own calls pass only serializable permissions: no callback objects or delegates
                     BinaryServerFormatterSinkProvider binaryProv = new BinaryServerFormatterSinkProvider();
-                    binaryProv.TypeFilterLevel = TypeFilterLevel.Full;
+                    binaryProv.TypeFilterLevel = TypeFilterLevel.Low;
 
                     Dictionary<string, object> ipc_properties = new Dictionary<string, object>();
                     ipc_properties["portName"] = "PabChannel";

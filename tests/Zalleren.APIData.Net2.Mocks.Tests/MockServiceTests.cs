@@ -44,6 +44,26 @@ public class MockServiceTests
     }
 
     [Fact]
+    public async Task TokenValueBeyondAnIntIsAdded()
+    {
+        IUserTokensService tokens = new MockUsersService(_store);
+
+        var token = await tokens.AddUserTokenAsync(6, new UserToken { TokenValue = "4294967297", TokenType = UserTokenTypes.Card });
+
+        Assert.Equal(1, token.Id);
+    }
+
+    [Fact]
+    public async Task TimezoneUpdateKeepsItsOwnName()
+    {
+        ITimezonesService timezones = new MockTimezonesService(_store);
+
+        await timezones.UpdateAsync(2, new TimezoneDetail { Id = 2, Name = "9 to 5", Timeslots = new Timeslot[0] });
+
+        Assert.Empty((await timezones.GetTimezoneDetailAsync(2)).Timeslots);
+    }
+
+    [Fact]
     public async Task FullInformationOfAUserInNoDepartmentHasNoDepartment()
     {
         IUsersService users = new MockUsersService(_store);

@@ -87,25 +87,48 @@ namespace Zalleren.Comms.ServiceBusMessageResponse.Tests
                 QueueClient.CreateFromConnectionString(requests).AsAdapter(),
                 QueueClient.CreateFromConnectionString(responses).AsAdapter());
 
-            // The far side: an acknowledgement, then the reply in two UTF-16 chunks, the last one marked.
+            // The far side, as the server answers: an acknowledgement, then the reply in UTF-8 chunks, the last one marked.
             var responder = Task.Run(async () =>
             {
                 var request = await QueueClient.CreateFromConnectionString(requests, ReceiveMode.ReceiveAndDelete).ReceiveAsync(TimeSpan.FromSeconds(10));
                 var text = new StreamReader(request.GetBody<Stream>()).ReadToEnd().Replace("hello", "hello back");
                 var replies = QueueClient.CreateFromConnectionString(responses);
                 var ack = new BrokeredMessage { SessionId = request.ReplyToSessionId };
-                ack.Properties["AckMessage"] = "true";
+                ack.Properties["ack"] = "true";
                 await replies.SendAsync(ack);
                 for (var i = 0; i < text.Length; i += 10)
                 {
-                    var chunk = new BrokeredMessage(new MemoryStream(Encoding.Unicode.GetBytes(text.Substring(i, Math.Min(10, text.Length - i))))) { SessionId = request.ReplyToSessionId };
-                    if (i + 10 >= text.Length) chunk.Properties["EndMessage"] = "true";
+                    var chunk = new BrokeredMessage(new MemoryStream(Encoding.UTF8.GetBytes(text.Substring(i, Math.Min(10, text.Length - i))))) { SessionId = request.ReplyToSessionId };
+                    if (i + 10 >= text.Length) chunk.Properties["lastofsession"] = "true";
                     await replies.SendAsync(chunk);
                 }
             });
 
             var reply = await client.SendMessageAsync(new Notification { Text = "hello" });
             await responder;
+
+            Assert.Equal("hello back", reply.Text);
+        }
+
+        [Fact]
+        public async Task ClientGetsTheReplyOfTheServer()
+        {
+            var requests = Queue("requests");
+            var responses = Queue("responses");
+            var server = new ServiceBusMessageResponseServer<Notification, Notification>(_serializer,
+                QueueClient.CreateFromConnectionString(requests, ReceiveMode.ReceiveAndDelete).AsAdapter(),
+                QueueClient.CreateFromConnectionString(responses).AsAdapter(),
+                new MessageResponseProcessorFunc<Notification, Notification>(n => new Notification { Text = n.Text + " back" }),
+                new FuncCommsExceptionHandler(ex => true));
+            var stop = new CancellationTokenSource();
+            var run = server.RunAsync(stop.Token);
+            var client = new ServiceBusMessageResponseClient<Notification, Notification>(_serializer,
+                QueueClient.CreateFromConnectionString(requests).AsAdapter(),
+                QueueClient.CreateFromConnectionString(responses).AsAdapter());
+
+            var reply = await client.SendMessageAsync(new Notification { Text = "hello" });
+            stop.Cancel();
+            await run;
 
             Assert.Equal("hello back", reply.Text);
         }
@@ -131,6 +154,57 @@ namespace Zalleren.Comms.ServiceBusMessageResponse.Tests
             public Task<IBrokeredMessage> ReceiveAsync() => throw Failure;
             public Task<IBrokeredMessage> ReceiveAsync(TimeSpan serverWaitTime) => throw Failure;
             public void Close() { }
+        }
+
+        private sealed class Received : IBrokeredMessage
+        {
+            public bool Completed;
+            public string MessageId { get; set; }
+            public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
+            public string SessionId { get; set; }
+            public TimeSpan TimeToLive { get; set; }
+            public string ReplyToSessionId { get; set; }
+            public T GetBody<T>() => (T)(object)new MemoryStream(Encoding.UTF8.GetBytes("{\"Text\":\"door opened\"}"));
+            public void Complete() => Completed = true;
+        }
+
+        // A peek-lock queue holding one message; later receives find nothing.
+        private sealed class OneMessageQueue : IQueueClient
+        {
+            public IBrokeredMessage Message;
+            public ReceiveMode Mode => ReceiveMode.PeekLock;
+            public int PrefetchCount { get; set; }
+            public Task SendAsync(IBrokeredMessage message) => throw new NotSupportedException();
+            public Task<IMessageSession> AcceptMessageSessionAsync(string sessionId, TimeSpan serverWaitTime) => throw new NotSupportedException();
+            public Task<IEnumerable<IBrokeredMessage>> ReceiveBatchAsync(int messageCount) => throw new NotSupportedException();
+            public Task<IBrokeredMessage> ReceiveAsync(TimeSpan serverWaitTime) => ReceiveAsync();
+            public void Close() { }
+
+            public async Task<IBrokeredMessage> ReceiveAsync()
+            {
+                var message = Interlocked.Exchange(ref Message, null);
+                if (message == null) await Task.Delay(20);
+                return message;
+            }
+        }
+
+        [Fact]
+        public async Task MessageWhoseProcessingFailsIsNotCompletedInPeekLockMode()
+        {
+            var message = new Received();
+            var failed = new TaskCompletionSource<CommsException>();
+            var processor = new ServiceBusQueueProcessor<Notification>(_serializer, new OneMessageQueue { Message = message },
+                new MessageProcessorAction<Notification>((Action<Notification>)(n => throw new InvalidDataException(n.Text))),
+                new FuncCommsExceptionHandler(ex => failed.TrySetResult(ex)));
+            var stop = new CancellationTokenSource();
+            var run = processor.RunAsync(stop.Token);
+
+            Assert.Same(failed.Task, await Task.WhenAny(failed.Task, Task.Delay(10000)));
+            stop.Cancel();
+            await run;
+
+            Assert.IsType<InvalidDataException>(failed.Task.Result.InnerException);
+            Assert.False(message.Completed);
         }
 
         public static IEnumerable<object[]> Failures => new[]

@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using Microsoft.Win32;
 using Microsoft.Deployment.WindowsInstaller;
 using Xunit;
 
@@ -59,6 +61,28 @@ namespace Zalleren.CustomAction.Tests
 
             Assert.Equal(ActionResult.Success, CustomActions.IsValidDataPath(session));
             Assert.Equal(valid, session["DataPathValid"]);
+        }
+
+        [Fact]
+        public void A_newer_install_with_a_shorter_build_part_reads_as_newer()
+        {
+            // The version that first made the symmetric key, then a later one with a four-digit build part.
+            const string key = @"HKEY_LOCAL_MACHINE\SOFTWARE\WOW6432Node\Zalleren Access\Access Control";
+            var read = typeof(EncWarning).GetMethod("GetInstalledVersion", BindingFlags.NonPublic | BindingFlags.Static);
+            var saved = Registry.GetValue(key, "Version", null);
+            try
+            {
+                Registry.SetValue(key, "Version", "6.07.14023.5015");
+                var reference = (IComparable)read.Invoke(null, null);
+                Registry.SetValue(key, "Version", "6.08.1234.0000");
+
+                Assert.True(reference.CompareTo(read.Invoke(null, null)) < 0);
+            }
+            finally
+            {
+                if (saved != null) Registry.SetValue(key, "Version", saved);
+                else Registry.LocalMachine.OpenSubKey(key.Substring(19), true).DeleteValue("Version");
+            }
         }
     }
 }

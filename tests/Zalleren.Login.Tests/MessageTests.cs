@@ -94,5 +94,17 @@ namespace Zalleren.Login.Tests
             Assert.Equal(MFAType.App, state.MfaType);
             Assert.True(state.EmailSetUp);
         }
+
+        [Fact]
+        public void AFollowUpReplyWithoutTheLockedOutFieldKeepsTheLockedState()
+        {
+            var state = Models.LoginServerMessage.Processor(new Models.LoginServerMessage(),
+                new Message("<Net2><LOCKEDOUT>Y</LOCKEDOUT><FIRST_TIME_APP_AUTH>Y</FIRST_TIME_APP_AUTH></Net2>"));
+
+            state = Models.LoginServerMessage.Processor(state, new Message("<Net2><Result>3</Result></Net2>"));
+
+            Assert.True(state.LockedOut);
+            Assert.True(state.FirstTimeAppAuth);
+        }
     }
 }

@@ -374,6 +374,26 @@ namespace Zalleren.Net2.CardDesigner.Tests
         }
 
         [Fact]
+        public void ACardReopenedAfterTheLastCardClosedEnablesTheRibbonAgain()
+        {
+            NewTemplate("Visitor");
+            Click(OfficeItem("cmdClose"));
+            // The page control reports the selection left (none) once its timer ticks.
+            var timer = (Timer)Field(Field(_designer, "_pageControl"), "timerPage");
+            var until = DateTime.Now.AddSeconds(10);
+            while (timer.Enabled && DateTime.Now < until)
+            {
+                Application.DoEvents();
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.False(RibbonButton(PanelItemType.DocumentSave).Enabled);
+
+            NewTemplate("Visitor");
+
+            Assert.True(RibbonButton(PanelItemType.DocumentSave).Enabled);
+        }
+
+        [Fact]
         public void ATemplateAndUserOnTheCommandLineArePrinted()
         {
             const string templateList = "SELECT CardId, TemplateName FROM dbo.PredefinedCardTemplate";

@@ -211,13 +211,42 @@ namespace Zalleren.Net2.TriggersActions.Tests
             }
         }
 
+        [Fact]
+        public void AcuAlarmReadsTheLatestPanelOnlineRowWithBoundParameters()
+        {
+            var connectionString = DataProvider.ConnectionString;
+            using (var sql = new Zalleren.Tests.Shared.SqlRelay())
+            {
+                // The panel is online and the door open bit is set, so the alarm still holds.
+                sql.Answer("tblDoorStatus", IntRow(new[] { "DoorStatusFlagbitmask", "EventType" }, new[] { (int)DoorStatusFlagEnum.DOOROPEN, (int)Net2EventTypes.EVT_PANEL_ONLINE }));
+                DataProvider.ConnectionString = sql.ConnectionString;
+                try
+                {
+                    Assert.True(new TriggerValidation().TriggerStillValid(new TriggerDetail(1, Net2RuleTypes.TRUE_ACU_ALARM, 12, 3, new DateTime(1), true)));
+                    Assert.True(sql.Sent("EventType FROM tblDoorStatus", "@PanelOnline int", "@DoorID int"));
+                }
+                finally
+                {
+                    DataProvider.ConnectionString = connectionString;
+                }
+            }
+        }
+
         /// <summary>TDS tokens of one row with one int column: COLMETADATA, ROW, DONE.</summary>
-        private static byte[] OneIntRow(string column, int value)
+        private static byte[] OneIntRow(string column, int value) => IntRow(new[] { column }, new[] { value });
+
+        /// <summary>TDS tokens of one row with the given int columns: COLMETADATA, ROW, DONE.</summary>
+        private static byte[] IntRow(string[] columns, int[] values)
         {
             var w = new System.IO.BinaryWriter(new System.IO.MemoryStream());
-            w.Write((byte)0x81); w.Write((ushort)1); w.Write(0); w.Write((ushort)1); w.Write((byte)0x26); w.Write((byte)4);
-            w.Write((byte)column.Length); w.Write(System.Text.Encoding.Unicode.GetBytes(column));
-            w.Write((byte)0xD1); w.Write((byte)4); w.Write(value);
+            w.Write((byte)0x81); w.Write((ushort)columns.Length);
+            foreach (string column in columns)
+            {
+                w.Write(0); w.Write((ushort)1); w.Write((byte)0x26); w.Write((byte)4);
+                w.Write((byte)column.Length); w.Write(System.Text.Encoding.Unicode.GetBytes(column));
+            }
+            w.Write((byte)0xD1);
+            foreach (int value in values) { w.Write((byte)4); w.Write(value); }
             w.Write((byte)0xFD); w.Write((ushort)0x10); w.Write((ushort)0xC1); w.Write(1L);
             return ((System.IO.MemoryStream)w.BaseStream).ToArray();
         }

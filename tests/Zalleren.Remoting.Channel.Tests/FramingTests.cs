@@ -5,6 +5,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Runtime.Remoting.Channels;
+using System.Runtime.Serialization;
 using System.Threading;
 using Xunit;
 using Zalleren.Remoting.Channel;
@@ -77,6 +78,32 @@ namespace Zalleren.Remoting.Channel.Tests
                 received.MessageBody.CopyTo(got);
                 Assert.Equal(data, got.ToArray());
                 PaxMessage.DisposeSinkStream(received.MessageBody);
+            }
+            finally
+            {
+                connection.Close();
+            }
+        }
+
+        [Fact]
+        public void FrameWhoseHeadersHoldAnObjectBesideTextIsRefused()
+        {
+            PaxMessage.IsOnClient = true;
+            var channel = new PaxClientChannel(new Dictionary<string, object> { ["ChannelGuid"] = Guid.NewGuid() }, null);
+            PaxConnection connection = PaxConnection.GetConnection($"127.0.0.1:{StartEchoPeer()}", channel);
+            try
+            {
+                Stream body = PaxMessage.CreateNewStream(3);
+                body.Write(new byte[] { 1, 2, 3 }, 0, 3);
+                var headers = new TransportHeaders { ["__RequestUri"] = "/Echo.rem", ["Version"] = new Version(7, 0) };
+                Guid guid = Guid.NewGuid();
+
+                IAsyncResult ar = PaxUtilites.BeginReadMessage(guid, connection, null, null);
+                PaxMessage.Send(connection, guid, headers, body);
+                Assert.True(ar.AsyncWaitHandle.WaitOne(5000));
+
+                var refused = Assert.Throws<MessageException>(() => PaxUtilites.EndReadMessage(out _, ar));
+                Assert.IsType<SerializationException>(refused.InnerException);
             }
             finally
             {

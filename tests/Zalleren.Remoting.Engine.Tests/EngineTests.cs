@@ -77,6 +77,30 @@ namespace Zalleren.Remoting.Engine.Tests
             }
         }
 
+        private class Echo : MarshalByRefObject
+        {
+            public string TypeOf(object argument) => argument.GetType().Name;
+        }
+
+        [Fact]
+        public void EnginesIpcChannelTakesItsPermissionsButNoDelegate()
+        {
+            typeof(EngineSingleton).GetMethod("ConnectToIpcChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            try
+            {
+                RemotingConfiguration.RegisterWellKnownServiceType(typeof(Echo), "EchoTest", WellKnownObjectMode.Singleton);
+                var echo = (Echo)Activator.GetObject(typeof(Echo), "ipc://PabChannel/EchoTest");
+
+                // What the engine passes to StartEngine and Dispose over this channel is read as before.
+                Assert.Equal(nameof(PaPermissionLevel), echo.TypeOf(new PaPermissionLevel { AllowableMethods = new Dictionary<string, int> { ["StartEngine"] = 1 } }));
+                Assert.Throws<System.Security.SecurityException>(() => echo.TypeOf(new Action(() => { })));
+            }
+            finally
+            {
+                typeof(EngineSingleton).GetMethod("DisconnectIpcChannel", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
+            }
+        }
+
         [Fact]
         public void PermissionsPassedAsArgumentCountOnlyWhenPermissionsIssuedThem()
         {

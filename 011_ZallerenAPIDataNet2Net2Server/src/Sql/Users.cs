@@ -239,7 +239,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "AND ((@IsAdmin = 1) OR departmentId IN (SELECT DepartmentID FROM UsersIndividual WHERE UserID = @UserID))";
 
         public static string UpdateUserDepartment =
-            "DECLARE @IsAdmin bit = 0 " +
+            "DECLARE @IsAdmin int = 0 " +
             "DECLARE @CurOpDeptListForDeptName TABLE (departmentId int, name nvarchar(255)) " +
 
             "INSERT INTO @CurOpDeptListForDeptName SELECT * from TVPCurrentOperatorGroupDepartment tvp " +
@@ -289,8 +289,8 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             "EXECUTE NetTwo.Users_DeleteUser @UserID; " +
             "END";
 
-        // Queries the user service's token, department and full-user members take (added: not in
-        // the first commit). All values are parameters.
+        // Queries the user service's token, department, full-user and soft-delete members take
+        // (added: not in the first commit). All values are parameters.
         public static readonly string GetUsersByUserId = "SELECT * FROM TemporaryUserState WHERE IsCardHolder = 1 AND UserID = @UserID";
 
         public static readonly string GetUsersWithAccessPermissions = GetUsersByUserId;
@@ -314,5 +314,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         public static readonly string DeleteUserToken = "DELETE FROM Tokens WHERE TokenID = @TokenID AND UserID = @UserID";
 
         public static readonly string SetUserDepartment = "UPDATE UsersIndividual SET DepartmentID = @DepartmentID WHERE UserID = @UserID";
+
+        public static readonly string SoftDeleteUser = "UPDATE Users SET Deleted = @Deleted WHERE UserID = @UserID";
     }
 }

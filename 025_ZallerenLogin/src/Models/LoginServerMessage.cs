@@ -85,15 +85,15 @@ namespace Zalleren.Login.Models
 				current.OperatorLevel = int.Parse(operatorLevel);
 			}
 
-			// Any non-empty value other than "Y", "Unknown" included, sets the flag to false
-			// rather than leaving it.
-			var strLockedOut = serverMessage.GetValue("LOCKEDOUT", "Unknown");
+			// Any non-empty value other than "Y" sets the flag to false; a reply without the
+			// field leaves it.
+			var strLockedOut = serverMessage.GetValue("LOCKEDOUT");
 			if (!string.IsNullOrEmpty(strLockedOut))
 			{
 				current.LockedOut = strLockedOut == "Y";
 			}
 
-			var strFirstTimeAppAuth = serverMessage.GetValue("FIRST_TIME_APP_AUTH", "Unknown");
+			var strFirstTimeAppAuth = serverMessage.GetValue("FIRST_TIME_APP_AUTH");
 			if (!string.IsNullOrEmpty(strFirstTimeAppAuth))
 			{
 				current.FirstTimeAppAuth = strFirstTimeAppAuth == "Y";
