@@ -127,9 +127,11 @@ namespace Zalleren.APIData.Net2.Net2Server
 
         public async Task<IEnumerable<User>> GetAllByTokenIdAsync(int tokenId)
         {
-            // The token id is not passed to the query, so the result does not depend on it.
             var sql = Sql.Users.GetUsersByUserTokenId;
-            var items = await _sqlClient.GetCollectionAsync<User>(sql, _abortToken);
+            var items = await _sqlClient.GetCollectionAsync<User>(sql, new Dictionary<string, object>
+            {
+                { BindingNames.UserTokens.TokenId, tokenId }
+            }, _abortToken);
             return items;
         }
     }

@@ -24,7 +24,8 @@ namespace Zalleren.Net2.CardDesigner {
 
                 listTemplate.Items.Clear();
                 // Binding the data source and setting the first selection both raise
-                // SelectedIndexChanged, so preview rendering is held off until loading is done.
+                // SelectedIndexChanged, so preview rendering is held off until loading is done and
+                // the selected template's preview is then rendered once.
                 _suppressPreview = true;
 
                 DataTable dt = new DataAccess().GetTemplateList();
@@ -37,6 +38,7 @@ namespace Zalleren.Net2.CardDesigner {
                     listTemplate.SelectedIndex = -1;
 
                 _suppressPreview = false;
+                listTemplate_SelectedIndexChanged(listTemplate, EventArgs.Empty);
 
                 Application.DoEvents();
                 listTemplate.Focus();

@@ -43,7 +43,6 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                     while (!cancellationToken.IsCancellationRequested)
                     {
                         IBrokeredMessage currentMessage = null;
-                        var processed = false;
                         try
                         {
                             currentMessage = await _queueClient.ReceiveAsync().ConfigureAwait(false);
@@ -52,7 +51,10 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                             if (currentMessage != null)
                             {
                                 await ProcessMessage(currentMessage);
-                                processed = true;
+                                // In peek-lock mode only a message that was processed is completed;
+                                // a failed message stays on the queue and is delivered again once its
+                                // lock ends. A failed completion goes to the handlers below.
+                                CompleteMessageIfRequired(currentMessage);
                             }
                             else
                             {
@@ -102,13 +104,6 @@ namespace Zalleren.Comms.ServiceBusMessageResponse
                         catch (Exception exception)
                         {
                             HandleUnexplainedException("An unknown exception has occured", exception);
-                        }
-                        finally
-                        {
-                            // Runs on every path out of the try, but in peek-lock mode only a message
-                            // that was processed is completed; a failed message stays on the queue
-                            // and is delivered again once its lock ends.
-                            if (processed) CompleteMessageIfRequired(currentMessage);
                         }
                     }
                 }).ConfigureAwait(false);

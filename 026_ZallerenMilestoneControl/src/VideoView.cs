@@ -275,6 +275,8 @@ namespace Zalleren.MilestoneControl
                     }
                 }
 
+                // Set before Show, as in the live path: the views connect in the mode set here.
+                _matrix.ImageViews.LiveStream = false;
                 Show(cameras, time);
             }
             catch (Exception ex)

@@ -154,9 +154,9 @@ namespace Zalleren.Net2.AirCommsServer
                     verLine = "";
                 }
 
-                if (!string.IsNullOrEmpty(verLine) && verLine.Substring(0, 1).Equals("Firmware Version:"))
+                if (!string.IsNullOrEmpty(verLine) && verLine.StartsWith("Firmware Version:", StringComparison.Ordinal))
                 {
-                    version = uint.Parse(verLine.Substring(1), CultureInfo.InvariantCulture);
+                    version = uint.Parse(verLine.Substring("Firmware Version:".Length), CultureInfo.InvariantCulture);
                 }
 
                 VersionCache[fileName] = version;

@@ -380,8 +380,8 @@ namespace Zalleren.Net2.AirCommsServer
         
 
         /// <summary>
-        /// Note the inverted flags. Mains failure is dropped when SuppressAlarms is false, and DC
-        /// voltage low is dropped when ArmedEntryWarningConfiguration is false. The code assumes
+        /// Mains failure is dropped when SuppressAlarms is true, and DC voltage low is dropped when
+        /// ArmedEntryWarningConfiguration is false. The code assumes
         /// the sub-controller has at least one row; with no row, dataView[0] throws and the caller
         /// logs the error.
         /// </summary>
@@ -402,7 +402,7 @@ namespace Zalleren.Net2.AirCommsServer
 
                 if ( net2Event.EventType == Net2EventTypes.EVENT_SUB_MAINS_POWER_FAILURE_165 )
                 {
-                    if ( !( Boolean ) dataView[ 0 ][ "SuppressAlarms" ] )
+                    if ( ( Boolean ) dataView[ 0 ][ "SuppressAlarms" ] )
                     {
                         return true;
                     }

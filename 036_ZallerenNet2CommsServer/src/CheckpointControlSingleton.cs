@@ -952,9 +952,9 @@ WHERE [UserID] = {0}
             }
             else
             {
-                // The UNION yields a single result table, so Tables[1] and Tables[2] below exist
-                // only if the provider returns more tables.
-                using (DataSet dataSet = DataProvider.GetDataSet(String.Format(@"SELECT UA.AccessLevelXML, UA.DepartmentalAccessLevel, 'Department' As AccessType FROM Users AS UA WITH (NOLOCK) WHERE UA.UserID = {0} UNION SELECT UL.UserRights, UL.DepartmentalAccessLevel, 'Individual' As AccessType FROM Users AS UL WITH (NOLOCK) WHERE UL.UserID = {0} AND UL.UserRights IS NOT NULL", userid)))
+                // Two result sets: the user's department row (Tables[0]), then the individual
+                // rights row when the user has one (Tables[1]).
+                using (DataSet dataSet = DataProvider.GetDataSet(String.Format(@"SELECT UA.AccessLevelXML, UA.DepartmentalAccessLevel, 'Department' As AccessType FROM Users AS UA WITH (NOLOCK) WHERE UA.UserID = {0} SELECT UL.UserRights, UL.DepartmentalAccessLevel, 'Individual' As AccessType FROM Users AS UL WITH (NOLOCK) WHERE UL.UserID = {0} AND UL.UserRights IS NOT NULL", userid)))
                 {
                     XmlNode accessRights = result.CreateElement("AccessRights");
                     XmlNode userNode;
@@ -980,7 +980,7 @@ WHERE [UserID] = {0}
                     levelAccess.InnerText = accessTable.Rows[0]["DepartmentalAccessLevel"].ToString();
                     accessRights.AppendChild(levelAccess);
 
-                    accessTable = dataSet.Tables[1];
+                    accessTable = dataSet.Tables[0];
 
                     if (accessTable.Rows.Count > 0)
                     {
@@ -1019,7 +1019,7 @@ WHERE [UserID] = {0}
 
                     #region Individual Access Levels
 
-                    accessTable = dataSet.Tables[2];
+                    accessTable = dataSet.Tables[1];
 
                     if (accessTable.Rows.Count > 0)
                     {

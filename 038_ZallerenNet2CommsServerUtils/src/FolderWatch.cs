@@ -32,8 +32,8 @@ namespace Zalleren.Net2.CommsServerUtils
 		}
 
 		/// <summary>
-		/// Every row is decoded from the legacy hex form and written back encrypted, so the run
-		/// must not repeat on rows that are already encrypted.
+		/// Every row still in the legacy hex form is decoded and written back encrypted; a row that
+		/// already reads as Rijndael text was converted on an earlier startup and is left as it is.
 		/// </summary>
 		private static void PasswordEncryption()
 		{
@@ -54,6 +54,11 @@ namespace Zalleren.Net2.CommsServerUtils
 					foreach (DataRow row in ds.Tables[0].Rows)
 					{
 						var username = Convert.ToInt32(row["U/N"]);
+						if (IsRijndaelText(row["Password"].ToString()))
+						{
+							continue;
+						}
+
 						logger.InfoFormat("Secured password {0}", username);
 
 						var pw = row["Password"].ToString();
@@ -327,6 +332,24 @@ namespace Zalleren.Net2.CommsServerUtils
 		}
 
 		#region - DECRYPTION METHODS -
+
+		/// <summary>
+		/// Whether a stored value already reads as Rijndael text, the form PasswordEncryption writes
+		/// </summary>
+		/// <param name="inString">The stored value</param>
+		/// <returns>True when the value decrypts</returns>
+		private static bool IsRijndaelText(string inString)
+		{
+			try
+			{
+				Net2Encryption.RijndaelDecrypt(inString);
+				return true;
+			}
+			catch (Exception)
+			{
+				return false;
+			}
+		}
 
 		/// <summary>
 		/// Decrypt from a hexadecimal string

@@ -843,7 +843,7 @@ namespace Zalleren.Net2.IOBoardInterface
 
             _logger.InfoFormat("Updating firmware for device: {0} with img file: {1}", _iob.MacAddress.FormattedValue, filename);
 
-            return _iob.UpdateFirmwareImagesRev1(filename);
+            return _iob.UpdateFirmwareImagesRev2(filename);
         }
 
         private ConfigurationState HandleConfiguringInputsOutputs()

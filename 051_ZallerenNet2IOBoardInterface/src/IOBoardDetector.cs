@@ -294,7 +294,7 @@ namespace Zalleren.Net2.IOBoardInterface
                         StaticIpAddress = IPAddress.Parse(NetworkFunctions.GetIPAddress(rxDetectString.Substring(52, 8))),
                         StaticSubnet = IPAddress.Parse(NetworkFunctions.GetIPAddress(rxDetectString.Substring(60, 8))),
                         StaticGateway = IPAddress.Parse(NetworkFunctions.GetIPAddress(rxDetectString.Substring(68, 8))),
-                        DHCPEnabled = (rxDetectString.Substring(76, 2) == "DHCP_ENABLED")
+                        DHCPEnabled = (rxDetectString.Substring(76, 2) == "01")
                     };
 
                     IpInfo.Add(detectedMac, dev);

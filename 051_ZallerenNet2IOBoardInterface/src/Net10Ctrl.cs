@@ -774,10 +774,10 @@ namespace Zalleren.Net2.IOBoardInterface
                 // Turns on the relay of heartbeat, online and offline events. Nothing shown here
                 // turns it off again.
                 _net2DeviceHeartbeatEventEnabled = true;
-                iob = IOBoardsCollection.GetIOBoard(mac);
-                // The board is reloaded after it is looked up, so configuration uses the latest
-                // stored settings for the same instance.
+                // The board is reloaded before it is looked up, so configuration uses the latest
+                // stored settings and finds a board that was stored but not yet loaded.
                 PreFillFromDB(mac);
+                iob = IOBoardsCollection.GetIOBoard(mac);
                 iob.StartConfigure(updateFirmware, false);
             }
             catch (HWInaccessibleException)

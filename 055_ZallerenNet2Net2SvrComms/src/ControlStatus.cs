@@ -89,10 +89,10 @@ namespace Zalleren.Net2.Net2SvrComms
                 if (buffer.Length != 0)
                 {
                     ProcessBuffer(buffer);
-                    // The next receive is armed only after processing, so commands are handled one
-                    // at a time, in arrival order, on the I/O callback thread.
-                    udpClient.BeginReceive(UdpCallback, udpClient);
                 }
+                // The next receive is armed only after processing, so commands are handled one
+                // at a time, in arrival order, on the I/O callback thread.
+                udpClient.BeginReceive(UdpCallback, udpClient);
             }
             catch (Exception e)
             {

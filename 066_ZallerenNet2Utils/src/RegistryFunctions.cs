@@ -444,7 +444,8 @@ namespace Zalleren.Net2.Utils
                     string valStr = string.Empty;
                     Microsoft.Win32.RegistryValueKind valueType;
 
-                    object valObj = reg.GetValue(keyArray[i]);
+                    // Expandable strings are exported as stored, not with their variables expanded.
+                    object valObj = reg.GetValue(keyArray[i], null, RegistryValueOptions.DoNotExpandEnvironmentNames);
                     valueType = reg.GetValueKind(keyArray[i]);
 
                     switch (valueType)
@@ -485,9 +486,9 @@ namespace Zalleren.Net2.Utils
                                 {
                                     string tempStr = values[j];
 
-                                    // -- Add null seperator --
+                                    // -- Add comma seperator after the previous string's null --
                                     if (!string.IsNullOrEmpty(valStr))
-                                        valStr += @"00";
+                                        valStr += @",";
 
                                     // -- Assume the values are valid strings
                                     data = System.Text.Encoding.ASCII.GetBytes(tempStr);
@@ -496,7 +497,7 @@ namespace Zalleren.Net2.Utils
                                     valStr += FormatBytes(data);
 
                                     // -- Terminate each string --
-                                    valStr += @"00";
+                                    valStr += data.Length > 0 ? @",00" : @"00";
                                 }
                             }
                             else
@@ -507,7 +508,7 @@ namespace Zalleren.Net2.Utils
 
                             // -- Add terminating null --
                             if (!string.IsNullOrEmpty(valStr))
-                                valStr += @"00";
+                                valStr += @",00";
 
                             // hex(2) marks an expandable string and hex(7) a multi-string in the
                             // .reg format.

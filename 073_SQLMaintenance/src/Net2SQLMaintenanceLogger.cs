@@ -25,8 +25,9 @@ namespace SQLMaintenance
         }
         public void Log(string message)
         {
-            // Appending fails if the Backup folder does not exist yet; Main logs before
-            // EnsureBackupFoldersExists runs.
+            // Main logs before EnsureBackupFoldersExists runs, so the Backup folder is made here
+            // on a first run.
+            Directory.CreateDirectory(Path.GetDirectoryName(Net2MaintenanceLogPath));
             File.AppendAllText(Net2MaintenanceLogPath, $@"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {message}" + "\n");
             Console.WriteLine($@"{DateTime.Now:yyyy-MM-dd HH:mm:ss.fff} {message}");
         }

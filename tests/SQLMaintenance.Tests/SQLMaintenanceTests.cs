@@ -83,6 +83,17 @@ namespace SQLMaintenance.Tests
         }
 
         [Fact]
+        public void FirstRun_WithoutABackupFolder_CreatesTheFoldersAndExitsWith0()
+        {
+            Directory.Delete(Backup(""), true);
+
+            Assert.Equal(0, Run("", out string[] log));
+
+            IndexOf(log, "DailyMaintenance complete");
+            Assert.True(Directory.Exists(Backup("Reports")));
+        }
+
+        [Fact]
         public void ForceBackup_SkipsThe24HourCheck_AndAnInvalidArgumentIsOnlyLogged()
         {
             Assert.Equal(0, Run("-forcebackup -5", out string[] log));

@@ -159,13 +159,14 @@ namespace Zalleren.Comms.ServiceBusMessageResponse.Tests
         private sealed class Received : IBrokeredMessage
         {
             public bool Completed;
+            public Exception CompleteFailure;
             public string MessageId { get; set; }
             public IDictionary<string, object> Properties { get; } = new Dictionary<string, object>();
             public string SessionId { get; set; }
             public TimeSpan TimeToLive { get; set; }
             public string ReplyToSessionId { get; set; }
             public T GetBody<T>() => (T)(object)new MemoryStream(Encoding.UTF8.GetBytes("{\"Text\":\"door opened\"}"));
-            public void Complete() => Completed = true;
+            public void Complete() => Completed = CompleteFailure == null ? true : throw CompleteFailure;
         }
 
         // A peek-lock queue holding one message; later receives find nothing.
@@ -205,6 +206,28 @@ namespace Zalleren.Comms.ServiceBusMessageResponse.Tests
 
             Assert.IsType<InvalidDataException>(failed.Task.Result.InnerException);
             Assert.False(message.Completed);
+        }
+
+        [Fact]
+        public async Task FailedCompletionGoesToTheHandlerAndTheLoopReceivesOn()
+        {
+            var lockLost = new MessagingException("lock lost");
+            var failed = new TaskCompletionSource<CommsException>();
+            var second = new TaskCompletionSource<bool>();
+            var queue = new OneMessageQueue { Message = new Received { CompleteFailure = lockLost } };
+            var processor = new ServiceBusQueueProcessor<Notification>(_serializer, queue,
+                new MessageProcessorAction<Notification>(n => { if (failed.Task.IsCompleted) second.TrySetResult(true); }),
+                new FuncCommsExceptionHandler(ex => failed.TrySetResult(ex)));
+            var stop = new CancellationTokenSource();
+            var run = processor.RunAsync(stop.Token);
+
+            Assert.Same(failed.Task, await Task.WhenAny(failed.Task, run, Task.Delay(10000)));
+            queue.Message = new Received();
+            Assert.Same(second.Task, await Task.WhenAny(second.Task, run, Task.Delay(10000)));
+            stop.Cancel();
+            await run;
+
+            Assert.Same(lockLost, failed.Task.Result.InnerException);
         }
 
         public static IEnumerable<object[]> Failures => new[]

@@ -33,6 +33,26 @@ namespace Zalleren.MilestoneControl.Tests
         }
 
         [Fact]
+        public void Playback_after_live_connects_the_views_in_playback_mode()
+        {
+            var id = Guid.NewGuid();
+            var group = new CameraGroup();
+            group.CameraFolder.Cameras.Add(new VideoOS.Platform.ConfigurationItems.Camera(id.ToString(), "Gate", true));
+            ManagementServer.StandInCameraGroups.Add(group);
+
+            var view = new VideoView();
+            view.Login("127.0.0.1", 80, "admin", "pw", (int)AuthenticationType.NonWindows);
+            view.ShowVideoLive(id.ToString());
+            view.ShowVideoPlayback(id.ToString(), new DateTime(2024, 5, 1, 8, 30, 0));
+
+            var tile = (ImageViewerControl)view.Controls.Find("axImageViewer", true)[0];
+            Assert.Contains(VideoOS.Platform.EnvironmentManager.Instance.SentMessages, m => m.Value == tile.PlaybackControllerFQID
+                && m.Key.MessageId == VideoOS.Platform.Messaging.MessageId.System.ModeChangeCommand
+                && (VideoOS.Platform.Mode)m.Key.Data == VideoOS.Platform.Mode.ClientPlayback);
+            Assert.False(tile.EnableVisibleLiveIndicator);
+        }
+
+        [Fact]
         public void A_clicked_tile_stays_the_only_selected_one_when_the_grid_redraws()
         {
             var first = Guid.NewGuid();

@@ -30,5 +30,21 @@ namespace Zalleren.Net2.AirCommsServer.Tests
                 File.Delete(fileName);
             }
         }
+
+        [Fact]
+        public void UpdateVersionIsReadFromTheVersionLine()
+        {
+            string fileName = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllLines(fileName, new[] { "Firmware Version:105", ":00000001FF" });
+
+                Assert.Equal(105U, Firmware.GetUpdateVersion(fileName));
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
     }
 }

@@ -25,6 +25,8 @@ namespace Zalleren.Net2.IOBoardInterface.Tests
         public readonly ConcurrentQueue<string> RawReplies = new ConcurrentQueue<string>();
         public readonly ConcurrentQueue<(int Function, string Data)> Requests = new ConcurrentQueue<(int, string)>();
         public readonly ConcurrentQueue<string> UdpRequests = new ConcurrentQueue<string>();
+        /// <summary>The DHCP flag IM_HERE reports: "01" on, "00" off.</summary>
+        public string DhcpFlag = "00";
 
         public int TcpPort => ((IPEndPoint)_tcp.LocalEndpoint).Port;
 
@@ -49,8 +51,8 @@ namespace Zalleren.Net2.IOBoardInterface.Tests
 
         private void UdpLoop()
         {
-            // IM_HERE: MAC, IP 127.0.0.1, subnet 255.0.0.0, gateway and static settings unset, flag.
-            var imHere = "<Net10><IM_HERE>" + Mac + "7F000001" + "FF000000" + "00000000" + "00000000" + "00000000" + "00000000" + "00" + "</IM_HERE></Net10>";
+            // IM_HERE: MAC, IP 127.0.0.1, subnet 255.0.0.0, gateway and static settings unset, DHCP flag.
+            var imHere = "<Net10><IM_HERE>" + Mac + "7F000001" + "FF000000" + "00000000" + "00000000" + "00000000" + "00000000" + DhcpFlag + "</IM_HERE></Net10>";
             while (!_stopped)
             {
                 try

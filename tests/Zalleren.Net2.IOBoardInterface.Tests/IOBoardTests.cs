@@ -1,10 +1,14 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
+using Microsoft.Win32;
 using SqlServerStandIn;
 using Xunit;
 using Zalleren.Net2.CommsServerUtils;
@@ -58,6 +62,60 @@ namespace Zalleren.Net2.IOBoardInterface.Tests
                 var hash = new SHA1Managed().ComputeHash(Encoding.ASCII.GetBytes(RemoteSharedKey.DEFAULT_SHARED_KEY + body));
                 Assert.StartsWith("<Net10>" + body + "</Net10>" + BitConverter.ToString(hash).Replace("-", ""), wakeUp);
                 Assert.DoesNotContain(RemoteSharedKey.DEFAULT_SHARED_KEY, wakeUp);
+            }
+        }
+
+        [Fact]
+        public void Detect_reports_DHCP_enabled_when_the_board_flags_it()
+        {
+            IOBoardDetector.DetectAddress = IPAddress.Loopback;
+            using (var standIn = new IOBoardStandIn { DhcpFlag = "01" })
+            {
+                standIn.StartUdp();
+                DetectResponseRecord record;
+
+                Assert.True(IOBoardDetector.WaitForAcuToComeBackOnline(BoardMac, 5, out record));
+                Assert.True(record.IpInfo.DHCPEnabled);
+            }
+        }
+
+        [Fact]
+        public void Firmware_update_of_a_Rev2_board_uploads_the_Rev2_image_by_TFTP()
+        {
+            var section = RegistryFunctions.GetRegistryKey(IOBoard.FIRMWARE_SECTION);
+            var folder = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var image = folder + IOBoard.FIRMWARE_FILENAME_V2;
+            File.WriteAllText(image, "image");
+            RegistryFunctions.WriteStringToRegistry(Registry.LocalMachine, section, IOBoard.FIRMWARE_BASE_PATH_KEY, folder);
+            using (var standIn = new IOBoardStandIn())
+            using (var tftp = new UdpClient(new IPEndPoint(IPAddress.Loopback, 69)))
+            {
+                var board = NewBoard(standIn);
+                board.FirmwareVersion = "1.04";
+                board.Source = DataProvider.ConnectionString;
+                // A PCB revision other than Rev1 (the board reports it only in an AES reply).
+                typeof(Device).GetField("_boardRevision", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(board, 1u);
+                var configurator = new IOBoardConfigurator(board, true);
+                var update = typeof(IOBoardConfigurator).GetMethod("HandleUpdatingFirmwareIfRequired", BindingFlags.NonPublic | BindingFlags.Instance);
+                var result = System.Threading.Tasks.Task.Run(() => update.Invoke(configurator, null));
+                try
+                {
+                    tftp.Client.ReceiveTimeout = 10000;
+                    var from = new IPEndPoint(IPAddress.Any, 0);
+                    var request = tftp.Receive(ref from);
+
+                    // A write request (opcode 2) for the Rev2 image; an error reply ends the upload.
+                    Assert.Equal(2, request[1]);
+                    Assert.Contains(Path.GetFileName(image), Encoding.ASCII.GetString(request));
+                    tftp.Send(new byte[] { 0, 5, 0, 0, 0 }, 5, from);
+                    Assert.True(result.Wait(10000));
+                }
+                finally
+                {
+                    Registry.LocalMachine.OpenSubKey(section, true)?.DeleteValue(IOBoard.FIRMWARE_BASE_PATH_KEY, false);
+                    Directory.Delete(folder, true);
+                }
             }
         }
 

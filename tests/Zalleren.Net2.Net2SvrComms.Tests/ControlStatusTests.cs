@@ -40,6 +40,30 @@ namespace Zalleren.Net2.Net2SvrComms.Tests
         }
 
         [Fact]
+        public void Command_after_an_empty_datagram_still_reaches_its_event()
+        {
+            var controlStatus = new ControlStatus();
+            try
+            {
+                var closed = new ManualResetEventSlim();
+                controlStatus.CloseConnectionEvent += (s, e) => closed.Set();
+
+                using (var client = new UdpClient())
+                {
+                    client.Send(new byte[0], 0, new IPEndPoint(IPAddress.Loopback, 12002));
+                    byte[] bytes = Encoding.UTF8.GetBytes("command\tABC");
+                    client.Send(bytes, bytes.Length, new IPEndPoint(IPAddress.Loopback, 12002));
+                }
+
+                Assert.True(closed.Wait(5000));
+            }
+            finally
+            {
+                controlStatus.Close();
+            }
+        }
+
+        [Fact]
         public void Status_goes_to_loopback_port_12001()
         {
             var controlStatus = new ControlStatus();

@@ -84,6 +84,21 @@ namespace Zalleren.Net2.Utils.Tests
 
             Assert.Contains("\"D\"=dword:000000ff", RegistryFunctions.ExportKey(Registry.LocalMachine, _key));
         }
+
+        [Fact]
+        public void Export_writes_expandable_and_multi_strings_as_stored_in_comma_separated_bytes_with_one_null_after_each_string()
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(_key))
+            {
+                key.SetValue("E", "%HOME%", RegistryValueKind.ExpandString);
+                key.SetValue("M", new[] { "ab", "c" }, RegistryValueKind.MultiString);
+            }
+
+            string text = RegistryFunctions.ExportKey(Registry.LocalMachine, _key);
+
+            Assert.Contains("\"E\"=hex(2):25,48,4f,4d,45,25,00" + Environment.NewLine, text);
+            Assert.Contains("\"M\"=hex(7):61,62,00,63,00,00" + Environment.NewLine, text);
+        }
     }
 
     [Collection("Registry")]
