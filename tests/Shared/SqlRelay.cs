@@ -38,6 +38,35 @@ namespace Zalleren.Tests.Shared
             lock (_answers) _answers[Latin(Encoding.Unicode.GetBytes(text))] = tokens;
         }
 
+        /// <summary>
+        /// The TDS tokens of one result set (COLMETADATA, ROWs, DONE): an int column where the first
+        /// row holds an int, else an nvarchar column; <paramref name="more"/> marks a later set.
+        /// </summary>
+        public static byte[] ResultSet(string[] columns, object[][] rows, bool more = false)
+        {
+            var w = new System.IO.BinaryWriter(new System.IO.MemoryStream());
+            w.Write((byte)0x81); w.Write((ushort)columns.Length);
+            for (int i = 0; i < columns.Length; i++)
+            {
+                w.Write(0);
+                if (rows.Length > 0 && rows[0][i] is int) { w.Write((ushort)0); w.Write((byte)0x38); }
+                else { w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)8000); w.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
+                w.Write((byte)columns[i].Length); w.Write(Encoding.Unicode.GetBytes(columns[i]));
+            }
+            foreach (object[] row in rows)
+            {
+                w.Write((byte)0xD1);
+                foreach (object value in row)
+                {
+                    if (value is int number) { w.Write(number); continue; }
+                    byte[] bytes = Encoding.Unicode.GetBytes((string)value);
+                    w.Write((ushort)bytes.Length); w.Write(bytes);
+                }
+            }
+            w.Write((byte)0xFD); w.Write((ushort)(more ? 0x11 : 0x10)); w.Write((ushort)0xC1); w.Write((long)rows.Length);
+            return ((System.IO.MemoryStream)w.BaseStream).ToArray();
+        }
+
         /// <summary>True when one request held every part: texts as UTF-16 (as SQL Server sends them), byte arrays as given.</summary>
         public bool Sent(params object[] parts)
         {

@@ -125,37 +125,14 @@ namespace Zalleren.Net2.CardDesigner.Tests
         {
             NewTemplate("Visitor");
             AddSelectedText();
-            _sql.Answer("FROM dbo.PredefinedCardTemplate", Rows(new[] { "CardId", "TemplateName" }, 7, "Visitor"));
-            _sql.Answer("select TemplateValue", Rows(new[] { "TemplateValue" }, ActiveCard.GetDocument().SaveDocumentToXml(false)));
+            _sql.Answer("FROM dbo.PredefinedCardTemplate", SqlRelay.ResultSet(new[] { "CardId", "TemplateName" }, new[] { new object[] { 7, "Visitor" } }));
+            _sql.Answer("select TemplateValue", SqlRelay.ResultSet(new[] { "TemplateValue" }, new[] { new object[] { ActiveCard.GetDocument().SaveDocumentToXml(false) } }));
             var list = OpenPopup<TemplateList>("cmdTemplateList");
             list.BindingContext = new BindingContext();
 
             typeof(UserControl).GetMethod("OnLoad", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
 
             Assert.NotNull(((PictureBox)Field(list, "picPreview")).Image);
-        }
-
-        /// <summary>The TDS tokens of one row: an int column where the value is an int, else an nvarchar column.</summary>
-        private static byte[] Rows(string[] names, params object[] values)
-        {
-            var w = new System.IO.BinaryWriter(new System.IO.MemoryStream());
-            w.Write((byte)0x81); w.Write((ushort)names.Length);
-            for (int i = 0; i < names.Length; i++)
-            {
-                w.Write(0);
-                if (values[i] is int) { w.Write((ushort)0); w.Write((byte)0x38); }
-                else { w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)8000); w.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
-                w.Write((byte)names[i].Length); w.Write(System.Text.Encoding.Unicode.GetBytes(names[i]));
-            }
-            w.Write((byte)0xD1);
-            foreach (var value in values)
-            {
-                if (value is int number) { w.Write(number); continue; }
-                var bytes = System.Text.Encoding.Unicode.GetBytes((string)value);
-                w.Write((ushort)bytes.Length); w.Write(bytes);
-            }
-            w.Write((byte)0xFD); w.Write((ushort)0x10); w.Write((ushort)0xC1); w.Write(1L);
-            return ((System.IO.MemoryStream)w.BaseStream).ToArray();
         }
 
         [Fact]

@@ -1,6 +1,5 @@
-using System.IO;
+using System.Linq;
 using System.Reflection;
-using System.Text;
 using Xunit;
 using Zalleren.Net2.Utils;
 using Zalleren.Tests.Shared;
@@ -10,35 +9,16 @@ namespace Zalleren.Net2.CommsServer.Tests
     [Collection("server")]
     public class CheckpointControlTests
     {
-        /// <summary>TDS tokens of one result set of nvarchar columns (COLMETADATA, ROWs, DONE); more marks a later set.</summary>
-        private static void ResultSet(BinaryWriter w, string[] columns, string[][] rows, bool more)
-        {
-            w.Write((byte)0x81); w.Write((ushort)columns.Length);
-            foreach (string column in columns)
-            {
-                w.Write(0); w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)200); w.Write(new byte[] { 9, 4, 208, 0, 52 });
-                w.Write((byte)column.Length); w.Write(Encoding.Unicode.GetBytes(column));
-            }
-            foreach (string[] row in rows)
-            {
-                w.Write((byte)0xD1);
-                foreach (string value in row) { w.Write((ushort)(value.Length * 2)); w.Write(Encoding.Unicode.GetBytes(value)); }
-            }
-            w.Write((byte)0xFD); w.Write((ushort)(more ? 0x11 : 0x10)); w.Write((ushort)0xC1); w.Write((long)rows.Length);
-        }
-
         // With advanced permissions, an access-rights update saves the user's current access as a
         // snapshot: the department's level and the user's individual rights. SQL Server answers the
         // UNION query with one result set and two separate queries with two.
         [Fact]
         public void An_access_rights_update_with_advanced_permissions_saves_the_individual_rights_snapshot()
         {
-            var union = new BinaryWriter(new MemoryStream());
-            ResultSet(union, new[] { "AccessLevelXML", "DepartmentalAccessLevel", "AccessType" },
-                new[] { new[] { "<A/>", "5", "Department" }, new[] { "<R/>", "5", "Individual" } }, false);
-            var separate = new BinaryWriter(new MemoryStream());
-            ResultSet(separate, new[] { "AccessLevelXML", "DepartmentalAccessLevel", "AccessType" }, new[] { new[] { "<A/>", "5", "Department" } }, true);
-            ResultSet(separate, new[] { "UserRights", "DepartmentalAccessLevel", "AccessType" }, new[] { new[] { "<R/>", "5", "Individual" } }, false);
+            string[] columns = { "AccessLevelXML", "DepartmentalAccessLevel", "AccessType" };
+            byte[] union = SqlRelay.ResultSet(columns, new[] { new object[] { "<A/>", "5", "Department" }, new object[] { "<R/>", "5", "Individual" } });
+            byte[] separate = SqlRelay.ResultSet(columns, new[] { new object[] { "<A/>", "5", "Department" } }, true)
+                .Concat(SqlRelay.ResultSet(new[] { "UserRights", "DepartmentalAccessLevel", "AccessType" }, new[] { new object[] { "<R/>", "5", "Individual" } })).ToArray();
 
             var checkpoint = CheckpointControlSingleton.Instance;
             FieldInfo advanced = typeof(CheckpointControlSingleton).GetField("_advancedPermissionsEnabled", BindingFlags.NonPublic | BindingFlags.Instance);
@@ -47,8 +27,8 @@ namespace Zalleren.Net2.CommsServer.Tests
             string connectionString = DataProvider.ConnectionString;
             using (var sql = new SqlRelay())
             {
-                sql.Answer("= 7 UNION SELECT UL.UserRights", ((MemoryStream)union.BaseStream).ToArray());
-                sql.Answer("= 7 SELECT UL.UserRights", ((MemoryStream)separate.BaseStream).ToArray());
+                sql.Answer("= 7 UNION SELECT UL.UserRights", union);
+                sql.Answer("= 7 SELECT UL.UserRights", separate);
                 DataProvider.ConnectionString = sql.ConnectionString;
                 advanced.SetValue(checkpoint, true);
                 enabled.SetValue(checkpoint, true);
