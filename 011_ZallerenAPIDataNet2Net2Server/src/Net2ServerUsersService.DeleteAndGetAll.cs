@@ -48,7 +48,8 @@ namespace Zalleren.APIData.Net2.Net2Server
         }
 
         /// <summary>
-        /// Despite the name, this only deletes the user's image row and logs it as a user deletion.
+        /// Hard delete: removes the user's rows (cards, access and individual details) rather than
+        /// setting the Deleted flag, then logs it as a user deletion.
         /// </summary>
         public async Task DeleteUserPermanentlyAsync(int userId)
         {
@@ -56,7 +57,7 @@ namespace Zalleren.APIData.Net2.Net2Server
             {
                 var user = await GetByIdAsync(userId);
 
-                await _sqlClient.ExecuteNonQueryAsync(Sql.Users.DeleteUserImage, new Dictionary<string, object>
+                await _sqlClient.ExecuteNonQueryAsync(Sql.Users.DeleteUser, new Dictionary<string, object>
                 {
                     { DbParameters.UserId, userId }
                 }, _abortToken);

@@ -714,7 +714,7 @@ namespace Zalleren.Net2.TriggersActions
 		/// </summary>
 		private static DataTable GetUserValidDoors(uint userid)
 		{
-			const string sql = @"SELECT ds.dsID FROM dbo.DOORSET ds 
+			const string sql = @"SELECT ds.dsID, ALLOCATEDACUADDRESS, TIMEZONE FROM dbo.DOORSET ds 
 			INNER JOIN dbo.DefineLiftAccessLevelTable ulxds ON ds.dsID = ulxds.AccessLevelID 
 			INNER JOIN dbo.DefineTimezonesTable uxtz ON ulxds.DoorTimezoneId = uxtz.TIMEZONEID
 			INNER JOIN dbo.AccessLevelTable axd on ds.dsID = axd.AccessLevelID

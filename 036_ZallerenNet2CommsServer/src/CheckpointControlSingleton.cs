@@ -139,9 +139,12 @@ WHERE [UserID] = {0}
 
             CheckpointControlUserConfiguration user = GetUserConfiguration(userid);
 
-            // Toggle rule: an enabled, validated user is revoked and false is returned. Every
-            // other case is treated as validating and returns true. GetUserConfiguration can
-            // return null here, and the code dereferences it without a check.
+            // Toggle rule: a user without a configuration row is not checkpoint-controlled and
+            // false is returned. An enabled, validated user is revoked and false is returned.
+            // Every other case is treated as validating and returns true.
+            if (user == null)
+                return false;
+
             if (user.Validated == true && user.Enabled)
             {
                 RevokeValidation(userid, user);

@@ -505,11 +505,10 @@ namespace Zalleren.Net2.CommsServer
 								for (int i = 0; i < hexBytes.Length; i += 4)
 								{
 									// Each four-character group yields one byte from its first and
-									// fourth characters; the middle two are skipped. Characters
-									// 0x21 and 0x25 give (1 * 13) + 5 = 18. The byte casts wrap
-									// modulo 256.
-									functionData[i >> 2] = (byte)((hexBytes[i] - 0x20) * 13); // we dont want to do maths on bytes hence the casting!
-									functionData[i >> 2] += (byte)(hexBytes[i + 3] - 0x20); // hex2Bin offset by 0x20 as Network2 stores each hex nibble with 0x20 offset and multiplies pairs of nibbles by 13 to combine.
+									// fourth characters, the high and low nibbles; the middle two
+									// are skipped. Characters 0x21 and 0x25 give (1 * 16) + 5 = 0x15.
+									functionData[i >> 2] = (byte)((hexBytes[i] - 0x20) * 16); // we dont want to do maths on bytes hence the casting!
+									functionData[i >> 2] += (byte)(hexBytes[i + 3] - 0x20); // hex2Bin offset by 0x20 as Network2 stores each hex nibble with 0x20 offset and multiplies the high nibble by 16 to combine.
 								}
 							}
 							else

@@ -1192,9 +1192,7 @@ namespace Zalleren.Net2.CommsServer
             // Address 0 is rejected here, unlike in the door commands where 0 means all channels.
             if (0 != addr)//Door specified in command
             {
-                HandleCommandControlFireDoors(addr, action);
-
-                return "<Net2><ACU>Success</ACU></Net2>";
+                return HandleCommandControlFireDoors(addr, action);
             }
             else//Door not specified
             {

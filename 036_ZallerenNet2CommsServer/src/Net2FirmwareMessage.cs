@@ -65,7 +65,7 @@ namespace Zalleren.Net2.CommsServer
         /// <param name="msgType">Message type</param>
         public Net2FirmwareMessage(Net2FirmwareMessageType msgType)
             :
-            this(msgType, null)
+            this(msgType, string.Empty)
         { //Delegating...
         }
 

@@ -586,7 +586,9 @@ namespace Zalleren.Net2.CommsServer
                     if (status == null)
                     {
                         // Only the first unit, found while the staged set is empty, writes the
-                        // Init status; the lock keeps two channels from both doing so.
+                        // Init status; the lock keeps two channels from both doing so. A unit
+                        // that finds the set already holding units joins the staged run the
+                        // first one started, as Init.
                         lock (_stagedMasterObjectLock)
                         {
                             if (_stagedUpdateControlUnits.Count == 0)
@@ -598,7 +600,7 @@ namespace Zalleren.Net2.CommsServer
                         }
                     }
 
-                    if (BitConverter.ToInt32(status, 0) == (int) PlusFaultingFirmwareStatus.Init)
+                    if (status == null || BitConverter.ToInt32(status, 0) == (int) PlusFaultingFirmwareStatus.Init)
                     {
                         lock (_stagedMasterObjectLock)
                         {

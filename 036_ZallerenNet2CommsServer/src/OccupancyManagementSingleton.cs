@@ -31,6 +31,9 @@ namespace Zalleren.Net2.CommsServer
         private int _workingHours = 202;
 
         private System.Timers.Timer timeCheckTimer;
+        // The consumer task, the timer and RefreshAll run on different threads and all change the
+        // cached tables, so each takes this lock for its pass.
+        private readonly object _cacheLock = new object();
 
 
 
@@ -128,16 +131,19 @@ where a.AreaID > 1000000";
         public void RefreshAll()
         {
             if (!_featureEnabled) return;
-            RefreshBoundries();
-            // With no boundaries nothing else is loaded. ShouldProcessEvent checks the boundary
-            // count before it touches _occupancy.
-            if (_areaBoundries.Rows.Count > 0)
+            lock (_cacheLock)
             {
-                RefreshUserLocations();
-                RefreshWorkingHours();
-                RefreshOccupancyAreas();
-                RefreshOccupancy();
-                RefreshLocks(true);
+                RefreshBoundries();
+                // With no boundaries nothing else is loaded. ShouldProcessEvent checks the boundary
+                // count before it touches _occupancy.
+                if (_areaBoundries.Rows.Count > 0)
+                {
+                    RefreshUserLocations();
+                    RefreshWorkingHours();
+                    RefreshOccupancyAreas();
+                    RefreshOccupancy();
+                    RefreshLocks(true);
+                }
             }
         }
 
@@ -266,9 +272,14 @@ where a.AreaID > 1000000";
            if (!_featureEnabled) return true;
 
             var boundry = _areaBoundries.Select($"Address = {evt.Addrs}").FirstOrDefault();
+            // A controller without a boundary (no gateway on both subaddresses, or none loaded)
+            // is not occupancy-managed, so access is not held back.
+            if (boundry == null) return true;
             // The same mapping applies here: subaddress 1 reads In, anything else reads Out.
             var inArea = Convert.ToInt32(boundry[evt.SubAddrs == 1 ? "In" : "Out"]);
             var area = _occupancy.Select($"AreaID = {inArea}").FirstOrDefault();
+            // An area without an occupancy row is not counted either (see ShouldProcessEvent).
+            if (area == null) return true;
 
             var currentOccupany = Convert.ToInt32(area["CurrentOccupancy"]);
             var maximumOccupancy = Convert.ToInt32(area["MaximumOccupancy"]);
@@ -284,10 +295,13 @@ where a.AreaID > 1000000";
             while (await source.OutputAvailableAsync())
             {
                 Net2Event evt = source.Receive();
-                if(ShouldProcessEvent(evt))
+                lock (_cacheLock)
                 {
-                    UpdateOccupancyCache(evt);
-                    RefreshLocks(false);
+                    if(ShouldProcessEvent(evt))
+                    {
+                        UpdateOccupancyCache(evt);
+                        RefreshLocks(false);
+                    }
                 }
             }            
         }
@@ -384,8 +398,11 @@ where a.AreaID > 1000000";
             // Recounting every 60 seconds lets people whose last access falls outside the window
             // leave the count.
             if (!_featureEnabled) return;
-            RefreshOccupancy();
-            RefreshLocks(false);
+            lock (_cacheLock)
+            {
+                RefreshOccupancy();
+                RefreshLocks(false);
+            }
         }
 
     }

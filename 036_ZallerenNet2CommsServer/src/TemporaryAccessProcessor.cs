@@ -382,7 +382,9 @@ namespace Zalleren.Net2.CommsServer
             }
             else
             {
-                using (DataSet ds = DataProvider.GetDataSet(string.Format("select T.entry_id, E.*, G.* from Entry T left join Entry_Times E on T.entry_id = E.entry_id left join Entry_Groups G on T.entry_id = G.entry_id where T.userid = {0}", userid)))
+                // Three result sets: the user's entry (Tables[0]), its entry times (Tables[1]) and
+                // its entry groups (Tables[2]).
+                using (DataSet ds = DataProvider.GetDataSet("select T.entry_id from Entry T where T.userid = @userid select E.* from Entry T inner join Entry_Times E on T.entry_id = E.entry_id where T.userid = @userid select G.* from Entry T inner join Entry_Groups G on T.entry_id = G.entry_id where T.userid = @userid", new SqlParameter("@userid", SqlDbType.Int) { Value = userid }))
                 {
                     XmlNode root = dom.CreateElement("entries");
                     dom.AppendChild(root);

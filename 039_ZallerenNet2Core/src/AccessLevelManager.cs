@@ -5,6 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -804,7 +805,7 @@ namespace Zalleren.Net2.Core
             DataTable dt = DataProvider.GetDataSet($@"
                 SELECT Min([Date]) as Holiday
                 FROM DayInstance
-                WHERE [Date] >= '{now.BeginningOfDay():yyyy-MM-dd}' 
+                WHERE [Date] >= '{now.BeginningOfDay().ToString("yyyy-MM-dd", CultureInfo.InvariantCulture)}' 
                     and DayType = {customDayTypeID}").Tables[0];
 
             return dt.Rows.Count == 0 || dt.Rows[0].IsNull("Holiday") ? DateTime.MinValue : dt.Rows[0].Field<DateTime>("Holiday");
@@ -885,7 +886,7 @@ namespace Zalleren.Net2.Core
                     runOnce = GetNextWeekday(DateTime.Today, (DayOfWeek)(Weekday - 1));
                     // Keeps the date found above and takes only hour, minute and second from
                     // SchedTime; the date part of SchedTime is ignored.
-                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second));
+                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second), CultureInfo.InvariantCulture);
                     if (runOnce < DateTime.Now)
                         runOnce = runOnce.AddDays(7);
 
@@ -905,7 +906,7 @@ namespace Zalleren.Net2.Core
                         continue;
                     // As for weekdays, the date comes from the lookup and the time of day from
                     // SchedTime.
-                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second));
+                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second), CultureInfo.InvariantCulture);
                 }
                 else                        //holidays
                 {
@@ -916,15 +917,16 @@ namespace Zalleren.Net2.Core
                     runOnce = picDate.Value;
                     if (runOnce == DateTime.MinValue)
                         continue;
-                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second));
+                    runOnce = DateTime.Parse(string.Format("{0:0000}-{1:00}-{2:00} {3:00}:{4:00}:{5:00}", runOnce.Year, runOnce.Month, runOnce.Day, dt.Hour, dt.Minute, dt.Second), CultureInfo.InvariantCulture);
                 }
 
                 //However we found it assess whether it's a "future" dt
                 if (runOnce > DateTime.Now)
                 {
+                    // Counted from 1900-01-01: no re-run for this row, or a week for a weekday.
                     DateTime ReRunTime = (Weekday <= 0 || Weekday >= 7)
                         ? new DateTime(1900, 1, 1)
-                        : new DateTime(1432, 12, 25).AddDays(1);
+                        : new DateTime(1900, 1, 1).AddDays(7);
 
                     // Insert it into the time zone actions list.
                     SqlParameter[] sqlParams = new SqlParameter[9]

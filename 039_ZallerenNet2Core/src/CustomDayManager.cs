@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
+using System.Security;
 using System.Security.Authentication;
 using System.Text;
 using log4net;
@@ -194,7 +196,7 @@ namespace Zalleren.Net2.Core
 
             sb.Append("<DATAPACKET>");
             sb.Append(BuildExistingCustomDayXML());
-            sb.AppendFormat(cXML, maxHolidayId + 1, dte.ToString("dd/MM/yyyy"), name, 1, 1, customDayType, repeating ? "1" : "0");
+            sb.AppendFormat(cXML, maxHolidayId + 1, dte.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), SecurityElement.Escape(name), 1, 1, customDayType, repeating ? "1" : "0");
             sb.Append("</DATAPACKET>");
 
             return UpdateCustomDaysInDB(sb.ToString(), op_id);
@@ -226,7 +228,7 @@ namespace Zalleren.Net2.Core
             // loop round the days between the two dates & insert them into the table
             for (int i = 0; i <= (dteEnd - dteStart).Days; i++)
             {
-                sb.AppendFormat(cXML, maxHolidayId + i + 1, dteStart.AddDays(i).ToString("dd/MM/yyyy"), name, 1, 1, customDayType, repeating ? "1" : "0");
+                sb.AppendFormat(cXML, maxHolidayId + i + 1, dteStart.AddDays(i).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), SecurityElement.Escape(name), 1, 1, customDayType, repeating ? "1" : "0");
             }
             sb.Append("</DATAPACKET>");
 
@@ -370,7 +372,7 @@ namespace Zalleren.Net2.Core
         private static string BuildExistingCustomDayXML(ICollection<int> deletedDays = null)
         {
             var sb = new StringBuilder();
-            var selectString = String.Format("select holidayid, holidaydate, holidayname, active, dateadded, customdaytypeid, repeated from tholiday where (holidaydate > '{0}' or (repeated = 1 and active = 1) or (active = 1 and dateadded > '{0}')) order by holidayid", DateTime.Now.ToString("dd/MM/yyyy"));
+            var selectString = String.Format("select holidayid, holidaydate, holidayname, active, dateadded, customdaytypeid, repeated from tholiday where (holidaydate > '{0}' or (repeated = 1 and active = 1) or (active = 1 and dateadded > '{0}')) order by holidayid", DateTime.Now.ToString("dd/MM/yyyy", CultureInfo.InvariantCulture));
 
             // first, obtain the highest custom day id
             string id = (string)DataProvider.ExecuteScalar("select max(holidayid) from tholiday", typeof(string));
@@ -385,7 +387,7 @@ namespace Zalleren.Net2.Core
                         if (deletedDays.Contains(Convert.ToInt32(period["holidayid"].ToString())))
                             active = 0;
 
-                    string newString = String.Format(cXML, period["holidayid"], Convert.ToDateTime(period["holidaydate"].ToString()).ToString("dd/MM/yyyy"), period["holidayname"], active, 0, period["customdaytypeid"], period["repeated"]);
+                    string newString = String.Format(cXML, period["holidayid"], Convert.ToDateTime(period["holidaydate"].ToString()).ToString("dd/MM/yyyy", CultureInfo.InvariantCulture), SecurityElement.Escape(period["holidayname"].ToString()), active, 0, period["customdaytypeid"], period["repeated"]);
                     sb.Append(newString);
                 }
             }

@@ -151,6 +151,10 @@ namespace Zalleren.Net2.IOBoardInterface
     {
       if (e.SocketError != SocketError.Success)
       {
+        if (!App.ShuttingDown && _listenerActive)
+        {
+          _rxSocket.ReceiveAsync(e);
+        }
         return;
       }
 

@@ -123,9 +123,11 @@ namespace Zalleren.Net2.OccurrenceController
             if (msg.EventSqlText != null)
             {
                 var dbEvent = ExtractEventFromSql(msg);
-                // A SQL text with no matches yields null, and that null is still queued as a
-                // notification.
-                instance.AddNotification(dbEvent);
+                // A SQL text with no matches yields null (already logged), and nothing is queued.
+                if (dbEvent != null)
+                {
+                    instance.AddNotification(dbEvent);
+                }
             }
 
             // The entry is disposed even when it has no SQL text.

@@ -472,9 +472,9 @@ namespace Zalleren.Net2.Utils
                             // -- Single string --
                             if (valObj.GetType() == typeof(string))
                             {
-                                // ASCII encoding turns any non-ASCII character into '?', so such
-                                // text does not survive the export.
-                                data = System.Text.Encoding.ASCII.GetBytes(valObj.ToString());
+                                // hex(2) and hex(7) hold the value's UTF-16LE bytes, as the
+                                // "Windows Registry Editor Version 5.00" format expects.
+                                data = System.Text.Encoding.Unicode.GetBytes(valObj.ToString());
                                 valStr = FormatBytes(data);
                             }
                             // -- String or it is not one of ours --
@@ -491,13 +491,13 @@ namespace Zalleren.Net2.Utils
                                         valStr += @",";
 
                                     // -- Assume the values are valid strings
-                                    data = System.Text.Encoding.ASCII.GetBytes(tempStr);
+                                    data = System.Text.Encoding.Unicode.GetBytes(tempStr);
 
                                     // -- Encode the data bytes --
                                     valStr += FormatBytes(data);
 
                                     // -- Terminate each string --
-                                    valStr += data.Length > 0 ? @",00" : @"00";
+                                    valStr += data.Length > 0 ? @",00,00" : @"00,00";
                                 }
                             }
                             else
@@ -508,7 +508,7 @@ namespace Zalleren.Net2.Utils
 
                             // -- Add terminating null --
                             if (!string.IsNullOrEmpty(valStr))
-                                valStr += @",00";
+                                valStr += @",00,00";
 
                             // hex(2) marks an expandable string and hex(7) a multi-string in the
                             // .reg format.

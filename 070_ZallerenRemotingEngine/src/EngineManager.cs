@@ -400,7 +400,7 @@ namespace Zalleren.Remoting.Engine
             _logger.Info("Initialising Air Bridge Server");
             _airBridgeSrv = new AirBridgeSrv();
             _logger.Info("Air Bridge Server initialised");
-            if (!RegistryFunctions.ReadBooleanFromRegistry(RegistryFunctions.GetRegistryKey(@"SYSTEM\CurrentControlSet\Control\Net2\"), "Central Activation Enabled"))
+            if (RegistryFunctions.ReadBooleanFromRegistry(RegistryFunctions.GetRegistryKey(@"SYSTEM\CurrentControlSet\Control\Net2\"), "Central Activation Enabled"))
             {
                 _logger.Info("Initialising AirCommsServer");
                 _airSvr = new AirCommsServer();

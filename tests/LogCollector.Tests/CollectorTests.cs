@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Ionic.Zip;
+using Microsoft.Win32;
 using Xunit;
 using Zalleren.LogCollector;
 
@@ -97,6 +98,46 @@ public class CollectorTests : IDisposable
         Assert.Contains(commDebug, d.Files);
     }
 
+    [Fact]
+    public void FindLogFiles_ListsInstallLogsOfTheInstallDirUnderTheNetVersionKey()
+    {
+        var d = NewDiagnostics();
+        var profile = Directory.CreateDirectory(Path.Combine(root, "profile")).FullName;
+        Directory.CreateDirectory(Path.Combine(root, "Access Control"));
+        Directory.CreateDirectory(Path.Combine(dataPath, "DebugData", "Upload"));
+        var installLog = Touch(Directory.CreateDirectory(Path.Combine(root, "install", "Installed Files")).FullName, "Setup.log");
+        var versionKey = "LogCollectorTests_" + Guid.NewGuid().ToString("N");
+        var saved = Environment.GetEnvironmentVariable("USERPROFILE");
+        object savedVersion;
+        using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Zalleren\Net2"))
+        {
+            savedVersion = key.GetValue("NetVersion");
+            key.SetValue("NetVersion", versionKey);
+        }
+        try
+        {
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\" + versionKey + @"\Net2"))
+            {
+                key.SetValue("InstallDir", Path.Combine(root, "install"));
+            }
+            Environment.SetEnvironmentVariable("USERPROFILE", profile);
+
+            d.FindLogFiles();
+        }
+        finally
+        {
+            Environment.SetEnvironmentVariable("USERPROFILE", saved);
+            Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\" + versionKey, false);
+            using (var key = Registry.LocalMachine.CreateSubKey(@"SOFTWARE\Zalleren\Net2"))
+            {
+                if (savedVersion == null) key.DeleteValue("NetVersion", false);
+                else key.SetValue("NetVersion", savedVersion);
+            }
+        }
+
+        Assert.Contains(installLog, d.Files);
+    }
+
     [Theory]
     [InlineData(true)]
     [InlineData(false)]
@@ -110,6 +151,27 @@ public class CollectorTests : IDisposable
         d.FindDatabaseFiles();
 
         Assert.Equal(include ? new[] { bak, mdf } : new string[0], d.Files);
+    }
+
+    [Fact]
+    public void CreateRegistryFile_WritesTheRegeditHeaderOfItsUtf16HexValuesInUnicode()
+    {
+        var d = NewDiagnostics();
+        var registryWriter = typeof(Net2Diagnostics).GetField("registryWriter", BindingFlags.NonPublic | BindingFlags.Static);
+        var saved = registryWriter.GetValue(null);
+        registryWriter.SetValue(null, new StringWriter());
+        try
+        {
+            d.CreateRegistryFile();
+        }
+        finally
+        {
+            registryWriter.SetValue(null, saved);
+        }
+
+        var path = Path.Combine(tempPath, "Zalleren.RegistryExport.reg");
+        Assert.Equal(new byte[] { 0xff, 0xfe }, File.ReadAllBytes(path).Take(2));
+        Assert.Equal("Windows Registry Editor Version 5.00", File.ReadAllLines(path)[0]);
     }
 
     [Fact]

@@ -47,5 +47,24 @@ namespace Zalleren.Net2.CommsServer.Tests
                 }
             }
         }
+
+        // A user without a checkpoint configuration row (the stand-in returns no rows) is not
+        // checkpoint-controlled: toggling the validity answers false.
+        [Fact]
+        public void Toggling_validity_for_a_user_without_a_checkpoint_configuration_answers_false()
+        {
+            var checkpoint = CheckpointControlSingleton.Instance;
+            PropertyInfo enabled = typeof(CheckpointControlSingleton).GetProperty("FeatureEnabled");
+            object wasEnabled = enabled.GetValue(checkpoint);
+            enabled.SetValue(checkpoint, true);
+            try
+            {
+                Assert.False(checkpoint.ToggleValidity(7));
+            }
+            finally
+            {
+                enabled.SetValue(checkpoint, wasEnabled);
+            }
+        }
     }
 }

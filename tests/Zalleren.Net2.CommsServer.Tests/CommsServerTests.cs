@@ -2,6 +2,7 @@ using System;
 using System.Xml;
 using Xunit;
 using Zalleren.Net2.Utils;
+using Zalleren.Tests.Shared;
 
 namespace Zalleren.Net2.CommsServer.Tests
 {
@@ -109,6 +110,36 @@ namespace Zalleren.Net2.CommsServer.Tests
 
                 server.DoCommand(Command("DELETEPARTITIONS", "<Partition>0</Partition>"));
                 Assert.False(new PartitionManagement(evt).Verification());
+            }
+        }
+
+        // The fire door procedure call fails (the server answers it with an error), so the open
+        // fire doors command reports the failure.
+        [Fact]
+        public void A_failed_fire_door_procedure_call_fails_the_command()
+        {
+            var error = new System.IO.BinaryWriter(new System.IO.MemoryStream());
+            byte[] text = System.Text.Encoding.Unicode.GetBytes("Could not find stored procedure");
+            error.Write((byte)0xAA); error.Write((ushort)(4 + 1 + 1 + 2 + text.Length + 1 + 1 + 4));
+            error.Write(2812); error.Write((byte)62); error.Write((byte)16);
+            error.Write((ushort)(text.Length / 2)); error.Write(text); error.Write((byte)0); error.Write((byte)0); error.Write(1);
+            error.Write((byte)0xFD); error.Write((ushort)0x02); error.Write((ushort)0); error.Write(0L);
+
+            string connectionString = DataProvider.ConnectionString;
+            using (var sql = new SqlRelay())
+            using (var server = new CommsServer())
+            {
+                sql.Answer("p_Net2_AddUpdateAlarmModes", ((System.IO.MemoryStream)error.BaseStream).ToArray());
+                DataProvider.ConnectionString = sql.ConnectionString;
+                try
+                {
+                    Assert.Equal("<Net2><ACU>Failed</ACU></Net2>", server.DoCommand(Command("OPENFIREDOORS", "<DoorAddress>5</DoorAddress>")));
+                    Assert.True(sql.Sent("p_Net2_AddUpdateAlarmModes"));
+                }
+                finally
+                {
+                    DataProvider.ConnectionString = connectionString;
+                }
             }
         }
 

@@ -24,6 +24,54 @@ namespace Zalleren.Net2.CommsServer.Tests
         [Fact]
         public void An_addressed_command_gets_the_reply_that_arrives_in_two_pieces()
         {
+            OnControllerChannel((channel, acu) =>
+            {
+                // From address 7 (base-255 digits 0 0 0 7), sub-address 0, function code
+                // 7156 (28 16: the sent code plus 128), checksum, ETX.
+                byte[] reply = { 254, 0, 0, 0, 7, 0, 28, 16, 0, 255 };
+                Task controllerReplies = Task.Run(() =>
+                {
+                    NetworkStream stream = acu.GetStream();
+                    stream.Read(new byte[256], 0, 256);
+                    stream.Write(reply, 0, 6);
+                    Thread.Sleep(300);
+                    stream.Write(reply, 6, reply.Length - 6);
+                });
+
+                INet2Message received = channel.SendMessage(new Net2Message(7, 0, FunctionCodes.RemotePasswordChallenge));
+
+                Assert.True(received.AckReceived);
+                Assert.Equal(7u, received.Address);
+                controllerReplies.Wait();
+            });
+        }
+
+        // A firmware reset carries no payload: the controller gets the bare frame (start byte, two
+        // zeros, CR) and its reply, ended by ETX, comes back.
+        [Fact]
+        public void A_firmware_reset_is_sent_as_the_bare_frame()
+        {
+            OnControllerChannel((channel, acu) =>
+            {
+                var frame = new byte[4];
+                Task controllerReplies = Task.Run(() =>
+                {
+                    NetworkStream stream = acu.GetStream();
+                    stream.ReadTimeout = 5000;
+                    stream.Read(frame, 0, frame.Length);
+                    stream.Write(new byte[] { (byte)'O', (byte)'K', 255 }, 0, 3);
+                });
+
+                Net2FirmwareMessage received = channel.SendFirmwareMessage(new Net2FirmwareMessage(Net2FirmwareMessageType.Reset) { RequestedRetryCount = 0 });
+
+                Assert.Equal("OK", received?.Data);
+                controllerReplies.Wait();
+                Assert.Equal(new byte[] { 0x5B, 0, 0, 0x0D }, frame);
+            });
+        }
+
+        private static void OnControllerChannel(System.Action<TcpComms, TcpClient> run)
+        {
             var controller = new TcpListener(IPAddress.Loopback, 0);
             controller.Start();
             var devices = (Dictionary<int, EthernetDevice>)typeof(EthernetInterfaces).GetField("_devices", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -51,24 +99,9 @@ namespace Zalleren.Net2.CommsServer.Tests
                     Assert.True(channel.QosOpenChannel(false));
                     using (TcpClient acu = controller.AcceptTcpClient())
                     {
-                        // From address 7 (base-255 digits 0 0 0 7), sub-address 0, function code
-                        // 7156 (28 16: the sent code plus 128), checksum, ETX.
-                        byte[] reply = { 254, 0, 0, 0, 7, 0, 28, 16, 0, 255 };
-                        Task controllerReplies = Task.Run(() =>
-                        {
-                            NetworkStream stream = acu.GetStream();
-                            stream.Read(new byte[256], 0, 256);
-                            stream.Write(reply, 0, 6);
-                            Thread.Sleep(300);
-                            stream.Write(reply, 6, reply.Length - 6);
-                        });
                         try
                         {
-                            INet2Message received = channel.SendMessage(new Net2Message(7, 0, FunctionCodes.RemotePasswordChallenge));
-
-                            Assert.True(received.AckReceived);
-                            Assert.Equal(7u, received.Address);
-                            controllerReplies.Wait();
+                            run(channel, acu);
                         }
                         finally
                         {

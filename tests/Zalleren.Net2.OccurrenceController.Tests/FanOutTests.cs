@@ -183,6 +183,28 @@ namespace Zalleren.Net2.OccurrenceController.Tests
         }
 
         [Fact]
+        public void An_unparsed_event_sql_queues_nothing_ahead_of_the_next_event()
+        {
+            var result = new DataSet();
+            result.Tables.Add().Columns.Add("EventID", typeof(int));
+            result.Tables[0].Rows.Add(78);
+
+            OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue("EXEC p_CleanUpEvents", new DataSet());
+            OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue("EXEC p_AddEvent @Address = 7654321, @SubAddr = 2", result);
+
+            IEnumerable<INet2Notify> got = null;
+            var clock = Stopwatch.StartNew();
+            while (got == null && clock.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(50);
+                got = OccurrenceControllerSingleton.ConsumeINotify();
+            }
+
+            var evt = Assert.IsType<Net2DbEvent>(Assert.Single(got));
+            Assert.Equal(7654321u, evt.Addrs);
+        }
+
+        [Fact]
         public void A_logged_event_insert_becomes_a_notification()
         {
             var result = new DataSet();

@@ -91,13 +91,14 @@ namespace Zalleren.Net2.Utils.Tests
             using (var key = Registry.LocalMachine.CreateSubKey(_key))
             {
                 key.SetValue("E", "%HOME%", RegistryValueKind.ExpandString);
-                key.SetValue("M", new[] { "ab", "c" }, RegistryValueKind.MultiString);
+                key.SetValue("M", new[] { "a\u00e9", "c" }, RegistryValueKind.MultiString);
             }
 
             string text = RegistryFunctions.ExportKey(Registry.LocalMachine, _key);
 
-            Assert.Contains("\"E\"=hex(2):25,48,4f,4d,45,25,00" + Environment.NewLine, text);
-            Assert.Contains("\"M\"=hex(7):61,62,00,63,00,00" + Environment.NewLine, text);
+            // UTF-16LE bytes, as a "Windows Registry Editor Version 5.00" file holds them.
+            Assert.Contains("\"E\"=hex(2):25,00,48,00,4f,00,4d,00,45,00,25,00,00,00" + Environment.NewLine, text);
+            Assert.Contains("\"M\"=hex(7):61,00,e9,00,00,00,63,00,00,00,00,00" + Environment.NewLine, text);
         }
     }
 

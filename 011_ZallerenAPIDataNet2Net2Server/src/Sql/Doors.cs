@@ -17,12 +17,12 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
         public static class UnrestrictedAccess
         {
             /// <summary>
-            /// Selects i.CardCount, but the derived table i only yields DoorID, so the column must
-            /// come from elsewhere for this text to run.
+            /// The derived table i yields one row per door seen in the event range, with the number
+            /// of distinct cards used there as CardCount.
             /// </summary>
             public static readonly string GetById = 
                 "Select i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "WHERE d.TypeID != 3 AND (@IsAdmin = 1 OR d.AreaID IN (SELECT AreaID FROM TVPCurrentOperatorGroupAreas)) " +
@@ -31,7 +31,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 
             public static readonly string GetAll =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "WHERE d.TypeID != 3 AND (@IsAdmin = 1 OR d.AreaID IN (SELECT AreaID FROM TVPCurrentOperatorGroupAreas)) " +
@@ -43,7 +43,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetAllWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN DoorStatus ds ON d.DoorID = ds.DoorID " +
@@ -52,7 +52,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 
             public static readonly string GetDoorsInDoorGroup =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors ad ON d.DoorID = ad.SecondaryDoorID " +
@@ -65,7 +65,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInDoorGroupWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors ad ON d.DoorID = ad.SecondaryDoorID " +
@@ -79,7 +79,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInNoDoorGroup =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors assD ON assD.SecondaryDoorID = d.DoorID " +
@@ -92,7 +92,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInNoDoorGroupWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors assD ON assD.SecondaryDoorID = d.DoorID " +
@@ -118,7 +118,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetById =
                 "Select i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 $"{PermittedDoorQueryFilter} " +
@@ -130,7 +130,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetAll =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 $"{PermittedDoorQueryFilter} " +
@@ -142,7 +142,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetAllWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN DoorStatus ds ON d.DoorID = ds.DoorID " +
@@ -154,7 +154,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInDoorGroup =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors ad ON d.DoorID = ad.SecondaryDoorID " +
@@ -167,7 +167,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInDoorGroupWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors ad ON d.DoorID = ad.SecondaryDoorID " +
@@ -181,7 +181,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInNoDoorGroup =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors assD ON assD.SecondaryDoorID = d.DoorID " +
@@ -194,7 +194,7 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
             /// </summary>
             public static readonly string GetDoorsInNoDoorGroupWithStatus =
                 "SELECT i.DoorID, d.Description, d.AreaID, a.Description AreaDescription, i.CardCount, ds.DoorStatusFlagsID from ( " +
-                    "SELECT DISTINCT(DoorID) FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID ) i " +
+                    "SELECT DoorID, COUNT(DISTINCT CardNumber) CardCount FROM RealTimeEvents WHERE EventUID BETWEEN @StartUID AND @EndUID GROUP BY DoorID ) i " +
                 "JOIN Doors d ON d.DoorID = i.DoorID " +
                 "LEFT JOIN Areas a ON d.AreaID = a.AreaID " +
                 "LEFT JOIN AssociatedDoors assD ON assD.SecondaryDoorID = d.DoorID " +

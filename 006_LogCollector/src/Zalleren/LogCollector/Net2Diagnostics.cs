@@ -381,9 +381,9 @@ namespace Zalleren.LogCollector
                     }
                 }
 
-                // The DAPCOM ImagePath value is used as a registry key name under SOFTWARE to
-                // locate the install folder and the SQL settings.
-                var net2Version = RegistryFunctions.ReadStringFromRegistry(Registry.LocalMachine, @"SYSTEM\CurrentControlSet\services\DAPCOM", @"ImagePath");
+                // The NetVersion value names the key under SOFTWARE that holds the install folder
+                // and the SQL settings, as ReadSqlConfiguration reads it.
+                var net2Version = RegistryFunctions.ReadStringFromRegistry(Registry.LocalMachine, @"SOFTWARE\Zalleren\Net2", @"NetVersion");
                 var net2Path = RegistryFunctions.ReadStringFromRegistry(Registry.LocalMachine, @"SOFTWARE\" + net2Version + @"\Net2", @"InstallDir");
 
                 if (!String.IsNullOrEmpty(net2Path))
@@ -592,9 +592,9 @@ namespace Zalleren.LogCollector
                 {
                     // The .reg file is skipped on workstation installs. The Regedit header is
                     // written first so the content that follows can be imported as a .reg file.
-                    using (var fw = File.CreateText(registryFileName))
+                    using (var fw = new StreamWriter(registryFileName, false, Encoding.Unicode))
                     {
-                        fw.WriteLine("");
+                        fw.WriteLine("Windows Registry Editor Version 5.00");
                         fw.WriteLine();
 
                         // You should not have to flush the StringBuilder as

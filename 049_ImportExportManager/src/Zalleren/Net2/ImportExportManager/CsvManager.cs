@@ -204,8 +204,7 @@ namespace Zalleren.Net2.ImportExportManager
                     tkn.Number = numberPart;
                 }
 
-                // Only one card is produced in the plain form, even when the text holds several
-                // separators.
+                // The plain form holds one card; a list of cards comes in the JSON form.
                 tokens.Add(new XElement("Card", new XAttribute("pCardno", tkn.Number), new XAttribute("Type", tkn.Type), new XAttribute("Lost", Convert.ToInt16(tkn.Lost))));
             }
             else
