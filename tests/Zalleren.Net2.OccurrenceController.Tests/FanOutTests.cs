@@ -192,13 +192,7 @@ namespace Zalleren.Net2.OccurrenceController.Tests
             OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue("EXEC p_CleanUpEvents", new DataSet());
             OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue("EXEC p_AddEvent @Address = 7654321, @SubAddr = 2", result);
 
-            IEnumerable<INet2Notify> got = null;
-            var clock = Stopwatch.StartNew();
-            while (got == null && clock.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(50);
-                got = OccurrenceControllerSingleton.ConsumeINotify();
-            }
+            IEnumerable<INet2Notify> got = WaitForNotifications();
 
             var evt = Assert.IsType<Net2DbEvent>(Assert.Single(got));
             Assert.Equal(7654321u, evt.Addrs);
@@ -214,13 +208,7 @@ namespace Zalleren.Net2.OccurrenceController.Tests
 
             OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue(sql, result);
 
-            IEnumerable<INet2Notify> got = null;
-            var clock = Stopwatch.StartNew();
-            while (got == null && clock.ElapsedMilliseconds < 5000)
-            {
-                Thread.Sleep(50);
-                got = OccurrenceControllerSingleton.ConsumeINotify();
-            }
+            IEnumerable<INet2Notify> got = WaitForNotifications();
 
             var evt = Assert.IsType<Net2DbEvent>(Assert.Single(got));
             Assert.Equal(77, evt.EventId);
@@ -230,6 +218,19 @@ namespace Zalleren.Net2.OccurrenceController.Tests
             Assert.Equal(5, evt.UserId);
             Assert.Equal("Door 1", evt.EventDetail);
             Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), evt.EventDateTime);
+        }
+
+        // Polls the notification queue for up to 5 s, as a consumer does.
+        private static IEnumerable<INet2Notify> WaitForNotifications()
+        {
+            IEnumerable<INet2Notify> got = null;
+            var clock = Stopwatch.StartNew();
+            while (got == null && clock.ElapsedMilliseconds < 5000)
+            {
+                Thread.Sleep(50);
+                got = OccurrenceControllerSingleton.ConsumeINotify();
+            }
+            return got;
         }
     }
 }
