@@ -15,14 +15,8 @@ namespace Zalleren.MilestoneControl.Tests
         [Fact]
         public void Live_video_connects_each_tile_to_its_camera()
         {
-            // The SDK stand-in's management server offers one enabled camera.
             var id = Guid.NewGuid();
-            var group = new CameraGroup();
-            group.CameraFolder.Cameras.Add(new VideoOS.Platform.ConfigurationItems.Camera(id.ToString(), "Gate", true));
-            ManagementServer.StandInCameraGroups.Add(group);
-
-            var view = new VideoView();
-            view.Login("127.0.0.1", 80, "admin", "pw", (int)AuthenticationType.NonWindows);
+            VideoView view = LoggedInViewWithCamera(id);
             Assert.True(view.IsConnected);
 
             view.ShowVideoLive(id.ToString());
@@ -36,12 +30,7 @@ namespace Zalleren.MilestoneControl.Tests
         public void Playback_after_live_connects_the_views_in_playback_mode()
         {
             var id = Guid.NewGuid();
-            var group = new CameraGroup();
-            group.CameraFolder.Cameras.Add(new VideoOS.Platform.ConfigurationItems.Camera(id.ToString(), "Gate", true));
-            ManagementServer.StandInCameraGroups.Add(group);
-
-            var view = new VideoView();
-            view.Login("127.0.0.1", 80, "admin", "pw", (int)AuthenticationType.NonWindows);
+            VideoView view = LoggedInViewWithCamera(id);
             view.ShowVideoLive(id.ToString());
             view.ShowVideoPlayback(id.ToString(), new DateTime(2024, 5, 1, 8, 30, 0));
 
@@ -75,6 +64,18 @@ namespace Zalleren.MilestoneControl.Tests
             var selected = tiles.Select(t => t.Parent)
                 .Where(v => (bool)v.GetType().GetProperty("IsSelected").GetValue(v)).ToList();
             Assert.Equal(new[] { tiles[1].Parent }, selected);
+        }
+
+        // The SDK stand-in's management server offers one enabled camera, and the view logs in to it.
+        private static VideoView LoggedInViewWithCamera(Guid id)
+        {
+            var group = new CameraGroup();
+            group.CameraFolder.Cameras.Add(new VideoOS.Platform.ConfigurationItems.Camera(id.ToString(), "Gate", true));
+            ManagementServer.StandInCameraGroups.Add(group);
+
+            var view = new VideoView();
+            view.Login("127.0.0.1", 80, "admin", "pw", (int)AuthenticationType.NonWindows);
+            return view;
         }
     }
 }
