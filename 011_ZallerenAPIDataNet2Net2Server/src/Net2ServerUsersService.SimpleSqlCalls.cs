@@ -33,7 +33,7 @@ namespace Zalleren.APIData.Net2.Net2Server
                 // The department result is unused. The call is there so that an unknown
                 // departmentId surfaces as KeyNotFoundException and becomes a not-found error
                 // instead of an empty list.
-                var department = await _sqlClient.GetSingleAsync<Department>(Users.GetById, new Dictionary<string, object>() { { "@Id", departmentId } }, _abortToken);
+                var department = await _sqlClient.GetSingleAsync<Department>(Departments.GetById, new Dictionary<string, object>() { { "@DepartmentID", departmentId } }, _abortToken);
                 return await _sqlClient.GetCollectionAsync<User>(Users.GetUsersInDepartment, new Dictionary<string, object>() { { "@Id", departmentId } }, _abortToken);
             }
             catch (KeyNotFoundException)

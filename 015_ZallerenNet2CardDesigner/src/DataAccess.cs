@@ -489,7 +489,9 @@ namespace Zalleren.Net2.CardDesigner
 			}
 			catch (Exception err)
 			{
+				// Logged and thrown again, so the caller knows the template was not saved.
 				_logger.Error(err);
+				throw;
 			}
 			finally
 			{
@@ -615,7 +617,7 @@ namespace Zalleren.Net2.CardDesigner
 
 		/// <summary>
 		/// The value is stored as ASCII bytes, keyed by setting name and by either the Windows user
-		/// name or SYSTEM. Failures are only logged.
+		/// name or SYSTEM. Failures are logged and thrown again, so the caller knows nothing was saved.
 		/// </summary>
 		public void SaveSetting(string settingName, string value, bool userSetting)
 		{		
@@ -646,6 +648,7 @@ namespace Zalleren.Net2.CardDesigner
 			catch (Exception err)
 			{
 				_logger.Error(err);
+				throw;
 			}
 			finally
 			{

@@ -594,15 +594,19 @@ namespace Zalleren.Net2.CardDesigner
             _baseItem.SetProperty(LayoutField.TextAlignment, Alignment);
         }
 
-        private void comboFontName_Click(object sender, EventArgs e)
+        /// <summary>
+        /// Raised for the user's own choice only, not for the selection the populate code sets. The
+        /// chosen item is read, as the combo's text can still hold the previous choice here.
+        /// </summary>
+        private void comboFontName_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            _baseItem.SetProperty(LayoutField.LiveFontName, comboFontName.Text);
+            _baseItem.SetProperty(LayoutField.LiveFontName, comboFontName.SelectedItem.ToString());
             comboFontName.Text = _baseItem.GetProperty(LayoutField.LiveFontName);
         }
 
-        private void comboFontSize_Click(object sender, EventArgs e)
+        private void comboFontSize_SelectionChangeCommitted(object sender, EventArgs e)
         {
-            _baseItem.SetProperty(LayoutField.LiveFontSize, comboFontSize.Text);
+            _baseItem.SetProperty(LayoutField.LiveFontSize, comboFontSize.SelectedItem.ToString());
             comboFontSize.Text = _baseItem.GetProperty(LayoutField.LiveFontSize);
         }
 
@@ -860,8 +864,8 @@ namespace Zalleren.Net2.CardDesigner
             pickForeColour.SelectedColorChanged += new EventHandler(pickTextColour_SelectedColorChanged);
             txtLocationX.Leave += new EventHandler(txtLocationX_Leave);
             txtHeight.Leave += new EventHandler(txtHeight_Leave);
-            comboFontSize.Click += new EventHandler(comboFontSize_Click);
-            comboFontName.Click += new EventHandler(comboFontName_Click);
+            comboFontSize.ComboBoxEx.SelectionChangeCommitted += new EventHandler(comboFontSize_SelectionChangeCommitted);
+            comboFontName.ComboBoxEx.SelectionChangeCommitted += new EventHandler(comboFontName_SelectionChangeCommitted);
             txtLocationY.Leave += new EventHandler(txtLocationY_Leave);
             cmdBorderColour.Click += new EventHandler(cmdBorderColour_Click);
             comboImageFill.SelectedIndexChanged += new EventHandler(comboImageFill_SelectedIndexChanged);

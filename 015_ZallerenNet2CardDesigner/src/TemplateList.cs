@@ -151,7 +151,15 @@ namespace Zalleren.Net2.CardDesigner {
 
                 Graphics gThumb = Graphics.FromImage(thumb);
                 gThumb.DrawImage(bmp, new Rectangle(0, 0, picPreview.Width, picPreview.Height), new Rectangle(minX, minY, maxX - minX, maxY - minY), GraphicsUnit.Pixel);
+                gThumb.Dispose();
+                g.Dispose();
+                bmp.Dispose();
+
+                // The previous preview is released once the new one has replaced it.
+                Image oldPreview = picPreview.Image;
                 picPreview.Image = thumb;
+                if (oldPreview != null)
+                    oldPreview.Dispose();
 
                 picPreview.Visible = true;
 

@@ -134,8 +134,8 @@ namespace Zalleren.Net2.TriggersActions
         /// <returns>True or false depending whether the device's status matches the requirements</returns>
         private static bool CheckIntruderAlarmStatus(TriggerDetail trigger, bool checkarmed)
         {
-            string strFlagValueSQL = "select * from tblDoor where doorModuleAddress = {0}";
-            // The first column of the door row is used as the flag mask. Only bit 0 decides the
+            string strFlagValueSQL = "SELECT DoorStatusFlagbitmask FROM tblDoorStatus WHERE DoorStatusFlagDoorID = {0} ORDER BY DoorStatusFlagID DESC";
+            // The door's latest status bitmask is used as the flag mask. Only bit 0 decides the
             // result, with set meaning armed and clear meaning disarmed.
             DoorStatusFlagEnum mask = (DoorStatusFlagEnum)Convert.ToInt32(DataProvider.ExecuteScalar(String.Format(strFlagValueSQL, trigger.Address), -1));
 

@@ -288,7 +288,7 @@ namespace Zalleren.Net2.AirCommsServer
             catch (Exception ex)
             {
                 _logger.Warn("Exception during GetDataFromFile " + fileName, ex);
-                return data;
+                return new List<byte>();
             }
             maxAddress = (maxAddress + 15) & 0xFFF0;
 

@@ -648,19 +648,19 @@ WHERE [UserID] = {0}
         }
 
         /// <summary>
-        /// Runs at Init when the feature is off. Every user still flagged as validated has their
-        /// validated rights restored through the recovery path, so no user is left on a restricted
-        /// level.
+        /// Runs at Init when the feature is off. Every user not flagged as validated is validated
+        /// through the recovery path, which restores their validated rights, so no user is left on
+        /// a restricted level.
         /// </summary>
         private void FeatureDisabledAccessLevelRecovery()
         {
-            const string onlyValidatedSql = @"SELECT UserID, Validated FROM [CheckpointControlConfig] WHERE [Validated] = 1";
+            const string notValidatedSql = @"SELECT UserID, Validated FROM [CheckpointControlConfig] WHERE [Validated] = 0";
             const string revalidateSql = @"PRINT ('ALL CHECKPOINT CONTROLLED USERS REVALIDATED LOCALLY BUT NOT RESYNCHRONISED')";
 
-            using (DataTable configTable = DataProvider.GetDataSet(onlyValidatedSql).Tables[0])
+            using (DataTable configTable = DataProvider.GetDataSet(notValidatedSql).Tables[0])
             {
-                // Returning early here when nothing is validated also skips the PRINT statement
-                // below.
+                // Returning early here when every user is validated also skips the PRINT
+                // statement below.
                 if (configTable.Rows.Count < 1)
                     return;
 
@@ -669,7 +669,7 @@ WHERE [UserID] = {0}
                     DataRow userConfigRow = configTable.Select("UserID = " + userId).FirstOrDefault();
                     bool validated = (bool)userConfigRow["Validated"];
 
-                    if (!validated)
+                    if (validated)
                         continue;
 
                     ValidateUser(userId, null, true);
@@ -843,7 +843,7 @@ WHERE [UserID] = {0}
                 accessLevelId <= 2)
                 return true;
 
-            return (DataProvider.ExecuteScalar("SELECT HW_Access_Levels.[Name] FROM [Net2].[dbo].HW_Access_Levels WHERE [LevelId] = " + accessLevelId.ToString(), -1) > 0);
+            return (DataProvider.ExecuteScalar("SELECT HW_Access_Levels.[LevelId] FROM [Net2].[dbo].HW_Access_Levels WHERE [LevelId] = " + accessLevelId.ToString(), -1) > 0);
         }
 
         private void AddIndividualAccessLevel(int alId)

@@ -723,6 +723,8 @@ namespace Zalleren.Net2.CommsServer
             Footer.AppendLine("<font class='ZallerenFooter'>{ProtectionStatment}</font><br>");
             Footer.Append("<font class='ZallerenFooter'>{AttrText} {Date} - {Time}</font>");
             Footer.Replace("{ProtectionStatment}", Lang.LoadString(13342));
+            // No text is given for {AttrText}, so it is cleared rather than shown as it is.
+            Footer.Replace("{AttrText}", string.Empty);
             Footer.Replace("{Date}", DateTime.Now.ToLongDateString());
             Footer.Replace("{Time}", DateTime.Now.ToLongTimeString());
 

@@ -89,7 +89,6 @@ namespace Zalleren.Net2.DisclosureService
                                    AddXElement("RAMDescription", includesSystemInfo ? disclosureSystemInfo.RamDescription : string.Empty));
                              
             byte[] requestBytes;
-            WebResponse response;
             bool gotReply;
             #region Build And Send Web Request
             try
@@ -119,9 +118,8 @@ namespace Zalleren.Net2.DisclosureService
                 requestStream.Close();
                 #endregion
 
-                // Get the web response
-                response = webRequest.GetResponse();
-                // Neither the response nor its stream is disposed on any path.
+                // Get the web response; disposing it closes its stream and frees the connection.
+                using var response = webRequest.GetResponse();
                 var responseStream = response.GetResponseStream();
                 var responseDoc = ExtractDocumentFromStream(responseStream, response.ContentLength);
 

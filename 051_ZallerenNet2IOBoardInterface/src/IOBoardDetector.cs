@@ -175,7 +175,10 @@ namespace Zalleren.Net2.IOBoardInterface
             _rxSocketEventArgs = new SocketAsyncEventArgs();
             _rxSocketEventArgs.SetBuffer(_rxBuffer, 0, 1024);
             _rxSocketEventArgs.Completed += new EventHandler<SocketAsyncEventArgs>(IOBoardDetectorReceiveComplete);
-            _rxSocket.ReceiveAsync(_rxSocketEventArgs);
+            if (!_rxSocket.ReceiveAsync(_rxSocketEventArgs))
+            {
+                IOBoardDetectorReceiveComplete(_rxSocket, _rxSocketEventArgs);
+            }
 
             _logger.Info("Response processing started...");
         }

@@ -130,7 +130,10 @@ namespace Zalleren.Net2.IOBoardInterface
           _rxSocketEventArgs = new SocketAsyncEventArgs();
           _rxSocketEventArgs.SetBuffer(_rxBuffer, 0, GlobalDefs.BUFFER_SIZE);
           _rxSocketEventArgs.Completed += new EventHandler<SocketAsyncEventArgs>(IOBoardHeartbeatReceiveComplete);
-          _rxSocket.ReceiveAsync(_rxSocketEventArgs);
+          if (!_rxSocket.ReceiveAsync(_rxSocketEventArgs))
+          {
+            IOBoardHeartbeatReceiveComplete(_rxSocket, _rxSocketEventArgs);
+          }
 
           _logger.Info("Now listening for UDP packets");
 
@@ -151,9 +154,9 @@ namespace Zalleren.Net2.IOBoardInterface
     {
       if (e.SocketError != SocketError.Success)
       {
-        if (!App.ShuttingDown && _listenerActive)
+        if (!App.ShuttingDown && _listenerActive && !_rxSocket.ReceiveAsync(e))
         {
-          _rxSocket.ReceiveAsync(e);
+          IOBoardHeartbeatReceiveComplete(sender, e);
         }
         return;
       }
@@ -189,9 +192,9 @@ namespace Zalleren.Net2.IOBoardInterface
       {
         if (!App.ShuttingDown)
         {
-          if (_listenerActive)
+          if (_listenerActive && !_rxSocket.ReceiveAsync(e))
           {
-            _rxSocket.ReceiveAsync(e);
+            IOBoardHeartbeatReceiveComplete(sender, e);
           }
         }
       }

@@ -104,7 +104,8 @@ namespace Zalleren.Net2.OccurrenceController
 
         /// <summary>
         /// Runs on a thread-pool thread when triggered or every 500 ms. Only one entry is taken per
-        /// call, so a burst of inserts drains one entry per signal or timeout.
+        /// call; the trigger is set again while entries remain, so a burst of inserts, whose
+        /// signals the auto-reset event collapses, drains without waiting for the timeout.
         /// </summary>
         private static void ConsumePersistentDbQueue(object state, bool timedOut)
         {
@@ -132,6 +133,11 @@ namespace Zalleren.Net2.OccurrenceController
 
             // The entry is disposed even when it has no SQL text.
             msg.Dispose();
+
+            if (_persistentDbQueue.Count > 0)
+            {
+                PersistentConsumerTrigger.Set();
+            }
         }
 
         private static Net2DbEvent ExtractEventFromSql(EventDbEntry sqlMsg)

@@ -49,15 +49,15 @@ namespace Zalleren.Net2.Timeline.Control
                     HeaderText = Language.GetText(750) + _name
                 };
 
-                // The sections are appended with no separator between them, apart from the tabs
-                // and the single newline below.
+                // Each section starts a new line, apart from the factor, which follows the
+                // remaining holiday after two tabs.
                 sb.AppendFormat("{0}: {1}", Language.GetText(751), _userRow.HolidayAllowance.ToString());
-                sb.AppendFormat("{0}: {1}", Language.GetText(752), _bradfordAverage.ToString("0.00"));
-                sb.AppendFormat("{0}: {1}", Language.GetText(753), _bradfordThreshold.ToString("0.00"));
-                sb.AppendFormat("{0}: {1}", Language.GetText(754), _userRow.HolidayTaken.ToString());
+                sb.AppendFormat("\n{0}: {1}", Language.GetText(752), _bradfordAverage.ToString("0.00"));
+                sb.AppendFormat("\n{0}: {1}", Language.GetText(753), _bradfordThreshold.ToString("0.00"));
+                sb.AppendFormat("\n{0}: {1}", Language.GetText(754), _userRow.HolidayTaken.ToString());
                 // Remaining holiday is allowance minus taken, and goes negative when more has been
                 // taken than allowed.
-                sb.AppendFormat("{0}: {1}", Language.GetText(755), (_userRow.HolidayAllowance - _userRow.HolidayTaken).ToString());
+                sb.AppendFormat("\n{0}: {1}", Language.GetText(755), (_userRow.HolidayAllowance - _userRow.HolidayTaken).ToString());
                 sb.Append("\t\t");
                 sb.AppendFormat("{0}: {1}", Language.GetText(756), _userRow.BradfordFactor.ToString("0.00"));
                 sb.AppendFormat("\n{0}", Language.GetText(757));

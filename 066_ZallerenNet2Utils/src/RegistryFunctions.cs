@@ -95,8 +95,8 @@ namespace Zalleren.Net2.Utils
                 {
                     string[] names = filter_keys.GetValueNames();
 
-                    // --- Sort the filter names to get them into order ---
-                    Array.Sort(names);
+                    // --- Sort the filter names to get them into order (shorter first: Filter9 before Filter10) ---
+                    Array.Sort(names, (a, b) => a.Length != b.Length ? a.Length.CompareTo(b.Length) : string.Compare(a, b, StringComparison.CurrentCulture));
 
                     for (int i = 0; i < names.Length; i++)
                     {

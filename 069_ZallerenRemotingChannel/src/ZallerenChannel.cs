@@ -113,7 +113,7 @@ namespace Zalleren.Remoting.Channel
 
             if (port == 0) {
                if (!listen) {
-                  m_Notify = true;
+                  notify = true;
                }
             }
          }
@@ -248,6 +248,8 @@ namespace Zalleren.Remoting.Channel
 
       public string[] GetUrlsForUri(string objectURI)
       {
+         if (m_ServerChannel == null)
+            return new string[0];
          return m_ServerChannel.GetUrlsForUri(objectURI);
       }
 

@@ -43,11 +43,15 @@ namespace Zalleren.Remoting.Engine
         private static EventsProxyServer _net2OnlineEventsServer;
         private static IRunnable _net2OnlineNotificationQueue;
         /// <summary>
-        /// This one token source is handed to the Net2 Online server, its events proxy, the
-        /// notification queue, the local web API server and the local events server. Cancelling it
-        /// signals all of them, not only the Net2 Online ones.
+        /// This token source is handed to the Net2 Online server, its events proxy and the
+        /// notification queue. Stopping them cancels it and puts a fresh one in its place, so the
+        /// services created afterwards run.
         /// </summary>
         private static CancellationTokenSource _cancellationTokenSource = new CancellationTokenSource();
+        /// <summary>
+        /// Handed to the local web API server and the local events server; cancelled when they stop
+        /// and then replaced, so the next start runs.
+        /// </summary>
         private static CancellationTokenSource _cancellationTokenApi = new CancellationTokenSource();
         private static Task _runningNet2OnlineServer = null;
         private static Task _runningNet2OnlineEventsServer = null;
@@ -895,6 +899,7 @@ namespace Zalleren.Remoting.Engine
                     if (_net2OnlineServer != null)
                     {
                         _cancellationTokenSource.Cancel();
+                        _cancellationTokenSource = new CancellationTokenSource();
 
                         if (_runningNet2OnlineServer != null)
                         {
@@ -955,20 +960,20 @@ namespace Zalleren.Remoting.Engine
                 if (_localWebAPIServer.IsRunning() == false)
                 {
                     _logger.Info("Starting WebApi server services...");
-                    _localWebAPIServer.Start(_commsSvr, _cancellationTokenSource.Token);
+                    _localWebAPIServer.Start(_commsSvr, _cancellationTokenApi.Token);
                 }
 
                 _localEventsServer = LocalEventsProxyServer.CreateServerAsync(new List<Net2OnlineSetting>()
                 {
                     new Net2OnlineSetting() {Name = Net2OnlineConsts.NET2_ONLINE_SETTING_LOCAL_URL, Value = _localWebEventsUrl + "/events/local"},
                     new Net2OnlineSetting() {Name = Net2OnlineConsts.NET2_ONLINE_SETTING_LOCAL_CLIENTID, Value = Environment.MachineName}
-                }, _commsSvr, _cancellationTokenSource.Token);
+                }, _commsSvr, _cancellationTokenApi.Token);
                 if (_localEventsServer != null)
                 {
                     _logger.Info("Starting Local WebSocket Events server services...");
 
                     //start server and forget about it
-                    _runningLocalEventsServer = _localEventsServer.RunAsync(_cancellationTokenSource.Token);
+                    _runningLocalEventsServer = _localEventsServer.RunAsync(_cancellationTokenApi.Token);
                 }
             }
             catch (Exception ex)
@@ -989,6 +994,9 @@ namespace Zalleren.Remoting.Engine
                 _logger.Info("Stopping WebApi server services...");
                 _localWebAPIServer.Stop();
             }
+
+            _cancellationTokenApi.Cancel();
+            _cancellationTokenApi = new CancellationTokenSource();
 
             if (_localEventsServer != null)
             {

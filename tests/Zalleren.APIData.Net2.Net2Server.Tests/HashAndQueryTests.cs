@@ -2,6 +2,7 @@ using System;
 using System.Data;
 using System.Security.Cryptography;
 using System.Text;
+using System.Text.RegularExpressions;
 using AutoMapper;
 using Xunit;
 using Zalleren.APIData.Net2.Net2Server.MappingProfiles;
@@ -38,6 +39,23 @@ namespace Zalleren.APIData.Net2.Net2Server.Tests
 
             var exact = new EventFilter { SearchPhrase = "door open", SearchFields = fields, SearchExactMatch = true }.ToSqlQuery();
             Assert.Equal("\"door open\"", exact.Parameters["@EventDetailSearchTerm"]);
+        }
+
+        [Fact]
+        public void Search_on_every_field_names_only_base_query_tables_and_plain_columns()
+        {
+            var sql = new EventFilter { SearchPhrase = "door" }.ToSqlQuery().Sql;
+            var conditions = sql.Substring(Events.GetFilteredEvents.LastIndexOf(" ORDER BY", StringComparison.Ordinal), sql.Length - Events.GetFilteredEvents.Length);
+            foreach (Match column in Regex.Matches(conditions, @"(\w+)\.\w"))
+                Assert.Contains(" AS " + column.Groups[1].Value + " ", Events.GetStandardEvents);
+            foreach (Match target in Regex.Matches(conditions, @"CONTAINS\(([^@]*), @"))
+                Assert.Matches(@"^(\w+\.\w+|\(\w+\.\w+(, \w+\.\w+)*\))$", target.Groups[1].Value);
+        }
+
+        [Fact]
+        public void Start_date_report_filters_on_arrival_time_unless_departure_only()
+        {
+            Assert.Contains("(CASE WHEN @DepartureOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) BETWEEN", Reports.GetReportItemsWithoutPagingStartdate);
         }
 
         [Fact]

@@ -32,6 +32,25 @@ namespace Zalleren.Net2.AirCommsServer.Tests
         }
 
         [Fact]
+        public void FileWithABadRecordMidwayGivesNoImage()
+        {
+            const string record = "S2840000000102030472";
+            string hash = Convert.ToBase64String(new SHA1CryptoServiceProvider().ComputeHash(Encoding.ASCII.GetBytes(record)));
+            string fileName = Path.GetTempFileName();
+            try
+            {
+                // Record type 03 is not one the loader knows.
+                File.WriteAllLines(fileName, new[] { "; Zalleren Net2 MK2 Firmware File", ":0400000001020304F2", ":0400100305060708D4", ":00000001FF", record, "S804 " + hash });
+
+                Assert.Empty(new Firmware(fileName, "MK2").FirmwareImage);
+            }
+            finally
+            {
+                File.Delete(fileName);
+            }
+        }
+
+        [Fact]
         public void UpdateVersionIsReadFromTheVersionLine()
         {
             string fileName = Path.GetTempFileName();

@@ -72,6 +72,19 @@ namespace Zalleren.Net2.CardDesigner.Tests
         }
 
         [Fact]
+        public void AFailedSaveReachesTheCallerAndKeepsTheChanges()
+        {
+            // Nothing listens where the data access points, so the template cannot be saved.
+            var handler = NewHandler();
+            handler.AddItemToDocument(NewText(false));
+
+            Assert.ThrowsAny<System.Exception>(() => handler.SaveDocument());
+            Assert.True(handler.HasOutstandingChanges());
+            // The upload of the designer's data files deletes each file once its save returns.
+            Assert.ThrowsAny<System.Exception>(() => new DataAccess().SaveSetting("CardSize", "<CardSize />", false));
+        }
+
+        [Fact]
         public void UndoOfAnAddedItemRemovesItFromTheDocument()
         {
             var handler = NewHandler();

@@ -136,6 +136,25 @@ namespace Zalleren.Net2.CardDesigner.Tests
         }
 
         [Fact]
+        public void ChangingTheTemplateListSelectionReleasesThePreviousPreview()
+        {
+            NewTemplate("Visitor");
+            AddSelectedText();
+            _sql.Answer("FROM dbo.PredefinedCardTemplate", SqlRelay.ResultSet(new[] { "CardId", "TemplateName" }, new[] { new object[] { 7, "Visitor" }, new object[] { 8, "Contractor" } }));
+            _sql.Answer("select TemplateValue", SqlRelay.ResultSet(new[] { "TemplateValue" }, new[] { new object[] { ActiveCard.GetDocument().SaveDocumentToXml(false) } }));
+            var list = OpenPopup<TemplateList>("cmdTemplateList");
+            list.BindingContext = new BindingContext();
+            typeof(UserControl).GetMethod("OnLoad", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(list, new object[] { EventArgs.Empty });
+            var preview = (PictureBox)Field(list, "picPreview");
+            var first = preview.Image;
+
+            ((ListBox)Field(list, "listTemplate")).SelectedIndex = 1;
+
+            Assert.NotSame(first, preview.Image);
+            Assert.Throws<ArgumentException>(() => first.Width);
+        }
+
+        [Fact]
         public void SaveStoresTheActiveTemplateUnderItsName()
         {
             NewTemplate("Visitor");
@@ -305,6 +324,28 @@ namespace Zalleren.Net2.CardDesigner.Tests
             Assert.True(popup.Visible);
             Assert.Same(text, Field(popup, "_baseItem"));
             popup.Hide();
+        }
+
+        [Fact]
+        public void AFontChosenInThePropertiesIsStoredOnTheItem()
+        {
+            NewTemplate("Visitor");
+            var text = AddClickedText();
+            var popup = (PropertiesPopup)Field(_designer, "_propertiesPopup");
+            Click(Field(CardMenu, "_propertiesButton"));
+            var size = ((DotNetBar.ComboBoxItem)Field(popup, "comboFontSize")).ComboBoxEx;
+            var name = ((DotNetBar.ComboBoxItem)Field(popup, "comboFontName")).ComboBoxEx;
+
+            // The user picks the last entry of each list: the selection changes, then is committed.
+            foreach (var combo in new[] { size, name })
+            {
+                combo.SelectedIndex = combo.Items.Count - 1;
+                typeof(ComboBox).GetMethod("OnSelectionChangeCommitted", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(combo, new object[] { EventArgs.Empty });
+            }
+            popup.Hide();
+
+            Assert.Equal("72", text.GetProperty(PropertyType.FontPointSize));
+            Assert.Equal(name.SelectedItem, text.GetProperty(PropertyType.FontName));
         }
 
         [Fact]

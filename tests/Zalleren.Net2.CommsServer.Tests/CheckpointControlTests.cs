@@ -1,5 +1,7 @@
+using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Text;
 using Xunit;
 using Zalleren.Net2.Utils;
 using Zalleren.Tests.Shared;
@@ -46,6 +48,87 @@ namespace Zalleren.Net2.CommsServer.Tests
                     DataProvider.ConnectionString = connectionString;
                 }
             }
+        }
+
+        // Validating a restricted user puts back the saved level. Level 5 is a stored level (named
+        // "Level five"), so it is applied as it is, not replaced by "no access" or a new level.
+        [Fact]
+        public void Validating_a_user_restores_a_saved_stored_access_level()
+        {
+            var user = new CheckpointControlUserConfiguration { Enabled = true, DenyAccess = true,
+                ValidatedUserRights = "<AccessRights><DepartmentalAccessLevel>5</DepartmentalAccessLevel></AccessRights>" };
+            string connectionString = DataProvider.ConnectionString;
+            using (var sql = new SqlRelay())
+            {
+                sql.Answer("SELECT HW_Access_Levels.[Name]", SqlRelay.ResultSet(new[] { "Name" }, new[] { new object[] { "Level five" } }));
+                sql.Answer("SELECT HW_Access_Levels.[LevelId]", SqlRelay.ResultSet(new[] { "LevelId" }, new[] { new object[] { 5 } }));
+                DataProvider.ConnectionString = sql.ConnectionString;
+                try
+                {
+                    CheckpointControlSingleton.Instance.ValidateUser(7, user, true);
+
+                    Assert.True(sql.Sent("UPDATE [Users] SET [DepartmentalAccessLevel] = 5 WHERE [UserID] = 7"));
+                    Assert.False(sql.Sent("INSERT INTO [Net2].[dbo].[AccessLevels]"));
+                }
+                finally
+                {
+                    DataProvider.ConnectionString = connectionString;
+                }
+            }
+        }
+
+        // With the feature off, Init puts a restricted (not validated) user back on the rights
+        // saved for them and marks them validated.
+        [Fact]
+        public void Init_with_the_feature_off_restores_a_restricted_user()
+        {
+            string[] columns = { "UserID", "Enabled", "AccessLevelID", "DenyAccess", "AutomaticValidation", "ValidationResetType", "AtTimeValue",
+                "AfterTimescaleValue", "AfterTimescaleType", "DayOfWeekValue", "Validated", "ValidatedAt", "ValidatedAccessLevelID", "ValidatedUserRights" };
+            object[] config = { 7, true, 0, true, false, 0, "2024-01-01 08:00", 0, 0, 0, false, "2024-01-01 08:00", 1,
+                "<AccessRights><DepartmentalAccessLevel>1</DepartmentalAccessLevel></AccessRights>" };
+            string connectionString = DataProvider.ConnectionString;
+            using (var sql = new SqlRelay())
+            {
+                sql.Answer("[CheckpointControlConfig] WHERE [Validated] = 0", BitResultSet(new[] { "UserID", "Validated" }, new object[] { 7, false }));
+                sql.Answer("[Net2].[dbo].[CheckpointControlConfig]", BitResultSet(columns, config));
+                DataProvider.ConnectionString = sql.ConnectionString;
+                try
+                {
+                    CheckpointControlSingleton.Instance.Init();
+
+                    Assert.True(sql.Sent("UPDATE [Users] SET [DepartmentalAccessLevel] = 1 WHERE [UserID] = 7"));
+                    Assert.True(sql.Sent("UPDATE [Users] SET [CheckpointControlValidated] = 1 WHERE [UserID] = 7"));
+                }
+                finally
+                {
+                    DataProvider.ConnectionString = connectionString;
+                }
+            }
+        }
+
+        // One row as a result set whose bool values are bit columns (SqlRelay.ResultSet has int and
+        // text columns only).
+        private static byte[] BitResultSet(string[] columns, object[] row)
+        {
+            var w = new BinaryWriter(new MemoryStream());
+            w.Write((byte)0x81); w.Write((ushort)columns.Length);
+            for (int i = 0; i < columns.Length; i++)
+            {
+                w.Write(0);
+                if (row[i] is bool) { w.Write((ushort)0); w.Write((byte)0x32); }
+                else if (row[i] is int) { w.Write((ushort)0); w.Write((byte)0x38); }
+                else { w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)8000); w.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
+                w.Write((byte)columns[i].Length); w.Write(Encoding.Unicode.GetBytes(columns[i]));
+            }
+            w.Write((byte)0xD1);
+            foreach (object value in row)
+            {
+                if (value is bool flag) w.Write(flag);
+                else if (value is int number) w.Write(number);
+                else { byte[] bytes = Encoding.Unicode.GetBytes((string)value); w.Write((ushort)bytes.Length); w.Write(bytes); }
+            }
+            w.Write((byte)0xFD); w.Write((ushort)0x10); w.Write((ushort)0xC1); w.Write(1L);
+            return ((MemoryStream)w.BaseStream).ToArray();
         }
 
         // A user without a checkpoint configuration row (the stand-in returns no rows) is not

@@ -42,9 +42,10 @@ namespace Zalleren.Net2.DisclosureService.Tests
 
         /// <summary>
         /// Sends the pending records the way the service's disclosure pass does, to a web service on
-        /// 127.0.0.1 that answers with the given DocumentError; returns the result and the request.
+        /// 127.0.0.1 that answers with the given DocumentError, <paramref name="calls"/> times in a row;
+        /// returns whether all were done, and the last request.
         /// </summary>
-        private static bool Disclose(IList<DisclosureInfoVo> infos, string documentError, out string request)
+        private static bool Disclose(IList<DisclosureInfoVo> infos, string documentError, out string request, int calls = 1)
         {
             var url = "http://127.0.0.1:" + FreePort() + "/";
             using (var listener = new HttpListener())
@@ -54,22 +55,27 @@ namespace Zalleren.Net2.DisclosureService.Tests
                 string body = null;
                 var server = new Thread(() =>
                 {
-                    var ctx = listener.GetContext();
-                    using (var reader = new StreamReader(ctx.Request.InputStream)) body = reader.ReadToEnd();
-                    var reply = Encoding.UTF8.GetBytes(
-                        "<soap12:Envelope xmlns:soap12=\"http://www.w3.org/2003/05/soap-envelope\"><soap12:Body>" +
-                        "<confirmInstallResponse xmlns=\"http://webservice.example/\"><confirmInstallResult>" +
-                        "<DocumentError>" + documentError + "</DocumentError></confirmInstallResult></confirmInstallResponse>" +
-                        "</soap12:Body></soap12:Envelope>");
-                    ctx.Response.ContentLength64 = reply.Length;
-                    ctx.Response.OutputStream.Write(reply, 0, reply.Length);
-                    ctx.Response.Close();
+                    for (var n = 0; n < calls; n++)
+                    {
+                        var ctx = listener.GetContext();
+                        using (var reader = new StreamReader(ctx.Request.InputStream)) body = reader.ReadToEnd();
+                        var reply = Encoding.UTF8.GetBytes(
+                            "<soap12:Envelope xmlns:soap12=\"http://www.w3.org/2003/05/soap-envelope\"><soap12:Body>" +
+                            "<confirmInstallResponse xmlns=\"http://webservice.example/\"><confirmInstallResult>" +
+                            "<DocumentError>" + documentError + "</DocumentError></confirmInstallResult></confirmInstallResponse>" +
+                            "</soap12:Body></soap12:Envelope>");
+                        ctx.Response.ContentLength64 = reply.Length;
+                        ctx.Response.OutputStream.Write(reply, 0, reply.Length);
+                        ctx.Response.Close();
+                    }
                 });
                 server.Start();
 
                 var consumer = typeof(DisclosureSrv).Assembly.GetType("Zalleren.Net2.DisclosureService.WebServiceConsumer");
                 var activation = new ActivationInfoVo { InstallerKey = "K", OriginalSiteId = "S", ActivationWebServiceUrl = url + "{0}" };
-                var sent = (bool)consumer.GetMethod("UpdateDisclosureInfo").Invoke(null, new object[] { activation, infos, null });
+                var sent = true;
+                for (var n = 0; n < calls; n++)
+                    sent &= (bool)consumer.GetMethod("UpdateDisclosureInfo").Invoke(null, new object[] { activation, infos, null });
 
                 server.Join(10000);
                 request = body;
@@ -84,6 +90,14 @@ namespace Zalleren.Net2.DisclosureService.Tests
         {
             Assert.Equal(expected, Disclose(new List<DisclosureInfoVo>(), documentError, out var request));
             Assert.Contains("<InstallerKey>K</InstallerKey>", request);
+        }
+
+        [Fact]
+        public void Each_of_several_disclosures_to_one_service_gets_its_reply()
+        {
+            // Two connections to one host is the default limit, so a third call waits for one
+            // that an earlier call still holds.
+            Assert.True(Disclose(new List<DisclosureInfoVo>(), "0", out _, 3));
         }
 
         [Fact]

@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Xml.Linq;
 using SqlServerStandIn;
 using Zalleren.Net2.Language;
 using Xunit;
@@ -86,6 +88,19 @@ namespace Zalleren.Net2.ImportExportManager.Tests
 
             Assert.Equal(44, ex.HResult);
             Assert.StartsWith("The access levels on line 2 is invalid", ex.Message);
+        }
+
+        [Fact]
+        public void Levels_without_an_ordinal_are_numbered_after_the_explicit_ones()
+        {
+            var csv = typeof(ImportManager).Assembly.GetType("Zalleren.Net2.ImportExportManager.CsvManager");
+            csv.GetField("importFileIsOldFormat", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
+
+            var levels = (XElement)csv.GetMethod("GetAccessLevelXmlFromCsv", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { "{\"AccessLevels\":[{\"Name\":\"Staff\",\"Ordinal\":0},{\"Name\":\"Lab\",\"Ordinal\":1}]}", false });
+
+            // Two levels, two different pOrdinal values.
+            Assert.Equal(2, levels.Elements("Level").Select(level => (string)level.Attribute("pOrdinal")).Distinct().Count());
         }
 
         [Theory]

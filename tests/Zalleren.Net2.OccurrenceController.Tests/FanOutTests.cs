@@ -220,6 +220,23 @@ namespace Zalleren.Net2.OccurrenceController.Tests
             Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), evt.EventDateTime);
         }
 
+        [Fact]
+        public void A_burst_of_event_inserts_is_drained_without_waiting_for_the_timeout()
+        {
+            for (uint address = 1; address <= 10; address++)
+                OccurrenceControllerSingleton.Instance.NotifyPersistentDbQueue("EXEC nsp_WriteEvent @Address = " + address, new DataSet());
+
+            var got = new List<INet2Notify>();
+            var clock = Stopwatch.StartNew();
+            while (got.Count < 10 && clock.ElapsedMilliseconds < 1000)
+            {
+                Thread.Sleep(50);
+                got.AddRange(OccurrenceControllerSingleton.ConsumeINotify() ?? new INet2Notify[0]);
+            }
+
+            Assert.Equal(10, got.Count);
+        }
+
         // Polls the notification queue for up to 5 s, as a consumer does.
         private static IEnumerable<INet2Notify> WaitForNotifications()
         {

@@ -220,4 +220,18 @@ namespace Zalleren.Net2.Timeline.Control.Tests
             Assert.Equal("11,12,13,14,15,16,17,18,19,20", background.UserIdList);
         }
     }
+
+    public class UserLabelTests
+    {
+        [Fact]
+        public void TheTooltipPutsEachFigureOnItsOwnLine()
+        {
+            var row = new UserRow { BradfordFactor = 3, HolidayAllowance = 20, HolidayTaken = 5 };
+
+            string body = new UserLabel("Smith, Ann", row, 1.5f, 50).GetTooltipInfo().BodyText;
+
+            // No text table is shipped, so each label is its id.
+            Assert.Equal(new[] { "751: 20", "752: 1.50", "753: 50.00", "754: 5", "755: 15\t\t756: 3.00", "757" }, body.Split('\n'));
+        }
+    }
 }

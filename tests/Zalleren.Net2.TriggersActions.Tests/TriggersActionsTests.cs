@@ -193,6 +193,7 @@ namespace Zalleren.Net2.TriggersActions.Tests
         [InlineData(Net2RuleTypes.TRUE_IOBOARD_ONLINE, "BoardOffline", 0, true)]        // an online board
         [InlineData(Net2RuleTypes.TRUE_EXIT_CLEARED, "doorExitButtonState", 0, true)]   // the button is released
         [InlineData(Net2RuleTypes.TRUE_LOCKDOWN_ACTIVE, "tblSchedule", 0, false)]       // no lockdown schedule
+        [InlineData(Net2RuleTypes.TRUE_INTRUDER_DISARMED, "tblDoorStatus", 0, true)]    // bit 0 clear in the latest status
         public void TriggerStillValidReadsTheDeviceRow(Net2RuleTypes type, string column, int value, bool expected)
         {
             var connectionString = DataProvider.ConnectionString;

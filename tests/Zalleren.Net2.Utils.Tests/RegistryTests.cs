@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Microsoft.Win32;
 using Xunit;
 
@@ -47,6 +48,15 @@ namespace Zalleren.Net2.Utils.Tests
 
             RegistryFunctions.WriteStringArrayToRegistry(Registry.LocalMachine, _key, "Filter", new[] { "z" }, true);
             Assert.Equal(new[] { "z" }, RegistryFunctions.ReadStringArrayFromRegistry(_key));
+        }
+
+        [Fact]
+        public void String_array_of_ten_or_more_is_read_back_in_the_order_written()
+        {
+            var values = Enumerable.Range(1, 12).Select(i => "v" + i).ToArray();
+            RegistryFunctions.WriteStringArrayToRegistry(Registry.LocalMachine, _key, "Filter", values);
+
+            Assert.Equal(values, RegistryFunctions.ReadStringArrayFromRegistry(_key));
         }
 
         [Fact]

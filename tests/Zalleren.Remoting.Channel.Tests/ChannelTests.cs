@@ -134,6 +134,18 @@ namespace Zalleren.Remoting.Channel.Tests
         }
 
         [Fact]
+        public void SendOnlyChannelGivesNoUrlsUntilItsNotificationServerExists()
+        {
+            // Port 0 without listening: no server channel yet, so remoting gets no URLs for a marshaled object.
+            var channel = new ZallerenChannel(new Dictionary<string, object> { ["port"] = 0 }, false);
+            Assert.Empty(channel.GetUrlsForUri("Echo.rem"));
+
+            // In notification mode calling out brings up the server side that takes the callbacks.
+            channel.CreateMessageSink($"paxip://127.0.0.1:{_server.Port}/Echo.rem", null, out _);
+            Assert.NotEmpty(channel.GetUrlsForUri("Echo.rem"));
+        }
+
+        [Fact]
         public void ClientEncryptionLeavesTheServerSessionKeysAlone()
         {
             // One process serves a session and is the client of another: the client's key must not land in the session.

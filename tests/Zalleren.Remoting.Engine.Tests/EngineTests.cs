@@ -296,6 +296,58 @@ namespace Zalleren.Remoting.Engine.Tests
             }
         }
 
+        private class Runnable : Zalleren.Comms.IRunnable
+        {
+            public System.Threading.CancellationToken Token;
+            public System.Threading.Tasks.Task RunAsync(System.Threading.CancellationToken token) { Token = token; return System.Threading.Tasks.Task.CompletedTask; }
+        }
+
+        private static void SetField(string name, object value) => Manager.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, value);
+
+        [Fact]
+        public void Net2OnlineServersStartedAgainAfterADisconnectRunOnALiveToken()
+        {
+            // The settings can't be fetched here, so the Network notification restarts the server that exists.
+            var server = new Runnable();
+            var notify = Manager.GetMethod("_net2Online_Net2OnlineNotification", BindingFlags.NonPublic | BindingFlags.Static);
+            SetField("_net2OnlineServer", server);
+            try
+            {
+                WithFailingRegistration(() =>
+                {
+                    notify.Invoke(null, new object[] { new Net2OnlineRegistrationEventArgs(NotificationType.Disconnect, new string('r', 70000)) });
+                    notify.Invoke(null, new object[] { new Net2OnlineRegistrationEventArgs(NotificationType.Network, new string('r', 70000)) });
+                });
+
+                Assert.False(server.Token.IsCancellationRequested);
+            }
+            finally
+            {
+                SetField("_net2OnlineServer", null);
+            }
+        }
+
+        [Fact]
+        public void StoppingTheServersWithoutNet2OnlineEndsTheLocalEventsServer()
+        {
+            // Roll Call's local events server runs until the token it was started with is cancelled.
+            var token = ((System.Threading.CancellationTokenSource)Field("_cancellationTokenApi")).Token;
+            SetField("_localWebAPIServer", new Zalleren.Net2.LocalWebApi.LocalWebApiServer("http://localhost:1"));
+            SetField("_localEventsServer", new Zalleren.Net2.Net2Server.Events.EventsProxyServer(null));
+            SetField("_runningLocalEventsServer", System.Threading.Tasks.Task.Delay(-1, token).ContinueWith(t => { }));
+            try
+            {
+                var stop = System.Threading.Tasks.Task.Run(() => Manager.GetMethod("StopServers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null));
+
+                Assert.True(stop.Wait(5000));
+            }
+            finally
+            {
+                SetField("_localEventsServer", null);
+                SetField("_runningLocalEventsServer", null);
+            }
+        }
+
         [Fact]
         public void StatusReportListsEachNotification()
         {

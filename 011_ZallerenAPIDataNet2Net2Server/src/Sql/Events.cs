@@ -80,31 +80,30 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
 
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.Cardholder))
             {
-                // Matches either the badge or the full name, built as forename, a space, then
-                // surname.
+                // Matches either the badge or the cardholder's forename or surname.
                 sql.AppendLine(@" AND ((CONTAINS(evt.Badge, @CardholderSearchTerm)) OR
-                        (CONTAINS((personaldetails.USERNAME + ' ' + personaldetails.USERSURNAME), @CardholderSearchTerm)))");
+                        (CONTAINS((cardHolder.FirstName, cardHolder.LastName), @CardholderSearchTerm)))");
                 parameters.Add("@CardholderSearchTerm", filter.SearchPhrase);
             }
 
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.BadgeId))
             {
-                // Uses the cardholder's badge when there is one, otherwise the logged badge.
-                sql.AppendLine(@" AND (CONTAINS(coalesce(CardHolders.BadgeId, log.BadgeId), @BadgeIdSearchTerm))");
+                // The logged badge; the cardholder's badge row is joined on it, so it is the same id.
+                sql.AppendLine(@" AND (CONTAINS(evt.Badge, @BadgeIdSearchTerm))");
                 parameters.Add("@BadgeIdSearchTerm", filter.SearchPhrase);
             }
 
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.AlarmComment))
             {
-                sql.AppendLine(@" AND (CONTAINS(dbo.EventLogAlarmComment.AlarmComment, @AlarmCommentSearchTerm))");
+                sql.AppendLine(@" AND (CONTAINS(logEvents.SpecialAlarmComment, @AlarmCommentSearchTerm))");
                 parameters.Add("@AlarmCommentSearchTerm", filter.SearchPhrase);
             }
 
             if (filter.SearchFields == null || filter.SearchFields.Contains(EventFilterSearchFields.ReaderDetails))
             {
-                // Searches the door name joined with the from and to area names, in the form "door
-                // from -To- to".
-                sql.AppendLine(@" AND (CONTAINS((doorlist.DoorName + ' ' + Arealist_1.Name + ' -To- ' + Arealist.Name), @ReaderDetailsSearchTerm))");
+                // Searches the reader's controller name and the event's from and to area names.
+                sql.AppendLine(@" AND ((CONTAINS(readerController.NodeName, @ReaderDetailsSearchTerm)) OR
+                        (CONTAINS((evt.FromAreaName, evt.AreaName), @ReaderDetailsSearchTerm)))");
                 parameters.Add("@ReaderDetailsSearchTerm", filter.SearchPhrase);
             }
             // The search conditions go before the ORDER BY clause of the base query.

@@ -82,9 +82,9 @@ namespace Zalleren.APIData.Net2.Net2Server.Sql
                     "ON arrival.OccasionID = departure.OccasionID "+
                     "JOIN OperatorCurrent ocp ON ocp.OperatorID= arrival.OperatorID "+
                     "WHERE CASE WHEN @Operator IS NOT NULL THEN ocp.Name ELSE '' END COLLATE DATABASE_DEFAULT LIKE '%' + CASE WHEN @Operator IS NOT NULL THEN @Operator ELSE '' END +'%' COLLATE DATABASE_DEFAULT AND " +
-                    "(CASE WHEN @ArrivalOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) " +
-                    "BETWEEN CASE WHEN @DateStart <> '1753-01-01' AND @DateStart IS NOT NULL THEN @DateStart ELSE (CASE WHEN @ArrivalOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) END "+
-                    "AND CASE WHEN @DateEnd <> '1753-01-01' AND @DateEnd IS NOT NULL THEN @DateEnd ELSE (CASE WHEN @ArrivalOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) END "+
+                    "(CASE WHEN @DepartureOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) " +
+                    "BETWEEN CASE WHEN @DateStart <> '1753-01-01' AND @DateStart IS NOT NULL THEN @DateStart ELSE (CASE WHEN @DepartureOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) END "+
+                    "AND CASE WHEN @DateEnd <> '1753-01-01' AND @DateEnd IS NOT NULL THEN @DateEnd ELSE (CASE WHEN @DepartureOnly=0 THEN arrival.EventDateTime ELSE departure.EventDateTime END) END "+
                     "AND ((@ArrivalOnly=0 AND @DepartureOnly=0 AND departure.EventDateTime IS NULL) OR @ArrivalOnly=1) " +
                 "ORDER BY arrival.EventDateTime DESC";
 

@@ -244,22 +244,22 @@ namespace Zalleren.Net2.ImportExportManager
                     {
                         counter = 0;
 
-                        // Levels are sorted by Ordinal, so levels with a zero ordinal come first
-                        // and are numbered 1, 2 and so on by counter. An explicit ordinal keeps
-                        // its own value but moves counter to one past it for any later zero.
-                        foreach (var accessLevel in userPermissions.AccessLevels.OrderBy(alv => alv.Ordinal))
+                        // Levels are sorted by Ordinal with zero ordinals last, so they are
+                        // numbered by counter after the explicit ones. An explicit ordinal keeps
+                        // its own value, and any later zero is numbered from one past it.
+                        foreach (var accessLevel in userPermissions.AccessLevels.OrderBy(alv => alv.Ordinal == 0 ? int.MaxValue : alv.Ordinal))
                         {
                             if (accessLevel.Ordinal > 0)
                             {
-                                counter = accessLevel.Ordinal + 1;
+                                counter = accessLevel.Ordinal;
                             }
                             else
                             {
                                 counter += 1;
                             }
 
-                            // For ordinals [0, 0, 3] this gives pOrdinal 1, 2 and 3. Negative
-                            // ordinals also sort first and keep their own value, because only zero
+                            // For ordinals [0, 0, 3] this gives pOrdinal 3, 4 and 5. Negative
+                            // ordinals sort first and keep their own value, because only zero
                             // is replaced.
                             permissions.Add(new XElement("Level", new XAttribute("Level_cde", convertCase ? accessLevel.Name.ToProper() : accessLevel.Name), new XAttribute("pOrdinal", (accessLevel.Ordinal != 0) ? accessLevel.Ordinal : counter)));
                         }
