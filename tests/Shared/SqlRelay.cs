@@ -39,8 +39,8 @@ namespace Zalleren.Tests.Shared
         }
 
         /// <summary>
-        /// The TDS tokens of one result set (COLMETADATA, ROWs, DONE): an int column where the first
-        /// row holds an int, else an nvarchar column; <paramref name="more"/> marks a later set.
+        /// The TDS tokens of one result set (COLMETADATA, ROWs, DONE): an int or bit column where the
+        /// first row holds an int or bool, else an nvarchar column; <paramref name="more"/> marks a later set.
         /// </summary>
         public static byte[] ResultSet(string[] columns, object[][] rows, bool more = false)
         {
@@ -50,6 +50,7 @@ namespace Zalleren.Tests.Shared
             {
                 w.Write(0);
                 if (rows.Length > 0 && rows[0][i] is int) { w.Write((ushort)0); w.Write((byte)0x38); }
+                else if (rows.Length > 0 && rows[0][i] is bool) { w.Write((ushort)0); w.Write((byte)0x32); }
                 else { w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)8000); w.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
                 w.Write((byte)columns[i].Length); w.Write(Encoding.Unicode.GetBytes(columns[i]));
             }
@@ -59,6 +60,7 @@ namespace Zalleren.Tests.Shared
                 foreach (object value in row)
                 {
                     if (value is int number) { w.Write(number); continue; }
+                    if (value is bool flag) { w.Write(flag); continue; }
                     byte[] bytes = Encoding.Unicode.GetBytes((string)value);
                     w.Write((ushort)bytes.Length); w.Write(bytes);
                 }

@@ -1,7 +1,5 @@
-using System.IO;
 using System.Linq;
 using System.Reflection;
-using System.Text;
 using Xunit;
 using Zalleren.Net2.Utils;
 using Zalleren.Tests.Shared;
@@ -89,8 +87,8 @@ namespace Zalleren.Net2.CommsServer.Tests
             string connectionString = DataProvider.ConnectionString;
             using (var sql = new SqlRelay())
             {
-                sql.Answer("[CheckpointControlConfig] WHERE [Validated] = 0", BitResultSet(new[] { "UserID", "Validated" }, new object[] { 7, false }));
-                sql.Answer("[Net2].[dbo].[CheckpointControlConfig]", BitResultSet(columns, config));
+                sql.Answer("[CheckpointControlConfig] WHERE [Validated] = 0", SqlRelay.ResultSet(new[] { "UserID", "Validated" }, new[] { new object[] { 7, false } }));
+                sql.Answer("[Net2].[dbo].[CheckpointControlConfig]", SqlRelay.ResultSet(columns, new[] { config }));
                 DataProvider.ConnectionString = sql.ConnectionString;
                 try
                 {
@@ -104,31 +102,6 @@ namespace Zalleren.Net2.CommsServer.Tests
                     DataProvider.ConnectionString = connectionString;
                 }
             }
-        }
-
-        // One row as a result set whose bool values are bit columns (SqlRelay.ResultSet has int and
-        // text columns only).
-        private static byte[] BitResultSet(string[] columns, object[] row)
-        {
-            var w = new BinaryWriter(new MemoryStream());
-            w.Write((byte)0x81); w.Write((ushort)columns.Length);
-            for (int i = 0; i < columns.Length; i++)
-            {
-                w.Write(0);
-                if (row[i] is bool) { w.Write((ushort)0); w.Write((byte)0x32); }
-                else if (row[i] is int) { w.Write((ushort)0); w.Write((byte)0x38); }
-                else { w.Write((ushort)1); w.Write((byte)0xE7); w.Write((ushort)8000); w.Write(new byte[] { 0x09, 0x04, 0xD0, 0x00, 0x34 }); }
-                w.Write((byte)columns[i].Length); w.Write(Encoding.Unicode.GetBytes(columns[i]));
-            }
-            w.Write((byte)0xD1);
-            foreach (object value in row)
-            {
-                if (value is bool flag) w.Write(flag);
-                else if (value is int number) w.Write(number);
-                else { byte[] bytes = Encoding.Unicode.GetBytes((string)value); w.Write((ushort)bytes.Length); w.Write(bytes); }
-            }
-            w.Write((byte)0xFD); w.Write((ushort)0x10); w.Write((ushort)0xC1); w.Write(1L);
-            return ((MemoryStream)w.BaseStream).ToArray();
         }
 
         // A user without a checkpoint configuration row (the stand-in returns no rows) is not
